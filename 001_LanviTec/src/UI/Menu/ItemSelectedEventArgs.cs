@@ -1,0 +1,12 @@
+namespace LanviTec.UI.Menu
+{
+    public class ItemSelectedEventArgs
+    {
+        private ItemNodeBase Item;
+
+        internal ItemSelectedEventArgs(ItemNodeBase item)
+        {
+            Item = item;
+        }
+    }
+}

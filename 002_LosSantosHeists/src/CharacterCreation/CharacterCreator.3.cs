@@ -1,0 +1,656 @@
+using GTA;
+using GTA.Math;
+using GTA.Native;
+using GTA.UI;
+using System;
+
+namespace LosSantosHeists.CharacterCreation
+{
+    public partial class CharacterCreator : GTA.Script
+    {
+        /// <summary>
+        /// Applies one face-feature preset and rebuilds the feature menu. index picks the feature
+        /// (0 brow through 10 chin shape) and type picks the preset: 0 standard, 1 and 2 fixed
+        /// presets, 3 custom. With bParam1 false the columns are cleared and rebuilt; with bParam1
+        /// true the existing slots are updated in place.
+        /// </summary>
+        void func_1506(uParam0 _uParam0, int index, int type, bool bParam1, bool updateSelection = true)
+        {
+
+            int iVar0 = func_1477(2);
+            if (!(bParam1))
+            {
+                func_1478(iVar0);
+                func_1478(3);
+            }
+            int iVar1 = 0;
+            if (bParam1)
+            {
+                iVar1 = 1;
+            }   
+            // Each array is indexed directly by its selection field, so a selection past its
+            // array's end throws IndexOutOfRangeException. Most arrays hold three entries, the
+            // brow and jaw arrays four.
+            string[] p11 = { "FACE_F_P_ST", "FACE_F_P3_0", "FACE_F_P3_1", "FACE_F_P_CUST"};
+            string[] p12 = { "FACE_F_P_ST", "FACE_F_SQUINT", "FACE_F_WIDE_E" }; // eyes
+            string[] p13 = { "FACE_F_P_ST", "FACE_F_P0_0", "FACE_F_P0_1" };
+            string[] p14 = { "FACE_F_P_ST", "FACE_F_P1_0", "FACE_F_P1_1" };
+            string[] p15 = { "FACE_F_P_ST", "FACE_F_P2_0", "FACE_F_P2_1" };
+            string[] p16 = { "FACE_F_P_ST", "FACE_F_P4_0", "FACE_F_P4_1" };
+            string[] p17 = { "FACE_F_P_ST", "FACE_F_FAT", "FACE_F_THIN" };
+            string[] p18 = { "FACE_F_P_ST", "FACE_F_P4_0", "FACE_F_P4_1" };
+            string[] p19 = { "FACE_F_P_ST", "FACE_F_RND", "FACE_F_NAR_J", "FACE_F_SQ_J" };
+            string[] p20 = { "FACE_F_P_ST", "FACE_F_P4_0", "FACE_F_P4_1" };
+            string[] p21 = { "FACE_F_P_ST", "FACE_F_P4_0", "FACE_F_P4_1" };
+
+            // iVar1 is 1 when updating, so these rows are sent as updates rather than fresh
+            // entries.
+            func_1473(iVar0, 0, 0, 0, "FACE_F_BROW", p11[BrowSelection], 0, 4, iVar1, -1, -1, 0, 0);
+            func_1473(iVar0, 1, 0, 0, "FACE_F_EYES", p12[EyeSelection], 0, 4, iVar1, -1, -1, 0, 0);
+            func_1473(iVar0, 2, 0, 0, "FACE_F_NOSE", p13[NoseSelection], 0, 4, iVar1, -1, -1, 0, 0);
+            func_1473(iVar0, 3, 0, 0, "FACE_F_NOSEP", p14[NoseProfileSelection], 0, 4, iVar1, -1, -1, 0, 0);
+            func_1473(iVar0, 4, 0, 0, "FACE_F_NOSET", p15[NoseTipSelection], 0, 4, iVar1, -1, -1, 0, 0);
+            func_1473(iVar0, 5, 0, 0, "FACE_F_CHEEK", p16[CheekboneSelection], 0, 4, iVar1, -1, -1, 0, 0);
+            func_1473(iVar0, 6, 0, 0, "FACE_F_CHEEKS", p17[CheeksSelection], 0, 4, iVar1, -1, -1, 0, 0);
+            func_1473(iVar0, 7, 0, 0, "FACE_F_LIPS", p18[LipsSelection], 0, 4, iVar1, -1, -1, 0, 0);
+            func_1473(iVar0, 8, 0, 0, "FACE_F_JAW", p19[JawSelection], 0, 4, iVar1, -1, -1, 0, 0);
+            func_1473(iVar0, 9, 0, 0, "FACE_F_CHIN", p20[ChinProfileSelection], 0, 4, iVar1, -1, -1, 0, 0);
+            func_1473(iVar0, 10, 0, 0, "FACE_F_CHINS", p21[ChinShapeSelection], 0, 4, iVar1, -1, -1, 0, 0);
+
+            // The type is stored before the switch because every branch below reads it back from
+            // FeaturesType rather than from the parameter.
+            FeaturesType[index] = type;
+
+            // Slider values are kept on a 0 to 100 scale for the menu and divided by 100 for the
+            // morph calls, so 90 becomes a morph value of 0.9. Both start at 50, the centre, which
+            // is also what any type outside 0 to 2 gets on features other than the brow.
+            float fVar0 = 50f;
+            float fVar1 = 50f;
+
+            switch (index)
+            {
+                case 0:
+                    if (FeaturesType[index] == 0)
+                    {
+                        fVar0 = 50f;
+                        fVar1 = 50f;
+                    }
+                    else if (FeaturesType[index] == 1)
+                    {
+                        fVar0 = 90f;
+                        fVar1 = 60f;
+                    }
+                    else if (FeaturesType[index] == 2)
+                    {
+                        fVar0 = 30f;
+                        fVar1 = 50f;
+                    }
+
+                    // Only the brow keeps custom values: type 3 reads the stored BrowUpDown and
+                    // BrowInOut back instead of overwriting them. Every other feature falls
+                    // through to 50 and 50 for type 3 and overwrites its stored values.
+                    if (FeaturesType[index] != 3)
+                    {
+                        BrowUpDown = (fVar0 / 100);
+                        BrowInOut = (fVar1 / 100);
+                    }
+                    else
+                    {
+                        // These are the stored 0 to 1 values, not the 0 to 100 scale, so a stored
+                        // 0.9 reaches the menu slider as 0.9 rather than 90.
+                        fVar0 = BrowUpDown;
+                        fVar1 = BrowInOut;
+                    }
+
+                    Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 6, BrowUpDown);
+                    Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 7, BrowInOut);
+
+                    func_1509(3, 0, 0, 0, "FACE_F_UP_B", "FACE_F_DOWN_B", "FACE_F_IN_B", "FACE_F_OUT_B", fVar0, fVar1, 0, bParam1, true);
+                    break;
+                case 1:
+                    if (FeaturesType[index] == 0)
+                    {
+                        fVar0 = 50f;
+                        fVar1 = 50f;
+                    }
+                    else if (FeaturesType[index] == 1)
+                    {
+                        fVar0 = 90f;
+                        fVar1 = 50f;
+                    }
+                    else if (FeaturesType[index] == 2)
+                    {
+                        fVar0 = 10f;
+                        fVar1 = 50f;
+                    }
+
+                    Eyes = (fVar0 / 100);
+
+                    Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 11, Eyes);
+
+                    // For one-axis features the first and third labels are empty and the integer 1
+                    // is passed instead of 0. fVar1 still goes to the menu but is never applied to
+                    // the model.
+                    func_1509(3, 0, 0, 0, "", "FACE_F_WIDE_E", "", "FACE_F_SQUINT", fVar0, fVar1, 1, bParam1, true);
+                    break;
+                case 2:
+                    if (FeaturesType[index] == 0)
+                    {
+                        fVar0 = 50f;
+                        fVar1 = 50f;
+                    }
+                    else if (FeaturesType[index] == 1)
+                    {
+                        fVar0 = 90f;
+                        fVar1 = 75f;
+                    }
+                    else if (FeaturesType[index] == 2)
+                    {
+                        fVar0 = 10f;
+                        fVar1 = 25f;
+                    }
+
+                    NoseNarrowWide = (fVar0 / 100);
+                    NoseUpDown = (fVar1 / 100);
+
+                    Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 0, NoseNarrowWide);
+                    Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 1, NoseUpDown);
+
+                    func_1509(3, 0, 0, 0, "FACE_F_UP_B", "FACE_F_DOWN_B", "FACE_F_NAR_J", "FACE_F_WIDE_J", fVar0, fVar1, 0, bParam1, true);
+                    break;
+                case 3:
+                    if (FeaturesType[index] == 0)
+                    {
+                        fVar0 = 50f;
+                        fVar1 = 50f;
+                    }
+                    else if (FeaturesType[index] == 1)
+                    {
+                        fVar0 = 60f;
+                        fVar1 = 10f;
+                    }
+                    else if (FeaturesType[index] == 2)
+                    {
+                        fVar0 = 40f;
+                        fVar1 = 90f;
+                    }
+
+                    NoseLength = (fVar0 / 100);
+                    NoseCurve = (fVar1 / 100);
+
+                    Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 2, NoseLength);
+                    Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 3, NoseCurve);
+
+                    func_1509(3, 0, 0, 0, "FACE_F_P1_0", "FACE_F_SHORT", "FACE_F_P1_1", "FACE_F_LONG", fVar0, fVar1, 0, bParam1, true);
+                    break;
+                case 4:
+                    if (FeaturesType[index] == 0)
+                    {
+                        fVar0 = 50f;
+                        fVar1 = 50f;
+                    }
+                    else if (FeaturesType[index] == 1)
+                    {
+                        fVar0 = 10f;
+                        fVar1 = 50f;
+                    }
+                    else if (FeaturesType[index] == 2)
+                    {
+                        fVar0 = 50f;
+                        fVar1 = 15f;
+                    }
+
+                    NoseTip = (fVar0 / 100);
+                    NoseBoneTwist = (fVar1 / 100);
+
+                    Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 4, NoseTip);
+                    Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 5, NoseBoneTwist);
+
+                    func_1509(3, 0, 0, 0, "FACE_F_TIPU", "FACE_F_BRL", "FACE_F_TIPD", "FACE_F_BRR", fVar0, fVar1, 0, bParam1, true);
+                    break;
+                case 5:
+                    if (FeaturesType[index] == 0)
+                    {
+                        fVar0 = 50f;
+                        fVar1 = 50f;
+                    }
+                    else if (FeaturesType[index] == 1)
+                    {
+                        fVar0 = 70f;
+                        fVar1 = 70f;
+                    }
+                    else if (FeaturesType[index] == 2)
+                    {
+                        fVar0 = 30f;
+                        fVar1 = 30f;
+                    }
+
+                    CheekbonesInOut = (fVar0 / 100);
+                    CheekbonesUpDown = (fVar1 / 100);
+
+                    Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 8, CheekbonesInOut);
+                    Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 9, CheekbonesUpDown);
+
+                    func_1509(3, 0, 0, 0, "FACE_F_UP_B", "FACE_F_DOWN_B", "FACE_F_IN_B", "FACE_F_OUT_B", fVar0, fVar1, 0, bParam1, true);
+                    break;
+                case 6:
+                    if (FeaturesType[index] == 0)
+                    {
+                        fVar0 = 50f;
+                        fVar1 = 50f;
+                    }
+                    else if (FeaturesType[index] == 1)
+                    {
+                        fVar0 = 90f;
+                        fVar1 = 50f;
+                    }
+                    else if (FeaturesType[index] == 2)
+                    {
+                        fVar0 = 10f;
+                        fVar1 = 50f;
+                    }
+
+                    Cheeks = (fVar0 / 100);
+
+                    Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 10, Cheeks);
+
+                    func_1509(3, 0, 0, 0, "", "FACE_F_PUFF", "", "FACE_F_GAUNT", fVar0, fVar1, 1, bParam1, true);
+                    break;
+                case 7:
+                    if (FeaturesType[index] == 0)
+                    {
+                        fVar0 = 50f;
+                        fVar1 = 50f;
+                    }
+                    else if (FeaturesType[index] == 1)
+                    {
+                        fVar0 = 90f;
+                        fVar1 = 50f;
+                    }
+                    else if (FeaturesType[index] == 2)
+                    {
+                        fVar0 = 10f;
+                        fVar1 = 50f;
+                    }
+
+                    Lips = (fVar0 / 100);
+
+                    Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 12, Lips);
+
+                    func_1509(3, 0, 0, 0, "", "FACE_F_THIN", "", "FACE_F_FAT", fVar0, fVar1, 1, bParam1, true);
+                    break;
+                case 8:
+                    if (FeaturesType[index] == 0)
+                    {
+                        fVar0 = 50f;
+                        fVar1 = 50f;
+                    }
+                    else if (FeaturesType[index] == 1)
+                    {
+                        fVar0 = 50f;
+                        fVar1 = 90f;
+                    }
+                    else if (FeaturesType[index] == 2)
+                    {
+                        fVar0 = 50f;
+                        fVar1 = 10f;
+                    }
+
+                    JawNarrowWide = (fVar0 / 100);
+                    JawRoundSquare = (fVar1 / 100);
+
+                    Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 13, JawNarrowWide);
+                    Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 14, JawRoundSquare);
+
+                    func_1509(3, 0, 0, 0, "FACE_F_RND", "FACE_F_NAR_J", "FACE_F_SQ_J", "FACE_F_WIDE_J", fVar0, fVar1, 0, bParam1, true);
+                    break;
+                case 9:
+                    if (FeaturesType[index] == 0)
+                    {
+                        fVar0 = 50f;
+                        fVar1 = 50f;
+                    }
+                    else if (FeaturesType[index] == 1)
+                    {
+                        fVar0 = 90f;
+                        fVar1 = 80f;
+                    }
+                    else if (FeaturesType[index] == 2)
+                    {
+                        fVar0 = 15f;
+                        fVar1 = 15f;
+                    }
+
+                    ChinProfileUpDown = (fVar0 / 100);
+                    ChinProfileInOut = (fVar1 / 100);
+
+                    Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 15, ChinProfileUpDown);
+                    Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 16, ChinProfileInOut);
+
+                    func_1509(3, 0, 0, 0, "FACE_F_UP_B", "FACE_F_DOWN_B", "FACE_F_IN_B", "FACE_F_OUT_B", fVar0, fVar1, 0, bParam1, true);
+                    break;
+                case 10:
+                    if (FeaturesType[index] == 0)
+                    {
+                        fVar0 = 50f;
+                        fVar1 = 50f;
+                    }
+                    else if (FeaturesType[index] == 1)
+                    {
+                        fVar0 = 85f;
+                        fVar1 = 50f;
+                    }
+                    else if (FeaturesType[index] == 2)
+                    {
+                        fVar0 = 30f;
+                        fVar1 = 20f;
+                    }
+
+                    ChinRoundedBum = (fVar0 / 100);
+                    ChinSquarePointed = (fVar1 / 100);
+
+                    // Morph index 16 is also written by the chin-profile branch, so the last
+                    // branch applied decides its value.
+                    Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 16, ChinRoundedBum);
+                    Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 17, ChinSquarePointed);
+
+                    func_1509(3, 0, 0, 0, "FACE_F_RDD", "FACE_F_BUM", "FACE_F_SQ_CH", "FACE_F_PTD", fVar0, fVar1, 0, bParam1, true);
+                    break;
+            }
+
+            // The help text is set before the column is rebuilt or updated, on both paths.
+            func_1489(1, "FACE_FEAT_H", false, -1, "");
+            if (!(bParam1))
+            {
+                // Column 3 is set up before the list column iVar0, matching the reverse order in
+                // which the two were cleared above.
+                func_1472(3);
+                func_1472(iVar0);
+                func_1471(iVar0, 1, 1);
+                func_1507(iVar0, 1, 1, 1, 0, 0);
+                func_1620(iVar0, 0, 1);
+                func_1470(iVar0, 1);
+                func_1465(iVar0);
+                func_1466(3, 1);
+            }
+            else
+            {
+                // On the update path the highlighted row is moved to CurrentSelection only when
+                // updateSelection is true, so repeated slider updates can leave the cursor where
+                // it is.
+                if (bParam1)
+                {
+                    if (updateSelection)
+                    {
+                        func_1620(iVar0, CurrentSelection, 1);
+                    }
+                }
+            }
+        }
+        /// <summary>
+        /// Sends INIT_COLUMN_SCROLL for a column. The two fixed booleans sit between the caller's
+        /// integers in the order the frontend method reads its parameters.
+        /// </summary>
+        void func_1507(int iParam0, int iParam1, int iParam2, int iParam3, int iParam4, int bParam5)
+        {
+            Function.Call(Hash.BEGIN_SCALEFORM_MOVIE_METHOD_ON_FRONTEND, "INIT_COLUMN_SCROLL");
+            Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam0);
+            Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_BOOL, false);
+            Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam1);
+            Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam2);
+            Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam3);
+            Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_BOOL, true);
+            Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam4);
+            Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_BOOL, bParam5);
+            Function.Call(Hash.END_SCALEFORM_MOVIE_METHOD);
+        }
+
+
+        /// <summary>
+        /// Writes one grid slot with four edge labels and two slider values. bParam11 selects
+        /// UPDATE_SLOT over SET_DATA_SLOT. Parameters are pushed only if the method could be
+        /// started, so a failed begin sends nothing and skips the end call.
+        /// </summary>
+        void func_1509(int iParam0, int iParam1, int iParam2, int iParam3, string sParam4, string sParam5, string sParam6, string sParam7, float fParam8, float fParam9, int iParam10, bool bParam11, bool bParam12)
+        {
+            string sVar0 = "SET_DATA_SLOT";
+            if (bParam11)
+            {
+                sVar0 = "UPDATE_SLOT";
+            }
+            if (Function.Call<bool>(Hash.BEGIN_SCALEFORM_MOVIE_METHOD_ON_FRONTEND, sVar0))
+            {
+                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam0);
+                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam1);
+                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam2);
+                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam3);
+                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, 0);
+                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, 0);
+                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, 1);
+                func_1219(sParam4);
+                func_1219(sParam5);
+                func_1219(sParam6);
+                func_1219(sParam7);
+                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_FLOAT, fParam8);
+                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_FLOAT, fParam9);
+                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam10);
+                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_BOOL, bParam12);
+                Function.Call(Hash.END_SCALEFORM_MOVIE_METHOD);
+            }
+        }
+
+
+        /// <summary>
+        /// Applies every appearance layer (hair, overlays, eye colour) to the player and fills the
+        /// appearance menu column. With bParam1 false the columns are cleared first and the column
+        /// is initialised and focused afterwards.
+        /// </summary>
+        void func_1533(uParam0 _uParam0, bool bParam1)
+        {
+            uParam0 _uParam00 = _uParam0;
+            int iVar0 = func_1477(4);
+
+            if (!(bParam1))
+            {
+                func_1400(_uParam0, 4);
+                func_1478(iVar0);
+                func_1478(7);
+            }
+            // iVar1 is set to -1 and then at once to 0, so the initial row is always 0.
+            int iVar1 = -1;
+            if (iVar1 == -1)
+            {
+                iVar1 = 0;
+            }
+            int iVar3 = Convert.ToInt32(bParam1);
+            string sVar0 = "";
+            int iVar9;
+            // Selection 0 means the layer is off. It sends overlay index 255 and shows the NONE
+            // label. Otherwise the eyebrow uses the selection itself as both label and overlay
+            // index. The layers below use selection minus one, so selection 3 shows label suffix 2
+            // and applies overlay 2.
+            if (EyeBrowSelection == 0)
+            {
+                sVar0 = "NONE";
+                iVar9 = 255;
+            }
+            else
+            {
+                sVar0 = "CC_EYEBRW_" + (EyeBrowSelection).ToString();
+                iVar9 = EyeBrowSelection;
+            }
+            string sVar1 = "";
+            int iVar10;
+            if (FacialHairSelection == 0)
+            {
+                // The off-state label for the beard is a named entry instead of NONE, but 255 is
+                // still sent.
+                sVar1 = "BERD_P1_0_0";
+                iVar10 = 255;
+            }
+            else
+            {
+                int iVar11 = FacialHairSelection - 1;
+                sVar1 = "CC_BEARD_" + (iVar11).ToString();
+                iVar10 = iVar11;
+            }
+            string sVar2 = "";
+            int iVar2;
+            if (SkinBlemishesSelection == 0)
+            {
+                sVar2 = "NONE";
+                iVar2 = 255;
+            }
+            else
+            {
+                int iVar12 = SkinBlemishesSelection - 1;
+                sVar2 = "CC_SKINBLEM_" + (iVar12).ToString();
+                iVar2 = iVar12;
+            }
+            string sVar3 = "";
+            int iVar4;
+            if (SkinAgingSelection == 0)
+            {
+                sVar3 = "NONE";
+                iVar4 = 255;
+            }
+            else
+            {
+                int iVar13 = SkinAgingSelection - 1;
+                sVar3 = "CC_SKINAGE_" + (iVar13).ToString();
+                iVar4 = iVar13;
+            }
+            string sVar4 = "";
+            int iVar5;
+            if (SkinCompSelection == 0)
+            {
+                sVar4 = "NONE";
+                iVar5 = 255;
+            }
+            else
+            {
+                int iVar14 = SkinCompSelection - 1;
+                sVar4 = "CC_SKINCOM_" + (iVar14).ToString();
+                iVar5 = iVar14;
+            }
+            string sVar5 = "";
+            int iVar6;
+            if (MoleFrecklesSelection == 0)
+            {
+                sVar5 = "NONE";
+                iVar6 = 255;
+            }
+            else
+            {
+                int iVar15 = MoleFrecklesSelection - 1;
+                sVar5 = "CC_MOLEFRECK_" + (iVar15).ToString();
+                iVar6 = iVar15;
+            }
+            string sVar6 = "";
+            int iVar7;
+            if (SkinDamageSelection == 0)
+            {
+                sVar6 = "NONE";
+                iVar7 = 255;
+            }
+            else
+            {
+                int iVar16 = SkinDamageSelection - 1;
+                sVar6 = "CC_SUND_" + (iVar16).ToString();
+                iVar7 = iVar16;
+            }
+            // Eye colour has no off state, so the label suffix is the selection as given.
+            string sVar7 = "FACE_E_C_" + (EyeColorSelection).ToString();
+            string sVar9 = "";
+            int iVar8;
+            if (EyeMakeupSelection == 0)
+            {
+                sVar9 = "NONE";
+                iVar8 = 255;
+            }
+            else
+            {
+                int iVar18 = EyeMakeupSelection - 1;
+                sVar9 = "CC_MKUP_" + (iVar18).ToString();
+                iVar8 = iVar18;
+            }
+            string sVar10 = "";
+            int iVar17;
+            if (LipstickSelection == 0)
+            {
+                sVar10 = "NONE";
+                iVar17 = 255;
+            }
+            else
+            {
+                int iVar19 = LipstickSelection - 1;
+                sVar10 = "CC_LIPSTICK_" + (iVar19).ToString();
+                iVar17 = iVar19;
+            }
+
+            // Every layer is applied on each call, not just the changed one, so the model always
+            // matches all current selections.
+            Function.Call(Hash.SET_PED_COMPONENT_VARIATION, Game.Player.Character, 2, HairSelection, 0, false);
+            Function.Call(Hash.SET_PED_HAIR_TINT, Game.Player.Character, HairColor, 0);
+            Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 2, iVar9, EyeBrowOpacity);
+            // The cast to dynamic changes how the colour value is passed to Function.Call. Eyebrow
+            // and beard use tint type 1 and lipstick uses tint type 2.
+            Function.Call(Hash.SET_PED_HEAD_OVERLAY_TINT, Game.Player.Character, 2, 1, (dynamic)EyeBrowColor, 0);
+            Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 1, iVar10, FacialHairOpacity);
+            Function.Call(Hash.SET_PED_HEAD_OVERLAY_TINT, Game.Player.Character, 1, 1, (dynamic)FacialHairColor, 0);
+            Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 0, iVar2, SkinBlemishesOpacity);
+            Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 3, iVar4, SkinAgingOpacity);
+            Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 6, iVar5, SkinCompOpacity);
+            Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 9, iVar6, MoleFrecklesOpacity);
+            Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 7, iVar7, SkinDamageOpacity);
+            Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 4, iVar8, EyeMakeupOpacity);
+            Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 8, iVar17, LipstickOpacity);
+            Function.Call(Hash.SET_PED_HEAD_OVERLAY_TINT, Game.Player.Character, 8, 2, (dynamic)LipstickColor, 0);
+            Function.Call(Hash.SET_HEAD_BLEND_EYE_COLOR, Game.Player.Character, EyeColorSelection);
+
+
+            string sGender = "M";
+            if (GenderSelection == 1)
+            {
+                sGender = "F";
+            }
+
+            // The hair label depends on gender because the male and female hair lists differ;
+            // GenderSelection 1 picks F and any other value picks M.
+            func_1473(iVar0, 0, 0, 0, "FACE_HAIR", "CC_" + sGender + "_HS_" + (HairSelection).ToString(), 0, 4, iVar3, -1, -1, 0, 0);
+            func_1473(iVar0, 1, 0, 0, "FACE_F_EYEBR", sVar0, 0, 4, iVar3, -1, -1, 0, 0);
+            func_1473(iVar0, 2, 0, 0, "FACE_F_BEARD", sVar1, 0, 4, iVar3, -1, -1, 0, 0);
+            func_1473(iVar0, 3, 0, 0, "FACE_F_SKINB", sVar2, 0, 4, iVar3, -1, -1, 0, 0);
+            func_1473(iVar0, 4, 0, 0, "FACE_F_SKINA", sVar3, 0, 4, iVar3, -1, -1, 0, 0);
+            func_1473(iVar0, 5, 0, 0, "FACE_F_SKC", sVar4, 0, 4, iVar3, -1, -1, 0, 0);
+            func_1473(iVar0, 6, 0, 0, "FACE_F_MOLE", sVar5, 0, 4, iVar3, -1, -1, 0, 0);
+            func_1473(iVar0, 7, 0, 0, "FACE_F_SUND", sVar6, 0, 4, iVar3, -1, -1, 0, 0);
+            func_1473(iVar0, 8, 0, 0, "FACE_APP_EYE", sVar7, 0, 4, iVar3, -1, -1, 0, 0);
+            func_1473(iVar0, 9, 0, 0, "FACE_F_EYEM", sVar9, 0, 4, iVar3, -1, -1, 0, 0);
+            func_1473(iVar0, 10, 0, 0, "FACE_F_LIPST", sVar10, 0, 4, iVar3, -1, -1, 0, 0);
+            func_1476(iVar0, bannerText, "FACE_APPT", "", 0, 0);
+            int iVar20 = func_1621(_uParam0);
+            // If the stored selection for this menu cannot be restored, selection falls back to
+            // row 0.
+            if (!(func_1305(_uParam00, iVar20)))
+            {
+                func_1305(_uParam00, 0);
+            }
+            if (!(bParam1))
+            {
+                func_1472(iVar0);
+                func_1471(iVar0, 1, 1);
+                func_1620(iVar0, iVar1, 1);
+                func_1470(iVar0, 1);
+                func_1465(iVar0);
+                func_1466(7, 1);
+                func_1507(iVar0, 1, 1, 1, 0, 0);
+                func_1489(iVar0, "FACE_APP_H", false, -1, "");
+                func_1536(7, 0);
+                func_1534(_uParam0, false, true);
+            }
+        }
+
+
+    }
+}
