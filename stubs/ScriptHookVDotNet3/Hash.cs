@@ -1,4 +1,4 @@
-// Part of the stand-in for the game host (ScriptHookVDotNet v3), which can't be had here.
+// Part of the stand-in for the game host (ScriptHookVDotNet v3 and the game), which can't be had here.
 // The natives the project calls, with the ids the game uses (aliases share a value).
 namespace GTA.Native
 {
@@ -419,5 +419,23 @@ namespace GTA.Native
 		USE_PARTICLE_FX_ASSET = 0x6C38AF3693A69A91,
 		_GET_PAUSE_MENU_SELECTION_DATA = 0x7E17BE53E1AAABAF,
 		_SET_PAUSE_MENU_BACKGROUND_FADE = 0x0000000000000002,
-	}
+		// Not called by the code as it stands; the stand-in's world answers them (fades, controls, cutscenes),
+		// so that code written for the gaps (e.g. a cutscene helper) can reach them.
+		DO_SCREEN_FADE_OUT = 0x891B5B39AC6302AF,
+		IS_SCREEN_FADED_IN = 0x5A859503B0C08678,
+		IS_SCREEN_FADING_OUT = 0x797AC7CB535BA28F,
+		IS_SCREEN_FADING_IN = 0x5C544BC6C57AC575,
+		IS_CONTROL_PRESSED = 0xF3A21BCD95725A4A,
+		IS_CONTROL_JUST_RELEASED = 0x50F940259D3841E6,
+		IS_DISABLED_CONTROL_PRESSED = 0xE2587F8CBBD87B1D,
+		IS_DISABLED_CONTROL_JUST_PRESSED = 0x91AEF906BCA88877,
+		IS_DISABLED_CONTROL_JUST_RELEASED = 0x305C8DCD79DA8B0F,
+		REQUEST_CUTSCENE = 0x7A86743F475D9E09,
+		HAS_CUTSCENE_LOADED = 0xC59F528E9AB9F339,
+		START_CUTSCENE = 0x186D5CB5E7B0FF7B,
+		IS_CUTSCENE_ACTIVE = 0x991251AFC3981F84,
+		HAS_CUTSCENE_FINISHED = 0x7C0A893088881D57,
+		REMOVE_CUTSCENE = 0x440AF51A3462B86F,
+		REGISTER_ENTITY_FOR_CUTSCENE = 0xE40C1C56DF95C2E8,
+}
 }

@@ -1,0 +1,323 @@
+// Part of the stand-in for the game host (ScriptHookVDotNet v3 and the game), which can't be had here.
+//
+// StandIn drives the stand-in's small world: game time, the player's input, fades, cutscenes,
+// conversations, the registry of entities, and what is printed. The example host and the tests use it.
+//
+// Output, one line each, printed once when it appears (a line identical to one printed in the
+// previous frame is not printed again); events marked (each) print on every call:
+//   subtitle: TEXT                 help: TEXT                  loading: TEXT
+//   notification: TEXT (each)      notification: SENDER: TEXT (each; a feed message with a sender)
+//   text: TEXT                     (text drawn on screen through the text-command natives)
+//   scaleform MOVIE.METHOD(ARG, ARG, ...)   (strings in quotes; FRONTEND / FRONTEND_HEADER / HUD<id> for those movies)
+//   blip added: SPRITE [NAME] at X Y Z   (at the end of the frame it was made in, so Name/Sprite set later show)
+//   blip removed: SPRITE [NAME]
+//   fade out MS / fade in MS (each; a fade already going the same way is not restarted)
+//   cutscene started: NAME / cutscene ended: NAME (each)
+//   conversation: LABEL (each line as it plays, 2 s a line)
+//   sound: NAME SET (each)         music: EVENT (each)         explosion: TYPE at X Y Z (each)
+//   input: unknown LINE            (an input line the parser doesn't know)
+//
+// Input lines (StandIn.Input), applied in order as game time passes (see ApplyInput):
+//   CONTROL     the name of a GTA.Control: pressed for one frame (just pressed / pressed that frame,
+//               just released the next); the next line applies in the next frame
+//   goto X Y Z  moves the player's ped
+//   wait MS     lets MS of game time pass before the next line
+//   blank lines and lines starting with # are ignored
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using GTA.Math;
+using GTA.UI;
+
+namespace GTA
+{
+	public static partial class StandIn
+	{
+		/// <summary>Game time that passes each frame.</summary>
+		public const int FrameMs = 50;
+
+		/// <summary>Thrown by Script.Wait once the input is used up and IdleLimitMs more game time has passed.</summary>
+		public sealed class InputEndedException : Exception
+		{
+			public InputEndedException() : base("The player's input has ended.") { }
+		}
+
+		/// <summary>Everything printed, in order.</summary>
+		public static List<string> Lines { get; } = new List<string>();
+		/// <summary>Where printed lines also go (default Console.Out; null = nowhere).</summary>
+		public static TextWriter Output { get; set; } = Console.Out;
+		/// <summary>The content packs present; IS_DLC_PRESENT answers from it.</summary>
+		public static HashSet<string> ContentPacks { get; } = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+		/// <summary>When set, GET_RANDOM_INT/FLOAT_IN_RANGE answer it (clamped into the range).</summary>
+		public static int? FixedRandom { get; set; }
+		/// <summary>Game time after the end of the input before Script.Wait throws InputEndedException.</summary>
+		public static int IdleLimitMs { get; set; } = 10000;
+
+		/// <summary>True while input lines are queued or a "wait" line is running.</summary>
+		public static bool InputPending => input.Count > 0 || GameTime < inputWaitUntil;
+		/// <summary>True once the input is used up and IdleLimitMs of game time has passed since.</summary>
+		public static bool InputEnded => !InputPending && GameTime - inputUsedUpAt >= IdleLimitMs;
+
+		internal static int GameTime;
+		internal static int FrameNo;
+		internal static readonly Dictionary<int, PoolObject> Objects = new Dictionary<int, PoolObject>();
+		internal static readonly HashSet<string> Loaded = new HashSet<string>();
+		internal static readonly Dictionary<int, string> Names = new Dictionary<int, string>();
+		internal static Ped PlayerPed;
+		internal static Camera RenderingCamera;
+		internal static TimeSpan TimeOfDay;
+		internal static int LastSoundId, LastNotificationId;
+		internal static readonly HashSet<int> Disabled = new HashSet<int>();
+		internal static bool AllControlsDisabled;
+
+		private static int nextHandle;
+		private static readonly Queue<string> input = new Queue<string>();
+		private static int inputWaitUntil, inputUsedUpAt;
+		private static readonly Dictionary<int, int> pressedFrame = new Dictionary<int, int>();
+		private static HashSet<string> shownThisFrame = new HashSet<string>(), shownLastFrame = new HashSet<string>();
+		private static readonly List<Blip> newBlips = new List<Blip>();
+		private static Random random = new Random(1);
+		private static bool fadedOut;
+		private static int fadeEnd;
+
+		static StandIn() { Reset(); }
+
+		/// <summary>A fresh world: time 0, only the player's ped, empty log and input, the default packs, all state cleared.</summary>
+		public static void Reset()
+		{
+			GameTime = FrameNo = 0;
+			nextHandle = 0;
+			Objects.Clear(); Loaded.Clear(); Names.Clear();
+			Lines.Clear(); input.Clear(); pressedFrame.Clear(); Disabled.Clear(); newBlips.Clear();
+			shownThisFrame = new HashSet<string>(); shownLastFrame = new HashSet<string>();
+			inputWaitUntil = inputUsedUpAt = 0;
+			AllControlsDisabled = false;
+			ContentPacks.Clear();
+			foreach (string pack in new[] { "mpheist", "mpheist3", "mpheist4", "mpchristmas2017", "lsheists2024_01" }) ContentPacks.Add(pack);
+			FixedRandom = null;
+			random = new Random(1);
+			IdleLimitMs = 10000;
+			RenderingCamera = null;
+			TimeOfDay = TimeSpan.FromHours(12);
+			LastSoundId = LastNotificationId = 0;
+			fadedOut = false; fadeEnd = 0;
+			World.Weather = Weather.ExtraSunny;
+			Game.IsMissionActive = false;
+			Game.Player.CanControlCharacter = true;
+			Game.Player.WantedLevel = 0;
+			GameplayCamera.RelativeHeading = GameplayCamera.RelativePitch = 0f;
+			Hud.IsVisible = true;
+			LoadingPrompt.Reset();
+			ResetNatives();
+			PlayerPed = new Ped(PedHash.Franklin, Vector3.Zero, 0f);
+		}
+
+		/// <summary>Queues one line of the player's input.</summary>
+		public static void Input(string line)
+		{
+			input.Enqueue(line ?? "");
+		}
+
+		/// <summary>Advances the world one frame.</summary>
+		public static void Frame()
+		{
+			EndFrame();
+			GameTime += FrameMs;
+			FrameNo++;
+			Disabled.Clear();
+			AllControlsDisabled = false;
+			while (input.Count > 0 && GameTime >= inputWaitUntil)
+			{
+				bool endsFrame = ApplyInput(input.Dequeue().Trim());
+				if (input.Count == 0) inputUsedUpAt = System.Math.Max(GameTime, inputWaitUntil);
+				if (endsFrame) break;
+			}
+			FrameNatives();
+		}
+
+		/// <summary>Applies one input line; true when the line uses up this frame. (The one place that knows the input lines.)</summary>
+		private static bool ApplyInput(string line)
+		{
+			if (line.Length == 0 || line.StartsWith("#")) return false;
+			string[] w = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+			if (w[0] == "wait" && w.Length == 2 && int.TryParse(w[1], out int ms))
+			{
+				inputWaitUntil = GameTime + ms;
+				return true;
+			}
+			if (w[0] == "goto" && w.Length == 4 && TryFloat(w[1], out float x) && TryFloat(w[2], out float y) && TryFloat(w[3], out float z))
+			{
+				PlayerPed.Position = new Vector3(x, y, z);
+				return false;
+			}
+			if (w.Length == 1 && Enum.TryParse(w[0], true, out Control control) && Enum.IsDefined(typeof(Control), control))
+			{
+				pressedFrame[(int)control] = FrameNo;
+				return true;
+			}
+			Print("input: unknown " + line);
+			return false;
+		}
+
+		private static bool TryFloat(string s, out float v) => float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out v);
+
+		/// <summary>kind 0 = pressed, 1 = just pressed, 2 = just released. A control disabled this frame reads false unless asked as disabled.</summary>
+		internal static bool ControlState(int control, int kind, bool disabledToo)
+		{
+			if (!disabledToo && (AllControlsDisabled || Disabled.Contains(control))) return false;
+			if (!pressedFrame.TryGetValue(control, out int frame)) return false;
+			return kind == 2 ? frame == FrameNo - 1 : frame == FrameNo;
+		}
+
+		internal static void Wait(int ms)
+		{
+			int end = GameTime + System.Math.Max(ms, 0);
+			do
+			{
+				Frame();
+				if (InputEnded) throw new InputEndedException();
+			}
+			while (GameTime < end);
+		}
+
+		// ---- output ----
+
+		internal static void Print(string line)
+		{
+			Lines.Add(line);
+			Output?.WriteLine(line);
+		}
+
+		/// <summary>A one-shot event: printed on every call.</summary>
+		internal static void Event(string line) => Print(line);
+
+		/// <summary>Something on screen: printed when it appears, not again while it stays (shown again in the next frame).</summary>
+		internal static void Show(string line)
+		{
+			if (!shownThisFrame.Add(line)) return;
+			if (!shownLastFrame.Contains(line)) Print(line);
+		}
+
+		private static void EndFrame()
+		{
+			foreach (Blip blip in newBlips.ToList()) PrintBlipAdded(blip);
+			shownLastFrame = shownThisFrame;
+			shownThisFrame = new HashSet<string>();
+		}
+
+		internal static void BlipAdded(Blip blip) => newBlips.Add(blip);
+
+		internal static void BlipRemoved(Blip blip)
+		{
+			if (newBlips.Contains(blip)) PrintBlipAdded(blip);
+			Print("blip removed: " + BlipText(blip));
+		}
+
+		private static void PrintBlipAdded(Blip blip)
+		{
+			newBlips.Remove(blip);
+			Print("blip added: " + BlipText(blip) + " at " + blip.Position);
+		}
+
+		private static string BlipText(Blip blip) => blip.Sprite + (string.IsNullOrEmpty(blip.Name) ? "" : " " + blip.Name);
+
+		// ---- fades ----
+
+		internal static bool IsFadedIn => !fadedOut && GameTime >= fadeEnd;
+		internal static bool IsFadedOut => fadedOut && GameTime >= fadeEnd;
+		internal static bool IsFading(bool outward) => fadedOut == outward && GameTime < fadeEnd;
+
+		internal static void Fade(bool outward, int ms)
+		{
+			if (fadedOut == outward) return;
+			fadedOut = outward;
+			fadeEnd = GameTime + System.Math.Max(ms, 0);
+			Event((outward ? "fade out " : "fade in ") + ms);
+		}
+
+		// ---- the registry of handles ----
+
+		internal static int Register(PoolObject o)
+		{
+			int handle = ++nextHandle;
+			Objects[handle] = o;
+			return handle;
+		}
+
+		internal static void Unregister(PoolObject o)
+		{
+			if (Objects.TryGetValue(o.Handle, out var found) && ReferenceEquals(found, o)) Objects.Remove(o.Handle);
+		}
+
+		internal static int NewHandle() => ++nextHandle;
+
+		internal static T Get<T>(GTA.Native.InputArgument a) where T : PoolObject =>
+			a.Object is T known && known.Exists() ? known : Objects.TryGetValue(a.Int, out var o) ? o as T : null;
+
+		internal static void SetIntoVehicle(Ped ped, Vehicle vehicle, VehicleSeat seat)
+		{
+			if (vehicle == null) return;
+			if (seat == VehicleSeat.Any)
+			{
+				seat = VehicleSeat.Driver;
+				while (PedOnSeat(vehicle, seat) != null) seat++;
+			}
+			PedOnSeat(vehicle, seat)?.Task.LeaveVehicle();
+			ped.vehicle = vehicle;
+			ped.seat = seat;
+		}
+
+		internal static Ped PedOnSeat(Vehicle vehicle, VehicleSeat seat) =>
+			Objects.Values.OfType<Ped>().FirstOrDefault(p => p.CurrentVehicle != null && p.CurrentVehicle == vehicle && p.seat == seat);
+
+		/// <summary>The name a model was made from, else its enum name, else its hash.</summary>
+		internal static string ModelName(int hash)
+		{
+			if (Names.TryGetValue(hash, out string name)) return name;
+			if (Enum.IsDefined(typeof(PedHash), unchecked((uint)hash))) return ((PedHash)unchecked((uint)hash)).ToString();
+			if (Enum.IsDefined(typeof(VehicleHash), unchecked((uint)hash))) return ((VehicleHash)unchecked((uint)hash)).ToString();
+			return "0x" + hash.ToString("X8");
+		}
+
+		internal static int Random(int min, int max) => FixedRandom.HasValue ? System.Math.Max(min, System.Math.Min(max - 1, FixedRandom.Value)) : random.Next(min, System.Math.Max(min, max));
+
+		internal static float Random(float min, float max) => FixedRandom.HasValue ? System.Math.Max(min, System.Math.Min(max, FixedRandom.Value)) : min + (float)random.NextDouble() * (max - min);
+
+		// ---- ticks: exceptions of async void handlers come back to the host ----
+
+		/// <summary>Runs an action (a script's tick) inside the stand-in's SynchronizationContext, runs what was posted
+		/// to it (the rest of async void handlers), and rethrows the first exception.</summary>
+		public static void Run(Action action)
+		{
+			SynchronizationContext old = SynchronizationContext.Current;
+			var context = new Context();
+			SynchronizationContext.SetSynchronizationContext(context);
+			Exception first = null;
+			try
+			{
+				try { action(); }
+				catch (Exception e) { first = e; }
+				while (context.Posted.TryDequeue(out var work))
+				{
+					try { work(); }
+					catch (Exception e) { first = first ?? e; }
+				}
+			}
+			finally { SynchronizationContext.SetSynchronizationContext(old); }
+			if (first != null) ExceptionDispatchInfo.Capture(first).Throw();
+		}
+
+		private sealed class Context : SynchronizationContext
+		{
+			internal readonly ConcurrentQueue<Action> Posted = new ConcurrentQueue<Action>();
+			public override void Post(SendOrPostCallback d, object state) => Posted.Enqueue(() => d(state));
+			public override void Send(SendOrPostCallback d, object state) => d(state);
+			public override SynchronizationContext CreateCopy() => this;
+		}
+	}
+}
