@@ -38,7 +38,6 @@ namespace GTA
 			this.model = model;
 			this.position = position;
 			rotation = new Vector3(0f, 0f, heading);
-			StandIn.Loaded.Add("model:" + model.Hash);
 		}
 
 		public Model Model => model;
@@ -90,7 +89,7 @@ namespace GTA
 		internal Vehicle vehicle;
 		internal VehicleSeat seat;
 
-		public Ped(Model model, Vector3 position, float heading) : base(model, position, heading)
+		internal Ped(Model model, Vector3 position, float heading) : base(model, position, heading)
 		{
 			health = maxHealth = 200;
 			Task = new TaskInvoker(this);
@@ -129,7 +128,7 @@ namespace GTA
 
 	public sealed class Vehicle : Entity
 	{
-		public Vehicle(Model model, Vector3 position, float heading) : base(model, position, heading) { Mods = new VehicleModCollection(); }
+		internal Vehicle(Model model, Vector3 position, float heading) : base(model, position, heading) { Mods = new VehicleModCollection(); }
 
 		public bool IsBeingBroughtToHalt { get; private set; }
 		public bool IsConsideredDestroyed { get => IsDead; set { if (value) health = 0; } }
@@ -150,12 +149,12 @@ namespace GTA
 
 	public class Prop : Entity
 	{
-		public Prop(Model model, Vector3 position, Vector3 rotation) : base(model, position, rotation.Z) { this.rotation = rotation; }
+		internal Prop(Model model, Vector3 position, Vector3 rotation) : base(model, position, rotation.Z) { this.rotation = rotation; }
 	}
 
 	public sealed class Camera : PoolObject
 	{
-		public Camera(Vector3 position, Vector3 rotation, float fov) { Position = position; Rotation = rotation; FieldOfView = fov; }
+		internal Camera(Vector3 position, Vector3 rotation, float fov) { Position = position; Rotation = rotation; FieldOfView = fov; }
 
 		public Vector3 Position { get; set; }
 		public Vector3 Rotation { get; set; }
@@ -297,7 +296,7 @@ namespace GTA
 	public struct Model : IEquatable<Model>
 	{
 		public Model(int hash) { Hash = hash; }
-		public Model(string name) : this(Game.GenerateHash(name)) { StandIn.Names[Hash] = name; }
+		public Model(string name) : this(Game.GenerateHash(name)) { }
 		public Model(PedHash hash) : this(unchecked((int)hash)) { }
 		public Model(VehicleHash hash) : this(unchecked((int)hash)) { }
 

@@ -187,7 +187,8 @@ namespace GTA
 
 		// ---- output ----
 
-		internal static void Print(string line)
+		/// <summary>Prints a line (to Output and Lines); the host prints its own messages with it.</summary>
+		public static void Print(string line)
 		{
 			Lines.Add(line);
 			Output?.WriteLine(line);

@@ -24,16 +24,20 @@ namespace GTA.UI
 
 	public static class LoadingPrompt
 	{
+		private static string text;
+
 		public static bool IsActive { get; private set; }
 
+		/// <summary>Printed when it appears (or its text changes), not again while it stays.</summary>
 		public static void Show(string loadingText = null, LoadingSpinnerType spinnerType = LoadingSpinnerType.RegularClockwise)
 		{
+			if (!IsActive || loadingText != text) StandIn.Print("loading: " + loadingText);
 			IsActive = true;
-			StandIn.Show("loading: " + loadingText);
+			text = loadingText;
 		}
 		public static void Hide() => IsActive = false;
 
-		internal static void Reset() => IsActive = false;
+		internal static void Reset() { IsActive = false; text = null; }
 	}
 
 	public static class Notification

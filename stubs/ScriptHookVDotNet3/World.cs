@@ -67,6 +67,7 @@ namespace GTA
 			h += h << 3;
 			h ^= h >> 11;
 			h += h << 15;
+			StandIn.Names[unchecked((int)h)] = input;
 			return unchecked((int)h);
 		}
 
