@@ -29,11 +29,13 @@ namespace GTA
 			if (!IsDisposed) StandIn.Run(() => Tick?.Invoke(this, EventArgs.Empty));
 		}
 
-		/// <summary>Host side: raises Aborted once; afterwards the script is no longer ticked.</summary>
+		/// <summary>Host side: raises Aborted once; afterwards the script is no longer ticked. (A Wait in the handler
+		/// lets time pass but doesn't throw InputEndedException.)</summary>
 		public void RaiseAborted()
 		{
+			StandIn.Aborting = true;
 			try { StandIn.Run(() => Aborted?.Invoke(this, EventArgs.Empty)); }
-			finally { IsDisposed = true; }
+			finally { IsDisposed = true; StandIn.Aborting = false; }
 		}
 	}
 

@@ -74,6 +74,7 @@ namespace GTA
 		internal static int LastSoundId, LastNotificationId;
 		internal static readonly HashSet<int> Disabled = new HashSet<int>();
 		internal static bool AllControlsDisabled;
+		internal static bool Aborting;
 
 		private static int nextHandle;
 		private static readonly Queue<string> input = new Queue<string>();
@@ -96,7 +97,7 @@ namespace GTA
 			Lines.Clear(); input.Clear(); pressedFrame.Clear(); Disabled.Clear(); newBlips.Clear();
 			shownThisFrame = new HashSet<string>(); shownLastFrame = new HashSet<string>();
 			inputWaitUntil = inputUsedUpAt = 0;
-			AllControlsDisabled = false;
+			AllControlsDisabled = Aborting = false;
 			ContentPacks.Clear();
 			foreach (string pack in new[] { "mpheist", "mpheist3", "mpheist4", "mpchristmas2017", "lsheists2024_01" }) ContentPacks.Add(pack);
 			FixedRandom = null;
@@ -180,7 +181,7 @@ namespace GTA
 			do
 			{
 				Frame();
-				if (InputEnded) throw new InputEndedException();
+				if (InputEnded && !Aborting) throw new InputEndedException();
 			}
 			while (GameTime < end);
 		}
