@@ -235,8 +235,8 @@ public class HackingPC : IScaleform
 
         // Controls 27 and 19 are turned off on pad 2 for this frame so clicks are not used
         // elsewhere while the PC is on screen.
-        Pads.DisableControlAction(2, 27, toggle: true); // disable mouse buttons from being used elsewhere
-		Pads.DisableControlAction(2, 19, toggle: true);
+        Pads.DisableControlAction(2, 27, true); // disable mouse buttons from being used elsewhere
+		Pads.DisableControlAction(2, 19, true);
 
 		Pads.AllowAlternativeScriptControlsLayout(0); // KB&M are used only
 		Pads.AllowAlternativeScriptControlsLayout(2);

@@ -13,7 +13,7 @@ namespace LanviTec.Audios
 		public static void StopAlarm(string alarmName) => Function.Call(Hash.STOP_ALARM, alarmName);
 		public static void StopAllAlarms(string alarmName) => Function.Call(Hash.STOP_ALL_ALARMS);
 
-		public static void PlaySoundFrontend(int soundId, string audioName, string audioRef, bool p3) => Function.Call(Hash.PLAY_SOUND_FRONTEND, soundId, audioName, audioRef, p3);
+		public static void PlaySoundFrontend(int soundId, string audioName, string audioRef = null, bool p3 = false) => Function.Call(Hash.PLAY_SOUND_FRONTEND, soundId, audioName, audioRef, p3);
 		public static bool HasSoundFinished(int soundId) => Function.Call<bool>(Hash.HAS_SOUND_FINISHED, soundId);
 		public static void StopSound(int soundId) => Function.Call(Hash.STOP_SOUND, soundId);
 		public static void ReleaseSoundID(int soundId) => Function.Call(Hash.RELEASE_SOUND_ID, soundId);

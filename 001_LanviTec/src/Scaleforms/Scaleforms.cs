@@ -337,7 +337,7 @@ namespace LanviTec.Scaleforms
         /// <summary>
         /// Returns whether the HUD Scaleform Movie has been loaded.
         /// </summary>
-        public static bool HasHudScaleformMovieLoaded(UI.HudComponents hudID)
+        public static bool HasHudScaleformMovieLoaded(UI.ScriptHUDComponents hudID)
         {
             return Function.Call<bool>(Hash.HAS_SCALEFORM_SCRIPT_HUD_MOVIE_LOADED, (int)hudID);
         }

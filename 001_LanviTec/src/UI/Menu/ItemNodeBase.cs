@@ -1,5 +1,4 @@
 using LanviTec.UI.Elements;
-using LanviTec.Utils;
 using GTA;
 using System;
 using System.Drawing;
