@@ -11,6 +11,7 @@ namespace LanviTec.UI
 
         public static void ShowHelpTextThisFrame(string text)
         {
+            GTA.UI.Screen.ShowHelpTextThisFrame(text);
         }
     }
 }
