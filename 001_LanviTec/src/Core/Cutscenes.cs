@@ -28,7 +28,7 @@ namespace LanviTec.Core
         /// </summary>
         public static void LoadCutsceneWithPlaybackList(string cutsceneName, int playbackFlags, int flags)
         {
-            Function.Call((Hash)0xC23DE0E91C30B58C, cutsceneName, playbackFlags, flags);
+            Function.Call(Hash.REQUEST_CUTSCENE_WITH_PLAYBACK_LIST, cutsceneName, playbackFlags, flags);
             while (!Function.Call<bool>(Hash.HAS_CUTSCENE_LOADED))
             {
                 Script.Wait(0);

@@ -19,7 +19,7 @@ namespace LanviTec.Core
         /// Flashes the minimap once, as the game does when a new objective appears. Called by its
         /// raw hash (FLASH_MINIMAP_DISPLAY).
         /// </summary>
-        public static void FlashMinimap() => Function.Call((Hash)0xF2DD778C22B15BDA);
+        public static void FlashMinimap() => Function.Call(Hash.FLASH_MINIMAP_DISPLAY);
 
         public static bool IsPauseMenuActive() => Function.Call<bool>(Hash.IS_PAUSE_MENU_ACTIVE);
     }

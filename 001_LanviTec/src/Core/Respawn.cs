@@ -17,8 +17,8 @@ namespace LanviTec.Core
         /// </summary>
         public static void SetRespawnStat(bool toggle)
         {
-            Function.Call((Hash)0x4A18E01DF2C87B86, toggle);
-            Function.Call((Hash)0x1E0B4DC0D990A4E7, toggle);
+            Function.Call(Hash.SET_FADE_OUT_AFTER_DEATH, toggle);
+            Function.Call(Hash.SET_FADE_OUT_AFTER_ARREST, toggle);
         }
 
         /// <summary>
@@ -32,10 +32,10 @@ namespace LanviTec.Core
             {
                 if (value.Equals(default(Vector4)))
                 {
-                    Function.Call((Hash)0xA2716D40842EAF79);
+                    Function.Call(Hash.CLEAR_RESTART_COORD_OVERRIDE);
                     return;
                 }
-                Function.Call((Hash)0x706B5EDCAA7FA663, value.X, value.Y, value.Z, value.Heading);
+                Function.Call(Hash.SET_RESTART_COORD_OVERRIDE, value.X, value.Y, value.Z, value.Heading);
             }
         }
     }

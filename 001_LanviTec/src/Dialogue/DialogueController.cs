@@ -47,9 +47,9 @@ namespace LanviTec.Dialogue
         public static void RunDialogue(string block, Dictionary<int, string> speakers, string root, Dictionary<int, int> speakerPeds = null, bool displaySubtitles = false, bool addToBriefScreen = false, bool cloneConversation = false, bool interruptible = false)
         {
             // REQUEST_ADDITIONAL_TEXT and HAS_THIS_ADDITIONAL_TEXT_LOADED, by raw hash.
-            Function.Call((Hash)0x71A78003C8E71424, block, DialogueTextSlot);
+            Function.Call(Hash.REQUEST_ADDITIONAL_TEXT, block, DialogueTextSlot);
             int timeout = Game.GameTime + 5000;
-            while (!Function.Call<bool>((Hash)0xADBF060E2B30C5BC, block, DialogueTextSlot) && Game.GameTime < timeout)
+            while (!Function.Call<bool>(Hash.HAS_THIS_ADDITIONAL_TEXT_LOADED, block, DialogueTextSlot) && Game.GameTime < timeout)
             {
                 Script.Wait(0);
             }
@@ -67,10 +67,10 @@ namespace LanviTec.Dialogue
             speakerPeds?.TryGetValue(speakerIndex, out speakerPed);
 
             // DOES_TEXT_LABEL_EXIST and GET_FILENAME_FOR_AUDIO_CONVERSATION, by raw hash.
-            for (int line = 1; Function.Call<bool>((Hash)0xAC09CA973C564252, root + "_" + line); line++)
+            for (int line = 1; Function.Call<bool>(Hash.DOES_TEXT_LABEL_EXIST, root + "_" + line); line++)
             {
                 string label = root + "_" + line;
-                string audioFile = Function.Call<string>((Hash)0x7B5280EBA9840C72, label);
+                string audioFile = Function.Call<string>(Hash.GET_FILENAME_FOR_AUDIO_CONVERSATION, label);
                 Function.Call(Hash.ADD_LINE_TO_CONVERSATION, speakerIndex, audioFile, label, 1, 1, 1, 1, 1, 0, 0, speakerPed == 0, 1, 1);
             }
 
