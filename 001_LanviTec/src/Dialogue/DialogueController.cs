@@ -46,7 +46,6 @@ namespace LanviTec.Dialogue
         /// </summary>
         public static void RunDialogue(string block, Dictionary<int, string> speakers, string root, Dictionary<int, int> speakerPeds = null, bool displaySubtitles = false, bool addToBriefScreen = false, bool cloneConversation = false, bool interruptible = false)
         {
-            // REQUEST_ADDITIONAL_TEXT and HAS_THIS_ADDITIONAL_TEXT_LOADED, by raw hash.
             Function.Call(Hash.REQUEST_ADDITIONAL_TEXT, block, DialogueTextSlot);
             int timeout = Game.GameTime + 5000;
             while (!Function.Call<bool>(Hash.HAS_THIS_ADDITIONAL_TEXT_LOADED, block, DialogueTextSlot) && Game.GameTime < timeout)
@@ -66,7 +65,6 @@ namespace LanviTec.Dialogue
             int speakerPed = 0;
             speakerPeds?.TryGetValue(speakerIndex, out speakerPed);
 
-            // DOES_TEXT_LABEL_EXIST and GET_FILENAME_FOR_AUDIO_CONVERSATION, by raw hash.
             for (int line = 1; Function.Call<bool>(Hash.DOES_TEXT_LABEL_EXIST, root + "_" + line); line++)
             {
                 string label = root + "_" + line;
