@@ -23,8 +23,7 @@ namespace LanviTec.Core
 
         /// <summary>
         /// Requests only the sections set in <paramref name="playbackFlags"/> (one bit a section,
-        /// e.g. 60 plays sections 2 to 5) and waits until it has loaded. The request is called by
-        /// its raw hash (REQUEST_CUTSCENE_WITH_PLAYBACK_LIST).
+        /// e.g. 60 plays sections 2 to 5) and waits until it has loaded.
         /// </summary>
         public static void LoadCutsceneWithPlaybackList(string cutsceneName, int playbackFlags, int flags)
         {

@@ -16,8 +16,7 @@ namespace LanviTec.Core
         public static void HideHudAndRadarThisFrame() => Function.Call(Hash.HIDE_HUD_AND_RADAR_THIS_FRAME);
 
         /// <summary>
-        /// Flashes the minimap once, as the game does when a new objective appears. Called by its
-        /// raw hash (FLASH_MINIMAP_DISPLAY).
+        /// Flashes the minimap once, as the game does when a new objective appears.
         /// </summary>
         public static void FlashMinimap() => Function.Call(Hash.FLASH_MINIMAP_DISPLAY);
 

@@ -12,8 +12,7 @@ namespace LanviTec.Core
         /// <summary>
         /// true: the game fades the screen out after death or arrest before it restarts the player,
         /// as usual; false (while a mission runs): no fade, so the mission's own failure screens
-        /// follow the death in view. The restart itself stays automatic either way. Called by raw
-        /// hashes (SET_FADE_OUT_AFTER_DEATH, SET_FADE_OUT_AFTER_ARREST).
+        /// follow the death in view. The restart itself stays automatic either way.
         /// </summary>
         public static void SetRespawnStat(bool toggle)
         {
@@ -23,8 +22,7 @@ namespace LanviTec.Core
 
         /// <summary>
         /// Where the game restarts the player instead of a hospital or police station. Setting
-        /// default (all zero) clears it, so the game picks the place again. Called by raw hashes
-        /// (SET_RESTART_COORD_OVERRIDE, CLEAR_RESTART_COORD_OVERRIDE).
+        /// default (all zero) clears it, so the game picks the place again.
         /// </summary>
         public static Vector4 CustomSpawn
         {
