@@ -1,11 +1,10 @@
 // Part of the stand-in for the game host (ScriptHookVDotNet v3 and the game), which can't be had here.
-// The natives the project calls, with the ids the game uses (aliases share a value).
+// The natives the project calls, with the ids the game uses (aliases share a value). Beside those of natives.tsv:
+// the fade, control and cutscene natives that the stand-in's world answers and the library's new classes call.
 namespace GTA.Native
 {
 	public enum Hash : ulong
 	{
-		// Not called by the code as it stands; the stand-in's world answers them (fades, controls, cutscenes),
-		// so that code written for the gaps (e.g. a cutscene helper) can reach them.
 		ACTIVATE_FRONTEND_MENU = 0xEF01D36B9C9D0C7B,
 		ACTIVATE_INTERIOR_ENTITY_SET = 0x55E86AF2712B36A1,
 		ADD_BLIP_FOR_COORD = 0x5A039BB0BCA604B6,

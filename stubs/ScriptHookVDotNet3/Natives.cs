@@ -33,11 +33,14 @@ namespace GTA
 		private static bool frontendActive, renderPhases;
 		private static int frontendMenu;
 
+		/// <summary>Text labels that exist besides the default rule (see DOES_TEXT_LABEL_EXIST).</summary>
+		public static HashSet<string> TextLabels { get; } = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+
 		internal static bool CutsceneActive => cutscenePlaying != null;
 
 		private static void ResetNatives()
 		{
-			movies.Clear(); scenes.Clear(); handles.Clear(); running.Clear();
+			movies.Clear(); scenes.Clear(); handles.Clear(); running.Clear(); TextLabels.Clear();
 			methodName = textFormat = null; methodArgs.Clear(); textParts.Clear();
 			cutsceneRequested = cutscenePlaying = null; cutsceneStart = 0;
 			conversationNext.Clear(); conversation = null; conversationStart = conversationLine = 0;
@@ -54,6 +57,16 @@ namespace GTA
 				if (line >= conversation.Count) conversation = null;
 				else if (line != conversationLine) Event("conversation: " + conversation[conversationLine = line]);
 			}
+		}
+
+		/// <summary>The game's text can't be had: a label exists when it is in TextLabels, or when it is not a numbered
+		/// line after the first (NAME_2, NAME_3 …), so that a dialogue root has one line unless TextLabels says more.</summary>
+		private static bool LabelExists(string label)
+		{
+			if (string.IsNullOrEmpty(label)) return false;
+			if (TextLabels.Contains(label)) return true;
+			int cut = label.LastIndexOf('_');
+			return !(cut >= 0 && int.TryParse(label.Substring(cut + 1), out int n) && n > 1);
 		}
 
 		private static void StopCutscene()
@@ -303,7 +316,8 @@ namespace GTA
 				case Hash.IS_SCREEN_FADING_IN: return IsFading(false);
 
 				// cutscenes
-				case Hash.REQUEST_CUTSCENE: cutsceneRequested = a[0].Text; return null;
+				case Hash.REQUEST_CUTSCENE:
+				case Hash.REQUEST_CUTSCENE_WITH_PLAYBACK_LIST: cutsceneRequested = a[0].Text; return null;
 				case Hash.HAS_CUTSCENE_LOADED: return cutsceneRequested != null;
 				case Hash.START_CUTSCENE:
 					if (cutsceneRequested == null || cutscenePlaying != null) return null;
@@ -319,7 +333,11 @@ namespace GTA
 				case Hash.STOP_CUTSCENE_IMMEDIATELY: StopCutscene(); return null;
 				case Hash.REMOVE_CUTSCENE: cutsceneRequested = null; return null;
 
-				// conversations
+				// text labels and conversations
+				case Hash.REQUEST_ADDITIONAL_TEXT: return Request("text", a[0]);
+				case Hash.HAS_THIS_ADDITIONAL_TEXT_LOADED: return IsLoaded("text", a[0]);
+				case Hash.DOES_TEXT_LABEL_EXIST: return LabelExists(a[0].Text);
+				case Hash.GET_FILENAME_FOR_AUDIO_CONVERSATION: return a[0].Text;
 				case Hash.CREATE_NEW_SCRIPTED_CONVERSATION: conversationNext.Clear(); return null;
 				case Hash.ADD_LINE_TO_CONVERSATION: conversationNext.Add(a[2].Text); return null;
 				case Hash.START_SCRIPT_CONVERSATION:

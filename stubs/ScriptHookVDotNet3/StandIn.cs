@@ -16,6 +16,10 @@
 //   conversation: LABEL (each line as it plays, 2 s a line)
 //   sound: NAME SET (each)         music: EVENT (each)         explosion: TYPE at X Y Z (each)
 //   input: unknown LINE            (an input line the parser doesn't know)
+//   host: …                         (what the example host says: scripts started, exceptions)
+//
+// Text: the game's text can't be had, so labels answer with themselves (Game.GetLocalizedString,
+// text components, conversation lines). DOES_TEXT_LABEL_EXIST: see StandIn.TextLabels.
 //
 // Input lines (StandIn.Input), applied in order as game time passes (see ApplyInput):
 //   CONTROL     the name of a GTA.Control: pressed for one frame (just pressed / pressed that frame,
