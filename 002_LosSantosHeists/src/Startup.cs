@@ -4,7 +4,6 @@ using GTA;
 using GTA.Native;
 using GTA.UI;
 using LosSantosHeists.CharacterCreation;
-using LosSantosHeists.Extensions;
 using LosSantosHeists.GlobalScripts;
 using LosSantosHeists.Launchers;
 using System;
@@ -181,6 +180,7 @@ namespace LosSantosHeists
                         scriptSettings.SetValue("TheGoochEnterprises", "Progress", 0);
                         scriptSettings.Save();
                         HeistIntroCutscene.IsComplete = false;
+                        HeistIntroCutscene.iParam0 = 0;
                     }
                     // Global scripts start only after the save data exists and its values are
                     // loaded, because they read HeistIntroComplete and the progress values.

@@ -769,7 +769,7 @@ namespace LosSantosHeists.Apartments
                     _Lobby.PushSlot(_Difficulty);
                     _Lobby.PushSlot(_ConfirmSettings);
                     // Call lobby, which shows the Scaleform
-                    _Lobby.Call(visible: true);
+                    _Lobby.Call(true);
 
                     // Handle instructional_scaleform
                     Scaleforms.DisposeScaleformMovie(iParam1);
@@ -1009,7 +1009,7 @@ namespace LosSantosHeists.Apartments
         private string GetPlanningHelpText()
         {
             // A heist reports done only when all of its setups are complete; states other than
-            // Fleeca and Casino get the view prompt.
+            // Fleeca and Prison get the view prompt.
             switch (iParam0.CurrentState)
             {
                 case HeistPlanningController.State.Fleeca:
@@ -1018,7 +1018,7 @@ namespace LosSantosHeists.Apartments
                         return "HEIST_PRE_DONE";
                     }
                     return "HEIST_PRE_BG";
-                case HeistPlanningController.State.Casino:
+                case HeistPlanningController.State.Prison:
                     if (iParam0.PlaneSetup && iParam0.BusSetup && iParam0.StationSetup && iParam0.WetWorkSetup)
                     {
                         return "HEIST_PRE_DONE";

@@ -60,8 +60,9 @@ namespace LosSantosHeists.GlobalScripts
                 {
                     changeAppearance.Alpha = 255;
                     changeAppearance.Description = "Change the appearance of your Los Santos Heists character.";
-                    // Subscribed every frame while visible, so one selection can fire the handler
-                    // many times.
+                    // Removing before adding keeps exactly one handler attached even though this
+                    // runs every frame.
+                    changeAppearance.ItemSelected -= ChangeAppearanceSelected;
                     changeAppearance.ItemSelected += ChangeAppearanceSelected;
                 }
                 else
@@ -76,6 +77,7 @@ namespace LosSantosHeists.GlobalScripts
                 {
                     transferCashToBank.Badge = null;
                     transferCashToBank.Alpha = 255;
+                    transferCashToBank.ItemSelected -= TransferCashSelected;
                     transferCashToBank.ItemSelected += TransferCashSelected;
                 }
                 else
