@@ -134,7 +134,7 @@ namespace LosSantosHeists.CharacterCreation
                                 // The preview data is reset to default when entering Heritage and
                                 // Features, but not Appearance. Appearance reuses whatever is
                                 // already in FacePreviews.
-                                FacePreviews = default(FacePreviewData);
+                                FacePreviews = default(uParam0);
                                 UpdateHeritagePreview(FacePreviews, false);
                                 SetPreviewState(2, 1, 0);
                                 SetMenuTitle(0, bannerText, "FACE_HERT", "", -1, -1);
@@ -166,7 +166,7 @@ namespace LosSantosHeists.CharacterCreation
                                 SetCamDepthOfField(Cam2, 3.8f, 1f, 1.2f, 1f);
                                 Cam2.InterpTo(Cam3, 500, CamFrameInterpolatorCurveType.SinAccelDecel, CamFrameInterpolatorCurveType.SinAccelDecel, EulerRotationOrder.YXZ);
                                 World.RenderingCamera = Cam3;
-                                FacePreviews = default(FacePreviewData);
+                                FacePreviews = default(uParam0);
                                 UpdateFeaturePreview(FacePreviews, 0, 0, false, true);
                                 UpdateFeaturePreview(FacePreviews, 0, 0, true, true);
                                 SetPreviewState(GetInstructionalButtonsCountPerState(2), 0, 0);
@@ -391,34 +391,34 @@ namespace LosSantosHeists.CharacterCreation
                         UpdateFeaturePreview(FacePreviews, 0, BrowSelection, true, true);
 
                         EyeSelection = Function.Call<int>(Hash.GET_RANDOM_INT_IN_RANGE, 0, 3);
-                        UpdateFeaturePreview(FacePreviews, 0, EyeSelection, true, true);
+                        UpdateFeaturePreview(FacePreviews, 1, EyeSelection, true, true);
 
                         NoseSelection = Function.Call<int>(Hash.GET_RANDOM_INT_IN_RANGE, 0, 3);
-                        UpdateFeaturePreview(FacePreviews, 0, NoseSelection, true, true);
+                        UpdateFeaturePreview(FacePreviews, 2, NoseSelection, true, true);
 
                         NoseProfileSelection = Function.Call<int>(Hash.GET_RANDOM_INT_IN_RANGE, 0, 3);
-                        UpdateFeaturePreview(FacePreviews, 0, NoseProfileSelection, true, true);
+                        UpdateFeaturePreview(FacePreviews, 3, NoseProfileSelection, true, true);
 
                         NoseTipSelection = Function.Call<int>(Hash.GET_RANDOM_INT_IN_RANGE, 0, 3);
-                        UpdateFeaturePreview(FacePreviews, 0, NoseTipSelection, true, true);
+                        UpdateFeaturePreview(FacePreviews, 4, NoseTipSelection, true, true);
 
                         CheekboneSelection = Function.Call<int>(Hash.GET_RANDOM_INT_IN_RANGE, 0, 3);
-                        UpdateFeaturePreview(FacePreviews, 0, CheekboneSelection, true, true);
+                        UpdateFeaturePreview(FacePreviews, 5, CheekboneSelection, true, true);
 
                         CheeksSelection = Function.Call<int>(Hash.GET_RANDOM_INT_IN_RANGE, 0, 3);
-                        UpdateFeaturePreview(FacePreviews, 0, CheeksSelection, true, true);
+                        UpdateFeaturePreview(FacePreviews, 6, CheeksSelection, true, true);
 
                         LipsSelection = Function.Call<int>(Hash.GET_RANDOM_INT_IN_RANGE, 0, 3);
-                        UpdateFeaturePreview(FacePreviews, 0, LipsSelection, true, true);
+                        UpdateFeaturePreview(FacePreviews, 7, LipsSelection, true, true);
 
                         JawSelection = Function.Call<int>(Hash.GET_RANDOM_INT_IN_RANGE, 0, 3);
-                        UpdateFeaturePreview(FacePreviews, 0, JawSelection, true, true);
+                        UpdateFeaturePreview(FacePreviews, 8, JawSelection, true, true);
 
                         ChinProfileSelection = Function.Call<int>(Hash.GET_RANDOM_INT_IN_RANGE, 0, 3);
-                        UpdateFeaturePreview(FacePreviews, 0, ChinProfileSelection, true, true);
+                        UpdateFeaturePreview(FacePreviews, 9, ChinProfileSelection, true, true);
 
                         ChinShapeSelection = Function.Call<int>(Hash.GET_RANDOM_INT_IN_RANGE, 0, 3);
-                        UpdateFeaturePreview(FacePreviews, 0, ChinShapeSelection, true, true);
+                        UpdateFeaturePreview(FacePreviews, 10, ChinShapeSelection, true, true);
 
                     }
                     // Moving up or down refreshes the preview for the newly highlighted row. The
@@ -612,7 +612,7 @@ namespace LosSantosHeists.CharacterCreation
 
                         SkinBlemishesSelection = Function.Call<int>(Hash.GET_RANDOM_INT_IN_RANGE, 0, 24);
                         SkinBlemishesOpacity = Function.Call<float>(Hash.GET_RANDOM_FLOAT_IN_RANGE, 0f, 1f);
-                        Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 11, SkinBlemishesSelection, SkinBlemishesOpacity);
+                        Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 0, SkinBlemishesSelection, SkinBlemishesOpacity);
 
                         SkinAgingSelection = Function.Call<int>(Hash.GET_RANDOM_INT_IN_RANGE, 0, 14);
                         SkinAgingOpacity = Function.Call<float>(Hash.GET_RANDOM_FLOAT_IN_RANGE, 0f, 1f);
@@ -921,7 +921,7 @@ namespace LosSantosHeists.CharacterCreation
                                         {
                                             SkinBlemishesOpacity++;
                                             UpdateAppearancePanel(FacePreviews, true, true, SkinBlemishesOpacity, 0, 0);
-                                            Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 11, SkinBlemishesSelection, SkinBlemishesOpacity);
+                                            Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 0, SkinBlemishesSelection, SkinBlemishesOpacity);
                                             Wait(0);
                                         }
                                     }
@@ -931,7 +931,7 @@ namespace LosSantosHeists.CharacterCreation
                                         {
                                             SkinBlemishesOpacity--;
                                             UpdateAppearancePanel(FacePreviews, true, true, SkinBlemishesOpacity, 0, 0);
-                                            Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 11, SkinBlemishesSelection, SkinBlemishesOpacity);
+                                            Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 0, SkinBlemishesSelection, SkinBlemishesOpacity);
                                             Wait(0);
                                         }
                                     }
@@ -943,7 +943,7 @@ namespace LosSantosHeists.CharacterCreation
                                         {
                                             SkinBlemishesOpacity += 1.2f;
                                             UpdateAppearancePanel(FacePreviews, true, true, SkinBlemishesOpacity, 0, 0);
-                                            Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 11, SkinBlemishesSelection, SkinBlemishesOpacity);
+                                            Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 0, SkinBlemishesSelection, SkinBlemishesOpacity);
                                             Wait(0);
                                         }
                                     }
@@ -953,7 +953,7 @@ namespace LosSantosHeists.CharacterCreation
                                         {
                                             SkinBlemishesOpacity -= 1.2f;
                                             UpdateAppearancePanel(FacePreviews, true, true, SkinBlemishesOpacity, 0, 0);
-                                            Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 11, SkinBlemishesSelection, SkinBlemishesOpacity);
+                                            Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 0, SkinBlemishesSelection, SkinBlemishesOpacity);
                                             Wait(0);
                                         }
                                     }

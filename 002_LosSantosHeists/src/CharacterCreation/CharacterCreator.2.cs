@@ -1,5 +1,4 @@
 namespace LosSantosHeists.CharacterCreation {
-	using static LanviTec.Core.Utility;
 	using GTA;
 	using GTA.UI;
 	using GTA.Math;

@@ -102,7 +102,7 @@ namespace LosSantosHeists.CharacterCreation
             int prevTask = 0;
 
             // Left Animation
-            if (!Function.Call<bool>(Hash.IS_ENTITY_PLAYING_ANIM, Game.Player.Character, sVar1, "profile_l_intro", 3) && !Function.Call<bool>(Hash.IS_ENTITY_PLAYING_ANIM, Game.Player.Character, sVar1, "profile_l_loop", 3) && Game.IsControlJustPressed(Control.ContextSecondary))
+            if (!Function.Call<bool>(Hash.IS_ENTITY_PLAYING_ANIM, Game.Player.Character, sVar1, "profile_l_intro", 3) && !Function.Call<bool>(Hash.IS_ENTITY_PLAYING_ANIM, Game.Player.Character, sVar1, "profile_l_loop", 3) && Game.IsControlJustPressed(GTA.Control.ContextSecondary))
             {
                 Function.Call(Hash.OPEN_SEQUENCE_TASK, (void*)&prevTask);
                 // The ped argument is 0 because tasks added between OPEN_SEQUENCE_TASK and
@@ -118,7 +118,7 @@ namespace LosSantosHeists.CharacterCreation
 
             // While the left loop plays, any frame without a fresh ContextSecondary press starts
             // the outro, which then returns to the idle "Loop" animation.
-            if (Function.Call<bool>(Hash.IS_ENTITY_PLAYING_ANIM, Game.Player.Character, sVar1, "profile_l_loop", 3) && !Game.IsControlJustPressed(Control.ContextSecondary))
+            if (Function.Call<bool>(Hash.IS_ENTITY_PLAYING_ANIM, Game.Player.Character, sVar1, "profile_l_loop", 3) && !Game.IsControlJustPressed(GTA.Control.ContextSecondary))
             {
                 Function.Call(Hash.OPEN_SEQUENCE_TASK, (void*)&prevTask);
                 Function.Call(Hash.TASK_PLAY_ANIM_ADVANCED, 0, sVar1, "profile_l_outro", func_1617().X, func_1617().Y, func_1617().Z, func_1616().X, func_1616().Y, func_1616().Z, 8.0f, -8.0f, -1, 0x1200, 0.0f, 2, 0);
@@ -129,7 +129,7 @@ namespace LosSantosHeists.CharacterCreation
             }
 
             // Right Animation
-            if (!Function.Call<bool>(Hash.IS_ENTITY_PLAYING_ANIM, Game.Player.Character, sVar1, "profile_r_intro", 3) && !Function.Call<bool>(Hash.IS_ENTITY_PLAYING_ANIM, Game.Player.Character, sVar1, "profile_r_loop", 3) && Game.IsControlJustPressed(Control.Context))
+            if (!Function.Call<bool>(Hash.IS_ENTITY_PLAYING_ANIM, Game.Player.Character, sVar1, "profile_r_intro", 3) && !Function.Call<bool>(Hash.IS_ENTITY_PLAYING_ANIM, Game.Player.Character, sVar1, "profile_r_loop", 3) && Game.IsControlJustPressed(GTA.Control.Context))
             {
                 Function.Call(Hash.OPEN_SEQUENCE_TASK, (void*)&prevTask);
                 Function.Call(Hash.TASK_PLAY_ANIM_ADVANCED, 0, sVar1, "profile_r_intro", func_1617().X, func_1617().Y, func_1617().Z, func_1616().X, func_1616().Y, func_1616().Z, 8.0f, -8.0f, -1, 0x1200, 0.0f, 2, 0);
@@ -141,7 +141,7 @@ namespace LosSantosHeists.CharacterCreation
 
             // The right turn ends the same way as the left: the outro plays when the loop is
             // running and Context was not just pressed.
-            if (Function.Call<bool>(Hash.IS_ENTITY_PLAYING_ANIM, Game.Player.Character, sVar1, "profile_r_loop", 3) && !Game.IsControlJustPressed(Control.Context))
+            if (Function.Call<bool>(Hash.IS_ENTITY_PLAYING_ANIM, Game.Player.Character, sVar1, "profile_r_loop", 3) && !Game.IsControlJustPressed(GTA.Control.Context))
             {
                 Function.Call(Hash.OPEN_SEQUENCE_TASK, (void*)&prevTask);
                 Function.Call(Hash.TASK_PLAY_ANIM_ADVANCED, 0, sVar1, "profile_r_outro", func_1617().X, func_1617().Y, func_1617().Z, func_1616().X, func_1616().Y, func_1616().Z, 8.0f, -8.0f, -1, 0x1200, 0.0f, 2, 0);

@@ -39,7 +39,7 @@ namespace LosSantosHeists.CharacterCreation
             if (SkinDamageSelection == 0)
                 SD = 255;
             var EB = EyeBrowSelection;
-            if (BrowSelection == 0)
+            if (EyeBrowSelection == 0)
                 EB = 255;
             var EM = EyeMakeupSelection;
             if (EyeMakeupSelection == 0)

@@ -69,6 +69,8 @@ namespace LosSantosHeists.CharacterCreation
                 NoseUpDown = float.Parse(doc.Element("CharacterData").Element("Features").Element("Nose").Element("UpDown").Value);
                 NoseTip = float.Parse(doc.Element("CharacterData").Element("Features").Element("Nose").Element("TipUpDown").Value);
                 NoseBoneTwist = float.Parse(doc.Element("CharacterData").Element("Features").Element("Nose").Element("BrokenLeftRight").Value);
+                NoseLength = float.Parse(doc.Element("CharacterData").Element("Features").Element("Nose").Element("ShortLong").Value);
+                NoseCurve = float.Parse(doc.Element("CharacterData").Element("Features").Element("Nose").Element("CrookedCurved").Value);
 
                 BrowUpDown = float.Parse(doc.Element("CharacterData").Element("Features").Element("Brow").Element("UpDown").Value);
                 BrowInOut = float.Parse(doc.Element("CharacterData").Element("Features").Element("Brow").Element("InOut").Value);
@@ -94,6 +96,8 @@ namespace LosSantosHeists.CharacterCreation
                 // changing an index here moves the feature to another slot.
                 Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 0, NoseNarrowWide);
                 Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 1, NoseUpDown);
+                Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 2, NoseLength);
+                Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 3, NoseCurve);
                 Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 4, NoseTip);
                 Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 5, NoseBoneTwist);
                 Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 6, BrowUpDown);

@@ -30,7 +30,7 @@ namespace LosSantosHeists.CharacterCreation
 
             // Any menu navigation restarts the query, dropping a pending one, so CurrentSelection
             // follows the highlighted row.
-            if (Game.IsControlJustPressed(Control.FrontendUp) || Game.IsControlJustPressed(Control.FrontendDown) || Game.IsControlJustPressed(Control.FrontendRight) || Game.IsControlJustPressed(Control.FrontendLeft))
+            if (Game.IsControlJustPressed(GTA.Control.FrontendUp) || Game.IsControlJustPressed(GTA.Control.FrontendDown) || Game.IsControlJustPressed(GTA.Control.FrontendRight) || Game.IsControlJustPressed(GTA.Control.FrontendLeft))
             {
                 ReturnValueUpdate = 0;
             }

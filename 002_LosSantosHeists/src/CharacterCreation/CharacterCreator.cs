@@ -80,7 +80,7 @@ namespace LosSantosHeists.CharacterCreation
 
 		private CharacterCreator.MenuIndex MenuState;
 		private CharacterCreator.MenuIndex ButtonsState;
-		private uParam0 uParam0;
+		private uParam0 FacePreviews;
 		/// <summary>
 		/// Integer overloads take only 1 as true; every other value picks whenFalse.
 		/// </summary>

@@ -81,6 +81,7 @@ namespace LosSantosHeists.CharacterCreation
             if (Function.Call<bool>(Hash.IS_NAMED_RENDERTARGET_REGISTERED, "ID_Text"))
                 Function.Call(Hash.RELEASE_NAMED_RENDERTARGET, "ID_Text");
             RenderTarget = 0;
+            IsDrawing = false;
         }
     }
 }
