@@ -3,7 +3,6 @@ using LanviTec.Scaleforms;
 using GTA;
 using GTA.Math;
 using GTA.Native;
-using GTA.NaturalMotion;
 using GTA.UI;
 using Control = GTA.Control;
 

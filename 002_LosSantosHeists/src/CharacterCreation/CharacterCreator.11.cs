@@ -2,7 +2,6 @@ using LanviTec.Scaleforms;
 using GTA;
 using GTA.Math;
 using GTA.Native;
-using GTA.NaturalMotion;
 using Control = GTA.Control;
 using UI = GTA.UI.Screen;
 
