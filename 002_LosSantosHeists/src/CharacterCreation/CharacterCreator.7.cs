@@ -15,8 +15,9 @@ namespace LosSantosHeists.CharacterCreation
         {
             // The relative path resolves against the game's working directory. This load sits
             // outside the try block, so a missing or malformed file surfaces as the raw XML or IO
-            // exception.
-            XDocument doc = XDocument.Load("scripts\\CharacterData.xml");
+            // exception. The file is read as a path, as File.Exists and Save use it (Load(string)
+            // would take it as a URI, which under Mono turns the backslash into a folder).
+            XDocument doc = XDocument.Parse(System.IO.File.ReadAllText("scripts\\CharacterData.xml"));
 
             // Only the value 1 selects the female freemode model. Any other integer falls through
             // to the male model, but a non-numeric Gender value throws before the model changes.
@@ -69,6 +70,8 @@ namespace LosSantosHeists.CharacterCreation
                 NoseUpDown = float.Parse(doc.Element("CharacterData").Element("Features").Element("Nose").Element("UpDown").Value);
                 NoseTip = float.Parse(doc.Element("CharacterData").Element("Features").Element("Nose").Element("TipUpDown").Value);
                 NoseBoneTwist = float.Parse(doc.Element("CharacterData").Element("Features").Element("Nose").Element("BrokenLeftRight").Value);
+                NoseLength = float.Parse(doc.Element("CharacterData").Element("Features").Element("Nose").Element("ShortLong").Value);
+                NoseCurve = float.Parse(doc.Element("CharacterData").Element("Features").Element("Nose").Element("CrookedCurved").Value);
 
                 BrowUpDown = float.Parse(doc.Element("CharacterData").Element("Features").Element("Brow").Element("UpDown").Value);
                 BrowInOut = float.Parse(doc.Element("CharacterData").Element("Features").Element("Brow").Element("InOut").Value);
@@ -94,6 +97,8 @@ namespace LosSantosHeists.CharacterCreation
                 // changing an index here moves the feature to another slot.
                 Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 0, NoseNarrowWide);
                 Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 1, NoseUpDown);
+                Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 2, NoseLength);
+                Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 3, NoseCurve);
                 Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 4, NoseTip);
                 Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 5, NoseBoneTwist);
                 Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 6, BrowUpDown);
