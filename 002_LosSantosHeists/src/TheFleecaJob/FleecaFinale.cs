@@ -202,7 +202,7 @@ namespace LosSantosHeists.TheFleecaJob
                 case 0:
                     // The current time of day and weather are captured here, before the lines
                     // below force noon and extra sunny.
-                    GlobalMissionSettings = new Mission(5, "The Fleeca Job - Heist Finale", World.CurrentTimeOfDay, World.Weather);
+                    GlobalMissionSettings = new Mission(5, "The Fleeca Job - Heist Finale", World.CurrentTimeOfDay, World.Weather, false);
 
                     // Office chairs within 40 m are hidden only when the player stands in one of
                     // the listed interiors. The model is checked again on each prop, as the search
@@ -232,7 +232,7 @@ namespace LosSantosHeists.TheFleecaJob
 
                     HudHandler.DisplayHUD = false;
                     HudHandler.DisplayRadar = false;
-                    Graphics.PlayAnimPostFX("MP_job_load");
+                    Graphics.PlayAnimPostFX("MP_job_load", 0, false);
                     Audio.PlaySoundFrontend("SCREEN_FLASH", "CELEBRATION_SOUNDSET");
 
                     Function.Call(Hash.TRIGGER_SCREENBLUR_FADE_IN, 1.0f);
@@ -983,7 +983,7 @@ namespace LosSantosHeists.TheFleecaJob
                         Function.Call(Hash.START_SCRIPT_CONVERSATION, 0, 0);
                         HudHandler.DisplayHUD = false;
                         HudHandler.DisplayRadar = false;
-                        Graphics.PlayAnimPostFX("HeistCelebPass");
+                        Graphics.PlayAnimPostFX("HeistCelebPass", 0, true);
                         // Waits 6 s with the celebration effect before the exit cutscene loads.
                         int Timer4 = Game.GameTime + 6000;
                         while (Game.GameTime < Timer4)

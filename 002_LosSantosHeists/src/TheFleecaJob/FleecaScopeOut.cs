@@ -4,7 +4,7 @@ using GTA;
 using GTA.Math;
 using GTA.Native;
 using LosSantosHeists.GlobalScripts;
-using LosSantosHeists.GlobalScripts.GlobalScriptController;
+using Graphics = LanviTec.Core.Graphics;
 using LosSantosHeists.Apartments;
 using LanviTec.Core;
 using LanviTec.Entity;
@@ -409,7 +409,7 @@ namespace LosSantosHeists.TheFleecaJob
                         // The post effect and the blur are started before rendering is paused.
                         // Everything spawned during the 4000 ms wait below is built behind a
                         // frozen, blurred frame.
-                        Graphics.PlayAnimPostFX("MP_job_load");
+                        Graphics.PlayAnimPostFX("MP_job_load", 0, false);
                         Audio.PlaySoundFrontend("SCREEN_FLASH", "CELEBRATION_SOUNDSET");
                         Function.Call(Hash.TRIGGER_SCREENBLUR_FADE_IN, 1f);
                         // Rendering stays paused until the matching call with true, after the 4000
@@ -537,13 +537,13 @@ namespace LosSantosHeists.TheFleecaJob
                                 // The camera hint lasts 5000 ms with 1000 ms blends in and out,
                                 // which matches the 5000 ms wait below.
                                 Function.Call(Hash.SET_GAMEPLAY_COORD_HINT, -2968.198f, 482.134f, 15.464f, 5000, 1000, 1000, 0);
-                                Graphics.PlayAnimPostFX("FocusIn");
+                                Graphics.PlayAnimPostFX("FocusIn", 0, false);
                                 GameTimer = Game.GameTime + 5000;
                                 while (Game.GameTime < GameTimer)
                                 {
                                     Script.Wait(0);
                                 }
-                                Graphics.PlayAnimPostFX("FocusOut");
+                                Graphics.PlayAnimPostFX("FocusOut", 0, false);
                                 Graphics.StopAllAnimPostFX();
                                 // The car is frozen before it is moved to the fixed parking spot,
                                 // so physics cannot shift it away from where the synchronized

@@ -993,7 +993,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
                     GlobalMissionSettings?.TriggerMusicEvent("MP_MC_SUSPENSE_HPREP");
                     HudHandler.DisplayHUD = false;
                     HudHandler.DisplayRadar = false;
-                    Graphics.PlayAnimPostFX("MP_job_load");
+                    Graphics.PlayAnimPostFX("MP_job_load", 0, false);
                     Audio.PlaySoundFrontend("SCREEN_FLASH", "CELEBRATION_SOUNDSET");
                     Function.Call(Hash.TRIGGER_SCREENBLUR_FADE_IN, 1.0f);
                     // Render phases are paused for the 4 s flash and resumed after it, so the

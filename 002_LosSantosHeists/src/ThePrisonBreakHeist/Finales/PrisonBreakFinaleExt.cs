@@ -4,7 +4,6 @@ using GTA;
 using GTA.Math;
 using GTA.UI;
 using GTA.Native;
-using GTA.NaturalMotion;
 
 using LosSantosHeists.GlobalScripts;
 

@@ -7,17 +7,10 @@ using GTA.Math;
 using GTA.Native;
 using GTA.UI;
 using LosSantosHeists.GlobalScripts;
-using LosSantosHeists.GlobalScripts.CrewSystem;
 using System.Drawing;
 using static LanviTec.Entity.EntityBase;
-using static LanviTec.GameWorld.AudioBase;
-using static LanviTec.GameWorld.Entities;
 using static LosSantosHeists.GlobalScripts.GlobalScriptController;
 using static LosSantosHeists.GlobalScripts.GlobalStats;
-using static LosSantosHeists.GlobalScripts.GlobalVariables;
-using static LosSantosHeists.GlobalScripts.GlobalWorld;
-using static LosSantosHeists.GlobalScripts.Scaleforms.BannerText;
-using static LosSantosHeists.Scripting;
 
 namespace LosSantosHeists.ThePrisonBreakHeist.Setups
 {

@@ -283,7 +283,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
                 {
                     HeistCelebScaleform = new HeistCeleb("SETUP", "FAILED");
                     HeistCelebScaleform.Description = "The Velum was destroyed.";
-                    HeistCelebScaleform?.Call(0, 0, ProgressionHandler.PreviousRP, ProgressionHandler.RPStartLimit, ProgressionHandler.RPEndLimit, ProgressionHandler.PlayerLevel,
+                    HeistCelebScaleform?.Call(0, 0, GlobalScriptController.ProgressionHandler.PreviousRP, GlobalScriptController.ProgressionHandler.RPStartLimit, GlobalScriptController.ProgressionHandler.RPEndLimit, GlobalScriptController.ProgressionHandler.PlayerLevel,
                         new HeistCelebCashStep(0, 0, "TOTAL CASH EARNED"));
                     // The celebration object is dropped right after Call, so it only lives for
                     // that one display. The same pattern is used for the intro wall.
@@ -649,14 +649,14 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
                                 int PlayerLevelMock = Maths.GetRandomIntInRange(20, 25);
 
                                 HeistCelebScaleform = new HeistCeleb("SETUP", "PASSED");
-                                HeistCelebScaleform?.Call(RPRewardAmount, PlayerLevelMock, ProgressionHandler.PreviousRP, ProgressionHandler.RPStartLimit, ProgressionHandler.RPEndLimit,
-                                    ProgressionHandler.PlayerLevel, new HeistCelebCashStep(0, RewardAmount, "TOTAL CASH EARNED"));
+                                HeistCelebScaleform?.Call(RPRewardAmount, PlayerLevelMock, GlobalScriptController.ProgressionHandler.PreviousRP, GlobalScriptController.ProgressionHandler.RPStartLimit, GlobalScriptController.ProgressionHandler.RPEndLimit,
+                                    GlobalScriptController.ProgressionHandler.PlayerLevel, new HeistCelebCashStep(0, RewardAmount, "TOTAL CASH EARNED"));
                                 HeistCelebScaleform = null;
 
                                 // Cash and RP are credited only after the celebration has been
                                 // shown, using the same amounts it displayed.
-                                ProgressionHandler.AddBank(RewardAmount);
-                                ProgressionHandler.AddRP(RPRewardAmount);
+                                GlobalScriptController.ProgressionHandler.AddBank(RewardAmount);
+                                GlobalScriptController.ProgressionHandler.AddRP(RPRewardAmount);
 
                                 // CleanUp resets the stage and speech counters and drops every
                                 // entity, including Velum. MissionIndex is set to -1 afterwards,

@@ -14,7 +14,6 @@ using GTA.Native;
 using GTA.UI;
 using LosSantosHeists.Apartments;
 using LosSantosHeists.GlobalScripts;
-using LosSantosHeists.ThePrisonBreakHeist.Strand1Var2;
 using Screen = GTA.UI.Screen;
 
 namespace LosSantosHeists.ThePrisonBreakHeist.Setups;

@@ -285,7 +285,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
                     // below act on the living character.
                     while (Game.Player.Character.IsDead)
                     {
-                        Wait(0);
+                        Script.Wait(0);
                     }
 
                     // CleanUp runs before the results screen, so guards, props and the alarm are
@@ -321,11 +321,11 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
                     Game.Player.Character.Position = new Vector3(649.1421f, -2747.995f, 6.1629f);
                     Game.Player.Character.Heading = -88.4292f;
 
-                    Wait(1000);
+                    Script.Wait(1000);
 
                     Screen.FadeIn(800);
 
-                    Wait(800);
+                    Script.Wait(800);
 
                     // Setting the index back to 0 makes case 0 respawn the whole mission on a
                     // later tick.
@@ -343,7 +343,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
                     // it falls straight through.
                     while (Game.Player.Character.IsDead)
                     {
-                        Wait(0);
+                        Script.Wait(0);
                     }
 
                     CleanUp();
@@ -371,11 +371,11 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
                     Game.Player.Character.Position = new Vector3(649.1421f, -2747.995f, 6.1629f);
                     Game.Player.Character.Heading = -88.4292f;
 
-                    Wait(1000);
+                    Script.Wait(1000);
 
                     Screen.FadeIn(800);
 
-                    Wait(800);
+                    Script.Wait(800);
 
                     MissionIndex = 0;
                 }
@@ -418,7 +418,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
                         while (!Function.Call<bool>(Hash.IS_IPL_ACTIVE, "cargoship"))
                         {
                             Function.Call(Hash.REQUEST_IPL, "cargoship");
-                            Wait(0);
+                            Script.Wait(0);
                         }
 
                         // The stacks of containers are frozen set dressing on the deck, about z
@@ -662,7 +662,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
                                     AlarmSoundID = Audios.GetSoundID();
                                     // Waits 1 s so the requested bank has time to load before the
                                     // sound plays. It freezes this script for that second.
-                                    Wait(1000);
+                                    Script.Wait(1000);
                                     // The klaxon plays from a fixed spot on the ship with a range
                                     // of 200. CleanUp stops it through AlarmSoundID.
                                     Function.Call(Hash.PLAY_SOUND_FROM_COORD, AlarmSoundID, "Klaxon_03", 981.661f, -2869.249f, 10.483f, "ALARMS_SOUNDSET", true, 200f, 0);
@@ -698,7 +698,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
 
                                 while (Game.GameTime < waitTimer)
                                 {
-                                    Wait(0);
+                                    Script.Wait(0);
                                 }
 
                                 // Each frame swings the doors 0.5 degrees apart. The loop stops
@@ -707,14 +707,14 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
                                 {
                                     ContainerL.Heading -= 0.5f;
                                     ContainerR.Heading += 0.5f;
-                                    Wait(0);
+                                    Script.Wait(0);
                                 }
 
                                 waitTimer = Game.GameTime + 1000;
 
                                 while (Game.GameTime < waitTimer)
                                 {
-                                    Wait(0);
+                                    Script.Wait(0);
                                 }
 
                                 // The Casco is registered under the cutscene's "CASCO" handle so
@@ -727,7 +727,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
                                 // so they disappear only once the cutscene camera has taken over.
                                 while (!Game.IsCutsceneActive)
                                 {
-                                    Wait(0);
+                                    Script.Wait(0);
                                 }
 
                                 // Guards, the container and the doors are hidden for the cutscene,
@@ -754,7 +754,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
                                 while (Function.Call<int>(Hash.GET_CUTSCENE_TIME) < Function.Call<int>(Hash.GET_CUTSCENE_TOTAL_DURATION) - 100)
                                 {
                                     Game.DisableAllControlsThisFrame();
-                                    Wait(0);
+                                    Script.Wait(0);
                                 }
 
                                 foreach (var enemy in EnemyHandler.ToList())
@@ -896,14 +896,14 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
 
                                     while (!Game.IsCutsceneActive)
                                     {
-                                        Wait(0);
+                                        Script.Wait(0);
                                     }
 
                                     // Waits until 500 ms before the end of the cutscene, so
                                     // rewards and clean-up start as it fades out.
                                     while (Function.Call<int>(Hash.GET_CUTSCENE_TIME) < Function.Call<int>(Hash.GET_CUTSCENE_TOTAL_DURATION) - 500)
                                     {
-                                        Wait(0);
+                                        Script.Wait(0);
                                     }
 
                                     // Progress is saved before the rewards, so the setup counts as

@@ -6,7 +6,6 @@ using GTA;
 using GTA.Math;
 using GTA.Native;
 using LosSantosHeists.GlobalScripts;
-using LosSantosHeists.GlobalScripts.RecordSystem;
 using System.Collections.Generic;
 using System.Drawing;
 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using LanviTec.Core;
-using LanviTec.Core.Controls;
-using LanviTec.Core.Extensions;
 using LanviTec.Dialogue;
 using LanviTec.Entity;
 using LanviTec.GameWorld;
@@ -13,11 +11,6 @@ using GTA.Native;
 using GTA.UI;
 using LosSantosHeists.Apartments;
 using LosSantosHeists.GlobalScripts;
-using LosSantosHeists.GlobalScripts.GlobalPrefabs;
-using LosSantosHeists.GlobalScripts.GlobalScriptController;
-using LosSantosHeists.OrgProperty.MethLab;
-using LosSantosHeists.ThePrisonBreakHeist.FinalApproachHeist;
-using LosSantosHeists.ThePrisonBreakHeist.FleecaHeist;
 using LosSantosHeists.ThePrisonBreakHeist.Setups;
 
 // mission names: Prison Break - Wet Work (Mansion Team)
@@ -283,15 +276,15 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
                             HeistCelebScaleform = new HeistCeleb("SETUP", "PASSED");
                             // The screen is shown before AddBank and AddRP, so PreviousRP and the
                             // level still show the values from before this award.
-                            HeistCelebScaleform?.Call(iIntRPValue, iIntStarsValue, ProgressionHandler.PreviousRP,
-                                ProgressionHandler.RPStartLimit, ProgressionHandler.RPEndLimit,
-                                ProgressionHandler.PlayerLevel, new HeistCelebStep[] { new HeistCelebCashStep(0, intRewardCashValue,
+                            HeistCelebScaleform?.Call(iIntRPValue, iIntStarsValue, GlobalScriptController.ProgressionHandler.PreviousRP,
+                                GlobalScriptController.ProgressionHandler.RPStartLimit, GlobalScriptController.ProgressionHandler.RPEndLimit,
+                                GlobalScriptController.ProgressionHandler.PlayerLevel, new HeistCelebStep[] { new HeistCelebCashStep(0, intRewardCashValue,
                                 "TOTAL CASH EARNED") });
                             HeistCelebScaleform = null;
 
                             // Increment
-                            ProgressionHandler.AddBank(intRewardCashValue);
-                            ProgressionHandler.AddRP(iIntRPValue);
+                            GlobalScriptController.ProgressionHandler.AddBank(intRewardCashValue);
+                            GlobalScriptController.ProgressionHandler.AddRP(iIntRPValue);
 
                             // Out
                             CleanUp();

@@ -11,7 +11,6 @@ using LosSantosHeists.GlobalScripts;
 using LosSantosHeists.Xmas;
 using System.Collections.Generic;
 using System.Linq;
-using static LosSantosHeists.Extensions.MarkerProperties;
 
 namespace LosSantosHeists.TheYetiRaid.Setups
 {

@@ -108,9 +108,9 @@ namespace LosSantosHeists.TheYetiRaid.Setups
             switch (MissionIndex)
             {
                 case 0: // Init Mission
-                    GlobalMissionSettings = new Mission(0, "The Yeti Raid - Blow Torches", missionVolumeLevel: 1f, ambientVolumeLevel: 1f);
-                    GlobalMissionSettings?.TriggerMusicEvent(audio: "MP_MC_242_START_MUSIC_STA");
-                    GlobalMissionSettings?.TriggerMusicEvent(audio: "MP_MC_242_SUSPENSE");
+                    GlobalMissionSettings = new Mission(0, "The Yeti Raid - Blow Torches", 1f, 1f);
+                    GlobalMissionSettings?.TriggerMusicEvent("MP_MC_242_START_MUSIC_STA");
+                    GlobalMissionSettings?.TriggerMusicEvent("MP_MC_242_SUSPENSE");
 
                     Xmas.XmasSnow.Setup();
 
@@ -249,7 +249,7 @@ namespace LosSantosHeists.TheYetiRaid.Setups
                                 Mission.MaxWantedLevel = 5;
                                 Mission.WantedLevel = 3;
 
-                                GlobalMissionSettings?.TriggerMusicEvent(audio: "MP_MC_242_ACTION");
+                                GlobalMissionSettings?.TriggerMusicEvent("MP_MC_242_ACTION");
 
                                 MissionIndex = 4;
                             }
