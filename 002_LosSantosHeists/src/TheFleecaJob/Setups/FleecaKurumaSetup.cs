@@ -104,6 +104,7 @@ namespace LosSantosHeists.TheFleecaJob.Setups
         /// </summary>
         public override void CleanUp()
         {
+            base.CleanUp();
             GlobalMissionSettings?.StopAndClear();
             GlobalMissionSettings = null;
 
