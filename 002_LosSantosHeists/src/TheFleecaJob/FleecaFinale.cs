@@ -1041,7 +1041,7 @@ namespace LosSantosHeists.TheFleecaJob
                         HeistScaleform?.Call(Function.Call<int>(Hash.GET_RANDOM_INT_IN_RANGE, 3000, 5000), Function.Call<int>(Hash.GET_RANDOM_INT_IN_RANGE, 5, 10), GlobalScriptController.ProgressionHandler.PreviousRP, GlobalScriptController.ProgressionHandler.RPStartLimit, GlobalScriptController.ProgressionHandler.RPEndLimit, GlobalScriptController.ProgressionHandler.PlayerLevel, new HeistCelebCashStep(0, 150000, "POTENTIAL TAKE"), new HeistCelebCashStep(150000 * (int)GlobalStats.TheFleecaJobMultiplier, 120000 * (int)GlobalStats.TheFleecaJobMultiplier, "ACTUAL TAKE"), new HeistCelebCashStep(120000 * (int)GlobalStats.TheFleecaJobMultiplier, 120000 * (int)GlobalStats.TheFleecaJobMultiplier, "TOTAL CASH EARNED"));
                         HeistScaleform = null;
                         // Rendering is paused here and resumed in stage 8 once the celebration
-                        // cutscene is active, so the save and cleanup happen behind a frozen
+                        // cutscene is active, so the save happens behind a frozen
                         // frame.
                         Function.Call(Hash.TOGGLE_PAUSED_RENDERPHASES, 0);
 
@@ -1054,10 +1054,6 @@ namespace LosSantosHeists.TheFleecaJob
                         SaveData.Save();
                         Screen.FadeIn(800);
                         Script.Wait(800);
-                        // CleanUp runs before stage 8, so the stage 8 celebration movies are
-                        // created after it. They are disposed at the end of that stage rather than
-                        // by this call.
-                        CleanUp();
                         MissionIndex = 8;
                     }
                     break;
@@ -1136,8 +1132,7 @@ namespace LosSantosHeists.TheFleecaJob
                     Function.Call(Hash.STOP_CUTSCENE_IMMEDIATELY);
                     Script.Wait(800);
                     Screen.FadeIn(800);
-                    // -1 has no case, so later Update calls only run base.Update.
-                    MissionIndex = -1;
+                    CleanUp();
                     break;
             }
         }
