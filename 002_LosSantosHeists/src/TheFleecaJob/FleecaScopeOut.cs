@@ -999,6 +999,7 @@ namespace LosSantosHeists.TheFleecaJob
                                         ApartmentPool.CurrentPlayersApartment = apartment;
                                     }
                                 }
+                                ApartmentPool.CurrentPlayersApartment.LoadApartment();
                                 ApartmentPool.CurrentPlayersApartment.PlayHeistCutscene("mph_tut_mid");
                                 while(!Game.IsCutsceneActive)
                                 {
