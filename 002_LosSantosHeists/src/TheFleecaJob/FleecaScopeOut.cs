@@ -327,15 +327,13 @@ namespace LosSantosHeists.TheFleecaJob
                         HeistCelebScaleform?.Call(0, 0, GlobalScriptController.ProgressionHandler.PreviousRP, GlobalScriptController.ProgressionHandler.RPStartLimit, GlobalScriptController.ProgressionHandler.RPEndLimit, GlobalScriptController.ProgressionHandler.PlayerLevel,
                     new HeistCelebCashStep(0, 0, "TOTAL CASH EARNED"));
                         // CleanUp nulls Lester and LesterBlip, so this failure block cannot fire
-                        // again on the next tick. Update still goes on into the switch in this
-                        // same tick, with the index unchanged.
+                        // again on the next tick.
                         CleanUp();
+                        return;
                     }
                 }
                 // The car check is kept apart from the Lester check, so a destroyed car fails the
-                // mission even when Lester is still alive. If both happen on the same tick, both
-                // failure screens are built and CleanUp runs twice. Its null-conditional calls let
-                // the second run pass.
+                // mission even when Lester is still alive.
                 if (LesterCar != null && LesterCar.IsConsideredDestroyed)
                 {
                     if (!Game.Player.Character.IsAlive)
@@ -351,6 +349,7 @@ namespace LosSantosHeists.TheFleecaJob
                     HeistCelebScaleform?.Call(0, 0, GlobalScriptController.ProgressionHandler.PreviousRP, GlobalScriptController.ProgressionHandler.RPStartLimit, GlobalScriptController.ProgressionHandler.RPEndLimit, GlobalScriptController.ProgressionHandler.PlayerLevel,
                     new HeistCelebCashStep(0, 0, "TOTAL CASH EARNED"));
                     CleanUp();
+                    return;
                 }
                 if (Paige != null && PaigeBlip != null)
                 {
@@ -377,6 +376,7 @@ namespace LosSantosHeists.TheFleecaJob
                         HeistCelebScaleform?.Call(0, 0, GlobalScriptController.ProgressionHandler.PreviousRP, GlobalScriptController.ProgressionHandler.RPStartLimit, GlobalScriptController.ProgressionHandler.RPEndLimit, GlobalScriptController.ProgressionHandler.PlayerLevel,
                     new HeistCelebCashStep(0, 0, "TOTAL CASH EARNED"));
                         CleanUp();
+                        return;
                     }
                 }
             }
