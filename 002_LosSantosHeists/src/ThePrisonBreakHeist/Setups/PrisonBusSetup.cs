@@ -124,9 +124,10 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
                     CleanUp();
                     Game.Player.Character.IsInvincible = false;
 
-                    // Setting the index back to 0 respawns the bus and escort on the next tick,
-                    // which restarts the mission.
-                    MissionIndex = 0;
+                    // CleanUp has set the index back to 0 and cleared CurrentMission; making this
+                    // the current mission again lets case 0 respawn the bus and escort, which
+                    // restarts the mission.
+                    MissionController.CurrentMission = this;
                 }
             }
 

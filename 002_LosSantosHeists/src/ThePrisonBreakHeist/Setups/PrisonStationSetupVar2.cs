@@ -327,9 +327,9 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
 
                     Script.Wait(800);
 
-                    // Setting the index back to 0 makes case 0 respawn the whole mission on a
-                    // later tick.
-                    MissionIndex = 0;
+                    // CleanUp has set the index back to 0 and cleared CurrentMission; making this
+                    // the current mission again lets case 0 respawn the whole mission.
+                    MissionController.CurrentMission = this;
                 }
             }
 
@@ -377,7 +377,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
 
                     Script.Wait(800);
 
-                    MissionIndex = 0;
+                    MissionController.CurrentMission = this;
                 }
             }
 
