@@ -862,7 +862,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
                             "TOTAL CASH EARNED"));
                     HeistCelebScaleform = null;
                     // Un-pauses the render phases, which the celebration screen may have frozen.
-                    Function.Call(Hash.TOGGLE_PAUSED_RENDERPHASES, false);
+                    Function.Call(Hash.TOGGLE_PAUSED_RENDERPHASES, true);
                     // Clears all four setup flags, so the heist has to be set up again. The
                     // profile state is written in the same save.
                     ScriptSettings save = ScriptSettings.Load(GlobalStats.SaveDataPath);
