@@ -874,9 +874,8 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
                     save.Save();
                     Screen.FadeIn(800);
                     Script.Wait(800);
-                    // CleanUp runs in the middle of this method. After it returns, the line
-                    // setting BuzzardBlip.Alpha reaches a blip that CleanUp has already nulled.
                     CleanUp();
+                    return;
                 }
             }
             else
