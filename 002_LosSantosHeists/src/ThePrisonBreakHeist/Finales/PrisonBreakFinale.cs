@@ -890,8 +890,8 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
         }
 
         /// <summary>
-        /// Runs the fail checks first, then the current stage. A fail calls CleanUp, but the switch
-        /// below still runs on the same tick with fields already nulled.
+        /// Runs the fail checks first, then the current stage. A fail calls CleanUp and returns, so
+        /// the switch below does not run on the cleared mission.
         /// </summary>
         public override void Update()
         {
@@ -912,6 +912,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
                         new HeistCelebCashStep(0, 0, "TOTAL CASH EARNED"));
                     HeistCelebScaleform = null;
                     CleanUp();
+                    return;
                 }
 
                 if (Nik != null && !Nik.IsAlive)
@@ -926,6 +927,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
                         new HeistCelebCashStep(0, 0, "TOTAL CASH EARNED"));
                     HeistCelebScaleform = null;
                     CleanUp();
+                    return;
                 }
 
                 if (PrisonBus != null && PrisonBus.IsConsideredDestroyed)
@@ -940,6 +942,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
                         new HeistCelebCashStep(0, 0, "TOTAL CASH EARNED"));
                     HeistCelebScaleform = null;
                     CleanUp();
+                    return;
                 }
 
                 if (Velum2 != null && Velum2.IsConsideredDestroyed)
@@ -954,6 +957,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
                         new HeistCelebCashStep(0, 0, "TOTAL CASH EARNED"));
                     HeistCelebScaleform = null;
                     CleanUp();
+                    return;
                 }
             }
 
