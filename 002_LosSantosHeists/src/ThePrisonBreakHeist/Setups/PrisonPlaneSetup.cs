@@ -290,6 +290,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
                     HeistCelebScaleform = null;
 
                     CleanUp();
+                    return;
                 }
             }
 
