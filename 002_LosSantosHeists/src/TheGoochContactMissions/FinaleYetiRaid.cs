@@ -1183,6 +1183,7 @@ namespace LosSantosHeists.TheGoochContactMissions
                                     settingsSet.SetValue("TheGoochEnterprises", "Progress", 0);
                                     settingsSet.Save();
                                     GlobalStats.GoochEnterprisesProgress = 0;
+                                    break;
                                 }
 
                                 ShowSubtitle("Deliver the Yeti's ~b~" + YetisPersonalVehicle.LocalizedName + " ~w~to ~y~The Gooch Garage.", 2500);
