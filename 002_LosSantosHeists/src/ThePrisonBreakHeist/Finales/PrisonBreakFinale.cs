@@ -862,7 +862,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
                             "TOTAL CASH EARNED"));
                     HeistCelebScaleform = null;
                     // Un-pauses the render phases, which the celebration screen may have frozen.
-                    Function.Call(Hash.TOGGLE_PAUSED_RENDERPHASES, false);
+                    Function.Call(Hash.TOGGLE_PAUSED_RENDERPHASES, true);
                     // Clears all four setup flags, so the heist has to be set up again. The
                     // profile state is written in the same save.
                     ScriptSettings save = ScriptSettings.Load(GlobalStats.SaveDataPath);
@@ -874,9 +874,8 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
                     save.Save();
                     Screen.FadeIn(800);
                     Script.Wait(800);
-                    // CleanUp runs in the middle of this method. After it returns, the line
-                    // setting BuzzardBlip.Alpha reaches a blip that CleanUp has already nulled.
                     CleanUp();
+                    return;
                 }
             }
             else
@@ -891,8 +890,8 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
         }
 
         /// <summary>
-        /// Runs the fail checks first, then the current stage. A fail calls CleanUp, but the switch
-        /// below still runs on the same tick with fields already nulled.
+        /// Runs the fail checks first, then the current stage. A fail calls CleanUp and returns, so
+        /// the switch below does not run on the cleared mission.
         /// </summary>
         public override void Update()
         {
@@ -913,6 +912,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
                         new HeistCelebCashStep(0, 0, "TOTAL CASH EARNED"));
                     HeistCelebScaleform = null;
                     CleanUp();
+                    return;
                 }
 
                 if (Nik != null && !Nik.IsAlive)
@@ -927,6 +927,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
                         new HeistCelebCashStep(0, 0, "TOTAL CASH EARNED"));
                     HeistCelebScaleform = null;
                     CleanUp();
+                    return;
                 }
 
                 if (PrisonBus != null && PrisonBus.IsConsideredDestroyed)
@@ -941,6 +942,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
                         new HeistCelebCashStep(0, 0, "TOTAL CASH EARNED"));
                     HeistCelebScaleform = null;
                     CleanUp();
+                    return;
                 }
 
                 if (Velum2 != null && Velum2.IsConsideredDestroyed)
@@ -955,6 +957,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
                         new HeistCelebCashStep(0, 0, "TOTAL CASH EARNED"));
                     HeistCelebScaleform = null;
                     CleanUp();
+                    return;
                 }
             }
 
@@ -993,7 +996,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
                     GlobalMissionSettings?.TriggerMusicEvent("MP_MC_SUSPENSE_HPREP");
                     HudHandler.DisplayHUD = false;
                     HudHandler.DisplayRadar = false;
-                    Graphics.PlayAnimPostFX("MP_job_load");
+                    Graphics.PlayAnimPostFX("MP_job_load", 0, false);
                     Audio.PlaySoundFrontend("SCREEN_FLASH", "CELEBRATION_SOUNDSET");
                     Function.Call(Hash.TRIGGER_SCREENBLUR_FADE_IN, 1.0f);
                     // Render phases are paused for the 4 s flash and resumed after it, so the

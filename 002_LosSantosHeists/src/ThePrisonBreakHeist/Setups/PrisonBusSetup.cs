@@ -7,17 +7,10 @@ using GTA.Math;
 using GTA.Native;
 using GTA.UI;
 using LosSantosHeists.GlobalScripts;
-using LosSantosHeists.GlobalScripts.CrewSystem;
 using System.Drawing;
 using static LanviTec.Entity.EntityBase;
-using static LanviTec.GameWorld.AudioBase;
-using static LanviTec.GameWorld.Entities;
 using static LosSantosHeists.GlobalScripts.GlobalScriptController;
 using static LosSantosHeists.GlobalScripts.GlobalStats;
-using static LosSantosHeists.GlobalScripts.GlobalVariables;
-using static LosSantosHeists.GlobalScripts.GlobalWorld;
-using static LosSantosHeists.GlobalScripts.Scaleforms.BannerText;
-using static LosSantosHeists.Scripting;
 
 namespace LosSantosHeists.ThePrisonBreakHeist.Setups
 {
@@ -131,9 +124,10 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
                     CleanUp();
                     Game.Player.Character.IsInvincible = false;
 
-                    // Setting the index back to 0 respawns the bus and escort on the next tick,
-                    // which restarts the mission.
-                    MissionIndex = 0;
+                    // CleanUp has set the index back to 0 and cleared CurrentMission; making this
+                    // the current mission again lets case 0 respawn the bus and escort, which
+                    // restarts the mission.
+                    MissionController.CurrentMission = this;
                 }
             }
 
