@@ -99,11 +99,15 @@ namespace GTA
 			Clear(a);
 		}
 
+		/// <summary>Labels whose text is just their components one after another.</summary>
+		private static readonly HashSet<string> concatenations = new HashSet<string> { "", "STRING", "jamyfafi", "CELL_EMAIL_BCON", "TWOSTRINGS", "THREESTRINGS" };
+
+		/// <summary>The text of the current text command: the components, after the label unless it only concatenates them.</summary>
 		private static string Text()
 		{
 			string format = textFormat ?? "";
 			textFormat = null;
-			string joined = format == "STRING" || format == "CELL_EMAIL_BCON" || format.Length == 0 ? string.Concat(textParts)
+			string joined = concatenations.Contains(format) ? string.Concat(textParts)
 				: textParts.Count == 0 ? format : format + " " + string.Join(" ", textParts);
 			textParts.Clear();
 			return joined;
