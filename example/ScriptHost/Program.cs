@@ -1,8 +1,11 @@
 // The example: a small console program that does the game host's part (ScriptHookVDotNet's), with the stand-in as the game.
 // It loads LanviTec.dll and LosSantosHeists.dll from its own folder, creates every public non-abstract GTA.Script
-// subclass in them, and then each frame advances the world and raises Tick on every live script. A tick that throws
-// is printed, that script's Aborted is raised and it is ticked no more. At the end of the input (and StandIn.IdleLimitMs
-// of game time after it) Aborted is raised on every live script.
+// subclass in them, and then each frame advances the world (StandIn.Frame: time, input) and raises Tick on every live
+// script. As in the real host each script runs on a thread of its own (Script.RaiseTick hands over to it, one thread
+// at a time): a script in Script.Wait is skipped until its time has passed and then resumed, while the others go on
+// being ticked. A tick that throws is printed, that script's Aborted is raised and it is ticked no more. At the end of
+// the input (and StandIn.IdleLimitMs of game time after it) Aborted is raised on every live script (a script suspended
+// in Wait is unwound first).
 //
 //   mono ScriptHost.exe [--packs a,b,c] [INPUT-FILE]      (input from the file, else from standard input until its end)
 //
@@ -65,7 +68,6 @@ namespace ScriptHost
 				{
 					if (script.IsDisposed) { live.Remove(script); continue; }
 					try { script.RaiseTick(); }
-					catch (StandIn.InputEndedException) { live.Clear(); break; }
 					catch (Exception e)
 					{
 						Report(script, e);

@@ -2,6 +2,8 @@
 //
 // StandIn drives the stand-in's small world: game time, the player's input, fades, cutscenes,
 // conversations, the registry of entities, and what is printed. The example host and the tests use it.
+// The input is applied only by the frame loop (Frame), so every script ticked in a frame sees that frame's input.
+// Script.Wait in a script's thread suspends that script while the host ticks the others (see Script).
 //
 // Output, one line each, printed once when it appears (a line identical to one printed in the
 // previous frame is not printed again); events marked (each) print on every call:
@@ -45,7 +47,7 @@ namespace GTA
 		/// <summary>Game time that passes each frame.</summary>
 		public const int FrameMs = 50;
 
-		/// <summary>Thrown by Script.Wait once the input is used up and IdleLimitMs more game time has passed.</summary>
+		/// <summary>Thrown by Script.Wait outside a script's thread once the input is used up and IdleLimitMs more game time has passed.</summary>
 		public sealed class InputEndedException : Exception
 		{
 			public InputEndedException() : base("The player's input has ended.") { }
@@ -59,7 +61,7 @@ namespace GTA
 		public static HashSet<string> ContentPacks { get; } = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 		/// <summary>When set, GET_RANDOM_INT/FLOAT_IN_RANGE answer it (clamped into the range).</summary>
 		public static int? FixedRandom { get; set; }
-		/// <summary>Game time after the end of the input before Script.Wait throws InputEndedException.</summary>
+		/// <summary>Game time after the end of the input until InputEnded (the host stops; Script.Wait outside a script's thread throws InputEndedException).</summary>
 		public static int IdleLimitMs { get; set; } = 10000;
 
 		/// <summary>True while input lines are queued or a "wait" line is running.</summary>
@@ -179,6 +181,8 @@ namespace GTA
 			return kind == 2 ? frame == FrameNo - 1 : frame == FrameNo;
 		}
 
+		/// <summary>Script.Wait called outside a script's thread (library code called directly): runs the world's frames
+		/// (not the scripts' ticks) until <paramref name="ms"/> have passed, at least one frame.</summary>
 		internal static void Wait(int ms)
 		{
 			int end = GameTime + System.Math.Max(ms, 0);
