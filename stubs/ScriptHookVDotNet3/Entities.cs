@@ -128,11 +128,13 @@ namespace GTA
 
 	public sealed class Vehicle : Entity
 	{
+		private bool driveable = true;
+
 		internal Vehicle(Model model, Vector3 position, float heading) : base(model, position, heading) { Mods = new VehicleModCollection(); }
 
 		public bool IsBeingBroughtToHalt { get; private set; }
 		public bool IsConsideredDestroyed { get => IsDead; set { if (value) health = 0; } }
-		public bool IsDriveable { get; set; } = true;
+		public bool IsDriveable { get => driveable && !IsDead; set => driveable = value; }
 		public bool IsEngineRunning { get; set; }
 		public bool IsSirenActive { get; set; }
 		public bool IsSirenSilent { set { } }
@@ -246,15 +248,22 @@ namespace GTA
 		private readonly Ped ped;
 		internal TaskInvoker(Ped ped) { this.ped = ped; }
 
-		public void ClearAll() { }
-		public void ClearAllImmediately() { }
+		public void ClearAll() => StandIn.StopTask(ped);
+		public void ClearAllImmediately() => StandIn.StopTask(ped);
 		public void FightAgainst(Ped target) { }
 		public void GuardCurrentPosition() { }
-		public void LeaveVehicle(LeaveVehicleFlags flags = LeaveVehicleFlags.None) => ped.vehicle = null;
+		/// <summary>Out at once, standing where the vehicle is.</summary>
+		public void LeaveVehicle(LeaveVehicleFlags flags = LeaveVehicleFlags.None)
+		{
+			StandIn.StopTask(ped);
+			if (ped.CurrentVehicle != null) ped.Position = ped.CurrentVehicle.Position;
+			ped.vehicle = null;
+		}
 		public void PlayAnimation(string animDict, string animName, float blendInSpeed, int duration, AnimationFlags flags) { }
 		public void StartVehicleMission(Vehicle vehicle, Vector3 target, VehicleMissionType missionType, float cruiseSpeed, VehicleDrivingFlags drivingFlags,
-			float targetReachedDist, float straightLineDist, bool driveAgainstTraffic = true) { }
-		public void VehicleFollow(Vehicle vehicle, Entity followEntity, float cruiseSpeed, VehicleDrivingFlags drivingFlags, int followDistance = 20) { }
+			float targetReachedDist, float straightLineDist, bool driveAgainstTraffic = true) => StandIn.GoTo(ped, "SCRIPT_TASK_VEHICLE_MISSION", vehicle, target);
+		public void VehicleFollow(Vehicle vehicle, Entity followEntity, float cruiseSpeed, VehicleDrivingFlags drivingFlags, int followDistance = 20) =>
+			StandIn.GoTo(ped, "SCRIPT_TASK_VEHICLE_FOLLOW", vehicle, Vector3.Zero, followEntity);
 		public void WanderAround(Vector3 position, float radius) { }
 	}
 

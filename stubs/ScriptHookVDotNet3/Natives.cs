@@ -181,7 +181,7 @@ namespace GTA
 				case Hash.GET_MAX_WANTED_LEVEL: return 5;
 				case Hash.GET_NUM_PED_HAIR_TINTS:
 				case Hash.GET_NUM_PED_MAKEUP_TINTS: return 64;
-				case Hash.GET_SCRIPT_TASK_STATUS: return 7; // tasks are done at once: FINISHED_TASK
+				case Hash.GET_SCRIPT_TASK_STATUS: return TaskStatus(Get<Ped>(a[0]), a[1].Int);
 				case Hash.GET_SEQUENCE_PROGRESS: return -1;
 				case Hash.OPEN_SEQUENCE_TASK: Write(a[0], New(handles)); return null;
 				case Hash.CLEAR_SEQUENCE_TASK: Clear(a[0]); return null;
@@ -220,6 +220,14 @@ namespace GTA
 				case Hash.SET_PED_INTO_VEHICLE: { var p = Get<Ped>(a[0]); if (p != null) SetIntoVehicle(p, Get<Vehicle>(a[1]), (VehicleSeat)a[2].Int); return null; }
 				case Hash.TASK_ENTER_VEHICLE: { var p = Get<Ped>(a[0]); if (p != null) SetIntoVehicle(p, Get<Vehicle>(a[1]), (VehicleSeat)a[3].Int); return null; }
 				case Hash.TASK_LEAVE_VEHICLE: Get<Ped>(a[0])?.Task.LeaveVehicle(); return null;
+				case Hash.CLEAR_PED_TASKS: StopTask(Get<Ped>(a[0])); return null;
+				case Hash.TASK_PED_SLIDE_TO_COORD: GoTo(Get<Ped>(a[0]), "SCRIPT_TASK_PED_SLIDE_TO_COORD", null, V(a, 1)); return null;
+				case Hash.TASK_PARACHUTE_TO_TARGET: GoTo(Get<Ped>(a[0]), "SCRIPT_TASK_PARACHUTE_TO_TARGET", null, V(a, 1)); return null;
+				case Hash.TASK_FOLLOW_TO_OFFSET_OF_ENTITY: GoTo(Get<Ped>(a[0]), "SCRIPT_TASK_FOLLOW_TO_OFFSET_OF_ENTITY", null, V(a, 2), Get<Entity>(a[1])); return null;
+				case Hash.TASK_VEHICLE_DRIVE_TO_COORD: GoTo(Get<Ped>(a[0]), "SCRIPT_TASK_VEHICLE_DRIVE_TO_COORD", Get<Vehicle>(a[1]), V(a, 2)); return null;
+				case Hash.TASK_VEHICLE_MISSION:
+				case Hash.TASK_VEHICLE_MISSION_PED_TARGET: GoTo(Get<Ped>(a[0]), "SCRIPT_TASK_VEHICLE_MISSION", Get<Vehicle>(a[1]), Vector3.Zero, Get<Entity>(a[2])); return null;
+				case Hash.TASK_HELI_MISSION: GoTo(Get<Ped>(a[0]), "SCRIPT_TASK_HELI_MISSION", Get<Vehicle>(a[1]), V(a, 4)); return null;
 				case Hash.GET_PED_IN_VEHICLE_SEAT: { var v = Get<Vehicle>(a[0]); return v == null ? 0 : PedOnSeat(v, (VehicleSeat)a[1].Int)?.Handle ?? 0; }
 				case Hash.GIVE_WEAPON_TO_PED: Get<Ped>(a[0])?.Weapons.Give((WeaponHash)unchecked((uint)a[1].Int), a[2].Int, a.Length > 4 && a[4].Bool, true); return null;
 				case Hash.GET_CLOSEST_OBJECT_OF_TYPE: return World.GetClosestProp(V(a, 0), a[3].Float, new Model(a[4].Int))?.Handle ?? 0;

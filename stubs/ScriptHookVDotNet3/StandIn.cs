@@ -26,9 +26,30 @@
 // Input lines (StandIn.Input), applied in order as game time passes (see ApplyInput):
 //   CONTROL     the name of a GTA.Control: pressed for one frame (just pressed / pressed that frame,
 //               just released the next); the next line applies in the next frame
-//   goto X Y Z  moves the player's ped
+//   goto X Y Z  moves the player's ped (with the vehicle it is in)
 //   wait MS     lets MS of game time pass before the next line
+//   enter       the player's ped gets into the nearest other vehicle within EnterRange (10 m): the driver's
+//               seat if no living ped sits there (a dead one is put out), else the first free seat
+//               (prints "input: no vehicle within 10 m" when there is none)
+//   leave       the player's ped gets out of its vehicle (standing where the vehicle is)
+//   kill R      every ped but the player's within R metres dies (health 0; invincible ones too)
+//   destroy R   every vehicle within R metres is destroyed (health 0: IsConsideredDestroyed, not driveable)
+//   die         the player's ped dies; the game respawns it RespawnMs (5 s) later
+//   lose        the player loses the cops (wanted level 0)
+//   enter, leave, kill, destroy, die and lose use up their frame, as a control does: the next line applies
+//   in the next frame
 //   blank lines and lines starting with # are ignored
+//
+// The peds' tasks, plainly (no physics, no AI):
+//   entering a vehicle (TASK_ENTER_VEHICLE, SET_PED_INTO_VEHICLE, Ped.SetIntoVehicle) seats the ped at once;
+//   leaving it (TASK_LEAVE_VEHICLE, Task.LeaveVehicle) puts the ped out at once, where the vehicle is;
+//   going or driving somewhere (TASK_PED_SLIDE_TO_COORD, TASK_PARACHUTE_TO_TARGET, TASK_FOLLOW_TO_OFFSET_OF_ENTITY,
+//   TASK_VEHICLE_DRIVE_TO_COORD, TASK_VEHICLE_MISSION(_PED_TARGET), TASK_HELI_MISSION, Task.StartVehicleMission,
+//   Task.VehicleFollow) arrives TaskMs (3 s) later: the ped, or the vehicle it drives (with everyone in it), is put
+//   at the point, or where the target entity is then; a dead ped or a frozen mover doesn't arrive. A new go/drive task,
+//   entering/leaving a vehicle or clearing the tasks ends the ped's running one. GET_SCRIPT_TASK_STATUS answers
+//   1 (performing) for the running go/drive task's name (SCRIPT_TASK_…), else 7 (finished).
+// The player: a dead player's ped is alive again RespawnMs after its death, as the game respawns it.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -46,6 +67,13 @@ namespace GTA
 	{
 		/// <summary>Game time that passes each frame.</summary>
 		public const int FrameMs = 50;
+
+		/// <summary>How long a ped's task to go or drive somewhere takes to arrive.</summary>
+		public const int TaskMs = 3000;
+		/// <summary>How long after its death the player's ped is alive again (the game respawns the player).</summary>
+		public const int RespawnMs = 5000;
+		/// <summary>How near a vehicle must be for the input line "enter".</summary>
+		public const float EnterRange = 10f;
 
 		/// <summary>Thrown by Script.Wait outside a script's thread once the input is used up and IdleLimitMs more game time has passed.</summary>
 		public sealed class InputEndedException : Exception
@@ -91,6 +119,9 @@ namespace GTA
 		private static Random random = new Random(1);
 		private static bool fadedOut;
 		private static int fadeEnd;
+		private sealed class Move { public Ped Ped; public Entity Mover, Target; public Vector3 To; public int Task, Until; }
+		private static readonly Dictionary<int, Move> moves = new Dictionary<int, Move>(); // the running go/drive task of a ped, by handle
+		private static int diedAt;
 
 		static StandIn() { Reset(); }
 
@@ -113,6 +144,7 @@ namespace GTA
 			TimeOfDay = TimeSpan.FromHours(12);
 			LastSoundId = LastNotificationId = 0;
 			fadedOut = false; fadeEnd = 0;
+			moves.Clear(); diedAt = -1;
 			World.Weather = Weather.ExtraSunny;
 			Game.IsMissionActive = false;
 			Game.Player.CanControlCharacter = true;
@@ -144,6 +176,8 @@ namespace GTA
 				if (input.Count == 0) inputUsedUpAt = System.Math.Max(GameTime, inputWaitUntil);
 				if (endsFrame) break;
 			}
+			FrameTasks();
+			Respawn();
 			FrameNatives();
 		}
 
@@ -159,9 +193,19 @@ namespace GTA
 			}
 			if (w[0] == "goto" && w.Length == 4 && TryFloat(w[1], out float x) && TryFloat(w[2], out float y) && TryFloat(w[3], out float z))
 			{
-				PlayerPed.Position = new Vector3(x, y, z);
+				(PlayerPed.CurrentVehicle ?? (Entity)PlayerPed).Position = new Vector3(x, y, z);
 				return false;
 			}
+			if (w.Length == 1)
+				switch (w[0])
+				{
+					case "enter": Enter(); return true;
+					case "leave": PlayerPed.Task.LeaveVehicle(); return true;
+					case "die": PlayerPed.Health = 0; return true;
+					case "lose": Game.Player.WantedLevel = 0; return true;
+				}
+			if (w.Length == 2 && w[0] == "kill" && TryFloat(w[1], out float r)) { Wreck<Ped>(r); return true; }
+			if (w.Length == 2 && w[0] == "destroy" && TryFloat(w[1], out r)) { Wreck<Vehicle>(r); return true; }
 			if (w.Length == 1 && Enum.TryParse(w[0], true, out Control control) && Enum.IsDefined(typeof(Control), control))
 			{
 				pressedFrame[(int)control] = FrameNo;
@@ -169,6 +213,23 @@ namespace GTA
 			}
 			Print("input: unknown " + line);
 			return false;
+		}
+
+		/// <summary>"enter": into the nearest other vehicle within EnterRange, the driver's seat if no living ped sits there, else the first free seat.</summary>
+		private static void Enter()
+		{
+			Vector3 at = PlayerPed.Position;
+			Vehicle vehicle = Objects.Values.OfType<Vehicle>().Where(v => v != PlayerPed.CurrentVehicle && v.Position.DistanceTo(at) <= EnterRange)
+				.OrderBy(v => v.Position.DistanceTo(at)).FirstOrDefault();
+			if (vehicle == null) { Print("input: no vehicle within " + EnterRange + " m"); return; }
+			Ped driver = PedOnSeat(vehicle, VehicleSeat.Driver);
+			SetIntoVehicle(PlayerPed, vehicle, driver == null || driver.IsDead ? VehicleSeat.Driver : VehicleSeat.Any);
+		}
+
+		/// <summary>"kill R" / "destroy R": every ped but the player's / every vehicle within R metres of the player's ped gets health 0.</summary>
+		private static void Wreck<T>(float r) where T : Entity
+		{
+			foreach (T e in Objects.Values.OfType<T>().Where(e => e != PlayerPed && e.Position.DistanceTo(PlayerPed.Position) <= r).ToList()) e.Health = 0;
 		}
 
 		private static bool TryFloat(string s, out float v) => float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out v);
@@ -192,6 +253,43 @@ namespace GTA
 				if (InputEnded && !Aborting) throw new InputEndedException();
 			}
 			while (GameTime < end);
+		}
+
+		// ---- the peds' tasks and the player's respawn ----
+
+		/// <summary>A ped's task to go or drive somewhere (TASK name <paramref name="task"/>): TaskMs later the ped, or the
+		/// <paramref name="vehicle"/> it drives, is put at <paramref name="to"/> (an offset from <paramref name="target"/> when one is given).</summary>
+		internal static void GoTo(Ped ped, string task, Vehicle vehicle, Vector3 to, Entity target = null)
+		{
+			if (ped != null) moves[ped.Handle] = new Move { Ped = ped, Mover = (Entity)vehicle ?? ped, Target = target, To = to, Task = Game.GenerateHash(task), Until = GameTime + TaskMs };
+		}
+
+		/// <summary>Ends the ped's running go/drive task (a new task, getting in or out of a vehicle, clearing the tasks).</summary>
+		internal static void StopTask(Ped ped)
+		{
+			if (ped != null) moves.Remove(ped.Handle);
+		}
+
+		/// <summary>GET_SCRIPT_TASK_STATUS: 1 (performing) while the ped's go/drive task of that name runs, else 7 (finished).</summary>
+		internal static int TaskStatus(Ped ped, int task) => ped != null && moves.TryGetValue(ped.Handle, out Move m) && m.Task == task ? 1 : 7;
+
+		/// <summary>The go/drive tasks whose time has come arrive, unless the ped is dead or gone or the mover is frozen.</summary>
+		private static void FrameTasks()
+		{
+			foreach (Move m in moves.Values.Where(m => GameTime >= m.Until).ToList())
+			{
+				moves.Remove(m.Ped.Handle);
+				if (m.Ped.Exists() && m.Ped.IsAlive && m.Mover.Exists() && !m.Mover.IsPositionFrozen)
+					m.Mover.Position = m.Target != null && m.Target.Exists() ? m.Target.GetOffsetPosition(m.To) : m.To;
+			}
+		}
+
+		/// <summary>The game respawns the player: RespawnMs after its death the player's ped is alive again.</summary>
+		private static void Respawn()
+		{
+			if (PlayerPed.IsAlive) diedAt = -1;
+			else if (diedAt < 0) diedAt = GameTime;
+			else if (GameTime - diedAt >= RespawnMs) PlayerPed.Resurrect();
 		}
 
 		// ---- output ----
@@ -278,6 +376,7 @@ namespace GTA
 				while (PedOnSeat(vehicle, seat) != null) seat++;
 			}
 			PedOnSeat(vehicle, seat)?.Task.LeaveVehicle();
+			StopTask(ped);
 			ped.vehicle = vehicle;
 			ped.seat = seat;
 		}
