@@ -50,6 +50,9 @@
 //   entering/leaving a vehicle or clearing the tasks ends the ped's running one. GET_SCRIPT_TASK_STATUS answers
 //   1 (performing) for the running go/drive task's name (SCRIPT_TASK_…), else 7 (finished).
 // The player: a dead player's ped is alive again RespawnMs after its death, as the game respawns it.
+// The map: its objects can't be had; a search for a model near a point (World.GetNearbyProps, GetClosestProp,
+// GET_CLOSEST_OBJECT_OF_TYPE) that finds no prop of it answers a map object of that model made at the searched point,
+// a prop like the others, so later searches find the same one (until a script deletes it).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -34,7 +34,16 @@ namespace GTA
 			StandIn.Objects.Values.OfType<Blip>().Where(b => blipTypes.Length == 0 || blipTypes.Contains(b.Sprite)).ToArray();
 		public static Prop GetClosestProp(Vector3 position, float radius, params Model[] models) =>
 			GetNearbyProps(position, radius, models).OrderBy(p => p.Position.DistanceTo(position)).FirstOrDefault();
-		public static Prop[] GetNearbyProps(Vector3 position, float radius, params Model[] models) =>
+		/// <summary>The props of these models (any, when none given) within the radius. The game's map can't be had: for each model
+		/// of which the search finds none, a map object of that model is made at the searched point (a prop like the others,
+		/// so later searches find the same one). GetClosestProp and GET_CLOSEST_OBJECT_OF_TYPE search through this.</summary>
+		public static Prop[] GetNearbyProps(Vector3 position, float radius, params Model[] models)
+		{
+			Prop[] found = Props(position, radius, models);
+			foreach (Model model in models.Distinct().Where(m => m.IsValid && !found.Any(p => p.Model == m))) new Prop(model, position, Vector3.Zero);
+			return Props(position, radius, models);
+		}
+		private static Prop[] Props(Vector3 position, float radius, Model[] models) =>
 			StandIn.Objects.Values.OfType<Prop>().Where(p => p.Position.DistanceTo(position) <= radius && (models.Length == 0 || models.Contains(p.Model))).ToArray();
 		[Obsolete] public static void PauseClock(bool value) { }
 	}
