@@ -10,8 +10,9 @@ namespace GTA
 {
 	public static partial class StandIn
 	{
-		/// <summary>How long a started cutscene plays, in game time.</summary>
-		public const int CutsceneMs = 5000;
+		/// <summary>How long a started cutscene plays, in game time: long enough for the latest cutscene time a script
+		/// waits for (GET_CUTSCENE_TIME reaching 29000 in the scope out's end, 17000 in the Fleeca finale's).</summary>
+		public const int CutsceneMs = 30000;
 		/// <summary>How long one line of a scripted conversation plays.</summary>
 		public const int ConversationLineMs = 2000;
 		/// <summary>How long a synchronized scene takes from phase 0 to 1 at rate 1.</summary>
