@@ -30,7 +30,7 @@ namespace GTA
 		internal Model model;
 		internal Vector3 position, rotation, attachOffset;
 		internal int health = 1000, maxHealth = 1000;
-		internal Entity attachedTo;
+		internal Entity attachedTo, damagedBy;
 		internal Blip blip;
 
 		protected Entity(Model model, Vector3 position, float heading)
@@ -70,7 +70,7 @@ namespace GTA
 			Vector3 p = Position;
 			return new Vector3(p.X + (float)(offset.X * c - offset.Y * s), p.Y + (float)(offset.X * s + offset.Y * c), p.Z + offset.Z);
 		}
-		public bool HasBeenDamagedBy(Entity entity) => false;
+		public bool HasBeenDamagedBy(Entity entity) => damagedBy != null && Same(damagedBy, entity);
 		public void MarkAsNoLongerNeeded() { }
 		public void ApplyRelativeForceCenterOfMass(Vector3 force, ForceType forceType, bool scaleByMass, bool applyToChildren = false) { }
 

@@ -34,9 +34,11 @@
 //   leave       the player's ped gets out of its vehicle (standing where the vehicle is)
 //   kill R      every ped but the player's within R metres dies (health 0; invincible ones too)
 //   destroy R   every vehicle within R metres is destroyed (health 0: IsConsideredDestroyed, not driveable)
+//   damage R    every prop within R metres is damaged: health DamageHp (500) less
+//   (what kill, destroy and damage hit counts as damaged by the player's ped: Entity.HasBeenDamagedBy)
 //   die         the player's ped dies; the game respawns it RespawnMs (5 s) later
 //   lose        the player loses the cops (wanted level 0)
-//   enter, leave, kill, destroy, die and lose use up their frame, as a control does: the next line applies
+//   enter, leave, kill, destroy, damage, die and lose use up their frame, as a control does: the next line applies
 //   in the next frame
 //   blank lines and lines starting with # are ignored
 //
@@ -75,6 +77,8 @@ namespace GTA
 		public const int TaskMs = 3000;
 		/// <summary>How long after its death the player's ped is alive again (the game respawns the player).</summary>
 		public const int RespawnMs = 5000;
+		/// <summary>How much health the input line "damage" takes from a prop.</summary>
+		public const int DamageHp = 500;
 		/// <summary>How near a vehicle must be for the input line "enter".</summary>
 		public const float EnterRange = 10f;
 
@@ -207,8 +211,9 @@ namespace GTA
 					case "die": PlayerPed.Health = 0; return true;
 					case "lose": Game.Player.WantedLevel = 0; return true;
 				}
-			if (w.Length == 2 && w[0] == "kill" && TryFloat(w[1], out float r)) { Wreck<Ped>(r); return true; }
-			if (w.Length == 2 && w[0] == "destroy" && TryFloat(w[1], out r)) { Wreck<Vehicle>(r); return true; }
+			if (w.Length == 2 && w[0] == "kill" && TryFloat(w[1], out float r)) { Hurt<Ped>(r); return true; }
+			if (w.Length == 2 && w[0] == "destroy" && TryFloat(w[1], out r)) { Hurt<Vehicle>(r); return true; }
+			if (w.Length == 2 && w[0] == "damage" && TryFloat(w[1], out r)) { Hurt<Prop>(r, DamageHp); return true; }
 			if (w.Length == 1 && Enum.TryParse(w[0], true, out Control control) && Enum.IsDefined(typeof(Control), control))
 			{
 				pressedFrame[(int)control] = FrameNo;
@@ -229,10 +234,15 @@ namespace GTA
 			SetIntoVehicle(PlayerPed, vehicle, driver == null || driver.IsDead ? VehicleSeat.Driver : VehicleSeat.Any);
 		}
 
-		/// <summary>"kill R" / "destroy R": every ped but the player's / every vehicle within R metres of the player's ped gets health 0.</summary>
-		private static void Wreck<T>(float r) where T : Entity
+		/// <summary>"kill R" / "destroy R" / "damage R": every ped but the player's / vehicle / prop within R metres of the player's ped
+		/// is damaged by it: health 0, or <paramref name="damage"/> less.</summary>
+		private static void Hurt<T>(float r, int damage = int.MaxValue) where T : Entity
 		{
-			foreach (T e in Objects.Values.OfType<T>().Where(e => e != PlayerPed && e.Position.DistanceTo(PlayerPed.Position) <= r).ToList()) e.Health = 0;
+			foreach (T e in Objects.Values.OfType<T>().Where(e => e != PlayerPed && e.Position.DistanceTo(PlayerPed.Position) <= r).ToList())
+			{
+				e.Health = System.Math.Max(0, e.Health - damage);
+				e.damagedBy = PlayerPed;
+			}
 		}
 
 		private static bool TryFloat(string s, out float v) => float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out v);
