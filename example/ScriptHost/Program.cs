@@ -7,7 +7,9 @@
 // the input (and StandIn.IdleLimitMs of game time after it) Aborted is raised on every live script (a script suspended
 // in Wait is unwound first).
 //
-//   mono ScriptHost.exe [--packs a,b,c] [INPUT-FILE]      (input from the file, else from standard input until its end)
+//   mono ScriptHost.exe [--packs a,b,c] [--script X.dll]... [INPUT-FILE]
+//   (input from the file, else from standard input until its end; --script loads one more script DLL, as the host loads
+//   every DLL in its scripts folder)
 //
 // Input lines (the player's actions; StandIn.cs's header says more, with the peds' task rules): the name of a
 // GTA.Control (pressed for one frame), "goto X Y Z" (with the vehicle the player is in), "wait MS", "enter" (the nearest
@@ -34,6 +36,7 @@ namespace ScriptHost
 		public static int Main(string[] args)
 		{
 			string file = null;
+			var assemblies = new List<Assembly>(LoadScriptFiles());
 			for (int i = 0; i < args.Length; i++)
 			{
 				if (args[i] == "--packs" && i + 1 < args.Length)
@@ -41,10 +44,11 @@ namespace ScriptHost
 					StandIn.ContentPacks.Clear();
 					foreach (string pack in args[++i].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)) StandIn.ContentPacks.Add(pack.Trim());
 				}
+				else if (args[i] == "--script" && i + 1 < args.Length) assemblies.Add(Assembly.LoadFrom(args[++i]));
 				else file = args[i];
 			}
 			IEnumerable<string> input = file != null ? File.ReadAllLines(file) : ReadAll(Console.In);
-			Run(input);
+			Run(input, assemblies);
 			return 0;
 		}
 
