@@ -32,12 +32,20 @@ namespace GTA
 		private static List<string> conversation;
 		private static int conversationStart, conversationLine;
 		private static bool frontendActive, renderPhases;
-		private static int frontendMenu;
+		private static int frontendMenu, focusedColumn;
+		private static readonly Dictionary<int, int> columnRows = new Dictionary<int, int>(), columnHighlight = new Dictionary<int, int>();
+		private static readonly Dictionary<int, int> returnValues = new Dictionary<int, int>();
+		private static readonly Dictionary<string, string> looks = new Dictionary<string, string>();
 
 		/// <summary>Text labels that exist besides the default rule (see DOES_TEXT_LABEL_EXIST).</summary>
 		public static HashSet<string> TextLabels { get; } = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
 		internal static bool CutsceneActive => cutscenePlaying != null;
+
+		/// <summary>What the natives last set on a ped's look, as the rest of the native's arguments are printed, or null:
+		/// "head blend", "micro morph N", "overlay N", "overlay tint N", "hair tint", "eye colour", "component N"
+		/// (e.g. Look(ped, "component 11") = "32 0 0"; GET_PED_DRAWABLE/TEXTURE_VARIATION answer from it).</summary>
+		public static string Look(Ped ped, string what) => looks.TryGetValue(ped.Handle + ":" + what, out string v) ? v : null;
 
 		private static void ResetNatives()
 		{
@@ -45,12 +53,15 @@ namespace GTA
 			methodName = textFormat = null; methodArgs.Clear(); textParts.Clear();
 			cutsceneRequested = cutscenePlaying = null; cutsceneStart = 0;
 			conversationNext.Clear(); conversation = null; conversationStart = conversationLine = 0;
-			frontendActive = false; renderPhases = true; frontendMenu = 0;
+			frontendActive = false; renderPhases = true; frontendMenu = focusedColumn = 0;
+			columnRows.Clear(); columnHighlight.Clear(); returnValues.Clear(); looks.Clear();
 		}
 
-		/// <summary>What moves on by itself each frame: cutscenes end, conversation lines play.</summary>
+		/// <summary>What moves on by itself each frame: cutscenes end, conversation lines play, the frontend menu's
+		/// highlighted row follows FrontendUp/FrontendDown.</summary>
 		private static void FrameNatives()
 		{
+			MoveFrontendHighlight();
 			if (cutscenePlaying != null && GameTime - cutsceneStart >= CutsceneMs) StopCutscene();
 			if (conversation != null)
 			{
@@ -122,9 +133,55 @@ namespace GTA
 
 		private static object EndMethod()
 		{
+			int handle = NewHandle();
 			if (methodName != null) Show("scaleform " + methodName + "(" + string.Join(", ", methodArgs) + ")");
+			if (methodName != null && methodName.StartsWith("FRONTEND.")) FrontendMethod(methodName.Substring(9), handle);
 			methodName = null;
-			return NewHandle();
+			return handle;
+		}
+
+		/// <summary>The frontend menu's columns (a plain model of its column selection): SET_DATA_SLOT adds the
+		/// column's row, SET_DATA_SLOT_EMPTY empties the column, SET_COLUMN_HIGHLIGHT highlights a row,
+		/// SET_COLUMN_FOCUS (focused) makes the column the one that FrontendUp/FrontendDown move through;
+		/// GET_COLUMN_SELECTION returns the column's highlighted row (its return value).</summary>
+		private static void FrontendMethod(string method, int handle)
+		{
+			int column = methodArgs.Count > 0 && int.TryParse(methodArgs[0], out int c) ? c : 0;
+			int row = methodArgs.Count > 1 && int.TryParse(methodArgs[1], out int r) ? r : 0;
+			switch (method)
+			{
+				case "SET_DATA_SLOT": columnRows[column] = System.Math.Max(ColumnRows(column), row + 1); break;
+				case "SET_DATA_SLOT_EMPTY": columnRows.Remove(column); break;
+				case "SET_COLUMN_HIGHLIGHT": columnHighlight[column] = row; break;
+				case "SET_COLUMN_FOCUS": if (methodArgs.Count > 1 && methodArgs[1] == "true") focusedColumn = column; break;
+				case "GET_COLUMN_SELECTION": returnValues[handle] = columnHighlight.TryGetValue(column, out int h) ? h : 0; break;
+			}
+		}
+
+		private static void SetLook(InputArgument[] a, string what, int from)
+		{
+			var p = Get<Ped>(a[0]);
+			if (p != null) looks[p.Handle + ":" + what] = string.Join(" ", a.Skip(from));
+		}
+
+		private static int Component(InputArgument[] a, int part)
+		{
+			var p = Get<Ped>(a[0]);
+			return p != null && looks.TryGetValue(p.Handle + ":component " + a[1].Int, out string v) ? int.Parse(v.Split(' ')[part]) : 0;
+		}
+
+		private static int ColumnRows(int column) => columnRows.TryGetValue(column, out int rows) ? rows : 0;
+
+		/// <summary>While the frontend menu is active, FrontendDown/FrontendUp move the focused column's highlighted
+		/// row one down/up through its rows, round from the last to the first and back.</summary>
+		private static void MoveFrontendHighlight()
+		{
+			int rows = ColumnRows(focusedColumn);
+			if (!frontendActive || rows == 0) return;
+			int step = ControlState((int)Control.FrontendDown, 1, true) ? 1 : ControlState((int)Control.FrontendUp, 1, true) ? -1 : 0;
+			if (step == 0) return;
+			columnHighlight.TryGetValue(focusedColumn, out int row);
+			columnHighlight[focusedColumn] = ((row + step) % rows + rows) % rows;
 		}
 
 		private static string Movie(InputArgument a) => movies.TryGetValue(a.Int, out string name) ? name : "movie" + a.Int;
@@ -230,6 +287,17 @@ namespace GTA
 				case Hash.TASK_VEHICLE_MISSION_PED_TARGET: GoTo(Get<Ped>(a[0]), "SCRIPT_TASK_VEHICLE_MISSION", Get<Vehicle>(a[1]), Vector3.Zero, Get<Entity>(a[2])); return null;
 				case Hash.TASK_HELI_MISSION: GoTo(Get<Ped>(a[0]), "SCRIPT_TASK_HELI_MISSION", Get<Vehicle>(a[1]), V(a, 4)); return null;
 				case Hash.GET_PED_IN_VEHICLE_SEAT: { var v = Get<Vehicle>(a[0]); return v == null ? 0 : PedOnSeat(v, (VehicleSeat)a[1].Int)?.Handle ?? 0; }
+				case Hash.SET_PED_HEAD_BLEND_DATA: SetLook(a, "head blend", 1); return null;
+				case Hash.SET_PED_MICRO_MORPH: SetLook(a, "micro morph " + a[1].Int, 2); return null;
+				case Hash.SET_PED_HEAD_OVERLAY: SetLook(a, "overlay " + a[1].Int, 2); return null;
+				case Hash.SET_PED_HEAD_OVERLAY_TINT: SetLook(a, "overlay tint " + a[1].Int, 2); return null;
+				case Hash.SET_PED_HAIR_TINT: SetLook(a, "hair tint", 1); return null;
+				case Hash.SET_HEAD_BLEND_EYE_COLOR: SetLook(a, "eye colour", 1); return null;
+				case Hash.SET_PED_COMPONENT_VARIATION: SetLook(a, "component " + a[1].Int, 2); return null;
+				case Hash.SET_PED_DEFAULT_COMPONENT_VARIATION:
+				{ var p = Get<Ped>(a[0]); if (p != null) foreach (string k in looks.Keys.Where(k => k.StartsWith(p.Handle + ":component ")).ToList()) looks.Remove(k); return null; }
+				case Hash.GET_PED_DRAWABLE_VARIATION: return Component(a, 0);
+				case Hash.GET_PED_TEXTURE_VARIATION: return Component(a, 1);
 				case Hash.GIVE_WEAPON_TO_PED: Get<Ped>(a[0])?.Weapons.Give((WeaponHash)unchecked((uint)a[1].Int), a[2].Int, a.Length > 4 && a[4].Bool, true); return null;
 				case Hash.GET_CLOSEST_OBJECT_OF_TYPE: return World.GetClosestProp(V(a, 0), a[3].Float, new Model(a[4].Int))?.Handle ?? 0;
 				case Hash.CREATE_PICKUP_ROTATE: return New(handles);
@@ -416,6 +484,7 @@ namespace GTA
 				case Hash.UNREGISTER_PEDHEADSHOT: handles.Remove(a[0].Int); return null;
 				case Hash.GET_PEDHEADSHOT_TXD_STRING: return "HEADSHOT_" + a[0].Int;
 				case Hash.GET_SCALEFORM_MOVIE_METHOD_RETURN_VALUE_STRING: return "";
+				case Hash.GET_SCALEFORM_MOVIE_METHOD_RETURN_VALUE_INT: return returnValues.TryGetValue(a[0].Int, out int value) ? value : 0;
 				default: return null;
 			}
 		}
