@@ -15,9 +15,9 @@ namespace LosSantosHeists.CharacterCreation
         private void saveData()
         {
             // In the menus, index 0 of each overlay list stands for "none". The file stores 255
-            // instead, the head overlay index the game treats as no overlay, so a loader can pass
-            // the value straight to the overlay native. For example, a facial hair selection of 0
-            // is written as 255, and a selection of 3 is written as 3.
+            // instead, the head overlay index the game treats as no overlay, and setCharacterData
+            // applies the other selections as the preview does. For example, a facial hair
+            // selection of 0 is written as 255, and a selection of 3 is written as 3.
             var FH = FacialHairSelection;
             if (FacialHairSelection == 0)
                 FH = 255;

@@ -159,20 +159,22 @@ namespace LosSantosHeists.CharacterCreation
                 Function.Call(Hash.SET_PED_HAIR_TINT, Game.Player.Character, HairColor, 0);
                 // The overlay index selects the head region and the opacity is passed through as
                 // read. The SET_PED_HEAD_OVERLAY_TINT calls that follow must use the same overlay
-                // index as the overlay they colour.
+                // index as the overlay they colour. As in the creator's preview, every overlay but
+                // the eyebrows applies its selection minus one (255 stays none).
+                int OverlayIndex(int selection) => selection == 255 ? 255 : selection - 1;
                 Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 2, EyeBrowSelection, EyeBrowOpacity);
                 // The second argument of the tint calls is 1 for eyebrows and facial hair and 2
                 // for lipstick. Keep each value paired with its overlay when editing.
                 Function.Call(Hash.SET_PED_HEAD_OVERLAY_TINT, Game.Player.Character, 2, 1, EyeBrowColor, 0);
-                Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 1, FacialHairSelection, FacialHairOpacity);
+                Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 1, OverlayIndex(FacialHairSelection), FacialHairOpacity);
                 Function.Call(Hash.SET_PED_HEAD_OVERLAY_TINT, Game.Player.Character, 1, 1, FacialHairColor, 0);
-                Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 0, SkinBlemishesSelection, SkinBlemishesOpacity);
-                Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 3, SkinAgingSelection, SkinAgingOpacity);
-                Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 6, SkinCompSelection, SkinCompOpacity);
-                Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 9, MoleFrecklesSelection, MoleFrecklesOpacity);
-                Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 7, SkinDamageSelection, SkinDamageOpacity);
-                Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 4, EyeMakeupSelection, EyeMakeupOpacity);
-                Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 8, LipstickSelection, LipstickOpacity);
+                Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 0, OverlayIndex(SkinBlemishesSelection), SkinBlemishesOpacity);
+                Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 3, OverlayIndex(SkinAgingSelection), SkinAgingOpacity);
+                Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 6, OverlayIndex(SkinCompSelection), SkinCompOpacity);
+                Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 9, OverlayIndex(MoleFrecklesSelection), MoleFrecklesOpacity);
+                Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 7, OverlayIndex(SkinDamageSelection), SkinDamageOpacity);
+                Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 4, OverlayIndex(EyeMakeupSelection), EyeMakeupOpacity);
+                Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 8, OverlayIndex(LipstickSelection), LipstickOpacity);
                 // The lipstick tint uses overlay index 8, matching the lipstick overlay set just
                 // above.
                 Function.Call(Hash.SET_PED_HEAD_OVERLAY_TINT, Game.Player.Character, 8, 2, LipstickColor, 0);
