@@ -19,7 +19,7 @@ namespace GTA
 	public enum CargobobHook { Magnet = 1 }
 	public enum Control
 	{
-		LookLeftOnly = 5, LookRightOnly = 6, ScriptedFlyZUp = 10, ScriptedFlyZDown = 11, Jump = 22, Attack = 24,
+		LookLeftRight = 1, LookUpDown = 2, LookLeftOnly = 5, LookRightOnly = 6, ScriptedFlyZUp = 10, ScriptedFlyZDown = 11, Jump = 22, Attack = 24,
 		Aim = 25, Phone = 27, MoveUpOnly = 32, MoveDownOnly = 33, MoveLeftOnly = 34, MoveRightOnly = 35,
 		Reload = 45, Detonate = 47, Context = 51, ContextSecondary = 52, VehicleExit = 75, MeleeAttackLight = 140,
 		PhoneUp = 172, CellphoneUp = 172, PhoneDown = 173, CellphoneDown = 173, PhoneLeft = 174,

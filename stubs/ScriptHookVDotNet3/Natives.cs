@@ -39,6 +39,10 @@ namespace GTA
 
 		/// <summary>Text labels that exist besides the default rule (see DOES_TEXT_LABEL_EXIST).</summary>
 		public static HashSet<string> TextLabels { get; } = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+		/// <summary>The sprites and rectangles drawn, in order, as "sprite TXD TXN X Y W H" and "rect X Y W H R G B A" (DRAW_SPRITE,
+		/// DRAW_RECT: centre, size and colour as passed); what the player sees besides text, recorded rather than printed.</summary>
+		public static List<string> Drawn { get; } = new List<string>();
+		private static int maxWantedLevel = 5;
 
 		internal static bool CutsceneActive => cutscenePlaying != null;
 
@@ -49,7 +53,8 @@ namespace GTA
 
 		private static void ResetNatives()
 		{
-			movies.Clear(); scenes.Clear(); handles.Clear(); running.Clear(); TextLabels.Clear();
+			movies.Clear(); scenes.Clear(); handles.Clear(); running.Clear(); TextLabels.Clear(); Drawn.Clear();
+			maxWantedLevel = 5;
 			methodName = textFormat = null; methodArgs.Clear(); textParts.Clear();
 			cutsceneRequested = cutscenePlaying = null; cutsceneStart = 0;
 			conversationNext.Clear(); conversation = null; conversationStart = conversationLine = 0;
@@ -186,6 +191,10 @@ namespace GTA
 
 		private static string Movie(InputArgument a) => movies.TryGetValue(a.Int, out string name) ? name : "movie" + a.Int;
 
+		/// <summary>What the game gives as the rendering camera when no script camera renders: the gameplay camera, which
+		/// isn't a script's (outside the registry: setting it changes nothing).</summary>
+		internal static Camera GameplayCam { get { var cam = new Camera(Vector3.Zero, Vector3.Zero, 50f); Unregister(cam); return cam; } }
+
 		private static Camera ActiveCamera() => Objects.Values.OfType<Camera>().LastOrDefault(c => c.IsActive);
 
 		internal static object Native(Hash hash, InputArgument[] a)
@@ -232,11 +241,14 @@ namespace GTA
 				case Hash.BEGIN_TAKE_HIGH_QUALITY_PHOTO:
 				case Hash.SAVE_HIGH_QUALITY_PHOTO:
 				case Hash.START_AUDIO_SCENE:
-				case Hash.REGISTER_NAMED_RENDERTARGET:
 				case Hash.IS_NAMED_RENDERTARGET_LINKED:
 					return true;
 				case Hash.GET_SAFE_ZONE_SIZE: return 1f;
-				case Hash.GET_MAX_WANTED_LEVEL: return 5;
+				case Hash.GET_MAX_WANTED_LEVEL: return maxWantedLevel;
+				case Hash.SET_MAX_WANTED_LEVEL: maxWantedLevel = a[0].Int; return null;
+				case Hash.DISPLAY_HUD: GTA.UI.Hud.IsVisible = a[0].Bool; return null;
+				case Hash.DRAW_SPRITE: Drawn.Add("sprite " + a[0].Text + " " + a[1].Text + " " + string.Join(" ", a.Skip(2).Take(4))); return null;
+				case Hash.DRAW_RECT: Drawn.Add("rect " + string.Join(" ", a.Take(8))); return null;
 				case Hash.GET_NUM_PED_HAIR_TINTS:
 				case Hash.GET_NUM_PED_MAKEUP_TINTS: return 64;
 				case Hash.GET_SCRIPT_TASK_STATUS: return TaskStatus(Get<Ped>(a[0]), a[1].Int);
@@ -471,7 +483,9 @@ namespace GTA
 				case Hash.ADD_DOOR_TO_SYSTEM: running.Add("door:" + a[0].Int); return null;
 				case Hash.REMOVE_DOOR_FROM_SYSTEM: running.Remove("door:" + a[0].Int); return null;
 				case Hash.IS_DOOR_REGISTERED_WITH_SYSTEM: return running.Contains("door:" + a[0].Int);
-				case Hash.IS_NAMED_RENDERTARGET_REGISTERED: return false;
+				case Hash.REGISTER_NAMED_RENDERTARGET: return running.Add("rt:" + a[0].Text) || true;
+				case Hash.IS_NAMED_RENDERTARGET_REGISTERED: return running.Contains("rt:" + a[0].Text);
+				case Hash.RELEASE_NAMED_RENDERTARGET: running.Remove("rt:" + a[0].Text); return null;
 				case Hash.GET_NAMED_RENDERTARGET_RENDER_ID: return 1;
 				case Hash.GET_MOBILE_PHONE_RENDER_ID: Write(a[0], 1); return null;
 				case Hash.START_PARTICLE_FX_LOOPED_AT_COORD:

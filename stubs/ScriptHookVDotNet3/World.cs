@@ -12,7 +12,7 @@ namespace GTA
 		public static TimeSpan CurrentTimeOfDay { get => StandIn.TimeOfDay; set => StandIn.TimeOfDay = value; }
 		public static Camera RenderingCamera
 		{
-			get => StandIn.RenderingCamera;
+			get => StandIn.RenderingCamera ?? StandIn.GameplayCam;
 			set { StandIn.RenderingCamera = value; if (value != null) value.IsActive = true; }
 		}
 		public static Weather Weather { get; set; }

@@ -8,7 +8,7 @@ namespace LanviTec.Anims
     /// </summary>
     public class SpeedControl
     {
-        public static void Update(float speed, int sceneanim, int sceneanim2, int index)
+        public static void Update(ref float speed, int sceneanim, int sceneanim2, ref int index)
         {
             // At speed 0.5, both scenes get rate 0 whenever the first scene's phase is within
             // 0.001 of a listed mark; a phase of 0.2085 or 0.2101 matches 0.2093, while 0.2080

@@ -141,7 +141,7 @@ namespace LanviTec.Anims.Looting
                     break;
                 case 1:
                     Screen.ShowHelpTextThisFrame("Repeatedly tap ~INPUT_ATTACK~ to quickly grab the cash.");
-                    SpeedControl.Update(Speed, sceneanim, sceneanim2, Index);
+                    SpeedControl.Update(ref Speed, sceneanim, sceneanim2, ref Index);
                     // Each tap raises the rate by 0.1 and re-arms the 400 ms timer. With the
                     // button up, the rate drops by 0.1 every 400 ms. For example, three quick taps
                     // from 0.6 give 0.9, and about 1.2 s after release it is back to 0.6.

@@ -290,12 +290,12 @@ namespace LanviTec.UI.Menu
                     }
 
 
-                    // The selected item is skipped in order and drawn after each other item, so it
-                    // ends up over overlapping rows.
+                    // The selected item is skipped in order and drawn once after all the others, so
+                    // it ends up over overlapping rows.
                     if (s == item) continue;
                     s?.Draw();
-                    item?.Draw();
                 }
+                item?.Draw();
 
                 // Code for the hover tooltip        
                 if (!string.IsNullOrEmpty(Items[SelectorIndex].Description))
