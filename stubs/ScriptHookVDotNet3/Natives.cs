@@ -352,6 +352,7 @@ namespace GTA
 				case Hash.HAS_NAMED_PTFX_ASSET_LOADED: return IsLoaded("ptfx", a[0]);
 				case Hash.REQUEST_SCRIPT: return Request("script", a[0]);
 				case Hash.HAS_SCRIPT_LOADED: return IsLoaded("script", a[0]);
+				case Hash.TERMINATE_ALL_SCRIPTS_WITH_THIS_NAME: Loaded.Remove(Key("script", a[0])); return null; // ended: loaded no more
 				case Hash.REQUEST_IPL: return Request("ipl", a[0]);
 				case Hash.IS_IPL_ACTIVE: return IsLoaded("ipl", a[0]);
 				case Hash.REMOVE_IPL: Loaded.Remove(Key("ipl", a[0])); return null;
