@@ -325,7 +325,7 @@ namespace LanviTec.Core
 
         public static void SetSyncSceneLooped(int sceneID)
         {
-            Function.Call(Hash.SET_SYNCHRONIZED_SCENE_LOOPED, sceneID);
+            Function.Call(Hash.SET_SYNCHRONIZED_SCENE_LOOPED, sceneID, true);
         }
 
         public static void SetSyncSceneHoldLastFrame(int sceneID)
