@@ -12,7 +12,7 @@ namespace LosSantosHeists.Tests.Gooch
         public void Avisa_PlaysToItsEnd()
         {
             GoochWorld.Fresh(1);
-            var end = GoochWorld.WatchEnd("Finale: The Yeti Raid");
+            var end = GoochWorld.WatchEnd("PREP WORK COMPLETE", "Finale: The Yeti Raid");
 
             var lines = GoochWorld.Play(
                 "wait 11000",                                       // the opening shard

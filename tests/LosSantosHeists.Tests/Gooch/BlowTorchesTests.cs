@@ -14,7 +14,7 @@ namespace LosSantosHeists.Tests.Gooch
             GoochWorld.Fresh(0);
             bool snowDuring = false;
             GoochWorld.When("scaleform MIDSIZED_MESSAGE.SHOW_SHARD_MIDSIZED_MESSAGE(\"PREP WORK: BLOW TORCHES\"", () => snowDuring = XmasSnow.Enabled);
-            var end = GoochWorld.WatchEnd("Setup: Avisa");
+            var end = GoochWorld.WatchEnd("PREP WORK COMPLETE", "Setup: Avisa");
 
             var lines = GoochWorld.Play(
                 "wait 11000",                               // the opening shard

@@ -61,18 +61,19 @@ namespace LosSantosHeists.Tests.Gooch
             public int OtherBlips;
         }
 
-        /// <summary>Looks at the mod's state when the launcher's help offers <paramref name="next"/>.</summary>
-        public static Ending WatchEnd(string next)
+        /// <summary>Looks at the mod's state when, after the shard titled <paramref name="shard"/>, the launcher's help
+        /// offers <paramref name="next"/>.</summary>
+        public static Ending WatchEnd(string shard, string next)
         {
             var end = new Ending();
-            When("help: Press ~INPUT_CONTEXT~ to start " + next + ".", () =>
+            When("scaleform MIDSIZED_MESSAGE.SHOW_SHARD_MIDSIZED_MESSAGE(\"" + shard + "\"", () => When("help: Press ~INPUT_CONTEXT~ to start " + next + ".", () =>
             {
                 end.Seen = true;
                 end.OnMission = LanviTec.GameWorld.Mission.IsOnMission;
                 end.Snow = Xmas.XmasSnow.Enabled;
                 end.Current = MissionController.CurrentMission;
                 end.OtherBlips = World.GetAllBlips().Count(b => b.Sprite != BlipSprite.Gerald && b.Sprite != BlipSprite.Lester);
-            });
+            }));
             return end;
         }
 
