@@ -1,0 +1,48 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace LosSantosHeists.Tests.Fleeca
+{
+    /// <summary>Job 2: the Kuruma setup, started from the planning board's Fleeca strand once the scope out is done.</summary>
+    public class KurumaSetupTests
+    {
+        private static readonly string[] ToTheKuruma =
+            FleecaWorld.ToTheBoard.Concat(new[] { "MoveUpOnly", "wait 200" }).Concat(FleecaWorld.Confirm)
+            .Concat(new[] { "goto -1242.74 -642.24 39.36", "wait 500", "enter", "wait 1000" }).ToArray();
+
+        [Fact]
+        public void StealTheKuruma_SurviveTheAmbush_Deliver_SetupPassed()
+        {
+            FleecaWorld.Fresh(scopeOut: true, kuruma: false);
+            var lines = FleecaWorld.Play(ToTheKuruma.Concat(new[]
+            {
+                "goto -789.2 -839.7 20.8", "wait 1000", // the ambush
+                "goto 693.0 -1005.7 21.9", "wait 60000", // Lester's factory
+            }).ToArray());
+
+            Assert.Equal(new[] { "none", "FleecaKurumaSetup", "none" }, MissionWatch.Seen.Select(s => s.mission));
+            Assert.Contains("help: Damaging the vehicle will reduce the cash earned for this Heist Setup.", lines);
+            Assert.Equal(2, lines.Count(l => l.StartsWith("blip added: Enemy Enemy at ")));
+            Assert.Contains("cutscene started: mph_tut_car_ext", lines);
+            Assert.True(FleecaWorld.Saved("TheFleecaJob", "Kuruma", false));
+            Assert.Contains("scaleform HEIST_CELEBRATION.ADD_MISSION_RESULT_TO_WALL(\"CELEB_HEIST\", \"SETUP\", \"PASSED\", \"\", true, true, true)", lines);
+            Assert.Contains("scaleform HUD21.SET_PLAYER_MP_CASH(0, 50000)", lines);
+            int rp = lines.Select(l => Regex.Match(l, @"^scaleform HUD19\.SET_RANK_SCORES\(\d+, \d+, \d+, (\d+), \d+\)$")).Where(m => m.Success).Select(m => int.Parse(m.Groups[1].Value)).Last();
+            Assert.InRange(rp, 4000, 6000);
+            // the mission ended itself: nothing of it is left but the apartment's blip
+            Assert.Equal(new[] { "Safehouse Eclipse Towers" }, MissionWatch.Seen.Last().blips);
+        }
+
+        [Fact]
+        public void Delivery_CountsOnlyAfterTheAmbush()
+        {
+            FleecaWorld.Fresh(scopeOut: true, kuruma: false);
+            var lines = FleecaWorld.Play(ToTheKuruma.Concat(new[] { "goto 693.0 -1005.7 21.9", "wait 3000" }).ToArray());
+
+            Assert.DoesNotContain("cutscene started: mph_tut_car_ext", lines);
+            Assert.False(FleecaWorld.Saved("TheFleecaJob", "Kuruma", false));
+            Assert.Equal("FleecaKurumaSetup", MissionWatch.Seen.Last().mission);
+        }
+    }
+}
