@@ -39,6 +39,12 @@ namespace GTA
 
 		/// <summary>Text labels that exist besides the default rule (see DOES_TEXT_LABEL_EXIST).</summary>
 		public static HashSet<string> TextLabels { get; } = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+		/// <summary>The map's interiors (the game's map can't be had): an entity within Radius metres of an interior's Spot is in it
+		/// while its IPL is requested (null: always there); GET_INTERIOR_FROM_ENTITY / GET_INTERIOR_AT_COORDS answer the first
+		/// that holds the point, else 0. A fresh world has the eight styles of the Eclipse Towers penthouse (IPL apa_v_mp_h_0N_b).</summary>
+		public static List<Interior> Interiors { get; } = new List<Interior>();
+
+		public sealed class Interior { public int Id; public Vector3 Spot; public float Radius; public string Ipl; }
 		/// <summary>The sprites and rectangles drawn, in order, as "sprite TXD TXN X Y W H" and "rect X Y W H R G B A" (DRAW_SPRITE,
 		/// DRAW_RECT: centre, size and colour as passed); what the player sees besides text, recorded rather than printed.</summary>
 		public static List<string> Drawn { get; } = new List<string>();
@@ -53,6 +59,9 @@ namespace GTA
 
 		private static void ResetNatives()
 		{
+			Interiors.Clear();
+			foreach (int style in Enumerable.Range(1, 8))
+				Interiors.Add(new Interior { Id = 227585 + 768 * (style - 1), Spot = new Vector3(-770f, 335f, 196f), Radius = 20f, Ipl = "apa_v_mp_h_0" + style + "_b" });
 			movies.Clear(); scenes.Clear(); handles.Clear(); running.Clear(); TextLabels.Clear(); Drawn.Clear();
 			maxWantedLevel = 5;
 			methodName = textFormat = null; methodArgs.Clear(); textParts.Clear();
@@ -194,6 +203,9 @@ namespace GTA
 		/// <summary>What the game gives as the rendering camera when no script camera renders: the gameplay camera, which
 		/// isn't a script's (outside the registry: setting it changes nothing).</summary>
 		internal static Camera GameplayCam { get { var cam = new Camera(Vector3.Zero, Vector3.Zero, 50f); Unregister(cam); return cam; } }
+
+		private static int InteriorAt(Vector3 at) =>
+			Interiors.FirstOrDefault(i => at.DistanceTo(i.Spot) <= i.Radius && (i.Ipl == null || Loaded.Contains("ipl:" + i.Ipl.ToLowerInvariant())))?.Id ?? 0;
 
 		private static Camera ActiveCamera() => Objects.Values.OfType<Camera>().LastOrDefault(c => c.IsActive);
 
@@ -356,6 +368,8 @@ namespace GTA
 				case Hash.REQUEST_IPL: return Request("ipl", a[0]);
 				case Hash.IS_IPL_ACTIVE: return IsLoaded("ipl", a[0]);
 				case Hash.REMOVE_IPL: Loaded.Remove(Key("ipl", a[0])); return null;
+				case Hash.GET_INTERIOR_FROM_ENTITY: { var e = Get<Entity>(a[0]); return e == null ? 0 : InteriorAt(e.Position); }
+				case Hash.GET_INTERIOR_AT_COORDS: return InteriorAt(V(a, 0));
 				case Hash.REQUEST_SCRIPT_AUDIO_BANK:
 				case Hash.REQUEST_MISSION_AUDIO_BANK:
 				case Hash.HINT_SCRIPT_AUDIO_BANK: return true;
