@@ -7,7 +7,7 @@ using Xunit;
 namespace LosSantosHeists.Tests.ModStart
 {
     /// <summary>Job 9: the restricted areas lifted by the missions and restored when the scripts end;
-    /// the Discord presence following the player's state. (The snow: MissionControllerTests.)</summary>
+    /// the Discord presence following the player's state. (The snow: GoochAndMissionTests; the presence in the apartment: ApartmentTests.)</summary>
     public class AreasSnowDiscordTests
     {
         private static bool Running(string script) => Function.Call<bool>(Hash.HAS_SCRIPT_LOADED, script);

@@ -40,6 +40,8 @@ namespace LosSantosHeists.Tests.ModStart
             LosSantosHeists.Xmas.XmasSnow.Enabled = false;
             LanviTec.GameWorld.Mission.IsOnMission = false;
             LanviTec.GameWorld.Mission.Name = null;
+            LosSantosHeists.Apartments.EclipseTowers3.PlayersApartmentTheme = LosSantosHeists.Apartments.EclipseTowers3.ApartmentTheme.Modern;
+            LosSantosHeists.Apartments.EclipseTowers3.apa_prop_ss1_mpint_door_l = LosSantosHeists.Apartments.EclipseTowers3.apa_prop_ss1_mpint_door_r = null;
             return folder;
         }
 
@@ -70,6 +72,17 @@ namespace LosSantosHeists.Tests.ModStart
             ScriptHost.Host.Run(input, TestWorld.ScriptAssemblies.Concat(new[] { typeof(Hook).Assembly }));
             return StandIn.Lines;
         }
+
+        /// <summary>Input from the start: to the Eclipse Towers door, in (the entry scenes take about 16 s), and up to the
+        /// planning board, whose view the context control opens.</summary>
+        public static readonly string[] ToTheBoard =
+        {
+            "wait 3000", "goto -777.28 312.86 84.72", "wait 300", "Context", "wait 17000",
+            "goto -760.95 331.0 195.73", "wait 500", "Context", "wait 500",
+        };
+
+        /// <summary>The apartment of the pool (the save data has the intro complete).</summary>
+        public static LosSantosHeists.Apartments.EclipseTowers3 Apartment => (LosSantosHeists.Apartments.EclipseTowers3)LosSantosHeists.Apartments.ApartmentPool._pool[0];
 
         /// <summary>Writes scripts\SaveData.ini with the given lines.</summary>
         public static void SaveData(params string[] lines) => File.WriteAllLines("scripts\\SaveData.ini", lines);
