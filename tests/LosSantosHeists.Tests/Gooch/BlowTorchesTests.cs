@@ -1,11 +1,12 @@
 using GTA;
+using GTA.Math;
 using LosSantosHeists.GlobalScripts;
 using LosSantosHeists.Xmas;
 using Xunit;
 
 namespace LosSantosHeists.Tests.Gooch
 {
-    /// <summary>Setup: Blow Torches (Progress 0), started from GoochLauncher.</summary>
+    /// <summary>Setup: Blow Torches (Progress 0), started from GoochLauncher. It has no fail path.</summary>
     public class BlowTorchesTests
     {
         [Fact]
@@ -30,6 +31,35 @@ namespace LosSantosHeists.Tests.Gooch
             GoochWorld.AssertEnded(end, lines);
             Assert.Equal(1, GlobalStats.GoochEnterprisesProgress);
             Assert.Equal(1, GoochWorld.SavedProgress);
+        }
+
+        [Fact]
+        public void Torch_IsFoundOnlyNearTheSpotDrawn()
+        {
+            GoochWorld.Fresh(0);
+            StandIn.FixedRandom = 2; // the spot outside the building
+            Vector3 foundAt = default;
+            GoochWorld.When("notification: You found the blow torch.", () => foundAt = Game.Player.Character.Position);
+
+            GoochWorld.Play("wait 11000", "goto 75.15 -300 66.22", "wait 500", // near the site
+                "goto 98.07 -337.38 67.3", "wait 1000",     // the first spot: nothing there
+                "goto 84.19 -342.36 67.13", "wait 500");
+
+            Assert.Equal(new Vector3(84.19f, -342.36f, 67.13f), foundAt);
+        }
+
+        [Fact]
+        public void LeavingTheSite_CountsOnlyOnceTheCopsAreLost()
+        {
+            GoochWorld.Fresh(0);
+
+            var lines = GoochWorld.Play("wait 11000", "goto 75.15 -339.94 66.22", "wait 500", "goto 98.07 -337.38 67.3", "wait 500",
+                "Context", "wait 3000", "goto 600 0 30", "wait 12000"); // away, wanted still
+
+            Assert.Contains("notification: You collected the blow torch.", lines);
+            Assert.Contains("subtitle: Lose the cops.", lines);
+            Assert.DoesNotContain(lines, l => l.Contains("\"PREP WORK COMPLETE\""));
+            Assert.Equal(0, GoochWorld.SavedProgress);
         }
     }
 }
