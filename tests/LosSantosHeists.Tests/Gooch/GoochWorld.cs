@@ -29,7 +29,6 @@ namespace LosSantosHeists.Tests.Gooch
             LanviTec.GameWorld.Mission.IsOnMission = false;
             StandIn.FixedRandom = 0;
 
-            Directory.CreateDirectory("scripts");
             File.WriteAllLines(GlobalStats.SaveDataPath, new[]
             {
                 "[Intro]", "HeistIntroComplete=False", "[Profile]", "State=69",
