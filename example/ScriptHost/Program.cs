@@ -14,7 +14,8 @@
 // Input lines (the player's actions; StandIn.cs's header says more, with the peds' task rules): the name of a
 // GTA.Control (pressed for one frame), "goto X Y Z" (with the vehicle the player is in), "wait MS", "enter" (the nearest
 // vehicle within 10 m), "leave", "kill R" (the peds within R m die), "destroy R" (the vehicles within R m),
-// "damage R" (the props within R m), "die" (respawned 5 s later), "lose" (the cops: wanted level 0); # starts a comment.
+// "damage R" (the props within R m), "die" (respawned 5 s later), "lose" (the cops: wanted level 0),
+// "vehicle M" (a vehicle of model M where the player stands, to "enter"); # starts a comment.
 // Run it in a folder of its own: the mod reads and writes scripts\SaveData.ini there. Don't set MONO_IOMAP.
 using System;
 using System.Collections.Generic;

@@ -264,6 +264,8 @@ namespace GTA
 				case Hash.GET_NUM_PED_HAIR_TINTS:
 				case Hash.GET_NUM_PED_MAKEUP_TINTS: return 64;
 				case Hash.GET_SCRIPT_TASK_STATUS: return TaskStatus(Get<Ped>(a[0]), a[1].Int);
+				// a ped going somewhere on foot (its go task running, not driving) runs: the stand-in's peds have no walking pace
+				case Hash.IS_PED_RUNNING: { var p = Get<Ped>(a[0]); return p != null && moves.TryGetValue(p.Handle, out Move m) && m.Mover == p; }
 				case Hash.GET_SEQUENCE_PROGRESS: return -1;
 				case Hash.OPEN_SEQUENCE_TASK: Write(a[0], New(handles)); return null;
 				case Hash.CLEAR_SEQUENCE_TASK: Clear(a[0]); return null;

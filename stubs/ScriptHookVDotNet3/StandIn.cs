@@ -38,7 +38,9 @@
 //   (what kill, destroy and damage hit counts as damaged by the player's ped: Entity.HasBeenDamagedBy)
 //   die         the player's ped dies; the game respawns it RespawnMs (5 s) later
 //   lose        the player loses the cops (wanted level 0)
-//   enter, leave, kill, destroy, damage, die and lose use up their frame, as a control does: the next line applies
+//   vehicle M   a vehicle of model M (a GTA.VehicleHash name, else a model name) stands where the player's ped is,
+//               as the streets' traffic would have one for the player to take (then "enter" it)
+//   enter, leave, kill, destroy, damage, die, lose and vehicle use up their frame, as a control does: the next line applies
 //   in the next frame
 //   blank lines and lines starting with # are ignored
 //
@@ -214,6 +216,11 @@ namespace GTA
 			if (w.Length == 2 && w[0] == "kill" && TryFloat(w[1], out float r)) { Hurt<Ped>(r); return true; }
 			if (w.Length == 2 && w[0] == "destroy" && TryFloat(w[1], out r)) { Hurt<Vehicle>(r); return true; }
 			if (w.Length == 2 && w[0] == "damage" && TryFloat(w[1], out r)) { Hurt<Prop>(r, DamageHp); return true; }
+			if (w.Length == 2 && w[0] == "vehicle")
+			{
+				new Vehicle(Enum.TryParse(w[1], true, out VehicleHash hash) ? new Model(hash) : new Model(w[1]), PlayerPed.Position, PlayerPed.Heading);
+				return true;
+			}
 			if (w.Length == 1 && Enum.TryParse(w[0], true, out Control control) && Enum.IsDefined(typeof(Control), control))
 			{
 				pressedFrame[(int)control] = FrameNo;
