@@ -514,6 +514,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
                             HeistCelebScaleform.Description = "You did not kill the prosecutors in time.";
                             HeistCelebScaleform?.Call(0, 0, GlobalScriptController.ProgressionHandler.PreviousRP, GlobalScriptController.ProgressionHandler.RPStartLimit, GlobalScriptController.ProgressionHandler.RPEndLimit, GlobalScriptController.ProgressionHandler.PlayerLevel, new HeistCelebStep[] { new HeistCelebCashStep(0, 0, "TOTAL CASH EARNED") });
                             CleanUp();
+                            return;
                         }
                     }
                     // This also fires on the first frame where both are already dead without
