@@ -95,12 +95,14 @@ namespace LosSantosHeists.Tests.Prison
     /// <summary>A script of the tests' own, created by the host beside the mod's (in PrisonWorld.Play): prints
     /// "test: mission NAME" whenever MissionController.CurrentMission changes ("test: mission none" once it is cleared, after
     /// "test: blips left: none", or the blips made since the mission began that are still there, but the apartment's),
+    /// "test: wanted N" whenever the player's wanted level changes,
     /// and, as the game keeps its prison script (re_prison) running, starts it again each tick and prints
     /// "test: re_prison ended" / "test: re_prison running" when something has ended it since its last tick or no longer does.</summary>
     public class MissionWatch : Script
     {
         internal static bool On;
         private static string mission, prisonScript;
+        private static int wanted;
         private static HashSet<int> blipsBefore = new HashSet<int>();
 
         internal static void Reset()
@@ -108,6 +110,7 @@ namespace LosSantosHeists.Tests.Prison
             On = true;
             mission = "none";
             prisonScript = null;
+            wanted = 0;
         }
 
         public MissionWatch()
@@ -127,6 +130,7 @@ namespace LosSantosHeists.Tests.Prison
                     else if (mission == "none") blipsBefore = new HashSet<int>(World.GetAllBlips().Select(b => b.Handle));
                     StandIn.Print("test: mission " + (mission = now));
                 }
+                if (Game.Player.WantedLevel != wanted) StandIn.Print("test: wanted " + (wanted = Game.Player.WantedLevel));
                 string script = Function.Call<bool>(Hash.HAS_SCRIPT_LOADED, "re_prison") ? "running" : "ended";
                 if (prisonScript != null && script != prisonScript) StandIn.Print("test: re_prison " + script);
                 prisonScript = script;
