@@ -16,6 +16,7 @@
 // vehicle within 10 m), "leave", "kill R" (the peds within R m die), "destroy R" (the vehicles within R m),
 // "damage R" (the props within R m), "die" (respawned 5 s later), "lose" (the cops: wanted level 0),
 // "vehicle M" (a vehicle of model M where the player stands, to "enter"); # starts a comment.
+// "hold C" / "release C" hold a control down over many frames and let it go.
 // Run it in a folder of its own: the mod reads and writes scripts\SaveData.ini there. Don't set MONO_IOMAP.
 using System;
 using System.Collections.Generic;

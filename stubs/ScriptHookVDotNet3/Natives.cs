@@ -41,7 +41,8 @@ namespace GTA
 		public static HashSet<string> TextLabels { get; } = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 		/// <summary>The map's interiors (the game's map can't be had): an entity within Radius metres of an interior's Spot is in it
 		/// while its IPL is requested (null: always there); GET_INTERIOR_FROM_ENTITY / GET_INTERIOR_AT_COORDS answer the first
-		/// that holds the point, else 0. A fresh world has the eight styles of the Eclipse Towers penthouse (IPL apa_v_mp_h_0N_b).</summary>
+		/// that holds the point, else 0. A fresh world has the eight styles of the Eclipse Towers penthouse (IPL apa_v_mp_h_0N_b)
+		/// and the Fleeca bank on the Great Ocean Highway (the hall from its front door to the vault).</summary>
 		public static List<Interior> Interiors { get; } = new List<Interior>();
 
 		public sealed class Interior { public int Id; public Vector3 Spot; public float Radius; public string Ipl; }
@@ -62,6 +63,7 @@ namespace GTA
 			Interiors.Clear();
 			foreach (int style in Enumerable.Range(1, 8))
 				Interiors.Add(new Interior { Id = 227585 + 768 * (style - 1), Spot = new Vector3(-770f, 335f, 196f), Radius = 20f, Ipl = "apa_v_mp_h_0" + style + "_b" });
+			Interiors.Add(new Interior { Id = 174849, Spot = new Vector3(-2958.5f, 482.5f, 15.5f), Radius = 9f });
 			movies.Clear(); scenes.Clear(); handles.Clear(); running.Clear(); TextLabels.Clear(); Drawn.Clear();
 			maxWantedLevel = 5;
 			methodName = textFormat = null; methodArgs.Clear(); textParts.Clear();

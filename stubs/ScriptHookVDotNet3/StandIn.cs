@@ -38,6 +38,8 @@
 //   (what kill, destroy and damage hit counts as damaged by the player's ped: Entity.HasBeenDamagedBy)
 //   die         the player's ped dies; the game respawns it RespawnMs (5 s) later
 //   lose        the player loses the cops (wanted level 0)
+//   hold C      the control C (a GTA.Control name) is held down: just pressed in this frame, pressed in every frame after
+//   release C   the held control C is let go: just released in this frame (hold and release use up their frame too)
 //   vehicle M   a vehicle of model M (a GTA.VehicleHash name, else a model name) stands where the player's ped is,
 //               as the streets' traffic would have one for the player to take (then "enter" it)
 //   enter, leave, kill, destroy, damage, die, lose and vehicle use up their frame, as a control does: the next line applies
@@ -123,6 +125,7 @@ namespace GTA
 		private static readonly Queue<string> input = new Queue<string>();
 		private static int inputWaitUntil, inputUsedUpAt;
 		private static readonly Dictionary<int, int> pressedFrame = new Dictionary<int, int>();
+		private static readonly Dictionary<int, int> heldFrom = new Dictionary<int, int>(); // the controls held down, from the frame "hold" pressed them
 		private static HashSet<string> shownThisFrame = new HashSet<string>(), shownLastFrame = new HashSet<string>();
 		private static readonly List<Blip> newBlips = new List<Blip>();
 		private static Random random = new Random(1);
@@ -140,7 +143,7 @@ namespace GTA
 			GameTime = FrameNo = 0;
 			nextHandle = 0;
 			Objects.Clear(); Loaded.Clear(); Names.Clear();
-			Lines.Clear(); input.Clear(); pressedFrame.Clear(); Disabled.Clear(); newBlips.Clear();
+			Lines.Clear(); input.Clear(); pressedFrame.Clear(); heldFrom.Clear(); Disabled.Clear(); newBlips.Clear();
 			shownThisFrame = new HashSet<string>(); shownLastFrame = new HashSet<string>();
 			inputWaitUntil = inputUsedUpAt = 0;
 			AllControlsDisabled = Aborting = false;
@@ -221,6 +224,12 @@ namespace GTA
 				new Vehicle(Enum.TryParse(w[1], true, out VehicleHash hash) ? new Model(hash) : new Model(w[1]), PlayerPed.Position, PlayerPed.Heading);
 				return true;
 			}
+			if (w.Length == 2 && (w[0] == "hold" || w[0] == "release") && Enum.TryParse(w[1], true, out Control held) && Enum.IsDefined(typeof(Control), held))
+			{
+				if (w[0] == "hold") heldFrom[(int)held] = FrameNo;
+				else if (heldFrom.Remove((int)held)) pressedFrame[(int)held] = FrameNo - 1;
+				return true;
+			}
 			if (w.Length == 1 && Enum.TryParse(w[0], true, out Control control) && Enum.IsDefined(typeof(Control), control))
 			{
 				pressedFrame[(int)control] = FrameNo;
@@ -258,6 +267,7 @@ namespace GTA
 		internal static bool ControlState(int control, int kind, bool disabledToo)
 		{
 			if (!disabledToo && (AllControlsDisabled || Disabled.Contains(control))) return false;
+			if (heldFrom.TryGetValue(control, out int from)) return kind == 0 || kind == 1 && from == FrameNo;
 			if (!pressedFrame.TryGetValue(control, out int frame)) return false;
 			return kind == 2 ? frame == FrameNo - 1 : frame == FrameNo;
 		}
