@@ -25,12 +25,13 @@ namespace LosSantosHeists.Tests.Prison
                 "leave", "goto 438.03 -995.68 30.6", "wait 500", "Context", "wait 4000",   // the schedule grabbed
                 "goto 408.05 -979.62 28.29", "enter", "wait 1000",
                 "goto 1112.98 -1236.15 19.63", "wait 500", "destroy 5", "wait 500",        // the cruiser burnt under the underpass
-                "leave", "goto -777.28 312.86 84.72", "wait 40000",                         // the schedule to the apartment
+                "leave", "goto -777.28 312.86 84.72", "wait 60000",                         // the schedule to the apartment
             }));
 
             int start = lines.IndexOf("test: mission PrisonStationSetupVar1"), end = lines.IndexOf("test: mission none");
             Assert.True(start >= 0 && end > start);
             Assert.Contains("subtitle: Destroy the ~r~Police Cruiser.", lines);
+            Assert.Contains("cutscene started: mph_pri_sta_ext", lines);
             Assert.Contains(lines, l => l.Contains("ADD_MISSION_RESULT_TO_WALL(\"CELEB_HEIST\", \"SETUP\", \"PASSED\""));
             Assert.Contains("scaleform HUD21.SET_PLAYER_MP_CASH(0, 5000)", lines);
             Assert.Contains(lines, l => l.StartsWith("scaleform HUD19.SET_RANK_SCORES(") && l.Contains(", 2000, "));

@@ -467,6 +467,16 @@ public class PrisonStationSetupVar1 : MissionBase
 				{
 					Script.Wait(0);
 				}
+				// The apartment was unloaded while the player was out (no current one), so, as Wet Work
+				// does, it is taken from the pool and loaded for the cutscene.
+				if (ApartmentPool.CurrentPlayersApartment == null)
+				{
+					foreach (IApartment apartment in ApartmentPool._pool)
+					{
+						ApartmentPool.CurrentPlayersApartment = apartment;
+					}
+				}
+				ApartmentPool.CurrentPlayersApartment?.LoadApartment();
 				// The cutscene starts partway through the door animation, at 70%, so the two
 				// overlap without a visible gap.
 				ApartmentPool.CurrentPlayersApartment?.PlayHeistCutscene("mph_pri_sta_ext");
