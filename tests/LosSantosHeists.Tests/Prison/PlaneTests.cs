@@ -32,6 +32,21 @@ namespace LosSantosHeists.Tests.Prison
         }
 
         [Fact]
+        public void TheVelum_CountsOnlyOnceEveryVagoIsDead()
+        {
+            PrisonWorld.Fresh(random: 1);
+            var lines = PrisonWorld.Play(PrisonWorld.FromBoard(0, 42000).Concat(new[]
+            {
+                "goto 2124.6 4793.5 40.2", "wait 1000", "goto 2132.3 4785.6 40", "enter", "wait 1000",
+                "goto -962.39 -3002.72 12.97", "wait 3000",
+            }));
+
+            Assert.Contains("subtitle: Clear the airfield of ~r~Vagos.", lines);
+            Assert.DoesNotContain("blip added: Standard at -962.39 -3002.72 12.97", lines);
+            Assert.DoesNotContain("cutscene started: mph_pri_pla_ext", lines);
+        }
+
+        [Fact]
         public void TheVelumDestroyed_FailsTheSetup()
         {
             PrisonWorld.Fresh(random: 1);
