@@ -853,6 +853,7 @@ public class HackingPC : IScaleform
                         IPSID = Audios.GetSoundID();
                         Audios.PlaySoundFrontend(IPSID, "HACKING_COUNTDOWN_IP_FIND");
                         RunProgram(CurrentMG);
+                        HackTimer.Start();
 
                         CurrentHack = 1;
                     }

@@ -108,7 +108,7 @@ namespace GTA
 		{
 			if (!scenes.TryGetValue(id, out Scene s)) return 0f;
 			float phase = s.Phase + (GameTime - s.Start) * s.Rate / SceneMs;
-			return s.Looped ? phase % 1f : System.Math.Min(phase, 1f);
+			return s.Looped ? (phase > 0f && phase % 1f == 0f ? 1f : phase % 1f) : System.Math.Min(phase, 1f); // a loop reads 1 as it ends
 		}
 
 		private static unsafe int HandleOf(InputArgument a) => a.Pointer != null ? *a.Pointer : a.Int;

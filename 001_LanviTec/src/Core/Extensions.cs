@@ -121,7 +121,7 @@ namespace LanviTec.Core
         #endregion
 
         #region Members
-        public bool IsDoorClosed { get { return Function.Call<bool>(Hash.IS_DOOR_CLOSED, UniqueHash); } }
+        public bool IsDoorClosed { get { return Function.Call<bool>(Hash.IS_DOOR_CLOSED, Game.GenerateHash(UniqueHash)); } }
         public int ModelID { get; set; }
         public string UniqueHash { get; set; }
         public Vector3 Position { get; set; }
@@ -144,9 +144,9 @@ namespace LanviTec.Core
             if (Doors.Contains(door))
                 return;
 
-            // Registers the door with the game by hash, model and position before it is tracked in
-            // Doors.
-            Function.Call(Hash.ADD_DOOR_TO_SYSTEM, door.UniqueHash, door.ModelID, door.Position.X, door.Position.Y, door.Position.Z, 0, 1, 0);
+            // Registers the door with the game by the hash of its name (the door natives take a
+            // hash, never text), model and position before it is tracked in Doors.
+            Function.Call(Hash.ADD_DOOR_TO_SYSTEM, Game.GenerateHash(door.UniqueHash), door.ModelID, door.Position.X, door.Position.Y, door.Position.Z, 0, 1, 0);
 
             Doors.Add(door);
         }
@@ -156,7 +156,7 @@ namespace LanviTec.Core
             if (!Doors.Contains(door))
                 return;
 
-            Function.Call(Hash.REMOVE_DOOR_FROM_SYSTEM, door.UniqueHash);
+            Function.Call(Hash.REMOVE_DOOR_FROM_SYSTEM, Game.GenerateHash(door.UniqueHash));
 
             Doors.Remove(door);
         }
@@ -168,16 +168,16 @@ namespace LanviTec.Core
         public static void SetHoldOpen(Door door)
         {
             // Does nothing for a door not registered with the system.
-            if (Function.Call<bool>(Hash.IS_DOOR_REGISTERED_WITH_SYSTEM, door.UniqueHash))
+            if (Function.Call<bool>(Hash.IS_DOOR_REGISTERED_WITH_SYSTEM, Game.GenerateHash(door.UniqueHash)))
             {
                 // If the door is not yet held open it is held open; otherwise the hold is
                 // released, so each call toggles the state.
-                if (!Function.Call<bool>((Hash)0xCB3C68ADB06195DF, door.UniqueHash))
+                if (!Function.Call<bool>((Hash)0xCB3C68ADB06195DF, Game.GenerateHash(door.UniqueHash)))
                 {
-                    Function.Call((Hash)0x870DDFD5A4A796E4, door.UniqueHash);
+                    Function.Call((Hash)0x870DDFD5A4A796E4, Game.GenerateHash(door.UniqueHash));
                 } else
                 {
-                    Function.Call(Hash.DOOR_SYSTEM_SET_HOLD_OPEN, door.UniqueHash, 0);
+                    Function.Call(Hash.DOOR_SYSTEM_SET_HOLD_OPEN, Game.GenerateHash(door.UniqueHash), 0);
                 }
             }
         }
@@ -189,7 +189,7 @@ namespace LanviTec.Core
         /// <param name="requestDoor">Determines whether the function should request the door to be unlocked first.</param>
         /// <param name="forceUpdate">Determines whether the function should force an immediate state update.</param>
         public static void SetDoorState(Door door, Door.DoorStates state, bool requestDoor = false, bool forceUpdate = true)
-            => Function.Call(Hash.DOOR_SYSTEM_SET_DOOR_STATE, door.UniqueHash, ((int)state), requestDoor, forceUpdate);
+            => Function.Call(Hash.DOOR_SYSTEM_SET_DOOR_STATE, Game.GenerateHash(door.UniqueHash), ((int)state), requestDoor, forceUpdate);
         #endregion
     }
     #endregion

@@ -134,7 +134,7 @@ namespace LanviTec.Anims.Looting
                             sceneanim2 = Function.Call<int>(Hash.CREATE_SYNCHRONIZED_SCENE, Position.X, Position.Y, Position.Z, Rotation.X, Rotation.Y, Rotation.Z);
                             Function.Call(Hash.TASK_SYNCHRONIZED_SCENE, Game.Player.Character, sceneanim, "anim@scripted@heist@ig1_table_grab@cash@male@", "enter", 1.0f, -1.0f, 3341, 16, 1148846080, 0);
                             Function.Call(Hash.PLAY_SYNCHRONIZED_ENTITY_ANIM, Handle.Handle, sceneanim2, "enter_bag", "anim@scripted@heist@ig1_table_grab@cash@male@", 1f, -1f, 0, 1148846080);
-                            Function.Call(Hash.PLAY_SYNCHRONIZED_ENTITY_ANIM, Bag.Handle, sceneanim, "enter_bag", "anim@scripted@heist@ig1_table_grab@cash@male@", 1f, -1f, 0, 1148846080);
+                            Function.Call(Hash.PLAY_SYNCHRONIZED_ENTITY_ANIM, Bag?.Handle, sceneanim, "enter_bag", "anim@scripted@heist@ig1_table_grab@cash@male@", 1f, -1f, 0, 1148846080);
                             Index = 69;
                         }
                     }
