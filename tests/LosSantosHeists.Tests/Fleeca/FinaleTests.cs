@@ -60,9 +60,9 @@ namespace LosSantosHeists.Tests.Fleeca
             Assert.True(GTA.Native.Function.Call<bool>(GTA.Native.Hash.GET_TOGGLE_PAUSED_RENDERPHASES_STATUS));
             Assert.Equal(new[] { "none", "FleecaFinale", "none" }, MissionWatch.Seen.Select(s => s.mission));
             Assert.Equal(new[] { "Safehouse Eclipse Towers" }, MissionWatch.Seen.Last().blips);
-            Assert.False(FleecaWorld.Saved("TheFleecaJob", "ScopeOut", true));
-            Assert.False(FleecaWorld.Saved("TheFleecaJob", "Kuruma", true));
-            Assert.Equal(69, FleecaWorld.Saved("Profile", "State", 0));
+            Assert.False(TestWorld.Saved("TheFleecaJob", "ScopeOut", true));
+            Assert.False(TestWorld.Saved("TheFleecaJob", "Kuruma", true));
+            Assert.Equal(69, TestWorld.Saved("Profile", "State", 0));
             Assert.Contains("scaleform HEIST_MP.SHOW_STRANDBOARD()", lines.Skip(bar));
         }
 

@@ -25,7 +25,7 @@ namespace LosSantosHeists.Tests.Fleeca
             Assert.Contains("help: Damaging the vehicle will reduce the cash earned for this Heist Setup.", lines);
             Assert.Equal(2, lines.Count(l => l.StartsWith("blip added: Enemy Enemy at ")));
             Assert.Contains("cutscene started: mph_tut_car_ext", lines);
-            Assert.True(FleecaWorld.Saved("TheFleecaJob", "Kuruma", false));
+            Assert.True(TestWorld.Saved("TheFleecaJob", "Kuruma", false));
             Assert.Contains("scaleform HEIST_CELEBRATION.ADD_MISSION_RESULT_TO_WALL(\"CELEB_HEIST\", \"SETUP\", \"PASSED\", \"\", true, true, true)", lines);
             Assert.Contains("scaleform HUD21.SET_PLAYER_MP_CASH(0, 50000)", lines);
             int rp = lines.Select(l => Regex.Match(l, @"^scaleform HUD19\.SET_RANK_SCORES\(\d+, \d+, \d+, (\d+), \d+\)$")).Where(m => m.Success).Select(m => int.Parse(m.Groups[1].Value)).Last();
@@ -41,7 +41,7 @@ namespace LosSantosHeists.Tests.Fleeca
             var lines = FleecaWorld.Play(ToTheKuruma.Concat(new[] { "goto 693.0 -1005.7 21.9", "wait 3000" }).ToArray());
 
             Assert.DoesNotContain("cutscene started: mph_tut_car_ext", lines);
-            Assert.False(FleecaWorld.Saved("TheFleecaJob", "Kuruma", false));
+            Assert.False(TestWorld.Saved("TheFleecaJob", "Kuruma", false));
             Assert.Equal("FleecaKurumaSetup", MissionWatch.Seen.Last().mission);
         }
     }

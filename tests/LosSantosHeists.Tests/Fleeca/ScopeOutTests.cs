@@ -27,7 +27,7 @@ namespace LosSantosHeists.Tests.Fleeca
             Assert.Contains("scaleform SECURITY_CAM.SET_DETAILS(\"CAM: 06\")", lines); // the CCTV views at the bank
             Assert.Equal(new[] { "none", "FleecaScopeOut", "none" }, MissionWatch.Seen.Select(s => s.mission));
             Assert.Equal(new[] { "Safehouse Eclipse Towers" }, MissionWatch.Seen.Last().blips);
-            Assert.True(FleecaWorld.Saved("TheFleecaJob", "ScopeOut", false));
+            Assert.True(TestWorld.Saved("TheFleecaJob", "ScopeOut", false));
             int mid = lines.IndexOf("cutscene started: mph_tut_mid");
             Assert.True(mid > 0);
             // the board, after the cutscene's first 29 s: the scope out done (0), the Kuruma setup next (-1)
@@ -50,7 +50,7 @@ namespace LosSantosHeists.Tests.Fleeca
             Assert.Contains("scaleform HEIST_CELEBRATION.ADD_MISSION_RESULT_TO_WALL(\"CELEB_HEIST\", \"THE FLEECA JOB - SCOPE OUT\", \"SCOPE OUT FAILED\", \"" + why + "\", true, true, true)", lines);
             Assert.Equal(new[] { "none", "FleecaScopeOut", "none" }, MissionWatch.Seen.Select(s => s.mission));
             Assert.Equal(new[] { "Safehouse Eclipse Towers" }, MissionWatch.Seen.Last().blips);
-            Assert.False(FleecaWorld.Saved("TheFleecaJob", "ScopeOut", false));
+            Assert.False(TestWorld.Saved("TheFleecaJob", "ScopeOut", false));
         }
     }
 }

@@ -20,23 +20,16 @@ namespace LosSantosHeists.Tests.Gooch
         public static void Fresh(int progress)
         {
             TestWorld.Fresh();
-            GlobalStats.GoochEnterprisesProgress = 0;
-            MissionController.CurrentMission = null;
-            HeistIntroCutscene.IsComplete = false;
-            HeistIntroCutscene.iParam0 = -1;
-            LosSantosHeists.CharacterCreation.CharacterCreator.scriptRunning = false;
-            Xmas.XmasSnow.Enabled = false;
-            LanviTec.GameWorld.Mission.IsOnMission = false;
             StandIn.FixedRandom = 0;
 
-            File.WriteAllLines(GlobalStats.SaveDataPath, new[]
+            TestWorld.SaveData(new[]
             {
                 "[Intro]", "HeistIntroComplete=False", "[Profile]", "State=69",
                 "[TheFleecaJob]", "ScopeOut=False", "Kuruma=False",
                 "[ThePrisonBreak]", "PlaneSetup=False", "BusSetup=False", "StationSetup=False", "WetWorkSetup=False",
                 "[TheGoochEnterprises]", "Progress=" + progress,
             });
-            File.WriteAllText("scripts\\CharacterData.xml", Character());
+            TestWorld.SavedCharacter();
         }
 
         /// <summary>Plays the start and then the mission's input through the example host.</summary>
@@ -104,27 +97,5 @@ namespace LosSantosHeists.Tests.Gooch
 
         /// <summary>TheGoochEnterprises/Progress as the save file holds it.</summary>
         public static int SavedProgress => ScriptSettings.Load(GlobalStats.SaveDataPath).GetValue("TheGoochEnterprises", "Progress", -1);
-
-        /// <summary>The character file as the creator saves it, every value 0.</summary>
-        private static string Character()
-        {
-            string E(string name, string inner) => "<" + name + ">" + inner + "</" + name + ">";
-            string Zeros(params string[] names) => string.Concat(names.Select(n => E(n, "0")));
-            string Overlay(string name) => E(name, Zeros("Selection", "Opacity", "Color"));
-            string Comp(string name) => E(name, Zeros("Drawable", "Texture"));
-            return E("CharacterData",
-                E("Gender", "0")
-                + E("Heritage", Zeros("Mom", "Dad", "Resemblance", "SkinTone"))
-                + E("Features",
-                    E("Nose", Zeros("NarrowWide", "UpDown", "TipUpDown", "BrokenLeftRight", "ShortLong", "CrookedCurved"))
-                    + E("Brow", Zeros("UpDown", "InOut"))
-                    + E("Cheeks", E("Cheekbones", Zeros("InOut", "UpDown")) + Zeros("GauntPuffed"))
-                    + Zeros("Eyes") + E("Lips", Zeros("ThinFat")) + E("Jaw", Zeros("NarrowWide", "RoundSquare"))
-                    + E("Chin", E("Profile", Zeros("UpDown", "InOut")) + E("Shape", Zeros("RoundedBum", "SquarePointed"))))
-                + E("Appearance",
-                    E("Hair", Zeros("Selection", "Color")) + E("EyeColor", Zeros("Selection"))
-                    + string.Concat(new[] { "Eyebrows", "FacialHair", "SkinBlemishes", "SkinAging", "SkinComplexion", "MolesFreckles", "SkinDamage", "EyeMakeup", "Lipstick" }.Select(Overlay)))
-                + E("PedComps", string.Concat(new[] { "Head", "Beard", "Hair", "Torso", "Legs", "Hands", "Foot", "Neck", "Accessories1", "Accessories2", "Decals", "Tops" }.Select(Comp))));
-        }
     }
 }

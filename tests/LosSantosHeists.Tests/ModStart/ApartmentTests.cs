@@ -14,14 +14,14 @@ namespace LosSantosHeists.Tests.ModStart
         [Fact]
         public void Purchase_IsRefusedWithoutTheBank_ThenAccepted_AndSaved()
         {
-            ModWorld.Fresh();
-            ModWorld.SavedCharacter();
-            ModWorld.SaveData("[Intro]", "HeistIntroComplete=True");
+            TestWorld.Fresh();
+            TestWorld.SavedCharacter();
+            TestWorld.SaveData("[Intro]", "HeistIntroComplete=True");
             bool refusedMenuOpen = false, refusedSaved = true;
             int bank = -1;
             var lines = ModWorld.Play(new (int, System.Action)[]
             {
-                (4400, () => { refusedMenuOpen = ModWorld.Apartment.apartmentNodeMenu.Visible; refusedSaved = ModWorld.Saved("EclipseTowers3", "Owns", false); }),
+                (4400, () => { refusedMenuOpen = ModWorld.Apartment.apartmentNodeMenu.Visible; refusedSaved = TestWorld.Saved("EclipseTowers3", "Owns", false); }),
                 (4500, () => GlobalScriptController.ProgressionHandler.AddBank(600000)),
                 (5500, () => bank = GlobalScriptController.ProgressionHandler.Bank),
             }, "wait 3000", "goto -777.28 312.86 84.72", "wait 300", "Context", "wait 300",
@@ -31,8 +31,8 @@ namespace LosSantosHeists.Tests.ModStart
             Assert.True(refusedMenuOpen);
             Assert.False(refusedSaved);
             Assert.Equal(1, lines.Count(l => l == "sound: PROPERTY_PURCHASE_MEDIUM HUD_PROPERTY_SOUNDSET"));
-            Assert.True(ModWorld.Saved("EclipseTowers3", "Owns", false));
-            Assert.Equal(2, ModWorld.Saved("EclipseTowers3", "Theme", 0)); // Moody
+            Assert.True(TestWorld.Saved("EclipseTowers3", "Owns", false));
+            Assert.Equal(2, TestWorld.Saved("EclipseTowers3", "Theme", 0)); // Moody
             Assert.Equal(100000, bank);
             Assert.Contains(lines.Skip(lines.IndexOf("sound: PROPERTY_PURCHASE_MEDIUM HUD_PROPERTY_SOUNDSET")), l => l.StartsWith("help: Press ~INPUT_CONTEXT~ to enter your Apartment."));
         }
@@ -40,9 +40,9 @@ namespace LosSantosHeists.Tests.ModStart
         [Fact]
         public void Entering_LoadsTheThemesInteriorAndTheBoard_LeavingUnloadsIt()
         {
-            ModWorld.Fresh();
-            ModWorld.SavedCharacter();
-            ModWorld.SaveData("[Intro]", "HeistIntroComplete=True", "[EclipseTowers3]", "Owns=True", "Theme=3");
+            TestWorld.Fresh();
+            TestWorld.SavedCharacter();
+            TestWorld.SaveData("[Intro]", "HeistIntroComplete=True", "[EclipseTowers3]", "Owns=True", "Theme=3");
             bool loaded = false, unloaded = false;
             string presence = null;
             var lines = ModWorld.Play(new (int, System.Action)[]

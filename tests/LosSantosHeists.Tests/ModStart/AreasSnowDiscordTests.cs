@@ -15,8 +15,8 @@ namespace LosSantosHeists.Tests.ModStart
         [Fact]
         public void AirportRestrictions_AreLiftedByThePlaneSetup_AndRestoredAtTheEnd()
         {
-            ModWorld.Fresh();
-            ModWorld.SavedCharacter();
+            TestWorld.Fresh();
+            TestWorld.SavedCharacter();
             bool during = true;
             ModWorld.Play(new (int, System.Action)[]
             {
@@ -31,8 +31,8 @@ namespace LosSantosHeists.Tests.ModStart
         [Fact]
         public void DiscordPresence_FollowsThePlayer_FreemodeThenOnAJob()
         {
-            ModWorld.Fresh();
-            ModWorld.SavedCharacter();
+            TestWorld.Fresh();
+            TestWorld.SavedCharacter();
             string freemode = null, onJob = null;
             string State() => GlobalScriptController._scripts.OfType<DiscordRichPresense>().First().Client.CurrentPresence.State;
             // the presence is set once the mission's opening shard (10 s, blocking the global scripts) is over

@@ -14,15 +14,15 @@ namespace LosSantosHeists.Tests.ModStart
         [Fact]
         public void PrisonStrand_ThenTheBusSetup_Confirm_MakesItTheCurrentMission()
         {
-            ModWorld.Fresh();
-            ModWorld.SavedCharacter();
-            ModWorld.SaveData(Save);
+            TestWorld.Fresh();
+            TestWorld.SavedCharacter();
+            TestWorld.SaveData(Save);
             string mission = null;
             var lines = ModWorld.Play(new (int, System.Action)[] { (40000, () => mission = MissionController.CurrentMission?.GetType().Name) },
                 ModWorld.ToTheBoard.Concat(new[] { "MoveUpOnly", "FrontendAccept", "wait 500", "MoveUpOnly", "FrontendAccept", "wait 6000", "FrontendDown", "FrontendAccept", "wait 15000" }).ToArray());
 
             Assert.Contains("help: HEIST_PRE_VIEW", lines);
-            Assert.Equal(1, ModWorld.Saved("Profile", "State", 69));
+            Assert.Equal(1, TestWorld.Saved("Profile", "State", 69));
             Assert.Contains(lines, l => l.StartsWith("scaleform FRONTEND_HEADER.SET_HEADER_TITLE(") && l.Contains("Prison Break - Bus"));
             Assert.Equal("PrisonBusSetup", mission);
             Assert.Contains("subtitle: Steal the ~d~Prison Bus.", lines);
@@ -31,16 +31,16 @@ namespace LosSantosHeists.Tests.ModStart
         [Fact]
         public void Lobby_Cancel_LeavesTheApartment_WithoutAMission()
         {
-            ModWorld.Fresh();
-            ModWorld.SavedCharacter();
-            ModWorld.SaveData(Save);
+            TestWorld.Fresh();
+            TestWorld.SavedCharacter();
+            TestWorld.SaveData(Save);
             bool left = false;
             var lines = ModWorld.Play(new (int, System.Action)[]
             {
                 (42000, () => left = MissionController.CurrentMission == null && ApartmentPool.CurrentPlayersApartment == null && !ModWorld.Apartment.HasApartmentLoaded),
             }, ModWorld.ToTheBoard.Concat(new[] { "FrontendAccept", "wait 500", "FrontendAccept", "wait 6000", "FrontendCancel", "wait 16000" }).ToArray());
 
-            Assert.Equal(0, ModWorld.Saved("Profile", "State", 69)); // Fleeca
+            Assert.Equal(0, TestWorld.Saved("Profile", "State", 69)); // Fleeca
             Assert.Contains(lines, l => l.StartsWith("scaleform FRONTEND_HEADER.SET_HEADER_TITLE(") && l.Contains("Fleeca Job - Scope Out"));
             Assert.Contains("loading: Exiting Apartment", lines);
             Assert.Contains("help: Continue planning your Heist again at any time at ~HUD_COLOUR_GREEN~~BLIP_SAFEHOUSE~.", lines);
@@ -50,9 +50,9 @@ namespace LosSantosHeists.Tests.ModStart
         [Fact]
         public void FleecaBoard_TheKurumaSetup_IsRefusedUntilTheScopeOutIsDone()
         {
-            ModWorld.Fresh();
-            ModWorld.SavedCharacter();
-            ModWorld.SaveData(Save.Select(l => l == "State=69" ? "State=0" : l).Concat(new[] { "[TheFleecaJob]", "ScopeOut=False", "Kuruma=False" }).ToArray());
+            TestWorld.Fresh();
+            TestWorld.SavedCharacter();
+            TestWorld.SaveData(Save.Select(l => l == "State=69" ? "State=0" : l).Concat(new[] { "[TheFleecaJob]", "ScopeOut=False", "Kuruma=False" }).ToArray());
             int lobby = 0;
             var lines = ModWorld.Play(new (int, System.Action)[] { (23000, () => lobby = ModWorld.Apartment.iParam2) },
                 ModWorld.ToTheBoard.Concat(new[] { "MoveUpOnly", "FrontendAccept", "wait 2000" }).ToArray());

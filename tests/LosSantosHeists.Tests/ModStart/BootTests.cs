@@ -19,13 +19,13 @@ namespace LosSantosHeists.Tests.ModStart
         [Fact]
         public void AllPacks_WritesTheDefaults_StartsTheCreator_AndRunsTheGlobalScripts()
         {
-            ModWorld.Fresh();
+            TestWorld.Fresh();
             var lines = ModWorld.Play(new[] { RecordScripts(4000) }, "wait 5000");
 
             Assert.Equal(new[] { "ProgressionHandler", "InteractionMenu", "MissionController", "GoochLauncher", "HeistIntroCutscene", "RestrictedAreas", "DiscordRichPresense" }, registered);
-            Assert.False(ModWorld.Saved("Intro", "HeistIntroComplete", true));
-            Assert.Equal(69, ModWorld.Saved("Profile", "State", 0));
-            Assert.Equal(0, ModWorld.Saved("TheGoochEnterprises", "Progress", -1));
+            Assert.False(TestWorld.Saved("Intro", "HeistIntroComplete", true));
+            Assert.Equal(69, TestWorld.Saved("Profile", "State", 0));
+            Assert.Equal(0, TestWorld.Saved("TheGoochEnterprises", "Progress", -1));
             Assert.Contains("loading: Loading Character Creator", lines);
             // ticked: the progression handler's HUDs and the intro's blip
             Assert.Contains("scaleform HUD21.SET_PLAYER_MP_CASH(0, 0)", lines);
@@ -35,7 +35,7 @@ namespace LosSantosHeists.Tests.ModStart
         [Fact]
         public void APackMissing_ShowsTheWarning_AndNothingElseRuns()
         {
-            ModWorld.Fresh();
+            TestWorld.Fresh();
             StandIn.ContentPacks.Remove("mpchristmas2017");
             var lines = ModWorld.Play(new[] { RecordScripts(12000) }, "wait 13000");
 
@@ -49,9 +49,9 @@ namespace LosSantosHeists.Tests.ModStart
         [Fact]
         public void SavedCharacterAndData_AreReadBack()
         {
-            ModWorld.Fresh();
-            ModWorld.SavedCharacter();
-            ModWorld.SaveData("[Intro]", "HeistIntroComplete=True", "[EclipseTowers3]", "Owns=True", "[TheGoochEnterprises]", "Progress=2");
+            TestWorld.Fresh();
+            TestWorld.SavedCharacter();
+            TestWorld.SaveData("[Intro]", "HeistIntroComplete=True", "[EclipseTowers3]", "Owns=True", "[TheGoochEnterprises]", "Progress=2");
             var lines = ModWorld.Play(new[] { RecordScripts(4000) }, "wait 5000");
 
             Assert.DoesNotContain("loading: Loading Character Creator", lines);

@@ -12,9 +12,9 @@ namespace LosSantosHeists.Tests.ModStart
         [Fact]
         public void GoochLauncher_StartsTheMissionOfTheSavedProgress()
         {
-            ModWorld.Fresh();
-            ModWorld.SavedCharacter();
-            ModWorld.SaveData("[Intro]", "HeistIntroComplete=False", "[TheGoochEnterprises]", "Progress=1");
+            TestWorld.Fresh();
+            TestWorld.SavedCharacter();
+            TestWorld.SaveData("[Intro]", "HeistIntroComplete=False", "[TheGoochEnterprises]", "Progress=1");
             string before = "?", after = null;
             var lines = ModWorld.Play(new (int, System.Action)[]
             {
@@ -31,8 +31,8 @@ namespace LosSantosHeists.Tests.ModStart
         [Fact]
         public void MissionController_TicksBlowTorchesToItsEnd_ThenItIsCleanedUp()
         {
-            ModWorld.Fresh();
-            ModWorld.SavedCharacter();
+            TestWorld.Fresh();
+            TestWorld.SavedCharacter();
             StandIn.FixedRandom = 2; // the torch outside the building
             bool snowDuring = false;
             var lines = ModWorld.Play(new (int, System.Action)[]
@@ -49,7 +49,7 @@ namespace LosSantosHeists.Tests.ModStart
             Assert.False(XmasSnow.Enabled);
             Assert.Null(MissionController.CurrentMission);
             Assert.Equal(1, GlobalStats.GoochEnterprisesProgress);
-            Assert.Equal(1, ModWorld.Saved("TheGoochEnterprises", "Progress", 0));
+            Assert.Equal(1, TestWorld.Saved("TheGoochEnterprises", "Progress", 0));
         }
     }
 }

@@ -14,8 +14,8 @@ namespace LosSantosHeists.Tests.ModStart
         [Fact]
         public void TransferCash_MovesTheCashToTheBank_AndClosesTheMenu()
         {
-            ModWorld.Fresh();
-            ModWorld.SavedCharacter();
+            TestWorld.Fresh();
+            TestWorld.SavedCharacter();
             int bank = -1, cash = -1;
             bool closed = false;
             var lines = ModWorld.Play(new (int, System.Action)[]
@@ -34,8 +34,8 @@ namespace LosSantosHeists.Tests.ModStart
         [Fact]
         public void ChangeAppearance_StartsTheCreatorOnTheSavedCharacter()
         {
-            ModWorld.Fresh();
-            ModWorld.SavedCharacter();
+            TestWorld.Fresh();
+            TestWorld.SavedCharacter();
             bool running = false;
             var lines = ModWorld.Play(new (int, System.Action)[] { (5000, () => running = CharacterCreator.scriptRunning) },
                 "wait 4000", "InteractionMenu", "wait 500", "FrontendAccept", "wait 2000");
@@ -48,8 +48,8 @@ namespace LosSantosHeists.Tests.ModStart
         [Fact]
         public void TransferCash_AtZeroCash_IsDimmedWithAWarning_AndDoesNothing()
         {
-            ModWorld.Fresh();
-            ModWorld.SavedCharacter();
+            TestWorld.Fresh();
+            TestWorld.SavedCharacter();
             bool open = false, badge = false;
             int alpha = 0, bank = -1;
             ModWorld.Play(new (int, System.Action)[]

@@ -11,8 +11,8 @@ namespace LosSantosHeists.Tests.ModStart
         [Fact]
         public void NewPlayer_ReachesTheIntro_AndItsEndSavesIt_AndOffersTheApartment()
         {
-            ModWorld.Fresh();
-            ModWorld.SavedCharacter();
+            TestWorld.Fresh();
+            TestWorld.SavedCharacter();
             string apartment = null;
             bool playedAt5m = true;
             var lines = ModWorld.Play(new (int, System.Action)[]
@@ -25,7 +25,7 @@ namespace LosSantosHeists.Tests.ModStart
             Assert.False(playedAt5m);
             int started = lines.IndexOf("cutscene started: heist_int"), ended = lines.IndexOf("cutscene ended: heist_int");
             Assert.True(started >= 0 && ended > started);
-            Assert.True(ModWorld.Saved("Intro", "HeistIntroComplete", false));
+            Assert.True(TestWorld.Saved("Intro", "HeistIntroComplete", false));
             Assert.Equal("EclipseTowers3", apartment);
             Assert.Contains(lines.Skip(ended), l => l.StartsWith("blip removed: Lester"));
         }

@@ -12,8 +12,8 @@ namespace LosSantosHeists.Tests.ModStart
         [Fact]
         public void BankAndRP_ChangeThroughTheHandler_AndTheHudsShowThem()
         {
-            ModWorld.Fresh();
-            ModWorld.SavedCharacter();
+            TestWorld.Fresh();
+            TestWorld.SavedCharacter();
             var lines = ModWorld.Play(new (int, System.Action)[]
             {
                 (3500, () => { P.AddBank(1000); P.RemoveBank(250); P.AddRP(900); }),
