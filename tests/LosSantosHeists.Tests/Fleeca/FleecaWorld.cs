@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using System.IO;
 using GTA;
 using System.Linq;
-using System.Xml.Linq;
 using LosSantosHeists.GlobalScripts;
 
 namespace LosSantosHeists.Tests.Fleeca

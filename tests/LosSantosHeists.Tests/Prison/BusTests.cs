@@ -26,7 +26,7 @@ namespace LosSantosHeists.Tests.Prison
             Assert.Contains(lines, l => l.Contains("ADD_MISSION_RESULT_TO_WALL(\"CELEB_HEIST\", \"SETUP\", \"PASSED\""));
             Assert.Contains("scaleform HUD21.SET_PLAYER_MP_CASH(0, 8000)", lines);
             Assert.Contains(lines, l => l.StartsWith("scaleform HUD19.SET_RANK_SCORES(") && l.Contains(", 5000, "));
-            Assert.True(PrisonWorld.Saved("ThePrisonBreak", "BusSetup", false));
+            Assert.True(TestWorld.Saved("ThePrisonBreak", "BusSetup", false));
             Assert.Equal("test: blips left: none", lines[end - 1]);
         }
 
@@ -42,7 +42,7 @@ namespace LosSantosHeists.Tests.Prison
             // the bus and its escort again, and the mission still the current one
             Assert.Contains("blip added: Standard Prison Bus at 1926.49 2603.27 45.36", lines.Skip(failed));
             Assert.DoesNotContain("test: mission none", lines);
-            Assert.False(PrisonWorld.Saved("ThePrisonBreak", "BusSetup", true));
+            Assert.False(TestWorld.Saved("ThePrisonBreak", "BusSetup", true));
         }
 
         [Fact]

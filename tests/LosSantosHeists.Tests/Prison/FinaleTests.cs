@@ -56,8 +56,8 @@ namespace LosSantosHeists.Tests.Prison
             Assert.Contains("scaleform HUD21.SET_PLAYER_MP_CASH(0, 500000)", lines);
             Assert.Contains(lines, l => l.StartsWith("scaleform HUD19.SET_RANK_SCORES(") && l.Contains(", 9000, "));
             foreach (string setup in new[] { "PlaneSetup", "BusSetup", "StationSetup", "WetWorkSetup" })
-                Assert.False(PrisonWorld.Saved("ThePrisonBreak", setup, true));
-            Assert.Equal(69, PrisonWorld.Saved("Profile", "State", 1));
+                Assert.False(TestWorld.Saved("ThePrisonBreak", setup, true));
+            Assert.Equal(69, TestWorld.Saved("Profile", "State", 1));
             Assert.Equal("test: blips left: none", lines[end - 1]);
             // PrisonBreakFinaleExt: the prison's scripts are ended while the finale runs, and only then
             int ended = lines.IndexOf("test: re_prison ended");
@@ -86,7 +86,7 @@ namespace LosSantosHeists.Tests.Prison
             Assert.Equal("test: blips left: none", lines[end - 1]);
             Assert.Contains("test: re_prison running", lines.Skip(end));
             foreach (string setup in new[] { "PlaneSetup", "BusSetup", "StationSetup", "WetWorkSetup" })
-                Assert.True(PrisonWorld.Saved("ThePrisonBreak", setup, false));
+                Assert.True(TestWorld.Saved("ThePrisonBreak", setup, false));
         }
     }
 }

@@ -27,7 +27,7 @@ namespace LosSantosHeists.Tests.Prison
             Assert.Contains(lines, l => l.Contains("ADD_MISSION_RESULT_TO_WALL(\"CELEB_HEIST\", \"SETUP\", \"PASSED\""));
             Assert.Contains("scaleform HUD21.SET_PLAYER_MP_CASH(0, 10000)", lines);
             Assert.Contains(lines, l => l.StartsWith("scaleform HUD19.SET_RANK_SCORES(") && l.Contains(", 6000, "));
-            Assert.True(PrisonWorld.Saved("ThePrisonBreak", "PlaneSetup", false));
+            Assert.True(TestWorld.Saved("ThePrisonBreak", "PlaneSetup", false));
             Assert.Equal("test: blips left: none", lines[end - 1]);
         }
 
@@ -55,7 +55,7 @@ namespace LosSantosHeists.Tests.Prison
             int start = lines.IndexOf("test: mission PrisonPlaneSetup"), end = lines.IndexOf("test: mission none");
             Assert.True(start >= 0 && end > start);
             Assert.Contains(lines, l => l.Contains("ADD_MISSION_RESULT_TO_WALL(\"CELEB_HEIST\", \"SETUP\", \"FAILED\", \"The Velum was destroyed.\""));
-            Assert.False(PrisonWorld.Saved("ThePrisonBreak", "PlaneSetup", true));
+            Assert.False(TestWorld.Saved("ThePrisonBreak", "PlaneSetup", true));
             Assert.Equal("test: blips left: none", lines[end - 1]);
         }
     }

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Xml.Linq;
 using GTA;
 using GTA.Native;
 using LosSantosHeists.GlobalScripts;
@@ -13,19 +11,6 @@ namespace LosSantosHeists.Tests.Prison
     /// job from the planning board; the program played through the example host, with the MissionWatch beside it.</summary>
     public static class PrisonWorld
     {
-        private static readonly string[] CharacterPaths =
-        {
-            "Gender", "Heritage/Mom", "Heritage/Dad", "Heritage/Resemblance", "Heritage/SkinTone",
-            "Features/Nose/NarrowWide", "Features/Nose/UpDown", "Features/Nose/TipUpDown", "Features/Nose/BrokenLeftRight",
-            "Features/Nose/ShortLong", "Features/Nose/CrookedCurved", "Features/Brow/UpDown", "Features/Brow/InOut",
-            "Features/Cheeks/Cheekbones/InOut", "Features/Cheeks/Cheekbones/UpDown", "Features/Cheeks/GauntPuffed",
-            "Features/Eyes", "Features/Lips/ThinFat", "Features/Jaw/NarrowWide", "Features/Jaw/RoundSquare",
-            "Features/Chin/Profile/UpDown", "Features/Chin/Profile/InOut", "Features/Chin/Shape/RoundedBum", "Features/Chin/Shape/SquarePointed",
-            "Appearance/Hair/Selection", "Appearance/Hair/Color", "Appearance/EyeColor/Selection",
-        };
-        private static readonly string[] Overlays = { "Eyebrows", "FacialHair", "SkinBlemishes", "SkinAging", "SkinComplexion", "MolesFreckles", "SkinDamage", "EyeMakeup", "Lipstick" };
-        private static readonly string[] PedComps = { "Head", "Beard", "Hair", "Torso", "Legs", "Hands", "Foot", "Neck", "Accessories1", "Accessories2", "Decals", "Tops" };
-
         /// <summary>A fresh world and the mod's static state as a fresh load of the scripts has it, a saved character, and
         /// save data: the intro done, the apartment owned, the Prison strand chosen, all four setups done when
         /// <paramref name="setupsDone"/>. GET_RANDOM_INT_IN_RANGE answers <paramref name="random"/> clamped into its range
@@ -34,38 +19,13 @@ namespace LosSantosHeists.Tests.Prison
         {
             TestWorld.Fresh();
             StandIn.FixedRandom = random;
-            LosSantosHeists.CharacterCreation.CharacterCreator.scriptRunning = false;
-            HeistIntroCutscene.iParam0 = -1;
-            HeistIntroCutscene.IsComplete = false;
-            MissionController.CurrentMission = null;
-            LosSantosHeists.Apartments.ApartmentPool.CurrentPlayersApartment = null;
-            LosSantosHeists.Xmas.XmasSnow.Enabled = false;
-            LanviTec.GameWorld.Mission.IsOnMission = false;
-
-            var root = new XElement("CharacterData");
-            foreach (string path in CharacterPaths
-                .Concat(Overlays.SelectMany(o => new[] { "Appearance/" + o + "/Selection", "Appearance/" + o + "/Opacity", "Appearance/" + o + "/Color" }))
-                .Concat(PedComps.SelectMany(c => new[] { "PedComps/" + c + "/Drawable", "PedComps/" + c + "/Texture" })))
-            {
-                XElement at = root;
-                foreach (string name in path.Split('/'))
-                {
-                    XElement next = at.Element(name);
-                    if (next == null) at.Add(next = new XElement(name));
-                    at = next;
-                }
-                at.Value = "0";
-            }
-            File.WriteAllText("scripts\\CharacterData.xml", root.ToString());
-            File.WriteAllLines("scripts\\SaveData.ini", new[]
+            TestWorld.SavedCharacter();
+            TestWorld.SaveData(new[]
             {
                 "[Intro]", "HeistIntroComplete=True", "[EclipseTowers3]", "Owns=True", "Theme=1", "[Profile]", "State=1",
                 "[ThePrisonBreak]", "PlaneSetup=" + setupsDone, "BusSetup=" + setupsDone, "StationSetup=" + setupsDone, "WetWorkSetup=" + setupsDone,
             });
         }
-
-        /// <summary>A value of the save data as the mod wrote it.</summary>
-        public static T Saved<T>(string section, string key, T fallback) => ScriptSettings.Load("scripts\\SaveData.ini").GetValue(section, key, fallback);
 
         /// <summary>The input that enters the apartment, looks at the planning board, moves the highlight from the Plane
         /// (slot 14) up to slot 14 + <paramref name="up"/>, accepts it (with all four setups done any slot starts the

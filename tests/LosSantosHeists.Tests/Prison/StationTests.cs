@@ -35,7 +35,7 @@ namespace LosSantosHeists.Tests.Prison
             Assert.Contains(lines, l => l.Contains("ADD_MISSION_RESULT_TO_WALL(\"CELEB_HEIST\", \"SETUP\", \"PASSED\""));
             Assert.Contains("scaleform HUD21.SET_PLAYER_MP_CASH(0, 5000)", lines);
             Assert.Contains(lines, l => l.StartsWith("scaleform HUD19.SET_RANK_SCORES(") && l.Contains(", 2000, "));
-            Assert.True(PrisonWorld.Saved("ThePrisonBreak", "StationSetup", false));
+            Assert.True(TestWorld.Saved("ThePrisonBreak", "StationSetup", false));
             Assert.Equal("test: blips left: none", lines[end - 1]);
         }
 
@@ -67,7 +67,7 @@ namespace LosSantosHeists.Tests.Prison
             Assert.Contains(lines, l => l.Contains("ADD_MISSION_RESULT_TO_WALL(\"CELEB_HEIST\", \"SETUP\", \"PASSED\""));
             Assert.Contains("scaleform HUD21.SET_PLAYER_MP_CASH(0, 8000)", lines);
             Assert.Contains(lines, l => l.StartsWith("scaleform HUD19.SET_RANK_SCORES(") && l.Contains(", 5000, "));
-            Assert.True(PrisonWorld.Saved("ThePrisonBreak", "StationSetup", false));
+            Assert.True(TestWorld.Saved("ThePrisonBreak", "StationSetup", false));
             Assert.Equal("test: blips left: none", lines[end - 1]);
         }
 
@@ -87,7 +87,7 @@ namespace LosSantosHeists.Tests.Prison
             int again = lines.IndexOf("test: mission PrisonStationSetupVar2", failed);
             Assert.True(again > lines.IndexOf("test: mission none", start) && lines.IndexOf("test: mission none", start) > start);
             Assert.Contains("blip added: Standard at 962.89 -2909.47 4.92", lines.Skip(again));
-            Assert.False(PrisonWorld.Saved("ThePrisonBreak", "StationSetup", true));
+            Assert.False(TestWorld.Saved("ThePrisonBreak", "StationSetup", true));
         }
     }
 }

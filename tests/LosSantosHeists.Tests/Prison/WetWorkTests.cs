@@ -36,7 +36,7 @@ namespace LosSantosHeists.Tests.Prison
             // 250 RP for the deposition, then 3000
             Assert.Contains(lines, l => l.StartsWith("scaleform HUD19.SET_RANK_SCORES(") && l.Contains(", 250, "));
             Assert.Contains(lines, l => l.StartsWith("scaleform HUD19.SET_RANK_SCORES(") && l.Contains(", 3250, "));
-            Assert.True(PrisonWorld.Saved("ThePrisonBreak", "WetWorkSetup", false));
+            Assert.True(TestWorld.Saved("ThePrisonBreak", "WetWorkSetup", false));
             Assert.Equal("test: blips left: none", lines[end - 1]);
         }
 
@@ -52,7 +52,7 @@ namespace LosSantosHeists.Tests.Prison
             Assert.True(start >= 0 && end > lines.IndexOf(Failed(why)) && lines.IndexOf(Failed(why)) > start);
             Assert.Equal("test: blips left: none", lines[end - 1]);
             Assert.DoesNotContain("test: wanted 5", lines);
-            Assert.False(PrisonWorld.Saved("ThePrisonBreak", "WetWorkSetup", true));
+            Assert.False(TestWorld.Saved("ThePrisonBreak", "WetWorkSetup", true));
         }
 
         [Fact]
@@ -74,7 +74,7 @@ namespace LosSantosHeists.Tests.Prison
             Assert.Contains(lines, l => l.Contains("ADD_MISSION_RESULT_TO_WALL(\"CELEB_HEIST\", \"SETUP\", \"PASSED\""));
             Assert.Contains("scaleform HUD21.SET_PLAYER_MP_CASH(0, 5000)", lines);
             Assert.Contains(lines, l => l.StartsWith("scaleform HUD19.SET_RANK_SCORES(") && l.Contains(", 3000, "));
-            Assert.True(PrisonWorld.Saved("ThePrisonBreak", "WetWorkSetup", false));
+            Assert.True(TestWorld.Saved("ThePrisonBreak", "WetWorkSetup", false));
             Assert.Equal("test: blips left: none", lines[end - 1]);
         }
     }
