@@ -261,6 +261,8 @@ namespace GTA
 				case Hash.GET_MAX_WANTED_LEVEL: return maxWantedLevel;
 				case Hash.SET_MAX_WANTED_LEVEL: maxWantedLevel = a[0].Int; return null;
 				case Hash.DISPLAY_HUD: GTA.UI.Hud.IsVisible = a[0].Bool; return null;
+				case Hash.SET_RESTART_COORD_OVERRIDE: RestartOverride = (new Vector3(a[0].Float, a[1].Float, a[2].Float), a[3].Float); return null;
+				case Hash.CLEAR_RESTART_COORD_OVERRIDE: RestartOverride = null; return null;
 				case Hash.DRAW_SPRITE: Drawn.Add("sprite " + a[0].Text + " " + a[1].Text + " " + string.Join(" ", a.Skip(2).Take(4))); return null;
 				case Hash.DRAW_RECT: Drawn.Add("rect " + string.Join(" ", a.Take(8))); return null;
 				case Hash.GET_NUM_PED_HAIR_TINTS:

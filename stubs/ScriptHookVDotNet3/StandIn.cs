@@ -36,7 +36,7 @@
 //   destroy R   every vehicle within R metres is destroyed (health 0: IsConsideredDestroyed, not driveable)
 //   damage R    every prop within R metres is damaged: health DamageHp (500) less
 //   (what kill, destroy and damage hit counts as damaged by the player's ped: Entity.HasBeenDamagedBy)
-//   die         the player's ped dies; the game respawns it RespawnMs (5 s) later
+//   die         the player's ped dies; the game respawns it RespawnMs (5 s) later (at the restart override if set)
 //   lose        the player loses the cops (wanted level 0)
 //   hold C      the control C (a GTA.Control name) is held down: just pressed in this frame, pressed in every frame after
 //   release C   the held control C is let go: just released in this frame (hold and release use up their frame too)
@@ -134,6 +134,8 @@ namespace GTA
 		private sealed class Move { public Ped Ped; public Entity Mover, Target; public Vector3 To; public int Task, Until; }
 		private static readonly Dictionary<int, Move> moves = new Dictionary<int, Move>(); // the running go/drive task of a ped, by handle
 		private static int diedAt;
+		/// <summary>Where the game restarts the player after death (SET_RESTART_COORD_OVERRIDE); null: where it died.</summary>
+		internal static (Vector3 at, float heading)? RestartOverride;
 
 		static StandIn() { Reset(); }
 
@@ -156,7 +158,7 @@ namespace GTA
 			TimeOfDay = TimeSpan.FromHours(12);
 			LastSoundId = LastNotificationId = 0;
 			fadedOut = false; fadeEnd = 0;
-			moves.Clear(); diedAt = -1;
+			moves.Clear(); diedAt = -1; RestartOverride = null;
 			World.Weather = Weather.ExtraSunny;
 			Game.IsMissionActive = false;
 			Game.Player.CanControlCharacter = true;
@@ -314,12 +316,17 @@ namespace GTA
 			}
 		}
 
-		/// <summary>The game respawns the player: RespawnMs after its death the player's ped is alive again.</summary>
+		/// <summary>The game respawns the player: RespawnMs after its death the player's ped is alive again, at the
+		/// restart override when one is set (else where it died).</summary>
 		private static void Respawn()
 		{
 			if (PlayerPed.IsAlive) diedAt = -1;
 			else if (diedAt < 0) diedAt = GameTime;
-			else if (GameTime - diedAt >= RespawnMs) PlayerPed.Resurrect();
+			else if (GameTime - diedAt >= RespawnMs)
+			{
+				PlayerPed.Resurrect();
+				if (RestartOverride.HasValue) { PlayerPed.Position = RestartOverride.Value.at; PlayerPed.Heading = RestartOverride.Value.heading; }
+			}
 		}
 
 		// ---- output ----

@@ -102,6 +102,27 @@ namespace LosSantosHeists.Tests.Library
         }
 
         [Fact]
+        public void CustomSpawnPutsTheRespawnedPlayerThereUntilCleared()
+        {
+            Lib.Fresh();
+            Ped player = Game.Player.Character;
+            player.Position = new Vector3(10f, 20f, 30f);
+            Respawn.CustomSpawn = new Vector4(100f, 200f, 30f, 90f);
+            player.Health = 0;
+            Lib.Frames(StandIn.RespawnMs / StandIn.FrameMs + 2);
+            Assert.True(player.IsAlive);
+            Assert.Equal(100f, player.Position.X);
+            Assert.Equal(200f, player.Position.Y);
+
+            Respawn.CustomSpawn = default;
+            player.Position = new Vector3(10f, 20f, 30f);
+            player.Health = 0;
+            Lib.Frames(StandIn.RespawnMs / StandIn.FrameMs + 2);
+            Assert.True(player.IsAlive);
+            Assert.Equal(10f, player.Position.X);
+        }
+
+        [Fact]
         public void DoorSystemRegistersEachDoorByItsOwnHash()
         {
             Lib.Fresh();
