@@ -160,7 +160,7 @@ namespace GTA
 
 		public Vector3 Position { get; set; }
 		public Vector3 Rotation { get; set; }
-		public float FieldOfView { get; set; }
+		internal float FieldOfView { get; set; }
 		public bool IsActive { get; set; }
 
 		public void InterpTo(Camera to, int duration, int easePosition, int easeRotation) => to.IsActive = true;
@@ -182,14 +182,12 @@ namespace GTA
 	public sealed class Blip : PoolObject
 	{
 		internal readonly Entity entity;
-		internal float radius;
 		private Vector3 position;
 
-		internal Blip(Entity entity, Vector3 position, float radius = 0f)
+		internal Blip(Entity entity, Vector3 position)
 		{
 			this.entity = entity;
 			this.position = position;
-			this.radius = radius;
 			if (entity != null) entity.blip = this;
 			StandIn.BlipAdded(this);
 		}
@@ -219,14 +217,13 @@ namespace GTA
 
 	public class EntityBone
 	{
-		internal EntityBone(Entity owner, int index) { Owner = owner; Index = index; }
+		internal EntityBone(Entity owner) { Owner = owner; }
 		internal Entity Owner { get; }
-		internal int Index { get; }
 	}
 
 	public class PedBone : EntityBone
 	{
-		internal PedBone(Ped owner, int index) : base(owner, index) { }
+		internal PedBone(Ped owner) : base(owner) { }
 	}
 
 	public class EntityBoneCollection : IEnumerable<EntityBone>
@@ -239,7 +236,7 @@ namespace GTA
 	{
 		private readonly Ped owner;
 		internal PedBoneCollection(Ped owner) { this.owner = owner; }
-		public PedBone this[Bone boneId] => new PedBone(owner, (int)boneId);
+		public PedBone this[Bone boneId] => new PedBone(owner);
 		IEnumerator<PedBone> IEnumerable<PedBone>.GetEnumerator() { yield break; }
 	}
 

@@ -10,8 +10,8 @@ namespace GTA
 {
 	public static partial class StandIn
 	{
-		/// <summary>How long a started cutscene plays, in game time: long enough for the latest cutscene time a script
-		/// waits for (GET_CUTSCENE_TIME reaching 29000 in the scope out's end, 17000 in the Fleeca finale's).</summary>
+		/// <summary>How long a started cutscene plays, in game time: longer than any cutscene time (GET_CUTSCENE_TIME)
+		/// that a script waits for.</summary>
 		public const int CutsceneMs = 30000;
 		/// <summary>How long one line of a scripted conversation plays.</summary>
 		public const int ConversationLineMs = 2000;
@@ -278,11 +278,6 @@ namespace GTA
 
 				// controls
 				case Hash.IS_CONTROL_JUST_PRESSED: return ControlState(a[1].Int, 1, false);
-				case Hash.IS_CONTROL_PRESSED: return ControlState(a[1].Int, 0, false);
-				case Hash.IS_CONTROL_JUST_RELEASED: return ControlState(a[1].Int, 2, false);
-				case Hash.IS_DISABLED_CONTROL_JUST_PRESSED: return ControlState(a[1].Int, 1, true);
-				case Hash.IS_DISABLED_CONTROL_PRESSED: return ControlState(a[1].Int, 0, true);
-				case Hash.IS_DISABLED_CONTROL_JUST_RELEASED: return ControlState(a[1].Int, 2, true);
 				case Hash.GET_CONTROL_NORMAL:
 				case Hash.GET_CONTROL_UNBOUND_NORMAL: return ControlState(a[1].Int, 0, false) ? 1f : 0f;
 				case Hash.GET_DISABLED_CONTROL_NORMAL: return ControlState(a[1].Int, 0, true) ? 1f : 0f;
@@ -423,11 +418,7 @@ namespace GTA
 
 				// fades
 				case Hash.DO_SCREEN_FADE_IN: Fade(false, a[0].Int); return null;
-				case Hash.DO_SCREEN_FADE_OUT: Fade(true, a[0].Int); return null;
 				case Hash.IS_SCREEN_FADED_OUT: return IsFadedOut;
-				case Hash.IS_SCREEN_FADED_IN: return IsFadedIn;
-				case Hash.IS_SCREEN_FADING_OUT: return IsFading(true);
-				case Hash.IS_SCREEN_FADING_IN: return IsFading(false);
 
 				// cutscenes
 				case Hash.REQUEST_CUTSCENE:
@@ -440,12 +431,9 @@ namespace GTA
 					Event("cutscene started: " + cutscenePlaying);
 					return null;
 				case Hash.IS_CUTSCENE_PLAYING:
-				case Hash.IS_CUTSCENE_ACTIVE: return cutscenePlaying != null;
-				case Hash.HAS_CUTSCENE_FINISHED: return cutscenePlaying == null;
 				case Hash.GET_CUTSCENE_TIME: return cutscenePlaying == null ? 0 : GameTime - cutsceneStart;
 				case Hash.GET_CUTSCENE_TOTAL_DURATION: return cutscenePlaying == null ? 0 : CutsceneMs;
 				case Hash.STOP_CUTSCENE_IMMEDIATELY: StopCutscene(); return null;
-				case Hash.REMOVE_CUTSCENE: cutsceneRequested = null; return null;
 
 				// text labels and conversations
 				case Hash.REQUEST_ADDITIONAL_TEXT: return Request("text", a[0]);

@@ -311,8 +311,9 @@ namespace GTA
 			foreach (Move m in moves.Values.Where(m => GameTime >= m.Until).ToList())
 			{
 				moves.Remove(m.Ped.Handle);
+				if (m.Target != null && !m.Target.Exists()) continue;
 				if (m.Ped.Exists() && m.Ped.IsAlive && m.Mover.Exists() && !m.Mover.IsPositionFrozen)
-					m.Mover.Position = m.Target != null && m.Target.Exists() ? m.Target.GetOffsetPosition(m.To) : m.To;
+					m.Mover.Position = m.Target != null ? m.Target.GetOffsetPosition(m.To) : m.To;
 			}
 		}
 
@@ -375,7 +376,6 @@ namespace GTA
 
 		internal static bool IsFadedIn => !fadedOut && GameTime >= fadeEnd;
 		internal static bool IsFadedOut => fadedOut && GameTime >= fadeEnd;
-		internal static bool IsFading(bool outward) => fadedOut == outward && GameTime < fadeEnd;
 
 		internal static void Fade(bool outward, int ms)
 		{

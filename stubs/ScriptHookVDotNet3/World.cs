@@ -20,7 +20,7 @@ namespace GTA
 		public static void AddExplosion(Vector3 position, ExplosionType type, float radius, float cameraShake, Ped owner = null, bool aubidble = true, bool invisible = false)
 			=> StandIn.Event("explosion: " + type + " at " + position);
 		public static Blip CreateBlip(Vector3 position) => new Blip(null, position);
-		public static Blip CreateBlip(Vector3 position, float radius) => new Blip(null, position, radius);
+		public static Blip CreateBlip(Vector3 position, float radius) => new Blip(null, position);
 		public static Camera CreateCamera(Vector3 position, Vector3 rotation, float fov) => new Camera(position, rotation, fov);
 		public static Ped CreatePed(Model model, Vector3 position, float heading = 0f) => new Ped(model, position, heading);
 		public static Vehicle CreateVehicle(Model model, Vector3 position, float heading = 0f) => new Vehicle(model, position, heading);
