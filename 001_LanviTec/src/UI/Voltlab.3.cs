@@ -65,7 +65,6 @@ namespace LanviTec.UI
                 case 1:
                     if (Game.GameTime > Timer)
                     {
-                        Audios.Audios.PlaySoundFrontend(-1, "HACKING_FAILURE");
                         StartResultFlash();
                         break;
                     }
