@@ -998,8 +998,8 @@ namespace LosSantosHeists.TheFleecaJob
                                     {
                                         ApartmentPool.CurrentPlayersApartment = apartment;
                                     }
+                                    ApartmentPool.CurrentPlayersApartment.LoadApartment();
                                 }
-                                ApartmentPool.CurrentPlayersApartment.LoadApartment();
                                 ApartmentPool.CurrentPlayersApartment.PlayHeistCutscene("mph_tut_mid");
                                 while(!Game.IsCutsceneActive)
                                 {

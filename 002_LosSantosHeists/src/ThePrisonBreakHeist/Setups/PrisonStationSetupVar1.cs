@@ -475,8 +475,8 @@ public class PrisonStationSetupVar1 : MissionBase
 					{
 						ApartmentPool.CurrentPlayersApartment = apartment;
 					}
+					ApartmentPool.CurrentPlayersApartment?.LoadApartment();
 				}
-				ApartmentPool.CurrentPlayersApartment?.LoadApartment();
 				// The cutscene starts partway through the door animation, at 70%, so the two
 				// overlap without a visible gap.
 				ApartmentPool.CurrentPlayersApartment?.PlayHeistCutscene("mph_pri_sta_ext");
