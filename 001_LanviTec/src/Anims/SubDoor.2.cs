@@ -25,12 +25,12 @@ namespace LanviTec.Anims
             Game.Player.Character.CanSwitchWeapons = false;
 
             Streamings.RequestAnimDict(BlowTorchAnimDict, 5000);
-            var pedStartPosition = Function.Call<Vector3>(Hash.GET_ANIM_INITIAL_OFFSET_POSITION, BlowTorchAnimDict, "action_a", Handle.Position.X, Handle.Position.Y, Handle.Position.Z, Handle.Rotation.X, Handle.Rotation.Y, Handle.Rotation.Z, 0f, 2);
-            var pedStartRotation = Function.Call<Vector3>(Hash.GET_ANIM_INITIAL_OFFSET_ROTATION, BlowTorchAnimDict, "action_a", Handle.Position.X, Handle.Position.Y, Handle.Position.Z, Handle.Rotation.X, Handle.Rotation.Y, Handle.Rotation.Z, 0f, 2);
+            // Update already worked out where the player starts the scene (IntialOffset).
+            var pedStartRotation = Streamings.GetAnimIntialOffsetRotation(BlowTorchAnimDict, "action_a", Handle.Position, Handle.Rotation).Result;
 
             int sequence = 0;
             Function.Call(Hash.OPEN_SEQUENCE_TASK, (void*)&sequence);
-            Function.Call(Hash.TASK_PED_SLIDE_TO_COORD, 0, pedStartPosition.X, pedStartPosition.Y, pedStartPosition.Z, pedStartRotation.Z, 1f);
+            Function.Call(Hash.TASK_PED_SLIDE_TO_COORD, 0, IntialOffset.X, IntialOffset.Y, IntialOffset.Z, pedStartRotation.Z, 1f);
             Function.Call(Hash.CLOSE_SEQUENCE_TASK, sequence);
             Function.Call(Hash.TASK_PERFORM_SEQUENCE, Game.Player.Character, sequence);
             Function.Call(Hash.CLEAR_SEQUENCE_TASK, (void*)&sequence);
