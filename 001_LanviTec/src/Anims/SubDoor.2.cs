@@ -26,7 +26,7 @@ namespace LanviTec.Anims
 
             Streamings.RequestAnimDict(BlowTorchAnimDict, 5000);
             // Update already worked out where the player starts the scene (IntialOffset).
-            var pedStartRotation = Streamings.GetAnimIntialOffsetRotation(BlowTorchAnimDict, "action_a", Handle.Position, Handle.Rotation).Result;
+            var pedStartRotation = Function.Call<Vector3>(Hash.GET_ANIM_INITIAL_OFFSET_ROTATION, BlowTorchAnimDict, "action_a", Handle.Position.X, Handle.Position.Y, Handle.Position.Z, Handle.Rotation.X, Handle.Rotation.Y, Handle.Rotation.Z, 0f, 2);
 
             int sequence = 0;
             Function.Call(Hash.OPEN_SEQUENCE_TASK, (void*)&sequence);
