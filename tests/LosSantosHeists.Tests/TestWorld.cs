@@ -53,6 +53,7 @@ namespace LosSantosHeists.Tests
             LosSantosHeists.GlobalScripts.HeistIntroCutscene.iParam0 = -1;
             LosSantosHeists.GlobalScripts.HeistIntroCutscene.IsComplete = false;
             LosSantosHeists.GlobalScripts.GlobalStats.GoochEnterprisesProgress = 0;
+            LosSantosHeists.GlobalScripts.GlobalStats.TheFleecaJobMultiplier = LosSantosHeists.GlobalScripts.GlobalStats.ThePrisonBreakMultiplier = 1f;
             LosSantosHeists.GlobalScripts.MissionController.CurrentMission = null;
             LosSantosHeists.Apartments.ApartmentPool.CurrentPlayersApartment = null;
             LosSantosHeists.Xmas.XmasSnow.Enabled = false;

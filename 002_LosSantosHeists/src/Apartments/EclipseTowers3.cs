@@ -804,6 +804,18 @@ namespace LosSantosHeists.Apartments
                         {
                             bool telportedAlready = false;
 
+                            // The Difficulty row's selection (Easy, Normal, Hard) sets the pay
+                            // multiplier of the heist being played.
+                            float multiplier = new float[] { 0.75f, 1f, 1.25f }[_Difficulty.CurrentSelection];
+                            if (iParam0.CurrentState == HeistPlanningController.State.Fleeca)
+                            {
+                                GlobalStats.TheFleecaJobMultiplier = multiplier;
+                            }
+                            else if (iParam0.CurrentState == HeistPlanningController.State.Prison)
+                            {
+                                GlobalStats.ThePrisonBreakMultiplier = multiplier;
+                            }
+
                             // Dispose everything
                             _Lobby?.Dispose();
                             _Lobby = null;

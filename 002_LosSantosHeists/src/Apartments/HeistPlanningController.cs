@@ -965,11 +965,11 @@ Half of the team has to get a police cruiser, pose as cops, and go into a police
                     MyHeadshot.Register();
 
                     Scaleforms.CallFunction(HeistBoardScaleform, "SET_LABELS", Game.GetLocalizedString(iLocal0[1]), Game.GetLocalizedString("HEIST_LAUN_0"), Game.GetLocalizedString("HEIST_TAKE"), Game.GetLocalizedString("HEIST_PLAN"), Game.GetLocalizedString("HEIST_TOTAL"), "", "ROLE", "CUT", "STATUS", "", "");
-                    Scaleforms.CallFunction(HeistBoardScaleform, "ADD_CREW_MEMBER", 0, Game.Player.Name, GlobalScripts.GlobalScriptController.ProgressionHandler.PlayerLevel, "", "Prison Guard/Evac", 0, Game.GetLocalizedString("HEIST_RDY_NO"), 7, 150000f * GlobalScripts.GlobalStats.TheFleecaJobMultiplier, "100", 0, "", "", 1);
+                    Scaleforms.CallFunction(HeistBoardScaleform, "ADD_CREW_MEMBER", 0, Game.Player.Name, GlobalScripts.GlobalScriptController.ProgressionHandler.PlayerLevel, "", "Prison Guard/Evac", 0, Game.GetLocalizedString("HEIST_RDY_NO"), 7, 150000f * GlobalScripts.GlobalStats.ThePrisonBreakMultiplier, "100", 0, "", "", 1);
                     Scaleforms.CallFunction(HeistBoardScaleform, "ADD_PLAYERCARD", 0, Game.Player.Name, GlobalScripts.GlobalScriptController.ProgressionHandler.PlayerLevel, "Prison Guard/Evac", MyHeadshot.TxdString, true, true, true, true, 1.0, "Heist Leader", "Clean Player", 100f, 100f, 100f, 100f, 100f, 100f, 100f);
-                    // The pie chart total is 500000 times the saved multiplier, while the crew row
-                    // uses 150000 times the same multiplier.
-                    Scaleforms.CallFunction(HeistBoardScaleform, "ADD_PIECHART", 500000f * GlobalScripts.GlobalStats.TheFleecaJobMultiplier, 100f, "0", "0", "0", "REWARD");
+                    // The pie chart total is 500000 times the Prison's multiplier, while the crew
+                    // row uses 150000 times the same multiplier.
+                    Scaleforms.CallFunction(HeistBoardScaleform, "ADD_PIECHART", 500000f * GlobalScripts.GlobalStats.ThePrisonBreakMultiplier, 100f, "0", "0", "0", "REWARD");
 
                     Scaleforms.CallFunction(HeistBoardScaleform, "ADD_PREVIEW", 0, Game.GetLocalizedString("HEIST_GEAR"), "");
                     Scaleforms.CallFunction(HeistBoardScaleform, "ADD_PREVIEW", 1, Game.GetLocalizedString("HEIST_VEH"), "");
@@ -981,11 +981,11 @@ Half of the team has to get a police cruiser, pose as cops, and go into a police
                     Scaleforms.CallFunction(HeistBoardScaleform, "LAUCNH_BUTTON_VISIBLE", true);
                     Scaleforms.CallFunction(HeistBoardScaleform, "LAUCNH_BUTTON_ENABLED", true);
                     Scaleforms.CallFunction(HeistBoardScaleform, "SET_LEADER_COST", Game.GetLocalizedString("HEIST_LCOST"), 0);
-                    Scaleforms.CallFunction(HeistBoardScaleform, "UPDATE_PIECHART", 500000f * GlobalScripts.GlobalStats.TheFleecaJobMultiplier, 100f, "0", "0", "0", "REWARD");
+                    Scaleforms.CallFunction(HeistBoardScaleform, "UPDATE_PIECHART", 500000f * GlobalScripts.GlobalStats.ThePrisonBreakMultiplier, 100f, "0", "0", "0", "REWARD");
 
                     Scaleforms.CallFunction(HeistBoardScaleform, "UPDATE_PREVIEW", 0, Game.GetLocalizedString("HEIST_GEAR"), "mpheist_pbf_gear");
                     Scaleforms.CallFunction(HeistBoardScaleform, "UPDATE_PREVIEW", 1, Game.GetLocalizedString("HEIST_VEH"), "mpheist_pbf_veh");
-                    Scaleforms.CallFunction(HeistBoardScaleform, "UPDATE_CREW_MEMBER", 0, Game.Player.Name, GlobalScripts.GlobalScriptController.ProgressionHandler.PlayerLevel, MyHeadshot.TxdString, "Prison Guard/Evac", 0, "Not Ready", 7, 150000f * GlobalScripts.GlobalStats.TheFleecaJobMultiplier, "100", 0, "", "", 1);
+                    Scaleforms.CallFunction(HeistBoardScaleform, "UPDATE_CREW_MEMBER", 0, Game.Player.Name, GlobalScripts.GlobalScriptController.ProgressionHandler.PlayerLevel, MyHeadshot.TxdString, "Prison Guard/Evac", 0, "Not Ready", 7, 150000f * GlobalScripts.GlobalStats.ThePrisonBreakMultiplier, "100", 0, "", "", 1);
 
                     MyHeadshot.Unregister();
 

@@ -1029,16 +1029,15 @@ namespace LosSantosHeists.TheFleecaJob
                         Function.Call(Hash.NEW_LOAD_SCENE_STOP);
                         int RPEarned = Maths.GetRandomIntInRange(9000, 11000);
 
-                        // The multiplier is cast to int before multiplying. A fractional
-                        // multiplier loses its fraction, so 1.5 pays 120000 and 2 pays 240000.
-                        // Values above 17895 overflow int.
-                        GlobalScriptController.ProgressionHandler.AddBank(120000 * (int)GlobalStats.TheFleecaJobMultiplier);
+                        // The pay is 120000 times the multiplier, truncated after multiplying, so
+                        // Easy (0.75) pays 90000.
+                        GlobalScriptController.ProgressionHandler.AddBank((int)(120000 * GlobalStats.TheFleecaJobMultiplier));
                         GlobalScriptController.ProgressionHandler.AddRP(RPEarned);
                         HeistScaleform = new HeistCeleb("HEIST", "PASSED");
                         // The "POTENTIAL TAKE" step counts from 0 to a fixed 150000. The "ACTUAL
                         // TAKE" step starts from 150000 times the multiplier and counts down to
                         // the paid amount.
-                        HeistScaleform?.Call(Function.Call<int>(Hash.GET_RANDOM_INT_IN_RANGE, 3000, 5000), Function.Call<int>(Hash.GET_RANDOM_INT_IN_RANGE, 5, 10), GlobalScriptController.ProgressionHandler.PreviousRP, GlobalScriptController.ProgressionHandler.RPStartLimit, GlobalScriptController.ProgressionHandler.RPEndLimit, GlobalScriptController.ProgressionHandler.PlayerLevel, new HeistCelebCashStep(0, 150000, "POTENTIAL TAKE"), new HeistCelebCashStep(150000 * (int)GlobalStats.TheFleecaJobMultiplier, 120000 * (int)GlobalStats.TheFleecaJobMultiplier, "ACTUAL TAKE"), new HeistCelebCashStep(120000 * (int)GlobalStats.TheFleecaJobMultiplier, 120000 * (int)GlobalStats.TheFleecaJobMultiplier, "TOTAL CASH EARNED"));
+                        HeistScaleform?.Call(RPEarned, Function.Call<int>(Hash.GET_RANDOM_INT_IN_RANGE, 5, 10), GlobalScriptController.ProgressionHandler.PreviousRP, GlobalScriptController.ProgressionHandler.RPStartLimit, GlobalScriptController.ProgressionHandler.RPEndLimit, GlobalScriptController.ProgressionHandler.PlayerLevel, new HeistCelebCashStep(0, 150000, "POTENTIAL TAKE"), new HeistCelebCashStep((int)(150000 * GlobalStats.TheFleecaJobMultiplier), (int)(120000 * GlobalStats.TheFleecaJobMultiplier), "ACTUAL TAKE"), new HeistCelebCashStep((int)(120000 * GlobalStats.TheFleecaJobMultiplier), (int)(120000 * GlobalStats.TheFleecaJobMultiplier), "TOTAL CASH EARNED"));
                         HeistScaleform = null;
                         // Rendering is paused here and resumed in stage 8 once the celebration
                         // cutscene is active, so the save happens behind a frozen

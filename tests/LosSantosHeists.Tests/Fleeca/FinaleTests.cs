@@ -50,9 +50,12 @@ namespace LosSantosHeists.Tests.Fleeca
             Assert.Contains("cutscene started: mph_tut_ext", lines);
             int passed = lines.IndexOf("scaleform HEIST_CELEBRATION.ADD_MISSION_RESULT_TO_WALL(\"CELEB_HEIST\", \"HEIST\", \"PASSED\", \"\", true, true, true)");
             Assert.True(passed > 0);
-            Assert.Contains("scaleform HUD21.SET_PLAYER_MP_CASH(0, 120000)", lines);
+            // the lobby's default, Easy (0.75x), paid and shown
+            Assert.Contains("scaleform HUD21.SET_PLAYER_MP_CASH(0, 90000)", lines);
+            Assert.Contains("scaleform HEIST_CELEBRATION.ADD_INCREMENTAL_CASH_WON_STEP(\"CELEB_HEIST\", \"SUMMARY\", 90000, 90000, \"TOTAL CASH EARNED\", \"\", \"\", \"\", 3, 3)", lines);
             int rp = lines.Select(l => Regex.Match(l, @"^scaleform HUD19\.SET_RANK_SCORES\(\d+, \d+, \d+, (\d+), \d+\)$")).Where(m => m.Success).Select(m => int.Parse(m.Groups[1].Value)).Last();
             Assert.InRange(rp, 9000, 11000);
+            Assert.Contains(lines, l => l.StartsWith("scaleform HEIST_CELEBRATION.ADD_REP_POINTS_AND_RANK_BAR_TO_WALL(\"CELEB_HEIST\", " + rp + ", "));
             // the bar cutscene and the stat wall after the celebration, and the render phases paused for them resumed
             int bar = lines.IndexOf("cutscene started: mph_fin_cel_bar");
             Assert.True(bar > passed);

@@ -7,12 +7,13 @@ namespace LosSantosHeists.Tests.Fleeca
     /// <summary>Job 2: the Kuruma setup, started from the planning board's Fleeca strand once the scope out is done.</summary>
     public class KurumaSetupTests
     {
+        /// <summary>The Kuruma setup picked on the board, Hard picked in the lobby (the Difficulty row, right twice), confirmed.</summary>
         private static readonly string[] ToTheKuruma =
-            FleecaWorld.ToTheBoard.Concat(new[] { "MoveUpOnly", "wait 200" }).Concat(FleecaWorld.Confirm)
-            .Concat(new[] { "goto -1242.74 -642.24 39.36", "wait 500", "enter", "wait 1000" }).ToArray();
+            FleecaWorld.ToTheBoard.Concat(new[] { "MoveUpOnly", "wait 200", "FrontendAccept", "wait 5000", "FrontendRight", "wait 500", "FrontendRight", "wait 500" })
+            .Concat(FleecaWorld.Confirm.Skip(2)).Concat(new[] { "goto -1242.74 -642.24 39.36", "wait 500", "enter", "wait 1000" }).ToArray();
 
         [Fact]
-        public void StealTheKuruma_SurviveTheAmbush_Deliver_SetupPassed()
+        public void OnHard_StealTheKuruma_SurviveTheAmbush_Deliver_SetupPassed_Pays62500()
         {
             FleecaWorld.Fresh(scopeOut: true, kuruma: false);
             var lines = FleecaWorld.Play(ToTheKuruma.Concat(new[]
@@ -27,9 +28,10 @@ namespace LosSantosHeists.Tests.Fleeca
             Assert.Contains("cutscene started: mph_tut_car_ext", lines);
             Assert.True(TestWorld.Saved("TheFleecaJob", "Kuruma", false));
             Assert.Contains("scaleform HEIST_CELEBRATION.ADD_MISSION_RESULT_TO_WALL(\"CELEB_HEIST\", \"SETUP\", \"PASSED\", \"\", true, true, true)", lines);
-            Assert.Contains("scaleform HUD21.SET_PLAYER_MP_CASH(0, 50000)", lines);
+            Assert.Contains("scaleform HUD21.SET_PLAYER_MP_CASH(0, 62500)", lines);
+            Assert.Contains("scaleform HEIST_CELEBRATION.ADD_INCREMENTAL_CASH_WON_STEP(\"CELEB_HEIST\", \"SUMMARY\", 0, 62500, \"TOTAL CASH EARNED\", \"\", \"\", \"\", 3, 3)", lines);
             int rp = lines.Select(l => Regex.Match(l, @"^scaleform HUD19\.SET_RANK_SCORES\(\d+, \d+, \d+, (\d+), \d+\)$")).Where(m => m.Success).Select(m => int.Parse(m.Groups[1].Value)).Last();
-            Assert.InRange(rp, 4000, 6000);
+            Assert.InRange(rp, 5000, 7500);
             // the mission ended itself: nothing of it is left but the apartment's blip
             Assert.Equal(new[] { "Safehouse Eclipse Towers" }, MissionWatch.Seen.Last().blips);
         }

@@ -53,8 +53,11 @@ namespace LosSantosHeists.Tests.Prison
             foreach (string cutscene in new[] { "mph_pri_fin_int", "mph_pri_fin_mcs1", "mph_pri_fin_mcs2", "mph_pri_fin_ext" })
                 Assert.Contains("cutscene started: " + cutscene, lines);
             Assert.Contains(lines, l => l.Contains("ADD_MISSION_RESULT_TO_WALL(\"CELEB_HEIST\", \"HEIST\", \"PASSED\""));
-            Assert.Contains("scaleform HUD21.SET_PLAYER_MP_CASH(0, 500000)", lines);
-            Assert.Contains(lines, l => l.StartsWith("scaleform HUD19.SET_RANK_SCORES(") && l.Contains(", 9000, "));
+            // the lobby's default, Easy (0.75x), paid and shown: 375000 and 6750 RP (9000, the least drawn)
+            Assert.Contains("scaleform HUD21.SET_PLAYER_MP_CASH(0, 375000)", lines);
+            Assert.Contains("scaleform HEIST_CELEBRATION.ADD_INCREMENTAL_CASH_WON_STEP(\"CELEB_HEIST\", \"SUMMARY\", 375000, 375000, \"TOTAL CASH EARNED\", \"\", \"\", \"\", 3, 3)", lines);
+            Assert.Contains(lines, l => l.StartsWith("scaleform HUD19.SET_RANK_SCORES(") && l.Contains(", 6750, "));
+            Assert.Contains(lines, l => l.StartsWith("scaleform HEIST_CELEBRATION.ADD_REP_POINTS_AND_RANK_BAR_TO_WALL(\"CELEB_HEIST\", 6750, "));
             foreach (string setup in new[] { "PlaneSetup", "BusSetup", "StationSetup", "WetWorkSetup" })
                 Assert.False(TestWorld.Saved("ThePrisonBreak", setup, true));
             Assert.Equal(69, TestWorld.Saved("Profile", "State", 1));
@@ -81,7 +84,7 @@ namespace LosSantosHeists.Tests.Prison
             var lines = PrisonWorld.Play(Input(parts.ToArray()));
 
             int start = lines.IndexOf("test: mission PrisonBreakFinale"), end = lines.IndexOf("test: mission none");
-            int failed = lines.IndexOf("scaleform HEIST_CELEBRATION.ADD_MISSION_RESULT_TO_WALL(\"CELEB_HEIST\", \"SETUP\", \"FAILED\", \"" + why + "\", true, true, true)");
+            int failed = lines.IndexOf("scaleform HEIST_CELEBRATION.ADD_MISSION_RESULT_TO_WALL(\"CELEB_HEIST\", \"HEIST\", \"FAILED\", \"" + why + "\", true, true, true)");
             Assert.True(start >= 0 && failed > start && end > failed);
             Assert.Equal("test: blips left: none", lines[end - 1]);
             Assert.Contains("test: re_prison running", lines.Skip(end));

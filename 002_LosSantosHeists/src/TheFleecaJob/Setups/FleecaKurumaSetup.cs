@@ -570,20 +570,19 @@ namespace LosSantosHeists.TheFleecaJob.Setups
                                 Script.Wait(0);
                             }
 
-                            // The bounds are scaled after the multiplier is cast to int, so a
-                            // multiplier of 1.5 counts as 1 and gives 4000 to 6000 RP; 2.0 gives
-                            // 8000 to 12000.
-                            int RP = Maths.GetRandomIntInRange(4000 * (int)GlobalStats.TheFleecaJobMultiplier, 6000 * (int)GlobalStats.TheFleecaJobMultiplier);
+                            // The bounds are scaled by the multiplier before truncating, so Hard
+                            // (1.25) gives 5000 to 7500 RP.
+                            int RP = Maths.GetRandomIntInRange((int)(4000 * GlobalStats.TheFleecaJobMultiplier), (int)(6000 * GlobalStats.TheFleecaJobMultiplier));
                             int XP = Maths.GetRandomIntInRange(10, 15);
                             GlobalScriptController.ProgressionHandler.AddRP(RP);
-                            // The banked amount is the same 50000 times the truncated multiplier
-                            // that the celebration screen shows as total cash, so both must change
+                            // The banked amount is the same 50000 times the multiplier that the
+                            // celebration screen shows as total cash, so both must change
                             // together.
-                            GlobalScriptController.ProgressionHandler.AddBank(50000 * (int)GlobalStats.TheFleecaJobMultiplier);
+                            GlobalScriptController.ProgressionHandler.AddBank((int)(50000 * GlobalStats.TheFleecaJobMultiplier));
 
                             HeistCelebScaleform = new HeistCeleb("SETUP", "PASSED");
                             HeistCelebScaleform?.Call(RP, XP, GlobalScriptController.ProgressionHandler.PreviousRP, GlobalScriptController.ProgressionHandler.RPStartLimit, GlobalScriptController.ProgressionHandler.RPEndLimit, GlobalScriptController.ProgressionHandler.PlayerLevel,
-                                new HeistCelebStep[] { new HeistCelebCashStep(0, 50000 * (int)GlobalStats.TheFleecaJobMultiplier, "TOTAL CASH EARNED") });
+                                new HeistCelebStep[] { new HeistCelebCashStep(0, (int)(50000 * GlobalStats.TheFleecaJobMultiplier), "TOTAL CASH EARNED") });
                             HeistCelebScaleform = null;
 
                             // CleanUp deletes the Kuruma and every spawned entity and sets

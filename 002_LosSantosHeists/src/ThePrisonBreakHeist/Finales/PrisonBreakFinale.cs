@@ -835,30 +835,27 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
                     HudHandler.DisplayHUD = true;
                     HudHandler.DisplayRadar = true;
                     // RP is a random amount between 9000 and 11000, times the heist multiplier.
-                    // The bank reward is a flat 500000 times that same multiplier. Each multiplier
-                    // is cast to int before the multiply, so for example 1.5 becomes 1 and 500000
-                    // is paid.
-                    int payment = Maths.GetRandomIntInRange(9000, 11000);
-                    GlobalScriptController.ProgressionHandler.AddBank(500000 *
-                                                                      (int) GlobalStats.ThePrisonBreakMultiplier);
-                    GlobalScriptController.ProgressionHandler.AddRP(payment *
-                                                                    (int) GlobalStats.ThePrisonBreakMultiplier);
+                    // The bank reward is a flat 500000 times that same multiplier. Each is
+                    // truncated after the multiply, so for example Easy (0.75) pays 375000.
+                    int payment = (int) (Maths.GetRandomIntInRange(9000, 11000) *
+                                         GlobalStats.ThePrisonBreakMultiplier);
+                    GlobalScriptController.ProgressionHandler.AddBank((int) (500000 *
+                                                                             GlobalStats.ThePrisonBreakMultiplier));
+                    GlobalScriptController.ProgressionHandler.AddRP(payment);
                     HeistCelebScaleform = new HeistCeleb("HEIST", "PASSED");
-                    // The values shown on the celebration screen are worked out apart from the
-                    // amounts added above. The cash steps use TheFleecaJobMultiplier rather than
-                    // ThePrisonBreakMultiplier, so what is shown can differ from what was paid.
-                    HeistCelebScaleform?.Call(Function.Call<int>(Hash.GET_RANDOM_INT_IN_RANGE, 3000, 5000),
+                    // The celebration screen shows the RP and the cash paid above.
+                    HeistCelebScaleform?.Call(payment,
                         Function.Call<int>(Hash.GET_RANDOM_INT_IN_RANGE, 5, 10),
                         GlobalScriptController.ProgressionHandler.PreviousRP,
                         GlobalScriptController.ProgressionHandler.RPStartLimit,
                         GlobalScriptController.ProgressionHandler.RPEndLimit,
                         GlobalScriptController.ProgressionHandler.PlayerLevel,
-                        new HeistCelebCashStep(0, 150000, "POTENTIAL TAKE"),
-                        new HeistCelebCashStep(150000 * (int) GlobalStats.TheFleecaJobMultiplier,
-                            120000 * (int) GlobalStats.TheFleecaJobMultiplier,
+                        new HeistCelebCashStep(0, 500000, "POTENTIAL TAKE"),
+                        new HeistCelebCashStep((int) (500000 * GlobalStats.ThePrisonBreakMultiplier),
+                            (int) (500000 * GlobalStats.ThePrisonBreakMultiplier),
                             "ACTUAL TAKE"),
-                        new HeistCelebCashStep(120000 * (int) GlobalStats.TheFleecaJobMultiplier,
-                            120000 * (int) GlobalStats.TheFleecaJobMultiplier,
+                        new HeistCelebCashStep((int) (500000 * GlobalStats.ThePrisonBreakMultiplier),
+                            (int) (500000 * GlobalStats.ThePrisonBreakMultiplier),
                             "TOTAL CASH EARNED"));
                     HeistCelebScaleform = null;
                     // Un-pauses the render phases, which the celebration screen may have frozen.
@@ -902,7 +899,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
             {
                 if (Rashkovsky != null && !Rashkovsky.IsAlive)
                 {
-                    HeistCelebScaleform = new HeistCeleb("SETUP", "FAILED");
+                    HeistCelebScaleform = new HeistCeleb("HEIST", "FAILED");
                     HeistCelebScaleform.Description = "Rashkovsky died.";
                     HeistCelebScaleform?.Call(0, 0,
                         GlobalScriptController.ProgressionHandler.PreviousRP,
@@ -917,7 +914,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
 
                 if (Nik != null && !Nik.IsAlive)
                 {
-                    HeistCelebScaleform = new HeistCeleb("SETUP", "FAILED");
+                    HeistCelebScaleform = new HeistCeleb("HEIST", "FAILED");
                     HeistCelebScaleform.Description = "Nik died.";
                     HeistCelebScaleform?.Call(0, 0,
                         GlobalScriptController.ProgressionHandler.PreviousRP,
@@ -932,7 +929,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
 
                 if (PrisonBus != null && PrisonBus.IsConsideredDestroyed)
                 {
-                    HeistCelebScaleform = new HeistCeleb("SETUP", "FAILED");
+                    HeistCelebScaleform = new HeistCeleb("HEIST", "FAILED");
                     HeistCelebScaleform.Description = "The Prison Bus was destroyed.";
                     HeistCelebScaleform?.Call(0, 0,
                         GlobalScriptController.ProgressionHandler.PreviousRP,
@@ -947,7 +944,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
 
                 if (Velum2 != null && Velum2.IsConsideredDestroyed)
                 {
-                    HeistCelebScaleform = new HeistCeleb("SETUP", "FAILED");
+                    HeistCelebScaleform = new HeistCeleb("HEIST", "FAILED");
                     HeistCelebScaleform.Description = "The Velum was destroyed.";
                     HeistCelebScaleform?.Call(0, 0,
                         GlobalScriptController.ProgressionHandler.PreviousRP,
