@@ -32,6 +32,9 @@ namespace LosSantosHeists.Tests.Library
             Lib.Press(phone.Run, "CellphoneCancel");
             Assert.False(phone.HasMobilePhoneOpen);
             Assert.Equal(0, phone._scaleform);
+
+            Lib.Press(phone.Run, "CellphoneUp");
+            Assert.Equal(2, Lib.Count("scaleform CELLPHONE_IFRUIT.SET_DATA_SLOT(2, 0, true, \"Lester\", \"CHAR_LESTER\", \"CHAR_LESTER\")"));
         }
 
         [Fact]

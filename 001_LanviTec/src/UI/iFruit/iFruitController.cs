@@ -147,8 +147,9 @@ namespace LanviTec.UI.iFruit
 
         /// <summary>
         /// Releases the prop, movie and render target, and resets selection and handles. Contacts
-        /// are disposed but their list is kept. The message list is set to null, so a later
-        /// ShowPhone adds no message slots until it is replaced.
+        /// are kept as they are, so a later ShowPhone adds them again; Dispose disposes them. The
+        /// message list is set to null without disposing the messages (that would dispose their
+        /// contacts too), so a later ShowPhone adds no message slots until it is replaced.
         /// </summary>
         public void ClosePhone()
         {
@@ -156,22 +157,8 @@ namespace LanviTec.UI.iFruit
 
             Scaleforms.Scaleforms.DisposeScaleformMovie(_scaleform);
 
-            if (_messages?.Count > 0)
-            {
-                foreach (var message in _messages)
-                {
-                    message.Dispose();
-                }
-            }
              _messages = null;
 
-            if (_contacts?.Count > 0)
-            {
-                foreach (var contact in _contacts)
-                {
-                    contact.Dispose();
-                }
-            }
             _getCurrentSelection = 0;
             CurrentSelection = 0;
             _scaleform = 0;
