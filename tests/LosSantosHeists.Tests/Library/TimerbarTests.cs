@@ -37,8 +37,10 @@ namespace LosSantosHeists.Tests.Library
             var pool = new TimerbarPool();
             var bar = new CountdownTimerbar("TIME", 0, 31) { IsCountdownRunning = true };
             pool.Add(bar);
+            Lib.Frames(3000 / StandIn.FrameMs); // first drawn 3 s after it was built
 
             Lib.Frames(21, pool.Draw);
+            Assert.True(Lib.Printed("text: 00:31"));
             Assert.True(Lib.Printed("text: 00:30"));
             Assert.Equal(Color.Red, bar.Color);
 

@@ -13,7 +13,7 @@ namespace LanviTec.UI.Timerbars
         public int Secs { get; set; }
 
         /// <summary>
-        /// Game time at which the next second is taken off.
+        /// Game time at which the next second is taken off; 0 until the timer first runs.
         /// </summary>
         private int nextSecond;
         private bool active;
@@ -21,18 +21,18 @@ namespace LanviTec.UI.Timerbars
         public Timer(bool isCountdownActive)
         {
             active = isCountdownActive;
-            nextSecond = Game.GameTime + 1000;
         }
 
         /// <summary>
-        /// Set it every frame. Going from false to true starts a fresh second, so a paused timer
-        /// resumes where it stood.
+        /// Set it every frame. The first true and each going from false to true start a fresh
+        /// second, so a timer first run late starts at its full time and a paused one resumes
+        /// where it stood.
         /// </summary>
         public bool IsCountdownActive
         {
             set
             {
-                if (value && !active)
+                if (value && (!active || nextSecond == 0))
                 {
                     nextSecond = Game.GameTime + 1000;
                 }
