@@ -31,8 +31,8 @@ namespace LanviTec.Scaleforms
 			// The title is fixed to "ELITE CHALLENGE", and ChallengeDescription fills the next
 			// field.
 			Scaleforms.CallFunction(scaleformBG, "ADD_INCREMENTAL_CASH_WON_STEP", "CELEB_HEIST", "SUMMARY", this.PreviousCash, this.NextCash, "ELITE CHALLENGE", this.ChallengeDescription, "", iVar6);
-			Scaleforms.CallFunction(scaleformFG, "ADD_INCREMENTAL_CASH_WON_STEP", "CELEB_HEIST", "SUMMARY", this.PreviousCash, this.PreviousCash, "ELITE CHALLENGE", this.ChallengeDescription, "", iVar6);
-			Scaleforms.CallFunction(scaleform, "ADD_INCREMENTAL_CASH_WON_STEP", "CELEB_HEIST", "SUMMARY", this.PreviousCash, this.PreviousCash, "ELITE CHALLENGE", this.ChallengeDescription, "", iVar6);
+			Scaleforms.CallFunction(scaleformFG, "ADD_INCREMENTAL_CASH_WON_STEP", "CELEB_HEIST", "SUMMARY", this.PreviousCash, this.NextCash, "ELITE CHALLENGE", this.ChallengeDescription, "", iVar6);
+			Scaleforms.CallFunction(scaleform, "ADD_INCREMENTAL_CASH_WON_STEP", "CELEB_HEIST", "SUMMARY", this.PreviousCash, this.NextCash, "ELITE CHALLENGE", this.ChallengeDescription, "", iVar6);
 		}
 	}
 }

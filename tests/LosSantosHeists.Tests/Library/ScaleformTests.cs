@@ -39,7 +39,8 @@ namespace LosSantosHeists.Tests.Library
             Assert.True(Lib.Printed("music: HEIST_STATS_SCREEN_START"));
             Assert.True(Lib.Printed("scaleform HEIST_CELEBRATION.ADD_MISSION_RESULT_TO_WALL(\"CELEB_HEIST\", \"THE FLEECA JOB\", \"PASSED\", \"\", true, true, true)"));
             Assert.True(Lib.Printed("scaleform HEIST_CELEBRATION_BG.ADD_INCREMENTAL_CASH_WON_STEP(\"CELEB_HEIST\", \"SUMMARY\", 0, 50000, \"Take\", \"\", \"\", \"\", 3, 3)"));
-            Assert.True(Lib.Printed("scaleform HEIST_CELEBRATION_BG.ADD_INCREMENTAL_CASH_WON_STEP(\"CELEB_HEIST\", \"SUMMARY\", 50000, 60000, \"ELITE CHALLENGE\", \"Under 5 minutes\", \"\", 1)"));
+            foreach (string movie in new[] { "HEIST_CELEBRATION_BG", "HEIST_CELEBRATION_FG", "HEIST_CELEBRATION" })
+                Assert.True(Lib.Printed("scaleform " + movie + ".ADD_INCREMENTAL_CASH_WON_STEP(\"CELEB_HEIST\", \"SUMMARY\", 50000, 60000, \"ELITE CHALLENGE\", \"Under 5 minutes\", \"\", 1)"), movie);
             Assert.True(Lib.Printed("scaleform HEIST_CELEBRATION.ADD_REP_POINTS_AND_RANK_BAR_TO_WALL(\"CELEB_HEIST\", 1000, 0, 0, 800, 2, 3, \"Rank\", \"Up\")"));
             Assert.True(Lib.Printed("scaleform HEIST_CELEBRATION.SHOW_STAT_WALL(\"CELEB_HEIST\")"));
             // 1 s of setup, then 17 s plus 5 s a step on screen.
