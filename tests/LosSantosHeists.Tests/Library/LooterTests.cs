@@ -77,7 +77,7 @@ namespace LosSantosHeists.Tests.Library
             Lib.Frames(70, box.Update);
             TapUntil(() => box.Index == 3, box.Update, "Attack", 800);
             Lib.Frames(70, box.Update);
-            Assert.InRange(box.Value, 200000, 800000);
+            Assert.InRange(box.Value, 200000, 799999); // the native's upper bound is exclusive
 
             Lib.Press(box.Update, "Reload");
             Lib.Frames(70, box.Update);

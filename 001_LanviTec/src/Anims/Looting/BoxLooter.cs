@@ -285,7 +285,7 @@ namespace LanviTec.Anims.Looting
 						anim_dict = "anim@scripted@cbr5@ig3_drill_box@pattern_01@lockbox_0" + current_lockbox + "@male@";
 						if (IsReward)
 						{
-							int get_take_rng = Function.Call<int>(Hash.GET_RANDOM_INT_IN_RANGE, 800000, 200000);
+							int get_take_rng = Function.Call<int>(Hash.GET_RANDOM_INT_IN_RANGE, 200000, 800000);
 							// Value accumulates across all four boxes and is cleared only by
 							// Delete.
 							Value += get_take_rng;
