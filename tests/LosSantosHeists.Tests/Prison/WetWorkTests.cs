@@ -32,6 +32,7 @@ namespace LosSantosHeists.Tests.Prison
             Assert.Contains("test: wanted 5", lines);
             Assert.Contains("cutscene started: mph_pri_unf_ext", lines);
             Assert.Contains(lines, l => l.Contains("ADD_MISSION_RESULT_TO_WALL(\"CELEB_HEIST\", \"SETUP\", \"PASSED\""));
+            Assert.DoesNotContain(lines.SkipWhile(l => !l.Contains("\"SETUP\", \"PASSED\"")), l => l.StartsWith("subtitle: ")); // no objective after the pass
             Assert.Contains("scaleform HUD21.SET_PLAYER_MP_CASH(0, 5000)", lines);
             // 250 RP for the deposition, then 3000
             Assert.Contains(lines, l => l.StartsWith("scaleform HUD19.SET_RANK_SCORES(") && l.Contains(", 250, "));

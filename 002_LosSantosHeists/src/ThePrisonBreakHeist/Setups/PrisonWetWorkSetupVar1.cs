@@ -658,6 +658,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
                             // CleanUp runs last, after rewards are paid, so the result screen and
                             // payouts are not affected by the field resets.
                             CleanUp();
+                            return;
                         }
                     }
 
