@@ -192,6 +192,7 @@ namespace LosSantosHeists
                         new HeistIntroCutscene(),
                         new RestrictedAreas(),
                         new DiscordRichPresense(),
+                        new Xmas.XmasSnow(),
                     });
                     // Set after Initialize so the global scripts are registered only once per
                     // load.

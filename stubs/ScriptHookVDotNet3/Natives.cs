@@ -260,6 +260,7 @@ namespace GTA
 				case Hash.GET_SAFE_ZONE_SIZE: return 1f;
 				case Hash.GET_MAX_WANTED_LEVEL: return maxWantedLevel;
 				case Hash.SET_MAX_WANTED_LEVEL: maxWantedLevel = a[0].Int; return null;
+				case Hash.SET_VEHICLE_REDUCE_GRIP: { var v = Get<Vehicle>(a[0]); if (v != null && a[1].Bool) Show("grip reduced: " + v.LocalizedName); return null; }
 				case Hash.DISPLAY_HUD: GTA.UI.Hud.IsVisible = a[0].Bool; return null;
 				case Hash.SET_RESTART_COORD_OVERRIDE: RestartOverride = (new Vector3(a[0].Float, a[1].Float, a[2].Float), a[3].Float); return null;
 				case Hash.CLEAR_RESTART_COORD_OVERRIDE: RestartOverride = null; return null;

@@ -17,6 +17,7 @@
 //   cutscene started: NAME / cutscene ended: NAME (each)
 //   conversation: LABEL (each line as it plays, 2 s a line)
 //   sound: NAME SET (each)         music: EVENT (each)         explosion: TYPE at X Y Z (each)
+//   grip reduced: MODEL            (SET_VEHICLE_REDUCE_GRIP on a vehicle, while a script sets it every frame)
 //   input: unknown LINE            (an input line the parser doesn't know)
 //   host: …                         (what the example host says: scripts started, exceptions)
 //

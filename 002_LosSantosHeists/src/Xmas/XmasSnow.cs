@@ -5,8 +5,8 @@ using LosSantosHeists.Interfaces;
 namespace LosSantosHeists.Xmas
 {
     /// <summary>
-    /// Snow is turned on through static Setup and off through Clear. Run reduces grip on the
-    /// player's current vehicle every time it is called.
+    /// Snow is turned on through static Setup and off through Clear. Registered with the global
+    /// scripts in Startup, Run reduces grip on the player's current vehicle while the snow is on.
     /// </summary>
     public class XmasSnow : IGlobalScript
     {
@@ -35,7 +35,7 @@ namespace LosSantosHeists.Xmas
         }
         public void Run()
         {
-            if (Game.Player.Character.IsInVehicle())
+            if (Enabled && Game.Player.Character.IsInVehicle())
             {
                 Function.Call(Hash.SET_VEHICLE_REDUCE_GRIP, Game.Player.Character.CurrentVehicle, true);
             }

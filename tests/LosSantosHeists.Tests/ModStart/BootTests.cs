@@ -22,7 +22,7 @@ namespace LosSantosHeists.Tests.ModStart
             TestWorld.Fresh();
             var lines = ModWorld.Play(new[] { RecordScripts(4000) }, "wait 5000");
 
-            Assert.Equal(new[] { "ProgressionHandler", "InteractionMenu", "MissionController", "GoochLauncher", "HeistIntroCutscene", "RestrictedAreas", "DiscordRichPresense" }, registered);
+            Assert.Equal(new[] { "ProgressionHandler", "InteractionMenu", "MissionController", "GoochLauncher", "HeistIntroCutscene", "RestrictedAreas", "DiscordRichPresense", "XmasSnow" }, registered);
             Assert.False(TestWorld.Saved("Intro", "HeistIntroComplete", true));
             Assert.Equal(69, TestWorld.Saved("Profile", "State", 0));
             Assert.Equal(0, TestWorld.Saved("TheGoochEnterprises", "Progress", -1));
@@ -59,7 +59,7 @@ namespace LosSantosHeists.Tests.ModStart
             Assert.True(HeistIntroCutscene.IsComplete);
             Assert.DoesNotContain("blip added: Standard at 709.98 -963.53 30.55", lines);
             Assert.Contains(lines, l => l.StartsWith("blip added:") && l.EndsWith("at -777.28 312.86 84.72"));
-            Assert.Equal(7, registered.Count);
+            Assert.Equal(8, registered.Count);
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using GTA;
 using LosSantosHeists.GlobalScripts;
 using LosSantosHeists.Xmas;
@@ -38,7 +39,9 @@ namespace LosSantosHeists.Tests.ModStart
             var lines = ModWorld.Play(new (int, System.Action)[]
             {
                 (8000, () => snowDuring = XmasSnow.Enabled),
-            }, "wait 3000", "goto 428.07 -975.27 29.8", "wait 1000", "Context", "wait 12000",
+            }, "wait 3000", "vehicle Asea", "enter", "wait 500", "leave",                  // no snow: the grip as it is
+                "goto 428.07 -975.27 29.8", "wait 1000", "Context", "wait 12000",
+                "vehicle Granger", "enter", "wait 500", "leave",                                // the snow: the grip reduced
                 "goto 75.15 -339.94 66.22", "wait 1000", "goto 84.19 -342.36 67.13", "wait 1000", "Context", "wait 1000",
                 "lose", "goto 600 0 30", "wait 12000");
 
@@ -46,6 +49,7 @@ namespace LosSantosHeists.Tests.ModStart
             Assert.Contains("notification: You collected the blow torch.", lines);
             Assert.Contains(lines, l => l.Contains("\"PREP WORK COMPLETE\""));
             Assert.True(snowDuring);
+            Assert.Equal(new[] { "grip reduced: Granger" }, lines.Where(l => l.StartsWith("grip reduced: ")));
             Assert.False(XmasSnow.Enabled);
             Assert.Null(MissionController.CurrentMission);
             Assert.Equal(1, GlobalStats.GoochEnterprisesProgress);
