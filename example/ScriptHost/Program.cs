@@ -15,7 +15,8 @@
 // GTA.Control (pressed for one frame), "goto X Y Z" (with the vehicle the player is in), "wait MS", "enter" (the nearest
 // vehicle within 10 m), "leave", "kill R" (the peds within R m die), "destroy R" (the vehicles within R m),
 // "damage R" (the props within R m), "die" (respawned 5 s later), "lose" (the cops: wanted level 0),
-// "vehicle M" (a vehicle of model M where the player stands, to "enter"); # starts a comment.
+// "vehicle M" (a vehicle of model M where the player stands, to "enter"), "type TEXT" (typed into the open on-screen
+// keyboard and confirmed); # starts a comment.
 // "hold C" / "release C" hold a control down over many frames and let it go.
 // Run it in a folder of its own: the mod reads and writes scripts\SaveData.ini there. Don't set MONO_IOMAP.
 using System;

@@ -274,8 +274,9 @@ namespace GTA
 				case Hash.GET_SEQUENCE_PROGRESS: return -1;
 				case Hash.OPEN_SEQUENCE_TASK: Write(a[0], New(handles)); return null;
 				case Hash.CLEAR_SEQUENCE_TASK: Clear(a[0]); return null;
-				case Hash.UPDATE_ONSCREEN_KEYBOARD: return 1;
-				case Hash.GET_ONSCREEN_KEYBOARD_RESULT: return Game.Player.Name;
+				case Hash.DISPLAY_ONSCREEN_KEYBOARD: typed = null; return null;
+				case Hash.UPDATE_ONSCREEN_KEYBOARD: return typed == null ? 0 : 1;
+				case Hash.GET_ONSCREEN_KEYBOARD_RESULT: return typed;
 
 				// controls
 				case Hash.IS_CONTROL_JUST_PRESSED: return ControlState(a[1].Int, 1, false);

@@ -43,7 +43,10 @@
 //   release C   the held control C is let go: just released in this frame (hold and release use up their frame too)
 //   vehicle M   a vehicle of model M (a GTA.VehicleHash name, else a model name) stands where the player's ped is,
 //               as the streets' traffic would have one for the player to take (then "enter" it)
-//   enter, leave, kill, destroy, damage, die, lose and vehicle use up their frame, as a control does: the next line applies
+//   type TEXT   the player types TEXT (the rest of the line) into the open on-screen keyboard and confirms it:
+//               UPDATE_ONSCREEN_KEYBOARD answers 0 (still editing) from DISPLAY_ONSCREEN_KEYBOARD until such a line,
+//               then 1 (confirmed), and GET_ONSCREEN_KEYBOARD_RESULT answers TEXT
+//   enter, leave, kill, destroy, damage, die, lose, vehicle and type use up their frame, as a control does: the next line applies
 //   in the next frame
 //   blank lines and lines starting with # are ignored
 //
@@ -125,6 +128,7 @@ namespace GTA
 		private static int nextHandle;
 		private static readonly Queue<string> input = new Queue<string>();
 		private static int inputWaitUntil, inputUsedUpAt;
+		private static string typed; // the text of the last "type" line since the on-screen keyboard was displayed, else null
 		private static readonly Dictionary<int, int> pressedFrame = new Dictionary<int, int>();
 		private static readonly Dictionary<int, int> heldFrom = new Dictionary<int, int>(); // the controls held down, from the frame "hold" pressed them
 		private static HashSet<string> shownThisFrame = new HashSet<string>(), shownLastFrame = new HashSet<string>();
@@ -149,6 +153,7 @@ namespace GTA
 			Lines.Clear(); input.Clear(); pressedFrame.Clear(); heldFrom.Clear(); Disabled.Clear(); newBlips.Clear();
 			shownThisFrame = new HashSet<string>(); shownLastFrame = new HashSet<string>();
 			inputWaitUntil = inputUsedUpAt = 0;
+			typed = null;
 			AllControlsDisabled = Aborting = false;
 			ContentPacks.Clear();
 			foreach (string pack in new[] { "mpheist", "mpheist3", "mpheist4", "mpchristmas2017", "lsheists2024_01" }) ContentPacks.Add(pack);
@@ -225,6 +230,11 @@ namespace GTA
 			if (w.Length == 2 && w[0] == "vehicle")
 			{
 				new Vehicle(Enum.TryParse(w[1], true, out VehicleHash hash) ? new Model(hash) : new Model(w[1]), PlayerPed.Position, PlayerPed.Heading);
+				return true;
+			}
+			if (w[0] == "type" && w.Length > 1)
+			{
+				typed = line.Substring(4).Trim();
 				return true;
 			}
 			if (w.Length == 2 && (w[0] == "hold" || w[0] == "release") && Enum.TryParse(w[1], true, out Control held) && Enum.IsDefined(typeof(Control), held))

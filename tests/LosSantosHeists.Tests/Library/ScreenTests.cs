@@ -63,12 +63,14 @@ namespace LosSantosHeists.Tests.Library
             Lib.Fresh();
             var keyboard = new OnScreenKeyboard();
             OnScreenKeyboard.OpenInputWindow();
-            Assert.True(OnScreenKeyboard.IsWindowOpen());
+            Lib.Frames(2, keyboard.RaiseTick);
+            Assert.True(OnScreenKeyboard.IsWindowOpen()); // still being edited
 
+            StandIn.Input("type Lester Crest");
             Lib.Frames(1, keyboard.RaiseTick);
 
             Assert.False(OnScreenKeyboard.IsWindowOpen());
-            Assert.Equal("Player", OnScreenKeyboard.GetString());
+            Assert.Equal("Lester Crest", OnScreenKeyboard.GetString());
         }
     }
 }
