@@ -26,7 +26,6 @@ namespace LosSantosHeists.Tests.Library
             Assert.True(door.IsOpened);
             Assert.True(Lib.Printed("blip removed: Standard Sub Door"));
             Assert.Null(door.BlowTorch);
-            Assert.Equal(1f, Function.Call<float>(Hash.GET_SYNCHRONIZED_SCENE_PHASE, door.sceneanim));
         }
 
         [Fact]

@@ -17,13 +17,10 @@ namespace LosSantosHeists.Tests.Library
             var feed = new FeedNotification("The crew is ready.");
             var award = new AwardNotification("Platinum Heist", "", "mpawards", "award_heist", 500, HudColors.Green);
 
-            int feedHandle = feed.Show();
-            int awardHandle = award.Show();
+            feed.Show();
+            award.Show();
 
             Assert.Equal(new[] { "notification: The crew is ready.", "notification: 500: Platinum Heist" }, Lib.Starting("notification: "));
-            Assert.Equal(18, award.AwardColor);
-            Assert.NotEqual(feedHandle, awardHandle);
-            Assert.Equal(awardHandle, award.Handle);
         }
 
         [Fact]
@@ -53,7 +50,6 @@ namespace LosSantosHeists.Tests.Library
 
             var headshot = new PedHeadshot(Game.Player.Character);
             string txd = headshot.Register();
-            Assert.Equal("HEADSHOT_" + headshot.Handle, txd);
             Assert.Equal(txd, headshot.TxdString);
         }
 

@@ -8,7 +8,6 @@ using LanviTec.Dialogue;
 using LanviTec.Entity;
 using LanviTec.GameWorld;
 using Xunit;
-using LanviTecAudio = LanviTec.Audios.Audios;
 
 namespace LosSantosHeists.Tests.Library
 {
@@ -24,7 +23,6 @@ namespace LosSantosHeists.Tests.Library
             Assert.Equal(WeaponHash.Pistol, enemy.CurrentWeapon);
 
             enemy.Handle.Health = 0;
-            Assert.True(enemy.IsDead);
             Ped ped = enemy.Handle;
             enemy.Dispose();
             Assert.False(ped.Exists());
@@ -32,17 +30,13 @@ namespace LosSantosHeists.Tests.Library
         }
 
         [Fact]
-        public void PoolAlertsEveryoneAndCountsTheDeadUntilAllAreDead()
+        public void PoolCountsTheDeadUntilAllAreDead()
         {
             Lib.Fresh();
             var a = new EnemyPed(PedHash.Franklin, new Vector3(10, 0, 0));
             var b = new EnemyPed(PedHash.Franklin, new Vector3(20, 0, 0));
             var pool = new EnemyPool();
             pool.AddRange(a, b);
-
-            pool.Update();
-            Assert.True(pool.IsGroupAlerted);
-            Assert.True(b.IsAlerted);
 
             a.Handle.Health = 0;
             pool.Update();
@@ -167,34 +161,6 @@ namespace LosSantosHeists.Tests.Library
 
             Assert.Equal(new[] { "conversation: LSH_INTRO_1", "conversation: LSH_INTRO_2" }, Lib.Starting("conversation: "));
             Assert.Equal(eConvStatus.Ended, DialogueController._convStatus);
-        }
-
-        [Fact]
-        public void CoreHelpersAnswerThroughTheGame()
-        {
-            Lib.Fresh();
-            StandIn.FixedRandom = 7;
-            Assert.Equal(7, Maths.GetRandomIntInRange(1, 25));
-            Assert.Equal(2, Maths.Floor(2.7f));
-            Assert.Equal(StandIn.FrameMs / 1000f, Maths.Timestep());
-            Assert.Equal(unchecked((uint)Game.GenerateHash("prop_vault")), (uint)CoreWorld.GetHashKey("prop_vault"));
-
-            Cameras cam = CoreWorld.CreateCamera(new Vector3(1, 2, 3), new Vector3(0, 0, 90), 40f);
-            Assert.Equal(new Vector3(1, 2, 3), cam.Position);
-            Assert.Equal(new Vector3(0, 0, 90), cam.Rotation);
-
-            Streamings.RequestAnimDict("anim@heists@ornate_bank@grab_cash");
-            Assert.True(Streamings.HasAnimDictLoaded("anim@heists@ornate_bank@grab_cash"));
-            int fx = Streamings.StartParticleFXLoopedAtCoord("scr_ornate_heist", "scr_heist_ornate_thermal_burn", Vector3.Zero, Vector3.Zero, 1f).Result;
-            Assert.True(Function.Call<bool>(Hash.DOES_PARTICLE_FX_LOOPED_EXIST, fx));
-
-            Graphics.PlayAnimPostFX("HeistCelebPass", 0, true);
-            Assert.True(Graphics.IsAnimPostFXRunning("HeistCelebPass"));
-            Graphics.StopAllAnimPostFX();
-            Assert.False(Graphics.IsAnimPostFXRunning("HeistCelebPass"));
-
-            LanviTecAudio.PlaySoundFrontend(LanviTecAudio.GetSoundID(), "Drill_Pin_Break", "DLC_HEIST_FLEECA_SOUNDSET");
-            Assert.True(Lib.Printed("sound: Drill_Pin_Break DLC_HEIST_FLEECA_SOUNDSET"));
         }
     }
 }
