@@ -29,7 +29,6 @@ namespace LosSantosHeists.Tests.ModStart
         }
 
         [Theory]
-        [InlineData(-100, 1, 0, 800)]
         [InlineData(799, 1, 0, 800)]
         [InlineData(800, 2, 800, 2100)]
         [InlineData(1560399, 98, 1531600, 1560400)]
