@@ -5,6 +5,8 @@ using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
 using GTA;
+using GTA.Native;
+using LosSantosHeists.GlobalScripts;
 using Xunit;
 
 // The tests share the stand-in's world and the mod's static state, so they run one at a time.
@@ -97,5 +99,62 @@ namespace LosSantosHeists.Tests
             ScriptHost.Host.Run(input, ScriptAssemblies);
             return StandIn.Lines;
         }
+
+        /// <summary>Plays the input as Play does, with the MissionWatch among the scripts; returns what was printed.</summary>
+        public static List<string> PlayWatched(IEnumerable<string> input)
+        {
+            MissionWatch.Reset();
+            try { ScriptHost.Host.Run(input.ToArray(), ScriptAssemblies.Concat(new[] { typeof(MissionWatch).Assembly })); }
+            finally { MissionWatch.On = false; }
+            return StandIn.Lines;
+        }
+    }
+
+    /// <summary>A script of the tests' own, created by the host beside the mod's (in PlayWatched): prints
+    /// "test: mission NAME" whenever MissionController.CurrentMission changes ("test: mission none" once it is cleared, after
+    /// "test: blips left: none", or the blips made since the mission began that are still there, but the apartment's),
+    /// "test: wanted N" whenever the player's wanted level changes,
+    /// and, as the game keeps its prison script (re_prison) running, starts it again each tick and prints
+    /// "test: re_prison ended" / "test: re_prison running" when something has ended it since its last tick or no longer does.</summary>
+    public class MissionWatch : Script
+    {
+        internal static bool On;
+        private static string mission, prisonScript;
+        private static int wanted;
+        private static HashSet<int> blipsBefore = new HashSet<int>();
+
+        internal static void Reset()
+        {
+            On = true;
+            mission = "none";
+            prisonScript = null;
+            wanted = 0;
+        }
+
+        public MissionWatch()
+        {
+            Tick += (s, e) =>
+            {
+                if (!On) return;
+                string now = MissionController.CurrentMission?.GetType().Name ?? "none";
+                if (now != mission)
+                {
+                    if (now == "none")
+                    {
+                        var left = World.GetAllBlips().Where(b => !blipsBefore.Contains(b.Handle) && b.Sprite != BlipSprite.Heist && b.Sprite != BlipSprite.Safehouse)
+                            .Select(b => (b.Sprite + " " + b.Name).Trim()).ToList();
+                        StandIn.Print("test: blips left: " + (left.Count == 0 ? "none" : string.Join(", ", left)));
+                    }
+                    else if (mission == "none") blipsBefore = new HashSet<int>(World.GetAllBlips().Select(b => b.Handle));
+                    StandIn.Print("test: mission " + (mission = now));
+                }
+                if (Game.Player.WantedLevel != wanted) StandIn.Print("test: wanted " + (wanted = Game.Player.WantedLevel));
+                string script = Function.Call<bool>(Hash.HAS_SCRIPT_LOADED, "re_prison") ? "running" : "ended";
+                if (prisonScript != null && script != prisonScript) StandIn.Print("test: re_prison " + script);
+                prisonScript = script;
+                Function.Call(Hash.REQUEST_SCRIPT, "re_prison");
+            };
+        }
     }
 }
+

@@ -34,7 +34,7 @@ namespace LosSantosHeists.Tests.Fleeca
         public void FactoryBankVaultCctvDrillEscapeCargobob_HeistPassed_SetupsReset_BoardBackToTheStrands()
         {
             FleecaWorld.Fresh(scopeOut: true, kuruma: true);
-            var lines = FleecaWorld.Play(IntoTheBank.Concat(new[] { "damage 7", "wait 1000", "goto -2952.3 484.3 15.9", "wait 500", "Context", "wait 5000" })
+            var lines = TestWorld.PlayWatched(IntoTheBank.Concat(new[] { "damage 7", "wait 1000", "goto -2952.3 484.3 15.9", "wait 500", "Context", "wait 5000" })
                 .Concat(Drill()).Concat(new[]
                 {
                     "wait 5000", "goto -2974.8 482.0 14.3", "wait 500", "enter", "wait 500", // out of the bank, into the Kuruma
@@ -61,8 +61,8 @@ namespace LosSantosHeists.Tests.Fleeca
             Assert.True(bar > passed);
             Assert.Contains("scaleform HEIST_CELEBRATION.ADD_MISSION_RESULT_TO_WALL(\"CELEB_HEIST\", \"THE FLEECA JOB\", \"COMPLETE\", \"\", true, true, true)", lines.Skip(bar));
             Assert.True(GTA.Native.Function.Call<bool>(GTA.Native.Hash.GET_TOGGLE_PAUSED_RENDERPHASES_STATUS));
-            Assert.Equal(new[] { "none", "FleecaFinale", "none" }, MissionWatch.Seen.Select(s => s.mission));
-            Assert.Equal(new[] { "Safehouse Eclipse Towers" }, MissionWatch.Seen.Last().blips);
+            Assert.Equal(new[] { "test: mission FleecaFinale", "test: mission none" }, lines.Where(l => l.StartsWith("test: mission ")));
+            Assert.Contains("test: blips left: none", lines);
             Assert.False(TestWorld.Saved("TheFleecaJob", "ScopeOut", true));
             Assert.False(TestWorld.Saved("TheFleecaJob", "Kuruma", true));
             Assert.Equal(69, TestWorld.Saved("Profile", "State", 0));
@@ -73,11 +73,11 @@ namespace LosSantosHeists.Tests.Fleeca
         public void TheCctvStage_WaitsForEveryCamera()
         {
             FleecaWorld.Fresh(scopeOut: true, kuruma: true);
-            var lines = FleecaWorld.Play(IntoTheBank.Concat(new[] { "damage 6", "wait 3000" }).ToArray()); // three of the four cameras
+            var lines = TestWorld.PlayWatched(IntoTheBank.Concat(new[] { "damage 6", "wait 3000" }).ToArray()); // three of the four cameras
 
             Assert.Contains("subtitle: Take out the ~r~CCTV.", lines);
             Assert.DoesNotContain(lines, l => l.StartsWith("blip added: Standard Safety Deposit Box"));
-            Assert.Equal("FleecaFinale", MissionWatch.Seen.Last().mission);
+            Assert.Equal("test: mission FleecaFinale", lines.Last(l => l.StartsWith("test: mission ")));
         }
     }
 }

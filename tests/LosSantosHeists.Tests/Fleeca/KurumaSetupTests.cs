@@ -16,13 +16,13 @@ namespace LosSantosHeists.Tests.Fleeca
         public void OnHard_StealTheKuruma_SurviveTheAmbush_Deliver_SetupPassed_Pays62500()
         {
             FleecaWorld.Fresh(scopeOut: true, kuruma: false);
-            var lines = FleecaWorld.Play(ToTheKuruma.Concat(new[]
+            var lines = TestWorld.PlayWatched(ToTheKuruma.Concat(new[]
             {
                 "goto -789.2 -839.7 20.8", "wait 1000", // the ambush
                 "goto 693.0 -1005.7 21.9", "wait 60000", // Lester's factory
             }).ToArray());
 
-            Assert.Equal(new[] { "none", "FleecaKurumaSetup", "none" }, MissionWatch.Seen.Select(s => s.mission));
+            Assert.Equal(new[] { "test: mission FleecaKurumaSetup", "test: mission none" }, lines.Where(l => l.StartsWith("test: mission ")));
             Assert.Contains("help: Damaging the vehicle will reduce the cash earned for this Heist Setup.", lines);
             Assert.Equal(2, lines.Count(l => l.StartsWith("blip added: Enemy Enemy at ")));
             Assert.Contains("cutscene started: mph_tut_car_ext", lines);
@@ -33,18 +33,18 @@ namespace LosSantosHeists.Tests.Fleeca
             int rp = lines.Select(l => Regex.Match(l, @"^scaleform HUD19\.SET_RANK_SCORES\(\d+, \d+, \d+, (\d+), \d+\)$")).Where(m => m.Success).Select(m => int.Parse(m.Groups[1].Value)).Last();
             Assert.InRange(rp, 5000, 7500);
             // the mission ended itself: nothing of it is left but the apartment's blip
-            Assert.Equal(new[] { "Safehouse Eclipse Towers" }, MissionWatch.Seen.Last().blips);
+            Assert.Contains("test: blips left: none", lines);
         }
 
         [Fact]
         public void Delivery_CountsOnlyAfterTheAmbush()
         {
             FleecaWorld.Fresh(scopeOut: true, kuruma: false);
-            var lines = FleecaWorld.Play(ToTheKuruma.Concat(new[] { "goto 693.0 -1005.7 21.9", "wait 3000" }).ToArray());
+            var lines = TestWorld.PlayWatched(ToTheKuruma.Concat(new[] { "goto 693.0 -1005.7 21.9", "wait 3000" }).ToArray());
 
             Assert.DoesNotContain("cutscene started: mph_tut_car_ext", lines);
             Assert.False(TestWorld.Saved("TheFleecaJob", "Kuruma", false));
-            Assert.Equal("FleecaKurumaSetup", MissionWatch.Seen.Last().mission);
+            Assert.Equal("test: mission FleecaKurumaSetup", lines.Last(l => l.StartsWith("test: mission ")));
         }
     }
 }

@@ -16,7 +16,7 @@ namespace LosSantosHeists.Tests.Fleeca
         public void BankFactoryGranger_ToTheGarage_ScopeOutSaved_MidCutscene_BoardShowsTheNextSetup()
         {
             FleecaWorld.Fresh(scopeOut: false, kuruma: false);
-            var lines = FleecaWorld.Play(ToLester.Concat(ThroughTheBank).Concat(new[]
+            var lines = TestWorld.PlayWatched(ToLester.Concat(ThroughTheBank).Concat(new[]
             {
                 "goto 710.1 -979.1 23.1", "wait 2000", // the factory: Lester and Paige get in the Granger
                 "leave", "goto 716.75 -989.83 23.07", "wait 500", "enter", "wait 2000",
@@ -25,8 +25,8 @@ namespace LosSantosHeists.Tests.Fleeca
 
             Assert.Contains("cutscene started: mph_tut_int", lines);
             Assert.Contains("scaleform SECURITY_CAM.SET_DETAILS(\"CAM: 06\")", lines); // the CCTV views at the bank
-            Assert.Equal(new[] { "none", "FleecaScopeOut", "none" }, MissionWatch.Seen.Select(s => s.mission));
-            Assert.Equal(new[] { "Safehouse Eclipse Towers" }, MissionWatch.Seen.Last().blips);
+            Assert.Equal(new[] { "test: mission FleecaScopeOut", "test: mission none" }, lines.Where(l => l.StartsWith("test: mission ")));
+            Assert.Contains("test: blips left: none", lines);
             Assert.True(TestWorld.Saved("TheFleecaJob", "ScopeOut", false));
             int mid = lines.IndexOf("cutscene started: mph_tut_mid");
             Assert.True(mid > 0);
@@ -45,11 +45,11 @@ namespace LosSantosHeists.Tests.Fleeca
         public void AMemberOfTheCrewDies_OrLestersCarIsDestroyed_ScopeOutFailed(string why, string[] input)
         {
             FleecaWorld.Fresh(scopeOut: false, kuruma: false);
-            var lines = FleecaWorld.Play(ToLester.Concat(input).Concat(new[] { "wait 30000" }).ToArray());
+            var lines = TestWorld.PlayWatched(ToLester.Concat(input).Concat(new[] { "wait 30000" }).ToArray());
 
             Assert.Contains("scaleform HEIST_CELEBRATION.ADD_MISSION_RESULT_TO_WALL(\"CELEB_HEIST\", \"THE FLEECA JOB - SCOPE OUT\", \"SCOPE OUT FAILED\", \"" + why + "\", true, true, true)", lines);
-            Assert.Equal(new[] { "none", "FleecaScopeOut", "none" }, MissionWatch.Seen.Select(s => s.mission));
-            Assert.Equal(new[] { "Safehouse Eclipse Towers" }, MissionWatch.Seen.Last().blips);
+            Assert.Equal(new[] { "test: mission FleecaScopeOut", "test: mission none" }, lines.Where(l => l.StartsWith("test: mission ")));
+            Assert.Contains("test: blips left: none", lines);
             Assert.False(TestWorld.Saved("TheFleecaJob", "ScopeOut", false));
         }
     }

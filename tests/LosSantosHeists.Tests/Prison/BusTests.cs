@@ -16,7 +16,7 @@ namespace LosSantosHeists.Tests.Prison
         public void FromTheBoard_TheBusStoredWithTheCopsLost_PassesTheSetup()
         {
             PrisonWorld.Fresh(random: 1);
-            var lines = PrisonWorld.Play(PrisonWorld.FromBoard(1, 25000).Concat(IntoTheBus)
+            var lines = TestWorld.PlayWatched(PrisonWorld.FromBoard(1, 25000).Concat(IntoTheBus)
                 .Concat(new[] { "lose", "wait 500", "goto 2056.19 3179.80 44.19", "wait 60000" }));
 
             int start = lines.IndexOf("test: mission PrisonBusSetup"), end = lines.IndexOf("test: mission none");
@@ -34,7 +34,7 @@ namespace LosSantosHeists.Tests.Prison
         public void TheBusDestroyed_PaysTheConsolation_AndStartsTheSetupAgain()
         {
             PrisonWorld.Fresh(random: 1);
-            var lines = PrisonWorld.Play(PrisonWorld.FromBoard(1, 25000).Concat(new[] { "goto 1926.5 2603.3 45.4", "wait 500", "destroy 5", "wait 25000" }));
+            var lines = TestWorld.PlayWatched(PrisonWorld.FromBoard(1, 25000).Concat(new[] { "goto 1926.5 2603.3 45.4", "wait 500", "destroy 5", "wait 25000" }));
 
             int failed = lines.FindIndex(l => l.Contains("ADD_MISSION_RESULT_TO_WALL(\"CELEB_HEIST\", \"SETUP\", \"FAILED\""));
             Assert.True(failed > lines.IndexOf("test: mission PrisonBusSetup"));
@@ -49,7 +49,7 @@ namespace LosSantosHeists.Tests.Prison
         public void TheDropOff_CountsOnlyOnceTheCopsAreLost()
         {
             PrisonWorld.Fresh(random: 1);
-            var lines = PrisonWorld.Play(PrisonWorld.FromBoard(1, 25000).Concat(IntoTheBus)
+            var lines = TestWorld.PlayWatched(PrisonWorld.FromBoard(1, 25000).Concat(IntoTheBus)
                 .Concat(new[] { "goto 2056.19 3179.80 44.19", "wait 5000" }));
 
             Assert.Contains("subtitle: Lose the Cops.", lines);

@@ -41,7 +41,7 @@ namespace LosSantosHeists.Tests.Prison
         public void FromTheBoard_RashkovskyFlownOutAndTheTeamBackInTheCity_PassesTheHeist()
         {
             PrisonWorld.Fresh(random: 1, setupsDone: true);
-            var lines = PrisonWorld.Play(Input(IntoTheBus, ToRashkovsky, ClearTheNoose, IntoTheVelum, new[]
+            var lines = TestWorld.PlayWatched(Input(IntoTheBus, ToRashkovsky, ClearTheNoose, IntoTheVelum, new[]
             {
                 "goto 2969.05 -787.39 399.27", "wait 35000",              // the drop zone: the jump
                 "goto 2667.8 -918.92 1.87", "wait 4000",                  // the beach, Nik landed
@@ -81,7 +81,7 @@ namespace LosSantosHeists.Tests.Prison
             if (at != "bus") parts.Add(ToRashkovsky);
             if (at == "Velum") parts.AddRange(new[] { ClearTheNoose, IntoTheVelum });
             parts.Add(new[] { action, "wait 30000" });
-            var lines = PrisonWorld.Play(Input(parts.ToArray()));
+            var lines = TestWorld.PlayWatched(Input(parts.ToArray()));
 
             int start = lines.IndexOf("test: mission PrisonBreakFinale"), end = lines.IndexOf("test: mission none");
             int failed = lines.IndexOf("scaleform HEIST_CELEBRATION.ADD_MISSION_RESULT_TO_WALL(\"CELEB_HEIST\", \"HEIST\", \"FAILED\", \"" + why + "\", true, true, true)");

@@ -17,7 +17,7 @@ namespace LosSantosHeists.Tests.Prison
         public void FromTheBoard_TheVelumDeliveredToTheHangar_PassesTheSetup()
         {
             PrisonWorld.Fresh(random: 1);
-            var lines = PrisonWorld.Play(PrisonWorld.FromBoard(0, 42000).Concat(ToTheVelum)
+            var lines = TestWorld.PlayWatched(PrisonWorld.FromBoard(0, 42000).Concat(ToTheVelum)
                 .Concat(new[] { "goto -962.39 -3002.72 12.97", "wait 60000" }));
 
             int start = lines.IndexOf("test: mission PrisonPlaneSetup"), end = lines.IndexOf("test: mission none");
@@ -35,7 +35,7 @@ namespace LosSantosHeists.Tests.Prison
         public void TheVelum_CountsOnlyOnceEveryVagoIsDead()
         {
             PrisonWorld.Fresh(random: 1);
-            var lines = PrisonWorld.Play(PrisonWorld.FromBoard(0, 42000).Concat(new[]
+            var lines = TestWorld.PlayWatched(PrisonWorld.FromBoard(0, 42000).Concat(new[]
             {
                 "goto 2124.6 4793.5 40.2", "wait 1000", "goto 2132.3 4785.6 40", "enter", "wait 1000",
                 "goto -962.39 -3002.72 12.97", "wait 3000",
@@ -50,7 +50,7 @@ namespace LosSantosHeists.Tests.Prison
         public void TheVelumDestroyed_FailsTheSetup()
         {
             PrisonWorld.Fresh(random: 1);
-            var lines = PrisonWorld.Play(PrisonWorld.FromBoard(0, 42000).Concat(ToTheVelum).Concat(new[] { "destroy 5", "wait 25000" }));
+            var lines = TestWorld.PlayWatched(PrisonWorld.FromBoard(0, 42000).Concat(ToTheVelum).Concat(new[] { "destroy 5", "wait 25000" }));
 
             int start = lines.IndexOf("test: mission PrisonPlaneSetup"), end = lines.IndexOf("test: mission none");
             Assert.True(start >= 0 && end > start);

@@ -19,7 +19,7 @@ namespace LosSantosHeists.Tests.Prison
         public void Variant1_FromTheBoard_TheScheduleTakenAndTheCruiserDestroyed_PassesTheSetup()
         {
             PrisonWorld.Fresh(random: 1);
-            var lines = PrisonWorld.Play(PrisonWorld.FromBoard(2, 25000).Concat(new[]
+            var lines = TestWorld.PlayWatched(PrisonWorld.FromBoard(2, 25000).Concat(new[]
             {
                 "vehicle Police3", "enter", "goto 408.05 -979.62 28.29", "wait 1000",      // a cop car to the police station
                 "leave", "goto 438.03 -995.68 30.6", "wait 500", "Context", "wait 4000",   // the schedule grabbed
@@ -43,7 +43,7 @@ namespace LosSantosHeists.Tests.Prison
         public void Variant1_OnlyAPoliceCruiserGetsIntoTheStation()
         {
             PrisonWorld.Fresh(random: 1);
-            var lines = PrisonWorld.Play(PrisonWorld.FromBoard(2, 25000).Concat(new[]
+            var lines = TestWorld.PlayWatched(PrisonWorld.FromBoard(2, 25000).Concat(new[]
             {
                 "vehicle Kuruma2", "enter", "goto 408.05 -979.62 28.29", "wait 2000",
             }));
@@ -57,7 +57,7 @@ namespace LosSantosHeists.Tests.Prison
         public void Variant2_FromTheBoard_TheCascoDelivered_PassesTheSetup()
         {
             PrisonWorld.Fresh(random: 2);
-            var lines = PrisonWorld.Play(PrisonWorld.FromBoard(2, 25000).Concat(ToTheCasco)
+            var lines = TestWorld.PlayWatched(PrisonWorld.FromBoard(2, 25000).Concat(ToTheCasco)
                 .Concat(new[] { "goto 2051.79 3191.55 44.2", "wait 60000" }));
 
             int start = lines.IndexOf("test: mission PrisonStationSetupVar2"), end = lines.IndexOf("test: mission none");
@@ -77,7 +77,7 @@ namespace LosSantosHeists.Tests.Prison
         public void Variant2_ThePlayerDeadOrTheCascoDestroyed_PaysTheConsolation_AndStartsAgainAtThePort(string why, bool inTheCasco, params string[] input)
         {
             PrisonWorld.Fresh(random: 2);
-            var lines = PrisonWorld.Play(PrisonWorld.FromBoard(2, 25000).Concat(inTheCasco ? ToTheCasco : new string[0]).Concat(input));
+            var lines = TestWorld.PlayWatched(PrisonWorld.FromBoard(2, 25000).Concat(inTheCasco ? ToTheCasco : new string[0]).Concat(input));
 
             int start = lines.IndexOf("test: mission PrisonStationSetupVar2");
             int failed = lines.FindIndex(l => l.Contains("ADD_MISSION_RESULT_TO_WALL(\"CELEB_HEIST\", \"SETUP\", \"FAILED\", \"" + why + "\""));

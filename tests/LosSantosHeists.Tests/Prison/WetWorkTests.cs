@@ -19,7 +19,7 @@ namespace LosSantosHeists.Tests.Prison
         public void Variant1_FromTheBoard_TheProsecutorsShotAndTheDepositionDelivered_PassesTheSetup()
         {
             PrisonWorld.Fresh(random: 1);
-            var lines = PrisonWorld.Play(PrisonWorld.FromBoard(3, 45000).Concat(ToTheVantagePoint).Concat(new[]
+            var lines = TestWorld.PlayWatched(PrisonWorld.FromBoard(3, 45000).Concat(ToTheVantagePoint).Concat(new[]
             {
                 "wait 4500", "goto 235.7 -370.9 43.6", "kill 5", "wait 6000",   // out of their car at City Hall, both shot
                 "goto 239.85 -378.58 43.8", "wait 1000",                         // the deposition: five stars
@@ -47,7 +47,7 @@ namespace LosSantosHeists.Tests.Prison
         public void Variant1_TheProsecutorsDeadBeforeCityHallOrGotAway_FailsTheSetup(string why, params string[] input)
         {
             PrisonWorld.Fresh(random: 1);
-            var lines = PrisonWorld.Play(PrisonWorld.FromBoard(3, 45000).Concat(ToTheVantagePoint).Concat(input));
+            var lines = TestWorld.PlayWatched(PrisonWorld.FromBoard(3, 45000).Concat(ToTheVantagePoint).Concat(input));
 
             int start = lines.IndexOf("test: mission PrisonWetWorkSetupVar1"), end = lines.IndexOf("test: mission none");
             Assert.True(start >= 0 && end > lines.IndexOf(Failed(why)) && lines.IndexOf(Failed(why)) > start);
@@ -60,7 +60,7 @@ namespace LosSantosHeists.Tests.Prison
         public void Variant2_FromTheBoard_PopovShotAndTheAreaLeft_PassesTheSetup()
         {
             PrisonWorld.Fresh(random: 2);
-            var lines = PrisonWorld.Play(PrisonWorld.FromBoard(3, 45000).Concat(new[]
+            var lines = TestWorld.PlayWatched(PrisonWorld.FromBoard(3, 45000).Concat(new[]
             {
                 "goto -1684.55 485.15 127.9", "wait 35000",              // the outlook: the cutscene, then the guards and Popov
                 "goto -1806.29 426.70 131.31", "kill 3", "wait 1000",    // the guards alerted: Popov alone must die
