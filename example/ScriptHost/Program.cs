@@ -33,9 +33,6 @@ namespace ScriptHost
 		/// <summary>The script DLLs, loaded from the host's own folder.</summary>
 		public static readonly string[] ScriptFiles = { "LanviTec.dll", "LosSantosHeists.dll" };
 
-		/// <summary>The scripts of the last run, in the order they were created.</summary>
-		public static List<Script> Scripts { get; } = new List<Script>();
-
 		public static int Main(string[] args)
 		{
 			string file = null;
@@ -67,10 +64,10 @@ namespace ScriptHost
 		public static List<Script> Run(IEnumerable<string> input, IEnumerable<Assembly> assemblies = null)
 		{
 			foreach (string line in input) StandIn.Input(line);
-			Scripts.Clear();
-			foreach (Assembly assembly in assemblies ?? LoadScriptFiles()) Scripts.AddRange(CreateScripts(assembly));
+			var scripts = new List<Script>();
+			foreach (Assembly assembly in assemblies ?? LoadScriptFiles()) scripts.AddRange(CreateScripts(assembly));
 
-			var live = new List<Script>(Scripts);
+			var live = new List<Script>(scripts);
 			while (!StandIn.InputEnded && live.Count > 0)
 			{
 				StandIn.Frame();
@@ -86,8 +83,8 @@ namespace ScriptHost
 					}
 				}
 			}
-			foreach (Script script in Scripts.Where(s => !s.IsDisposed)) Abort(script);
-			return Scripts;
+			foreach (Script script in scripts.Where(s => !s.IsDisposed)) Abort(script);
+			return scripts;
 		}
 
 		private static IEnumerable<Assembly> LoadScriptFiles()
@@ -104,11 +101,8 @@ namespace ScriptHost
 		/// <summary>Creates every public non-abstract Script subclass of the assembly, as the host does.</summary>
 		public static List<Script> CreateScripts(Assembly assembly)
 		{
-			Type[] types;
-			try { types = assembly.GetTypes(); }
-			catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
 			var scripts = new List<Script>();
-			foreach (Type type in types.Where(t => t.IsPublic && !t.IsAbstract && typeof(Script).IsAssignableFrom(t)))
+			foreach (Type type in assembly.GetTypes().Where(t => t.IsPublic && !t.IsAbstract && typeof(Script).IsAssignableFrom(t)))
 			{
 				Script script = null;
 				try { StandIn.Run(() => script = (Script)Activator.CreateInstance(type)); }

@@ -2,7 +2,6 @@
 // Peds, vehicles, props, cameras and blips: plain objects in the stand-in's registry of handles
 // (StandIn.Objects). The members and the natives that read or write them share this state.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using GTA.Math;
 
@@ -226,18 +225,11 @@ namespace GTA
 		internal PedBone(Ped owner) : base(owner) { }
 	}
 
-	public class EntityBoneCollection : IEnumerable<EntityBone>
-	{
-		IEnumerator<EntityBone> IEnumerable<EntityBone>.GetEnumerator() { yield break; }
-		IEnumerator IEnumerable.GetEnumerator() { yield break; }
-	}
-
-	public class PedBoneCollection : EntityBoneCollection, IEnumerable<PedBone>
+	public class PedBoneCollection
 	{
 		private readonly Ped owner;
 		internal PedBoneCollection(Ped owner) { this.owner = owner; }
 		public PedBone this[Bone boneId] => new PedBone(owner);
-		IEnumerator<PedBone> IEnumerable<PedBone>.GetEnumerator() { yield break; }
 	}
 
 	public class TaskInvoker

@@ -127,7 +127,7 @@ namespace GTA
 			foreach (string raw in File.ReadAllLines(filename))
 			{
 				string line = raw.Trim();
-				if (line.Length == 0 || line.StartsWith(";") || line.StartsWith("//")) continue;
+				if (line.Length == 0) continue;
 				if (line.StartsWith("[") && line.EndsWith("]")) { current = settings.Section(line.Substring(1, line.Length - 2).Trim()); continue; }
 				int eq = line.IndexOf('=');
 				if (eq < 0) continue;
@@ -151,11 +151,7 @@ namespace GTA
 		{
 			string[] entry = Section(section).FirstOrDefault(kv => string.Equals(kv[0], name, StringComparison.OrdinalIgnoreCase));
 			if (entry == null) return defaultvalue;
-			try
-			{
-				if (typeof(T).IsEnum) return (T)Enum.Parse(typeof(T), entry[1], true);
-				return (T)Convert.ChangeType(entry[1], typeof(T), CultureInfo.InvariantCulture);
-			}
+			try { return (T)Convert.ChangeType(entry[1], typeof(T), CultureInfo.InvariantCulture); }
 			catch (Exception) { return defaultvalue; }
 		}
 

@@ -30,11 +30,10 @@ namespace GTA
 		public static Prop CreatePropNoOffset(Model model, Vector3 position, bool dynamic) => new Prop(model, position, Vector3.Zero);
 		public static void DrawMarker(MarkerType type, Vector3 pos, Vector3 dir, Vector3 rot, Vector3 scale, Color color, bool bobUpAndDown = false, bool faceCamera = false,
 			bool rotateY = false, string textueDict = null, string textureName = null, bool drawOnEntity = false) { }
-		public static Blip[] GetAllBlips(params BlipSprite[] blipTypes) =>
-			StandIn.Objects.Values.OfType<Blip>().Where(b => blipTypes.Length == 0 || blipTypes.Contains(b.Sprite)).ToArray();
+		public static Blip[] GetAllBlips() => StandIn.Objects.Values.OfType<Blip>().ToArray();
 		public static Prop GetClosestProp(Vector3 position, float radius, params Model[] models) =>
 			GetNearbyProps(position, radius, models).OrderBy(p => p.Position.DistanceTo(position)).FirstOrDefault();
-		/// <summary>The props of these models (any, when none given) within the radius. The game's map can't be had: for each model
+		/// <summary>The props of these models within the radius. The game's map can't be had: for each model
 		/// of which the search finds none, a map object of that model is made at the searched point (a prop like the others,
 		/// so later searches find the same one). GetClosestProp and GET_CLOSEST_OBJECT_OF_TYPE search through this.</summary>
 		public static Prop[] GetNearbyProps(Vector3 position, float radius, params Model[] models)
@@ -44,7 +43,7 @@ namespace GTA
 			return Props(position, radius, models);
 		}
 		private static Prop[] Props(Vector3 position, float radius, Model[] models) =>
-			StandIn.Objects.Values.OfType<Prop>().Where(p => p.Position.DistanceTo(position) <= radius && (models.Length == 0 || models.Contains(p.Model))).ToArray();
+			StandIn.Objects.Values.OfType<Prop>().Where(p => p.Position.DistanceTo(position) <= radius && models.Contains(p.Model)).ToArray();
 		[Obsolete] public static void PauseClock(bool value) { }
 	}
 
