@@ -317,15 +317,10 @@ namespace GTA
 		public override string ToString() => StandIn.ModelName(Hash);
 	}
 
-	public struct RelationshipGroup : IEquatable<RelationshipGroup>
+	public struct RelationshipGroup
 	{
-		public RelationshipGroup(int hash) { Hash = hash; }
-		public int Hash { get; }
 		public void SetRelationshipBetweenGroups(RelationshipGroup targetGroup, Relationship relationship, bool bidirectionally = false) { }
-		public static implicit operator RelationshipGroup(string source) => new RelationshipGroup(Game.GenerateHash(source));
-		public bool Equals(RelationshipGroup other) => Hash == other.Hash;
-		public override bool Equals(object obj) => obj is RelationshipGroup g && g.Hash == Hash;
-		public override int GetHashCode() => Hash;
+		public static implicit operator RelationshipGroup(string source) => default;
 	}
 
 	public sealed class Player

@@ -22,8 +22,6 @@ namespace GTA.Math
 
 		public static Vector3 operator +(Vector3 left, Vector3 right) => new Vector3(left.X + right.X, left.Y + right.Y, left.Z + right.Z);
 		public static Vector3 operator -(Vector3 left, Vector3 right) => new Vector3(left.X - right.X, left.Y - right.Y, left.Z - right.Z);
-		public static bool operator ==(Vector3 left, Vector3 right) => left.Equals(right);
-		public static bool operator !=(Vector3 left, Vector3 right) => !left.Equals(right);
 
 		public bool Equals(Vector3 other) => X == other.X && Y == other.Y && Z == other.Z;
 		public override bool Equals(object obj) => obj is Vector3 v && Equals(v);

@@ -23,7 +23,6 @@ namespace GTA.Native
 			if (t == typeof(int)) return (T)(object)Number(result);
 			if (t == typeof(float)) return (T)(object)(result is double d ? (float)d : result is float f ? f : Number(result));
 			if (t == typeof(Hash)) return (T)(object)(Hash)unchecked((uint)Number(result));
-			if (t == typeof(string)) return (T)(object)result.ToString();
 			return default;
 		}
 

@@ -473,7 +473,6 @@ namespace GTA
 		{
 			internal readonly ConcurrentQueue<Action> Posted = new ConcurrentQueue<Action>();
 			public override void Post(SendOrPostCallback d, object state) => Posted.Enqueue(() => d(state));
-			public override void Send(SendOrPostCallback d, object state) => d(state);
 			public override SynchronizationContext CreateCopy() => this;
 		}
 	}
