@@ -15,8 +15,7 @@ namespace LosSantosHeists.CharacterCreation
         {
             // The relative path resolves against the game's working directory. This load sits
             // outside the try block, so a missing or malformed file surfaces as the raw XML or IO
-            // exception. The file is read as a path, as File.Exists and Save use it (Load(string)
-            // would take it as a URI, which under Mono turns the backslash into a folder).
+            // exception. The file is read as a path, as File.Exists and Save use it.
             XDocument doc = XDocument.Parse(System.IO.File.ReadAllText("scripts\\CharacterData.xml"));
 
             // Only the value 1 selects the female freemode model. Any other integer falls through
