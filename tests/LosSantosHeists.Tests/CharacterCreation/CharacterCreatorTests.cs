@@ -47,15 +47,6 @@ namespace LosSantosHeists.Tests.CharacterCreation
             "FrontendAccept", "wait 3000", "FrontendAccept", "wait 9000",
         };
 
-        /// <summary>A fresh world and the creator's flags as a fresh load of the scripts has them.</summary>
-        private static string Fresh()
-        {
-            string folder = TestWorld.Fresh();
-            CharacterCreator.scriptRunning = false;
-            CharacterCreator.isEditingExistingCharacter = false;
-            return folder;
-        }
-
         private static string[] Inputs(params string[][] parts) => parts.SelectMany(p => p).ToArray();
 
         private static XElement Saved(string folder) => XDocument.Parse(File.ReadAllText(Path.Combine(folder, SavedFile))).Root;
@@ -96,7 +87,7 @@ namespace LosSantosHeists.Tests.CharacterCreation
         [Fact]
         public void Create_the_choices_made_with_the_controls_are_saved_and_the_player_is_placed_in_the_world()
         {
-            string folder = Fresh();
+            string folder = TestWorld.Fresh();
 
             TestWorld.Play(Inputs(ToMainMenu, Choices, Save));
 
@@ -114,7 +105,7 @@ namespace LosSantosHeists.Tests.CharacterCreation
         [Fact]
         public void Restore_a_saved_character_is_applied_to_the_players_ped_at_the_start()
         {
-            string folder = Fresh();
+            string folder = TestWorld.Fresh();
             GivenCharacter().Save(Path.Combine(folder, SavedFile));
 
             TestWorld.Play("wait 4000");
@@ -137,7 +128,7 @@ namespace LosSantosHeists.Tests.CharacterCreation
         [Fact]
         public void Edit_change_appearance_loads_the_saved_character_and_saving_rewrites_it()
         {
-            string folder = Fresh();
+            string folder = TestWorld.Fresh();
             XDocument given = GivenCharacter();
             given.Save(Path.Combine(folder, SavedFile));
 
@@ -161,13 +152,13 @@ namespace LosSantosHeists.Tests.CharacterCreation
         [Fact]
         public void The_restored_ped_looks_as_the_creator_left_it()
         {
-            string folder = Fresh();
+            string folder = TestWorld.Fresh();
             TestWorld.Play(Inputs(ToMainMenu, Choices, Save));
             Ped created = Game.Player.Character;
             var looks = LookParts.Where(part => StandIn.Look(created, part) != null).ToDictionary(part => part, part => StandIn.Look(created, part));
             string saved = File.ReadAllText(Path.Combine(folder, SavedFile));
 
-            folder = Fresh();
+            folder = TestWorld.Fresh();
             File.WriteAllText(Path.Combine(folder, SavedFile), saved);
             TestWorld.Play("wait 4000");
 
