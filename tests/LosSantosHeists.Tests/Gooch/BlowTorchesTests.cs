@@ -1,3 +1,4 @@
+using System.Linq;
 using GTA;
 using GTA.Math;
 using LosSantosHeists.GlobalScripts;
@@ -19,15 +20,18 @@ namespace LosSantosHeists.Tests.Gooch
 
             var lines = GoochWorld.Play(
                 "wait 11000",                               // the opening shard
+                "vehicle Granger", "enter", "wait 500", "leave", // the snow: the grip reduced
                 "goto 75.15 -339.94 66.22", "wait 500",     // the construction site
                 "goto 98.07 -337.38 67.3", "wait 500",      // the torch (the first of its three spots)
                 "Context", "wait 3000",                     // collect it: wanted level 3
                 "goto 600 0 30", "wait 500", "lose", "wait 11500", // away, the cops lost: the closing shard
-                "goto 428.07 -975.27 29.8", "wait 1000");    // back at the launcher
+                "goto 428.07 -975.27 29.8", "wait 1000",     // back at the launcher
+                "vehicle Asea", "enter", "wait 500");        // no snow: the grip as it is
 
             Assert.Contains("notification: You collected the blow torch.", lines);
             Assert.Contains(lines, l => l.Contains("SHOW_SHARD_MIDSIZED_MESSAGE(\"PREP WORK COMPLETE\", \"You acquired a Blow Torch for the Raid.\""));
             Assert.True(snowDuring);
+            Assert.Equal(new[] { "grip reduced: Granger" }, lines.Where(l => l.StartsWith("grip reduced: ")));
             GoochWorld.AssertEnded(end, lines);
             Assert.Equal(1, GlobalStats.GoochEnterprisesProgress);
             Assert.Equal(1, GoochWorld.SavedProgress);
