@@ -416,6 +416,7 @@ namespace LanviTec.Anims.Looting
 			Progress = 0f;
 			Multi = 0f;
 			Value = 0;
+			current_lockbox = 1;
 			RewardOrNoReward = 0;
 			IsReward = false;
 
