@@ -47,7 +47,6 @@ namespace LosSantosHeists.Tests.Library
         public void GoldIsGrabbedForTheFullTake()
         {
             Lib.Fresh();
-            GoldLooter.AddTakeIndex = 0;
             var gold = new GoldLooter(new Vector3(0, 5, 0), 0f);
             gold.Create();
             WalkUp(gold.Update);

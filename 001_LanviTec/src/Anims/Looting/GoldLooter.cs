@@ -29,10 +29,9 @@ namespace LanviTec.Anims.Looting
         public float Speed;
 
         /// <summary>
-        /// Static, so every GoldLooter shares one stage counter. Delete on any instance resets it
-        /// to 0.
+        /// Stage counter for this stack. Delete resets it to 0.
         /// </summary>
-        public static int AddTakeIndex = 0;
+        public int AddTakeIndex = 0;
 
         public int Value { get; set; }
 
@@ -73,8 +72,7 @@ namespace LanviTec.Anims.Looting
         public void Dispose() => Delete();
 
         /// <summary>
-        /// Resets all per-stack state, including the shared static stage counter, so it also
-        /// affects any other GoldLooter.
+        /// Resets all per-stack state, including the stage counter.
         /// </summary>
         public void Delete()
         {
@@ -179,7 +177,7 @@ namespace LanviTec.Anims.Looting
             // on to the next stage. A single frame adds at most one stage, even when the phase is
             // already past several marks. Eleven stages make a full take of 148,500. Past index 10
             // no case matches, so Value stops growing.
-            switch (AddTakeIndex)
+            switch (Case == 1 ? AddTakeIndex : -1)
             {
                 case 0:
                     if (Streamings.GetSyncScenePhase(sceneanim) > 0.1f)
