@@ -244,6 +244,7 @@ namespace LanviTec.Anims.Looting
                                 Function.Call(Hash.SET_SYNCHRONIZED_SCENE_PHASE, sceneanim2, 1f);
                                 Speed = 0f;
                                 Function.Call(Hash.SET_SYNCHRONIZED_SCENE_RATE, sceneanim, Speed);
+                                Function.Call(Hash.SET_SYNCHRONIZED_SCENE_PHASE, sceneanim, 0f);
                                 Function.Call(Hash.SET_SYNCHRONIZED_SCENE_RATE, sceneanim2, Speed);
                                 Index = 1;
                             }
