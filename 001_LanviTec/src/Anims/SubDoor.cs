@@ -83,7 +83,6 @@ namespace LanviTec.Anims
         /// </summary>
         public void Dispose() 
         {
-            WorldPositionAndHeading = default(Vector4);
             IsOpened = false;
             sceneanim = 0;
             Handle?.Delete();
