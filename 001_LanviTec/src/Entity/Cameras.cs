@@ -25,21 +25,21 @@ namespace LanviTec.Entity
             }
         }
         /// <summary>
-        /// The setter activates the given camera but renders with the first argument false, and
-        /// null sends the same render call with its second flag off.
+        /// The setter activates the given camera and renders with the first argument true, and
+        /// null sends the render call with its first argument false and its second flag off.
         /// </summary>
         public Cameras RenderingCamera
         {
             get
             {
-                return Function.Call<Cameras>(Hash.GET_RENDERING_CAM);
+                return new Cameras(Function.Call<int>(Hash.GET_RENDERING_CAM));
             }
             set
             {
                 if (value != null)
                 {
                     value.IsActive = true;
-                    Function.Call(Hash.RENDER_SCRIPT_CAMS, false, true, 0, false, 0, 0);
+                    Function.Call(Hash.RENDER_SCRIPT_CAMS, true, true, 0, false, 0, 0);
                 }
                 else
                 {
