@@ -94,7 +94,7 @@ namespace LanviTec.Entity
                     {
                         // Passengers only get a combat task while the player is in a vehicle; on
                         // foot they keep whatever task they already had.
-                        if (Function.Call<int>(Hash.GET_SCRIPT_TASK_STATUS, Peds[c].Handle, Function.Call<Hash>(Hash.GET_HASH_KEY, "SCRIPT_TASK_COMBAT_PED_TIMED")) != 1)
+                        if (Function.Call<int>(Hash.GET_SCRIPT_TASK_STATUS, Peds[c].Handle, Function.Call<Hash>(Hash.GET_HASH_KEY, "SCRIPT_TASK_COMBAT_PED")) != 1)
                         {
                             if (Game.Player.Character.IsInVehicle())
                             {
