@@ -111,6 +111,11 @@ namespace LanviTec.GameWorld
         /// </summary>
         public void Dispose()
         {
+            if (Handle != null && Handle.Equals(World.RenderingCamera))
+            {
+                World.RenderingCamera = null;
+            }
+
             Handle?.Delete();
             Handle = null;
             GC.SuppressFinalize(this);
