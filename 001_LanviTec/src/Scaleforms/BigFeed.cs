@@ -72,7 +72,7 @@ namespace LanviTec.Scaleforms
 			Function.Call((Hash)0xE83A3E3557A56640, "");
 			Function.Call((Hash)0x77FE3402004CD1B0, Headline);
 			Function.Call(Hash.END_SCALEFORM_MOVIE_METHOD);
-			Scaleforms.CallFunction(Handle, "SET_BIGFEED_IMAGE", "", "");
+			Scaleforms.CallFunction(Handle, "SET_BIGFEED_IMAGE", ImageURL, ImageURL);
 			Scaleforms.CallFunction(Handle, "SET_NEWS_CONTEXT", 0);
 			Scaleforms.CallFunction(Handle, "FADE_IN_BIGFEED");
 
