@@ -35,7 +35,7 @@ namespace LosSantosHeists.Tests.Library
 
             Assert.True(Function.Call<bool>(Hash.IS_PAUSE_MENU_ACTIVE));
             Assert.True(Lib.Printed("scaleform FRONTEND_HEADER.SET_HEADER_TITLE(\"FMMC_OFFLN_HD  The Fleeca Job 0 0\", false, \"FMMC_OFFLN_HD FLEECA_DESC 0 0\", false)"));
-            Assert.True(Lib.Printed("scaleform FRONTEND.SET_MENU_HEADER_TEXT_BY_INDEX(0, \"SETTINGS\", 1, true)"));
+            Assert.True(Lib.Printed("scaleform FRONTEND_HEADER.SET_MENU_HEADER_TEXT_BY_INDEX(0, \"SETTINGS\", 1, true)"));
             Assert.True(Lib.Printed("scaleform FRONTEND.SET_DATA_SLOT(0, 0, 0, 0, 0, 0, 1, \"Difficulty\", \"\", 0, \"Easy\", 0, false)"));
             Assert.True(Lib.Printed("scaleform FRONTEND.SET_DATA_SLOT(0, 1, 0, 0, 2, 3, 1, \"Confirm\", false, -1, 0, 18, true)"));
             Assert.True(Lib.Printed("scaleform FRONTEND.SET_DATA_SLOT(3, 0, 0, 0, 2, 12, true, \"Player\", 0, true, 1, 65, 0, \"\", false, \"YOU\", 18)"));

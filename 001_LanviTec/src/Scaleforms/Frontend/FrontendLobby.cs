@@ -41,8 +41,8 @@ namespace LanviTec.Scaleforms.Frontend
         public unsafe void GetMenuLayoutChangedEventDetails(int* lastItemMenuId, int* selectedItemMenuId,
             int* selectedItemUniqueId)
         {
-            Function.Call(Hash._GET_PAUSE_MENU_SELECTION_DATA, *lastItemMenuId - 1000, *selectedItemMenuId,
-                *selectedItemUniqueId);
+            Function.Call(Hash._GET_PAUSE_MENU_SELECTION_DATA, lastItemMenuId, selectedItemMenuId,
+                selectedItemUniqueId);
         }
 
         [Obsolete(
@@ -183,8 +183,8 @@ namespace LanviTec.Scaleforms.Frontend
 
             foreach (FrontendLobbyHeadings heading in Headings)
             {
-                // Headings go to the frontend movie, not the header movie used above.
-                Scaleforms.CallFunctionFrontend("SET_MENU_HEADER_TEXT_BY_INDEX", heading.Index, heading.Label,
+                // Headings go to the header movie used above.
+                Scaleforms.CallFunctionFrontendHeader("SET_MENU_HEADER_TEXT_BY_INDEX", heading.Index, heading.Label,
                     heading.Width, true);
             }
 
@@ -203,9 +203,8 @@ namespace LanviTec.Scaleforms.Frontend
 
             //Set description
             Function.Call(Hash.BEGIN_TEXT_COMMAND_SCALEFORM_STRING, "FMMC_OFFLN_HD");
-            // Description is added as a text label, so it is treated as a label key rather than
-            // shown verbatim.
-            Function.Call(Hash.ADD_TEXT_COMPONENT_SUBSTRING_TEXT_LABEL, Description);
+            // Description is added as a player-name substring, so it is shown as literal text.
+            Function.Call(Hash.ADD_TEXT_COMPONENT_SUBSTRING_PLAYER_NAME, Description);
             Function.Call(Hash.ADD_TEXT_COMPONENT_INTEGER, 0);
             Function.Call(Hash.ADD_TEXT_COMPONENT_INTEGER, 0);
             Function.Call(Hash.END_TEXT_COMMAND_SCALEFORM_STRING);
@@ -257,6 +256,8 @@ namespace LanviTec.Scaleforms.Frontend
 
             Core.Graphics.ClearTimecycleModifier();
             Core.Graphics.StopAllAnimPostFX();
+
+            Function.Call(Hash.DISPLAY_RADAR, true);
 
             GC.SuppressFinalize(this);
         }
