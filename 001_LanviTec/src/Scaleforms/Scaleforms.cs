@@ -168,9 +168,8 @@ namespace LanviTec.Scaleforms
         /// <param name="method">The method you want to call, for example "SLIDE_IN"</param>
         public static void CallScaleformMovieMethod(int Handle, char method)
         {
-            // The char is passed as its UTF-16 code, not as a string, so this sends a number to
-            // the native.
-            Function.Call(Hash.CALL_SCALEFORM_MOVIE_METHOD, Handle, (ushort)method);
+            // The char is passed as a one-character string naming the method.
+            Function.Call(Hash.CALL_SCALEFORM_MOVIE_METHOD, Handle, method.ToString());
         }
 
         /// <summary>
@@ -452,7 +451,7 @@ namespace LanviTec.Scaleforms
             if (!HasHudScaleformMovieLoaded(HudID))
                 return;
             int var0 = HudID;
-            Function.Call(Hash.REMOVE_SCALEFORM_SCRIPT_HUD_MOVIE, &var0);
+            Function.Call(Hash.REMOVE_SCALEFORM_SCRIPT_HUD_MOVIE, var0);
         }
 
         /// <summary>
@@ -481,9 +480,8 @@ namespace LanviTec.Scaleforms
 
         public static void DrawScaleformMovie3D(int handle, float posX, float posY, float posZ, float rotX, float rotY, float rotZ, float p7, float p8, float p9, float scaleX, float scaleY, float scaleZ, int rotationOrder)
         {
-            // Y and Z rotation are passed to the native in swapped order relative to the parameter
-            // list.
-            Function.Call(Hash.DRAW_SCALEFORM_MOVIE_3D, handle, posX, posY, posZ, rotX, rotZ, rotY, p7, p8, p9, scaleX, scaleY, scaleZ, rotationOrder);
+            // Y and Z rotation are passed to the native in the same order as the parameter list.
+            Function.Call(Hash.DRAW_SCALEFORM_MOVIE_3D, handle, posX, posY, posZ, rotX, rotY, rotZ, p7, p8, p9, scaleX, scaleY, scaleZ, rotationOrder);
         }
 
 
