@@ -19,6 +19,7 @@ namespace LanviTec.UI
         )
         {
             Title = title;
+            Text = text;
             Txd = txd;
             Txn = txn;
             RP = rp;
@@ -45,6 +46,7 @@ namespace LanviTec.UI
         }
 
         public string Title { get; set; }
+        public string Text { get; set; }
 
         public string Txd { get; set; }
         public string Txn { get; set; }
@@ -60,7 +62,8 @@ namespace LanviTec.UI
         public int Show()
         {
             Function.Call(Hash.BEGIN_TEXT_COMMAND_THEFEED_POST, "STRING");
-            Function.Call(Hash.ADD_TEXT_COMPONENT_SUBSTRING_PLAYER_NAME, Title);
+            Function.Call(Hash.ADD_TEXT_COMPONENT_SUBSTRING_PLAYER_NAME,
+                string.IsNullOrEmpty(Text) ? Title : Title + "~n~" + Text);
 
             return Handle = Function.Call<int>(
                 Hash.END_TEXT_COMMAND_THEFEED_POST_AWARD,
