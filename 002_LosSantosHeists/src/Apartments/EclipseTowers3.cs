@@ -391,7 +391,7 @@ namespace LosSantosHeists.Apartments
                     // Handle synchronized scene creation on FRONT DOOR
                     sceneanim = Function.Call<int>(Hash.CREATE_SYNCHRONIZED_SCENE, -778.3578f, 313.5395f, 86.14334f, 0.0f, 0.0f, 0.0f);
                     Function.Call(Hash.TASK_SYNCHRONIZED_SCENE, Game.Player.Character, sceneanim, "anim@door_trans@hinge_l@", "walk_player1", 1.0f, -1.0f, 3341, 16, 1148846080, 0);
-                    Function.Call(Hash.PLAY_SYNCHRONIZED_ENTITY_ANIM, apa_prop_ss1_mpint_door_r, sceneanim, "walk_door", "anim@door_trans@hinge_l@", 1.0f, -1.0f, 0, 1148846080);
+                    Function.Call(Hash.PLAY_SYNCHRONIZED_ENTITY_ANIM, apa_prop_ss1_mpint_door_l, sceneanim, "walk_door", "anim@door_trans@hinge_l@", 1.0f, -1.0f, 0, 1148846080);
                     Function.Call(Hash.PLAY_SYNCHRONIZED_CAM_ANIM, DefaultAnimatedCamera, sceneanim, "walk_cam_left", "anim@door_trans@hinge_l@", 1.0f, -1.0f, 0, 1148846080);
 
                     // Change rendering cam
@@ -1174,10 +1174,9 @@ namespace LosSantosHeists.Apartments
                 iPrice = 500000;
             }
 
-            // Owned themes are charged to the bank only, but the check also passes when cash
-            // equals the price exactly. The first theme costs 0, so any positive bank balance buys
-            // it.
-            if (GlobalScriptController.ProgressionHandler.Bank > iPrice || GlobalScriptController.ProgressionHandler.Cash == iPrice)
+            // Owned themes are charged to the bank only. The first theme costs 0, so any
+            // non-negative bank balance buys it.
+            if (GlobalScriptController.ProgressionHandler.Bank >= iPrice)
             {
                 Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, "PROPERTY_PURCHASE_MEDIUM", "HUD_PROPERTY_SOUNDSET");
                 GlobalScriptController.ProgressionHandler.RemoveBank(iPrice);
