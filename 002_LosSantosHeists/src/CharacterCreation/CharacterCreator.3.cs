@@ -96,10 +96,10 @@ namespace LosSantosHeists.CharacterCreation
                     }
                     else
                     {
-                        // These are the stored 0 to 1 values, not the 0 to 100 scale, so a stored
-                        // 0.9 reaches the menu slider as 0.9 rather than 90.
-                        fVar0 = BrowUpDown;
-                        fVar1 = BrowInOut;
+                        // The stored 0 to 1 values are scaled back to 0 to 100, so a stored
+                        // 0.9 reaches the menu slider as 90.
+                        fVar0 = BrowUpDown * 100f;
+                        fVar1 = BrowInOut * 100f;
                     }
 
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 6, BrowUpDown);
@@ -349,9 +349,9 @@ namespace LosSantosHeists.CharacterCreation
                     ChinRoundedBum = (fVar0 / 100);
                     ChinSquarePointed = (fVar1 / 100);
 
-                    // Morph index 16 is also written by the chin-profile branch, so the last
-                    // branch applied decides its value.
-                    Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 16, ChinRoundedBum);
+                    // Morph index 18 is written only by this branch, so the chin-profile
+                    // values are left untouched.
+                    Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 18, ChinRoundedBum);
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 17, ChinSquarePointed);
 
                     func_1509(3, 0, 0, 0, "FACE_F_RDD", "FACE_F_BUM", "FACE_F_SQ_CH", "FACE_F_PTD", fVar0, fVar1, 0, bParam1, true);
