@@ -11,9 +11,9 @@ namespace LosSantosHeists.CharacterCreation
     {
         private unsafe void func_1534(uParam0 uParam0, bool isLipStick, bool bVar34 = true)
         {
-            uParam0 _uParam0 = new uParam0();
+            uParam0 _uParam0 = uParam0;
 
-            uParam0 _uvar0 = new uParam0();
+            uParam0 _uvar0 = uParam0;
             int iVar0 = this.func_1621(uParam0);
             int iVar1 = _uvar0.f_4;
             int iVar2 = this.func_1541(uParam0, iVar0);
