@@ -111,7 +111,7 @@ namespace LosSantosHeists.CharacterCreation
                 Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 14, JawRoundSquare);
                 Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 15, ChinProfileUpDown);
                 Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 16, ChinProfileInOut);
-                Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 16, ChinRoundedBum);
+                Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 18, ChinRoundedBum);
                 Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 17, ChinSquarePointed);
 
                 // All appearance values are read first and applied together afterwards. A parse
