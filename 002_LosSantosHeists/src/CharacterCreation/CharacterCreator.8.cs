@@ -120,11 +120,13 @@ namespace LosSantosHeists.CharacterCreation
                 {
                     modelSuccessfullyChanged = GTA.Game.Player.ChangeModel(EntityBase.RequestModel(PedHash.FreemodeFemale01));
                 }
-                // The loop body is empty and the flag is never updated inside it. If ChangeModel
-                // returned false, this would spin forever without yielding.
-                do
+                // If ChangeModel returned false, the change is tried again on each frame until it
+                // succeeds.
+                while (!modelSuccessfullyChanged)
                 {
-                } while (!modelSuccessfullyChanged);
+                    Script.Wait(0);
+                    modelSuccessfullyChanged = GTA.Game.Player.ChangeModel(EntityBase.RequestModel(GenderSelection == 0 ? PedHash.FreemodeMale01 : PedHash.FreemodeFemale01));
+                }
                 Script.Wait(0);
 
                 // A fresh character starts at 50 on a 0 to 100 scale for both sliders. The head
