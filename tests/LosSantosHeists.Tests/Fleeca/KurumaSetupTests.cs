@@ -37,14 +37,15 @@ namespace LosSantosHeists.Tests.Fleeca
         }
 
         [Fact]
-        public void Delivery_CountsOnlyAfterTheAmbush()
+        public void Delivery_CountsOnARouteAwayFromTheAmbush()
         {
             FleecaWorld.Fresh(scopeOut: true, kuruma: false);
-            var lines = TestWorld.PlayWatched(ToTheKuruma.Concat(new[] { "goto 693.0 -1005.7 21.9", "wait 3000" }).ToArray());
+            var lines = TestWorld.PlayWatched(ToTheKuruma.Concat(new[] { "goto 693.0 -1005.7 21.9", "wait 60000" }).ToArray());
 
-            Assert.DoesNotContain("cutscene started: mph_tut_car_ext", lines);
-            Assert.False(TestWorld.Saved("TheFleecaJob", "Kuruma", false));
-            Assert.Equal("test: mission FleecaKurumaSetup", lines.Last(l => l.StartsWith("test: mission ")));
+            Assert.DoesNotContain(lines, l => l.StartsWith("blip added: Enemy Enemy at "));
+            Assert.Contains("cutscene started: mph_tut_car_ext", lines);
+            Assert.True(TestWorld.Saved("TheFleecaJob", "Kuruma", false));
+            Assert.Equal("test: mission none", lines.Last(l => l.StartsWith("test: mission ")));
         }
     }
 }

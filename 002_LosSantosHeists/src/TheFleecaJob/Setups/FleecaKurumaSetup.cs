@@ -484,11 +484,10 @@ namespace LosSantosHeists.TheFleecaJob.Setups
                             case 0:
                                 if (Game.Player.Character.Position.DistanceTo(iLocal_78[1]) > 200f)
                                 {
-                                    // Returning here, not breaking, skips the delivery check below
-                                    // until the player comes within 200 units of the second ambush
-                                    // spawn point, so no delivery can complete before the ambush
-                                    // has spawned.
-                                    return;
+                                    // Breaking here holds back the ambush until the player comes
+                                    // within 200 units of the second ambush spawn point; the
+                                    // delivery check below still runs on every frame.
+                                    break;
                                 }
                                 EnemyAttackVehicle1 = new EnemyVehicle(VehicleHash.Fugitive, PedHash.Korean01GMY, iLocal_78[0], iLocal_79[0]);
                                 EnemyAttackVehicle2 = new EnemyVehicle(VehicleHash.Fugitive, PedHash.Korean01GMY, iLocal_78[1], iLocal_79[1]);
