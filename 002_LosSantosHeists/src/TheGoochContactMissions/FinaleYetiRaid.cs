@@ -972,8 +972,8 @@ namespace LosSantosHeists.TheGoochContactMissions
                                 {
                                     BeachSubBlip?.Delete(); BeachSubBlip = null;
 
-                                    GTA.Native.Function.Call(GTA.Native.Hash.RELEASE_SOUND_ID, DepthAlarmSoundID);
-                                    GTA.Native.Function.Call(GTA.Native.Hash.STOP_SOUND, DepthAlarmSoundID); DepthAlarmSoundID = 0;
+                                    GTA.Native.Function.Call(GTA.Native.Hash.STOP_SOUND, DepthAlarmSoundID);
+                                    GTA.Native.Function.Call(GTA.Native.Hash.RELEASE_SOUND_ID, DepthAlarmSoundID); DepthAlarmSoundID = 0;
 
                                     Cutscenes.LoadCutscene("xm4_rob_sub_mcs1");
                                     Cutscenes.StartCutscene();
