@@ -31,6 +31,10 @@ namespace LosSantosHeists.Xmas
             Function.Call(Hash.SET_WEATHER_TYPE_NOW_PERSIST, "CLEAR");
             Function.Call(SnowFootstepsHash, false);
             Function.Call(Hash.SET_SNOW, 0.0f);
+            if (Game.Player.Character.IsInVehicle())
+            {
+                Function.Call(Hash.SET_VEHICLE_REDUCE_GRIP, Game.Player.Character.CurrentVehicle, false);
+            }
             Enabled = false;
         }
         public void Run()
