@@ -21,6 +21,7 @@ namespace LosSantosHeists.Tests.ModStart
             int bank = -1;
             var lines = ModWorld.Play(new (int, System.Action)[]
             {
+                (3100, () => GlobalScriptController.ProgressionHandler.Cash = 500000), // cash in hand doesn't pay: the bank does
                 (4400, () => { refusedMenuOpen = ModWorld.Apartment.apartmentNodeMenu.Visible; refusedSaved = TestWorld.Saved("EclipseTowers3", "Owns", false); }),
                 (4500, () => GlobalScriptController.ProgressionHandler.AddBank(600000)),
                 (5500, () => bank = GlobalScriptController.ProgressionHandler.Bank),
