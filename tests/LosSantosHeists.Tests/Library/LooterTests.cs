@@ -59,6 +59,14 @@ namespace LosSantosHeists.Tests.Library
             Assert.Equal(11 * 13500, gold.Value);
             Assert.True(Lib.Printed("blip removed: HumaneLabs Gold"));
             Assert.Equal("1 0 2", Duffel());
+
+            // a second stack counts its own stages from the first
+            var second = new GoldLooter(new Vector3(0, 5, 0), 0f);
+            second.Create();
+            WalkUp(second.Update);
+            Lib.Press(second.Update, "Context");
+            TapUntil(() => second.Case == -1, second.Update, "Attack");
+            Assert.Equal(11 * 13500, second.Value);
         }
 
         [Fact]
