@@ -160,8 +160,8 @@ public class HackingPC : IScaleform
         // The native takes a pointer to the handle, so the value is copied into a local whose
         // address can be taken; the property's backing field cannot be addressed directly. Handle
         // is reset to 0 afterwards, so Update will request the movie again on its next call.
-        int temp = Handle; // NEED THIS!
-        Function.Call(Hash.SET_SCALEFORM_MOVIE_AS_NO_LONGER_NEEDED, (void*)&temp);
+        int handle = Handle; // NEED THIS!
+        Function.Call(Hash.SET_SCALEFORM_MOVIE_AS_NO_LONGER_NEEDED, (void*)&handle);
         Handle = 0;
     }
 
@@ -274,13 +274,13 @@ public class HackingPC : IScaleform
                     // by 8 and the frame timestep. This makes the cursor speed independent of
                     // frame rate: a full deflection at a timestep of 0.0167 moves it about
                     // 127*8*0.0167 ≈ 17 units per frame.
-                    int Right_StickX = Maths.Floor(Pads.GetControlNormal(2, 218) * 127);
-                    int Right_StickY = Maths.Floor(Pads.GetControlNormal(2, 219) * 127);
+                    int rightStickX = Maths.Floor(Pads.GetControlNormal(2, 218) * 127);
+                    int rightStickY = Maths.Floor(Pads.GetControlNormal(2, 219) * 127);
 
-                    float Right_StickX2 = Maths.ToFloat(Right_StickX) * 8 * Maths.Timestep();
-                    float Right_StickY2 = Maths.ToFloat(Right_StickY) * 8 * Maths.Timestep();
+                    float cursorStepX = Maths.ToFloat(rightStickX) * 8 * Maths.Timestep();
+                    float cursorStepY = Maths.ToFloat(rightStickY) * 8 * Maths.Timestep();
                     
-                    MoveCursor(Right_StickX2, Right_StickY2);
+                    MoveCursor(cursorStepX, cursorStepY);
                 }
 
                 // The select and back events are only sent while no earlier return value is still
@@ -944,9 +944,9 @@ public class HackingPC : IScaleform
 
             case 102: //Download files
             LoadTimer.Update(1f);
-            TimeSpan countDown2 = TimeSpan.FromMilliseconds(LoadTimer.Counter);
+            TimeSpan downloadCountDown = TimeSpan.FromMilliseconds(LoadTimer.Counter);
 
-            if (countDown2.Seconds < 1f && countDown2.Milliseconds < 1f)
+            if (downloadCountDown.Seconds < 1f && downloadCountDown.Milliseconds < 1f)
             {
                 if (!Audios.HasSoundFinished(IPSID))
                 {
@@ -965,9 +965,9 @@ public class HackingPC : IScaleform
                 // Percent done is worked out from whole seconds left against DownloadTimeInterval,
                 // which should match DownloadTime in seconds. With 11 and 4 seconds left:
                 // (11-4)*100/11 = 63 in integer division.
-                SetLoadingProgress((((DownloadTimeInterval-countDown2.Seconds)*100)/DownloadTimeInterval), true);
+                SetLoadingProgress((((DownloadTimeInterval-downloadCountDown.Seconds)*100)/DownloadTimeInterval), true);
 
-                SetLoadingTime(countDown2.Seconds, "Time remaining");
+                SetLoadingTime(downloadCountDown.Seconds, "Time remaining");
             }
              
             break;

@@ -108,17 +108,17 @@ namespace LanviTec.Anims
                     // The start offsets are taken from the wellhead's current position and
                     // rotation, so the ped's slide target and the scene origin line up with
                     // wherever the prop was placed.
-                    var ped1segoute = Function.Call<Vector3>(Hash.GET_ANIM_INITIAL_OFFSET_POSITION, "anim@scripted@freemode@ig11_valve_turn@heeled@", "action", OilWellhead.Position.X, OilWellhead.Position.Y, OilWellhead.Position.Z, OilWellhead.Rotation.X, OilWellhead.Rotation.Y, OilWellhead.Rotation.Z, 0f, 2);
-                    var ped1segoutr = Function.Call<Vector3>(Hash.GET_ANIM_INITIAL_OFFSET_ROTATION, "anim@scripted@freemode@ig11_valve_turn@heeled@", "action", OilWellhead.Position.X, OilWellhead.Position.Y, OilWellhead.Position.Z, OilWellhead.Rotation.X, OilWellhead.Rotation.Y, OilWellhead.Rotation.Z, 0f, 2);
-                    var oilwellheadsegoute = Function.Call<Vector3>(Hash.GET_ANIM_INITIAL_OFFSET_POSITION, "anim@scripted@freemode@ig11_valve_turn@heeled@", "action_oilwellhead", OilWellhead.Position.X, OilWellhead.Position.Y, OilWellhead.Position.Z, OilWellhead.Rotation.X, OilWellhead.Rotation.Y, OilWellhead.Rotation.Z, 0f, 2);
-                    var oilwellheadsegoutr = Function.Call<Vector3>(Hash.GET_ANIM_INITIAL_OFFSET_ROTATION, "anim@scripted@freemode@ig11_valve_turn@heeled@", "action_oilwellhead", OilWellhead.Position.X, OilWellhead.Position.Y, OilWellhead.Position.Z, OilWellhead.Rotation.X, OilWellhead.Rotation.Y, OilWellhead.Rotation.Z, 0f, 2);
+                    var pedStartPosition = Function.Call<Vector3>(Hash.GET_ANIM_INITIAL_OFFSET_POSITION, "anim@scripted@freemode@ig11_valve_turn@heeled@", "action", OilWellhead.Position.X, OilWellhead.Position.Y, OilWellhead.Position.Z, OilWellhead.Rotation.X, OilWellhead.Rotation.Y, OilWellhead.Rotation.Z, 0f, 2);
+                    var pedStartRotation = Function.Call<Vector3>(Hash.GET_ANIM_INITIAL_OFFSET_ROTATION, "anim@scripted@freemode@ig11_valve_turn@heeled@", "action", OilWellhead.Position.X, OilWellhead.Position.Y, OilWellhead.Position.Z, OilWellhead.Rotation.X, OilWellhead.Rotation.Y, OilWellhead.Rotation.Z, 0f, 2);
+                    var wellheadStartPosition = Function.Call<Vector3>(Hash.GET_ANIM_INITIAL_OFFSET_POSITION, "anim@scripted@freemode@ig11_valve_turn@heeled@", "action_oilwellhead", OilWellhead.Position.X, OilWellhead.Position.Y, OilWellhead.Position.Z, OilWellhead.Rotation.X, OilWellhead.Rotation.Y, OilWellhead.Rotation.Z, 0f, 2);
+                    var wellheadStartRotation = Function.Call<Vector3>(Hash.GET_ANIM_INITIAL_OFFSET_ROTATION, "anim@scripted@freemode@ig11_valve_turn@heeled@", "action_oilwellhead", OilWellhead.Position.X, OilWellhead.Position.Y, OilWellhead.Position.Z, OilWellhead.Rotation.X, OilWellhead.Rotation.Y, OilWellhead.Rotation.Z, 0f, 2);
 
                     int sequence = 0;
                     Function.Call(Hash.OPEN_SEQUENCE_TASK, (void*)&sequence);
                     // Only the Z component of the start rotation is used, as the heading the ped
                     // slides to; the task is queued for the sequence's ped rather than a specific
                     // one.
-                    Function.Call(Hash.TASK_PED_SLIDE_TO_COORD, 0, ped1segoute.X, ped1segoute.Y, ped1segoute.Z, ped1segoutr.Z, 1f);
+                    Function.Call(Hash.TASK_PED_SLIDE_TO_COORD, 0, pedStartPosition.X, pedStartPosition.Y, pedStartPosition.Z, pedStartRotation.Z, 1f);
                     Function.Call(Hash.CLOSE_SEQUENCE_TASK, sequence);
                     Function.Call(Hash.TASK_PERFORM_SEQUENCE, Game.Player.Character, sequence);
                     // The sequence is cleared straight after it is handed to the ped, which has
@@ -137,7 +137,7 @@ namespace LanviTec.Anims
                     // valve-turn animation.
                     Game.Player.Character.Weapons.Select(WeaponHash.Unarmed);
 
-                    sceneanim = Function.Call<int>(Hash.CREATE_SYNCHRONIZED_SCENE, oilwellheadsegoute.X, oilwellheadsegoute.Y, oilwellheadsegoute.Z, oilwellheadsegoutr.X, oilwellheadsegoutr.Y, oilwellheadsegoutr.Z, 2);
+                    sceneanim = Function.Call<int>(Hash.CREATE_SYNCHRONIZED_SCENE, wellheadStartPosition.X, wellheadStartPosition.Y, wellheadStartPosition.Z, wellheadStartRotation.X, wellheadStartRotation.Y, wellheadStartRotation.Z, 2);
                     Function.Call(Hash.TASK_SYNCHRONIZED_SCENE, Game.Player.Character, sceneanim, "anim@scripted@freemode@ig11_valve_turn@heeled@", "action", -4f, -2f, 0, 0, -4f, 8192);
                     Function.Call(Hash.PLAY_SYNCHRONIZED_ENTITY_ANIM, OilWellhead, sceneanim, "action_oilwellhead", "anim@scripted@freemode@ig11_valve_turn@heeled@", 8f, 8f, 0, 1000f);
                     Function.Call(Hash.FORCE_PED_AI_AND_ANIMATION_UPDATE, Game.Player.Character, true, true);

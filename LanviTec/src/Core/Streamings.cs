@@ -352,10 +352,10 @@ namespace LanviTec.Core
             }
             // For example, a call at GameTime 1000 with the default timeout gives up once GameTime
             // passes 6000.
-            int num = Game.GameTime + timeout;
+            int deadline = Game.GameTime + timeout;
             while (!Function.Call<bool>(Hash.HAS_ANIM_DICT_LOADED, animDict))
             {
-                if (Game.GameTime > num)
+                if (Game.GameTime > deadline)
                 {
                     throw new Exception("ERROR: Timed out while loading the Animation Dict: " + animDict + ".");
                 }

@@ -70,18 +70,18 @@ namespace LanviTec.Scaleforms
             // ratio.
             int w = Screen.Resolution.Width;
             int h = Screen.Resolution.Height;
-            float wf = w / (float)h;
+            float aspectRatio = w / (float)h;
             // At 2560x1080 the ratio is about 2.37, so the virtual width is 2560; at 1920x1080 it
             // is 1920.
-            float hf = 1080f * wf;
+            float virtualWidth = 1080f * aspectRatio;
 
             // A 960x540 size on a 1920x1080 screen becomes 0.5 by 0.5 in normalised units.
-            var width = Size.Width / hf;
+            var width = Size.Width / virtualWidth;
             var height = Size.Height / 1080f;
 
             // The draw call positions by centre, so half the normalised size is added to the
             // top-left position.
-            var x = Position.X / hf + (width * 0.5f);
+            var x = Position.X / virtualWidth + (width * 0.5f);
             var y = Position.Y / 1080f + (height * 0.5f);
             Function.Call(Hash.DRAW_SCALEFORM_MOVIE, Handle, x, y, width, height, 255, 255, 255, 255, false);
         }
@@ -437,10 +437,10 @@ namespace LanviTec.Scaleforms
             // Unloaded handles, including 0, are skipped so the release native never sees them.
             if (!HasScaleformMovieLoaded(Handle))
                 return;
-            int var0 = Handle;
+            int handle = Handle;
             // The native takes the handle by pointer and may write to it, so a local copy is
             // passed.
-            Function.Call(Hash.SET_SCALEFORM_MOVIE_AS_NO_LONGER_NEEDED, &var0);
+            Function.Call(Hash.SET_SCALEFORM_MOVIE_AS_NO_LONGER_NEEDED, &handle);
         }
 
         /// <summary>

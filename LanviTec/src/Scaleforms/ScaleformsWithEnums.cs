@@ -30,8 +30,8 @@ namespace LanviTec.Scaleforms
         public unsafe void Dispose()
         {
             // Unlike the static dispose, this releases without checking that the movie is loaded.
-            int var0 = Handle;
-            Function.Call(Hash.SET_SCALEFORM_MOVIE_AS_NO_LONGER_NEEDED, &var0);
+            int handle = Handle;
+            Function.Call(Hash.SET_SCALEFORM_MOVIE_AS_NO_LONGER_NEEDED, &handle);
             Handle = 0;
             GC.SuppressFinalize(this);
         }
@@ -146,14 +146,14 @@ namespace LanviTec.Scaleforms
         [Obsolete("Use the Dispose() method instead.")]
         public unsafe void DeleteScaleforms()
         {
-            int scaleformVarNum = Handle;
-            Function.Call(Hash.SET_SCALEFORM_MOVIE_AS_NO_LONGER_NEEDED, &scaleformVarNum);
+            int handle = Handle;
+            Function.Call(Hash.SET_SCALEFORM_MOVIE_AS_NO_LONGER_NEEDED, &handle);
             Handle = 0;
-            scaleformVarNum = Handle2;
-            Function.Call(Hash.SET_SCALEFORM_MOVIE_AS_NO_LONGER_NEEDED, &scaleformVarNum);
+            handle = Handle2;
+            Function.Call(Hash.SET_SCALEFORM_MOVIE_AS_NO_LONGER_NEEDED, &handle);
             Handle2 = 0;
-            scaleformVarNum = Handle3;
-            Function.Call(Hash.SET_SCALEFORM_MOVIE_AS_NO_LONGER_NEEDED, &scaleformVarNum);
+            handle = Handle3;
+            Function.Call(Hash.SET_SCALEFORM_MOVIE_AS_NO_LONGER_NEEDED, &handle);
             Handle3 = 0;
             GC.SuppressFinalize(this);
         }

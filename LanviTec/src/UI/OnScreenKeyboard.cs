@@ -9,7 +9,7 @@ namespace LanviTec.UI
         /// <summary>
         /// Static so other scripts can read state through the static members.
         /// </summary>
-        private static bool InputWidowOpen = false;
+        private static bool InputWindowOpen = false;
         private static string enteredText = "";
 
         public OnScreenKeyboard()
@@ -20,7 +20,7 @@ namespace LanviTec.UI
         private void OnScreenKeyboardTick(object sender, EventArgs e)
         {
             // The keyboard is polled only while open.
-            if (InputWidowOpen == true)
+            if (InputWindowOpen == true)
             {
                 GetInput();
             }
@@ -28,7 +28,7 @@ namespace LanviTec.UI
 
         public static bool IsWindowOpen()
         {
-            return InputWidowOpen;
+            return InputWindowOpen;
         }
 
         public static string GetString()
@@ -39,11 +39,11 @@ namespace LanviTec.UI
         public static void OpenInputWindow()
         {
             // Calls while a keyboard is open are ignored.
-            if (!InputWidowOpen)
+            if (!InputWindowOpen)
             {
                 // The last argument caps input at 40 characters.
                 Function.Call(Hash.DISPLAY_ONSCREEN_KEYBOARD, false, "FMMC_KEY_TIP", "", "", "", "", "", 40);
-                InputWidowOpen = true;
+                InputWindowOpen = true;
             }
         }
 
@@ -54,12 +54,12 @@ namespace LanviTec.UI
             {
                 case 1:
                     enteredText = Function.Call<string>(Hash.GET_ONSCREEN_KEYBOARD_RESULT);
-                    InputWidowOpen = false;
+                    InputWindowOpen = false;
                     break;
 
                 case 2:
                     // On cancel, the previous result is kept.
-                    InputWidowOpen = false;
+                    InputWindowOpen = false;
                     break;
             }
         }

@@ -1000,10 +1000,10 @@ namespace LanviTec.Anims.Looting
                                 1148846080
                             });
                         }
-                        // The painting's exit clip goes on its own scene, num, not on syncanim, so
-                        // that scene alone can be passed to the native called after the wait. num
+                        // The painting's exit clip goes on its own scene, paintingScene, not on syncanim, so
+                        // that scene alone can be passed to the native called after the wait. paintingScene
                         // is local, so once Update returns nothing holds that handle any more.
-                        int num = Call<int>(Hash.CREATE_SYNCHRONIZED_SCENE, new GTA.Native.InputArgument[]
+                        int paintingScene = Call<int>(Hash.CREATE_SYNCHRONIZED_SCENE, new GTA.Native.InputArgument[]
                         {
                             cabinet.Position.X,
                             cabinet.Position.Y,
@@ -1015,7 +1015,7 @@ namespace LanviTec.Anims.Looting
                         Call(Hash.PLAY_SYNCHRONIZED_ENTITY_ANIM, new GTA.Native.InputArgument[]
                         {
                             Painting,
-                            num,
+                            paintingScene,
                             "ver_0" + Ver + "_with_painting_exit_ch_prop_vault_painting_01a",
                             "anim_heist@hs3f@ig11_steal_painting@male@",
                             1f,
@@ -1024,19 +1024,19 @@ namespace LanviTec.Anims.Looting
                             1148846080
                         });
                         // Only the character's scene, syncanim, is polled here. The painting's
-                        // exit runs on the separate scene num and is not awaited, so the exit ends
+                        // exit runs on the separate scene paintingScene and is not awaited, so the exit ends
                         // when the character's clip is nearly done, whatever phase the painting
                         // has reached.
                         while (Streamings.GetSyncScenePhase(syncanim) < 0.999f)
                         {
                             Script.Wait(0);
                         }
-                        // This applies only to num, the painting's scene, and runs after the
+                        // This applies only to paintingScene, the painting's scene, and runs after the
                         // character's exit has nearly finished. The painting is the one scene prop
                         // left in place afterwards, because Blade and Bag are deleted just below.
                         Call((Hash)0x394B9CD12435C981, new GTA.Native.InputArgument[]
                         {
-                            num,
+                            paintingScene,
                             true
                         });
                         // Releases the bank requested in case 1. Delete() releases it again, so

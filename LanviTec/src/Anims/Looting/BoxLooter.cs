@@ -20,9 +20,9 @@ namespace LanviTec.Anims.Looting
 		private string anim_dict;
 
 		private int drillEffect;
-		private int GetSoundID;
+		private int drillSoundId;
 
-		private int RewardOrNoReward;
+		private int rewardRoll;
 
 		private Vector3 position;
 		private float heading;
@@ -152,8 +152,8 @@ namespace LanviTec.Anims.Looting
 						}
 						// A new sound ID is taken on each press and released on stop, so the ID is
 						// never reused across drilling bursts.
-						GetSoundID = Function.Call<int>(Hash.GET_SOUND_ID);
-						Function.Call<int>(Hash.PLAY_SOUND_FROM_ENTITY, GetSoundID, "drill", Game.Player.Character, "dlc_ch_heist_finale_lockbox_drill_sounds", 0, 1);
+						drillSoundId = Function.Call<int>(Hash.GET_SOUND_ID);
+						Function.Call<int>(Hash.PLAY_SOUND_FROM_ENTITY, drillSoundId, "drill", Game.Player.Character, "dlc_ch_heist_finale_lockbox_drill_sounds", 0, 1);
 						syncanim = Function.Call<int>(Hash.CREATE_SYNCHRONIZED_SCENE, Box.Position.X, Box.Position.Y, Box.Position.Z, 0f, 0f, Box.Heading);
 						Function.Call(Hash.TASK_SYNCHRONIZED_SCENE, Game.Player.Character, syncanim, anim_dict, "action", 1f, -1f, 3341, 16, 1148846080, 0);
 						Function.Call(Hash.PLAY_SYNCHRONIZED_ENTITY_ANIM, Bag, syncanim, "action_p_m_bag_var22_arm_s", anim_dict, 1f, -1f, 0, 1148846080);
@@ -171,8 +171,8 @@ namespace LanviTec.Anims.Looting
 						{
 							Function.Call(Hash.STOP_PARTICLE_FX_LOOPED, drillEffect);
 						}
-						Function.Call(Hash.STOP_SOUND, GetSoundID);
-						Function.Call(Hash.RELEASE_SOUND_ID, GetSoundID);
+						Function.Call(Hash.STOP_SOUND, drillSoundId);
+						Function.Call(Hash.RELEASE_SOUND_ID, drillSoundId);
 						Function.Call(Hash.REQUEST_SCRIPT_AUDIO_BANK, "DLC_HEIST3/CASINO_HEIST_FINALE_GENERAL_01", false, -1);
 						syncanim = Function.Call<int>(Hash.CREATE_SYNCHRONIZED_SCENE, Box.Position.X, Box.Position.Y, Box.Position.Z, 0f, 0f, Box.Heading);
 						Function.Call(Hash.TASK_SYNCHRONIZED_SCENE, Game.Player.Character, syncanim, anim_dict, "idle", 1f, -1f, 3341, 16, 1148846080, 0);
@@ -195,8 +195,8 @@ namespace LanviTec.Anims.Looting
 						{
 							Function.Call(Hash.STOP_PARTICLE_FX_LOOPED, drillEffect);
 						}
-						Function.Call(Hash.STOP_SOUND, GetSoundID);
-						Function.Call(Hash.RELEASE_SOUND_ID, GetSoundID);
+						Function.Call(Hash.STOP_SOUND, drillSoundId);
+						Function.Call(Hash.RELEASE_SOUND_ID, drillSoundId);
 						Function.Call(Hash.RELEASE_NAMED_SCRIPT_AUDIO_BANK, "DLC_HEIST3/CASINO_HEIST_FINALE_GENERAL_01");
 						syncanim = Function.Call<int>(Hash.CREATE_SYNCHRONIZED_SCENE, Box.Position.X, Box.Position.Y, Box.Position.Z, 0f, 0f, Box.Heading);
 						Function.Call(Hash.TASK_SYNCHRONIZED_SCENE, Game.Player.Character, syncanim, anim_dict, "exit", 1f, -1f, 3341, 16, 1148846080, 0);
@@ -222,8 +222,8 @@ namespace LanviTec.Anims.Looting
 						{
 							Function.Call(Hash.STOP_PARTICLE_FX_LOOPED, drillEffect);
 						}
-						Function.Call(Hash.STOP_SOUND, GetSoundID);
-						Function.Call(Hash.RELEASE_SOUND_ID, GetSoundID);
+						Function.Call(Hash.STOP_SOUND, drillSoundId);
+						Function.Call(Hash.RELEASE_SOUND_ID, drillSoundId);
 						Function.Call(Hash.RELEASE_NAMED_SCRIPT_AUDIO_BANK, "DLC_HEIST3/CASINO_HEIST_FINALE_GENERAL_01");
 						Function.Call(Hash.REQUEST_SCRIPT_AUDIO_BANK, "DLC_HEIST3/CASINO_HEIST_FINALE_GENERAL_01", false, -1);
 						IsDrilling = false;
@@ -234,8 +234,8 @@ namespace LanviTec.Anims.Looting
 						// Two of the three values (0 and 1) give no reward, so each box pays out
 						// with odds of one in three.
 						int RNG = Function.Call<int>(Hash.GET_RANDOM_INT_IN_RANGE, 0, 3);
-						RewardOrNoReward = RNG;
-						if (RewardOrNoReward == 0 || RewardOrNoReward == 1)
+						rewardRoll = RNG;
+						if (rewardRoll == 0 || rewardRoll == 1)
 						{
 							syncanim = Function.Call<int>(Hash.CREATE_SYNCHRONIZED_SCENE, Box.Position.X, Box.Position.Y, Box.Position.Z, 0f, 0f, Box.Heading);
 							syncanim2 = Function.Call<int>(Hash.CREATE_SYNCHRONIZED_SCENE, Box.Position.X, Box.Position.Y, Box.Position.Z, 0f, 0f, Box.Heading);
@@ -285,10 +285,10 @@ namespace LanviTec.Anims.Looting
 						anim_dict = "anim@scripted@cbr5@ig3_drill_box@pattern_01@lockbox_0" + current_lockbox + "@male@";
 						if (IsReward)
 						{
-							int get_take_rng = Function.Call<int>(Hash.GET_RANDOM_INT_IN_RANGE, 200000, 800000);
+							int take = Function.Call<int>(Hash.GET_RANDOM_INT_IN_RANGE, 200000, 800000);
 							// Value accumulates across all four boxes and is cleared only by
 							// Delete.
-							Value += get_take_rng;
+							Value += take;
 							IsReward = false;
 							if (Loot != null)
 							{
@@ -417,7 +417,7 @@ namespace LanviTec.Anims.Looting
 			Multi = 0f;
 			Value = 0;
 			current_lockbox = 1;
-			RewardOrNoReward = 0;
+			rewardRoll = 0;
 			IsReward = false;
 
 			Index = 0;

@@ -282,7 +282,7 @@ namespace LanviTec.Anims.Looting
                                 Gold.Handle.Heading,
                                 2);
 
-                            int rotator;
+                            int timer;
                             int handle = 0;
                             Function.Call(Hash.OPEN_SEQUENCE_TASK, (void*)&handle);
                             // Ped 0 inside an open sequence stands for whichever ped later
@@ -295,11 +295,11 @@ namespace LanviTec.Anims.Looting
                             Function.Call(Hash.CLEAR_SEQUENCE_TASK, (void*)&handle);
 
                             Script.Wait(500);
-                            rotator = Game.GameTime + 5000;
+                            timer = Game.GameTime + 5000;
                             // Leaves only once the sequence reports -1 and at least 5000 ms have
                             // passed since the 500 ms wait. The walk-up therefore blocks for 5.5 s
                             // or more, and it keeps waiting if the sequence never ends.
-                            while (Function.Call<int>(Hash.GET_SEQUENCE_PROGRESS, Game.Player.Character) != -1 || Game.GameTime < rotator) { Script.Wait(0); }
+                            while (Function.Call<int>(Hash.GET_SEQUENCE_PROGRESS, Game.Player.Character) != -1 || Game.GameTime < timer) { Script.Wait(0); }
                             Case = 69;
                         }
                     }

@@ -107,21 +107,21 @@ namespace LanviTec.Anims.Looting
 
             // Places the money where the enter_dryermoney clip starts relative to the dryer, so
             // the synced clip begins without a jump.
-            var handlerotO = Function.Call<Vector3>(Hash.GET_ANIM_INITIAL_OFFSET_POSITION,
+            var moneyPosition = Function.Call<Vector3>(Hash.GET_ANIM_INITIAL_OFFSET_POSITION,
                 "anim@scripted@cbr1@ig1_washmach_grab_cash@male@",
                 "enter_dryermoney", Handle.Position.X, Handle.Position.Y, Handle.Position.Z,
                 Handle.Rotation.X, Handle.Rotation.Y,
                 Handle.Rotation.Z, 2);
             
-            var handlerotfr = Function.Call<Vector3>(Hash.GET_ANIM_INITIAL_OFFSET_ROTATION,
+            var moneyRotation = Function.Call<Vector3>(Hash.GET_ANIM_INITIAL_OFFSET_ROTATION,
                 "anim@scripted@cbr1@ig1_washmach_grab_cash@male@",
                 "enter_dryermoney", Handle.Position.X, Handle.Position.Y, Handle.Position.Z,
                 Handle.Rotation.X, Handle.Rotation.Y,
                 Handle.Rotation.Z, 2);
 
             Money = World.CreateProp(EntityBase.RequestModel("m23_2_prop_m32_money_dry_01a"),
-                handlerotO,
-                handlerotfr, false, false);
+                moneyPosition,
+                moneyRotation, false, false);
             // The dictionary is dropped once the offsets are read; Update requests it again when
             // the player interacts.
             Streamings.RemoveAnimDict("anim@scripted@cbr1@ig1_washmach_grab_cash@male@");
@@ -168,12 +168,12 @@ namespace LanviTec.Anims.Looting
 
                             // The slide target is the start point of the enter clip, so the scene
                             // starts without snapping the player.
-                            var handleR = Function.Call<Vector3>(Hash.GET_ANIM_INITIAL_OFFSET_POSITION,
+                            var pedStartPosition = Function.Call<Vector3>(Hash.GET_ANIM_INITIAL_OFFSET_POSITION,
                                 "anim@scripted@cbr1@ig1_washmach_grab_cash@male@",
                                 "enter", Handle.Position.X, Handle.Position.Y, Handle.Position.Z,
                                 Handle.Rotation.X, Handle.Rotation.Y,
                                 Handle.Rotation.Z, 0f, 2);
-                            var handleRo = Function.Call<Vector3>(Hash.GET_ANIM_INITIAL_OFFSET_ROTATION,
+                            var pedStartRotation = Function.Call<Vector3>(Hash.GET_ANIM_INITIAL_OFFSET_ROTATION,
                                 "anim@scripted@cbr1@ig1_washmach_grab_cash@male@",
                                 "enter", Handle.Position.X, Handle.Position.Y, Handle.Position.Z,
                                 Handle.Rotation.X, Handle.Rotation.Y,
@@ -184,8 +184,8 @@ namespace LanviTec.Anims.Looting
                                 // The sequence id is written through a pointer, which is why this
                                 // block is unsafe.
                                 Function.Call(Hash.OPEN_SEQUENCE_TASK, (void*)&sequence);
-                                Function.Call(Hash.TASK_PED_SLIDE_TO_COORD, 0, handleR.X,
-                                    handleR.Y, handleR.Z, handleRo.Z, 0.75f);
+                                Function.Call(Hash.TASK_PED_SLIDE_TO_COORD, 0, pedStartPosition.X,
+                                    pedStartPosition.Y, pedStartPosition.Z, pedStartRotation.Z, 0.75f);
                                 Function.Call(Hash.CLOSE_SEQUENCE_TASK, sequence);
                                 Function.Call(Hash.TASK_PERFORM_SEQUENCE, Game.Player.Character, sequence);
                                 Function.Call(Hash.CLEAR_SEQUENCE_TASK, (void*)&sequence);
@@ -360,8 +360,8 @@ namespace LanviTec.Anims.Looting
                     // Blends back from script cameras over 3000 ms and blocks for the same time so
                     // the swap happens once the blend has ended.
                     Function.Call(Hash.RENDER_SCRIPT_CAMS, false, true, 3000, false, false, 0);
-                    int di1 = Game.GameTime + 3000;
-                    while (Game.GameTime < di1)
+                    int blendEnd = Game.GameTime + 3000;
+                    while (Game.GameTime < blendEnd)
                         Script.Wait(0);
 
                     _camera.Dispose();

@@ -56,14 +56,14 @@ namespace LanviTec.UI.Menu
             var res = SafezoneTools.ResolutionMaintainRatio;
             var bounds = SafezoneTools.SafezoneBounds;
 
-            CoreSprite m = new CoreSprite(Txd, GetCorrectTxnString(Color), new PointF((int)bounds.X + 380f, PositionY - 10f), new SizeF(50, 50), 0, Color.FromArgb(255, 255, 255), 255);
-            m.Draw();
+            CoreSprite checkbox = new CoreSprite(Txd, GetCorrectTxnString(Color), new PointF((int)bounds.X + 380f, PositionY - 10f), new SizeF(50, 50), 0, Color.FromArgb(255, 255, 255), 255);
+            checkbox.Draw();
 
             if (IsSelected && CanBeSelected)
             {
                 // Accept is checked as held, not just pressed, so holding it toggles again every
                 // 500 ms.
-                if ((Game.IsControlPressed(Control.FrontendAccept) && Game.GameTime > GameTimer) || (Game.LastInputMethod == InputMethod.MouseAndKeyboard && m.IsCursorAbove() && Game.IsControlJustPressed(Control.Attack) && Game.GameTime > GameTimer))
+                if ((Game.IsControlPressed(Control.FrontendAccept) && Game.GameTime > GameTimer) || (Game.LastInputMethod == InputMethod.MouseAndKeyboard && checkbox.IsCursorAbove() && Game.IsControlJustPressed(Control.Attack) && Game.GameTime > GameTimer))
                 {
                     // This sets the debounce window, so the next toggle needs GameTime to pass
                     // this time plus 500.
