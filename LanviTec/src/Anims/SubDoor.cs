@@ -65,7 +65,7 @@ namespace LanviTec.Anims
                 // "action_a" start offset relative to the door's position and rotation; the prompt
                 // check waits for the next tick.
                 Create();
-                IntialOffset = Streamings.GetAnimIntialOffsetPosition("anim@scripted@freemode@ig10_blow_torch_open@male@", "action_a", Handle.Position, Handle.Rotation, 0f).Result;
+                IntialOffset = Streamings.GetAnimIntialOffsetPosition(BlowTorchAnimDict, "action_a", Handle.Position, Handle.Rotation, 0f).Result;
                 return;
             }
             // The prompt shows only within 1.1 units of that standing point: at 1.0 it appears, at
@@ -93,9 +93,9 @@ namespace LanviTec.Anims
             BlowTorch = null;
             Blip?.Delete();
             Blip = null;
-            if (Function.Call<bool>(Hash.HAS_ANIM_DICT_LOADED, "anim@scripted@freemode@ig10_blow_torch_open@male@"))
+            if (Function.Call<bool>(Hash.HAS_ANIM_DICT_LOADED, BlowTorchAnimDict))
             {
-                Function.Call(Hash.REMOVE_ANIM_DICT, "anim@scripted@freemode@ig10_blow_torch_open@male@");
+                Function.Call(Hash.REMOVE_ANIM_DICT, BlowTorchAnimDict);
             }
             if (Function.Call<bool>(Hash.HAS_NAMED_PTFX_ASSET_LOADED, "scr_sv_rob_sub"))
             {

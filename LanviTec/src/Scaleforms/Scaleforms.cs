@@ -450,8 +450,7 @@ namespace LanviTec.Scaleforms
         {
             if (!HasHudScaleformMovieLoaded(HudID))
                 return;
-            int var0 = HudID;
-            Function.Call(Hash.REMOVE_SCALEFORM_SCRIPT_HUD_MOVIE, var0);
+            Function.Call(Hash.REMOVE_SCALEFORM_SCRIPT_HUD_MOVIE, HudID);
         }
 
         /// <summary>

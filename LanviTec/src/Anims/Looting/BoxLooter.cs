@@ -233,8 +233,7 @@ namespace LanviTec.Anims.Looting
 
 						// Two of the three values (0 and 1) give no reward, so each box pays out
 						// with odds of one in three.
-						int RNG = Function.Call<int>(Hash.GET_RANDOM_INT_IN_RANGE, 0, 3);
-						rewardRoll = RNG;
+						rewardRoll = Function.Call<int>(Hash.GET_RANDOM_INT_IN_RANGE, 0, 3);
 						if (rewardRoll == 0 || rewardRoll == 1)
 						{
 							syncanim = Function.Call<int>(Hash.CREATE_SYNCHRONIZED_SCENE, Box.Position.X, Box.Position.Y, Box.Position.Z, 0f, 0f, Box.Heading);

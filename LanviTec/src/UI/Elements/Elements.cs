@@ -54,8 +54,8 @@ namespace LanviTec.UI.Elements
             Call(Hash.SET_TEXT_FONT, 0);
             // Only the second argument sets the glyph size; the first stays at 1.0 here and in the
             // other draw methods.
-            Call(Hash.SET_TEXT_SCALE, 1.0f, (float)Scale);
-            Call(Hash.SET_TEXT_COLOUR, (int)Color.R, (int)Color.G, (int)Color.B, (int)Alpha);
+            Call(Hash.SET_TEXT_SCALE, 1.0f, Scale);
+            Call(Hash.SET_TEXT_COLOUR, Color.R, Color.G, Color.B, Alpha);
             switch (TextAlignment)
             {
                 case GTAUIAlignment.Center:

@@ -344,9 +344,9 @@ namespace LanviTec.UI.Menu
 
         public int SetInputEvent(Direction direction)
         {
-            switch ((int)direction)
+            switch (direction)
             {
-                case (int)Direction.Down:
+                case Direction.Down:
                     // Past the 6th row, the top visible item is hidden, the next one revealed and
                     // all rows shift up one row height.
                     if (Items.Count > 7 && SelectorIndex > 5)
@@ -369,7 +369,7 @@ namespace LanviTec.UI.Menu
                     Items[SelectorIndex].IsSelected = true;
                     Items[SelectorIndex].Color = Color.Black;
                     return (int)Direction.Down;
-                case (int)Direction.Up:
+                case Direction.Up:
                     if (SelectorNav > 0)
                     {
                         SelectorNav--;
