@@ -30,8 +30,8 @@ namespace LanviTec.GameWorld
         {
             // Disabled-control normals still report input while those controls are disabled. Each
             // value is scaled to at most 7 degrees per frame.
-            float x = Function.Call<float>(Hash.GET_DISABLED_CONTROL_NORMAL, 0, 1);
-            float y = Function.Call<float>(Hash.GET_DISABLED_CONTROL_NORMAL, 0, 2);
+            float x = Function.Call<float>(Hash.GET_DISABLED_CONTROL_NORMAL, 0, Control.LookLeftRight);
+            float y = Function.Call<float>(Hash.GET_DISABLED_CONTROL_NORMAL, 0, Control.LookUpDown);
 
             _polarAngleDeg += x * 7;
             if (_polarAngleDeg >= _maxOrbit)
