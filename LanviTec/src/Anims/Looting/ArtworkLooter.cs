@@ -128,7 +128,7 @@ namespace LanviTec.Anims.Looting
             // to the cabinet's position and heading. Spawning it there means the enter animation
             // starts without the painting snapping into place. The dictionary request above is not
             // awaited before this lookup.
-            Vector3 vector = Call<Vector3>(Hash.GET_ANIM_INITIAL_OFFSET_POSITION, new GTA.Native.InputArgument[]
+            Vector3 paintingPosition = Call<Vector3>(Hash.GET_ANIM_INITIAL_OFFSET_POSITION, new GTA.Native.InputArgument[]
             {
                 "anim_heist@hs3f@ig11_steal_painting@male@",
                 "ver_0" + Ver + "_top_left_enter_ch_prop_vault_painting_01a",
@@ -142,7 +142,7 @@ namespace LanviTec.Anims.Looting
             });
             // Placed at the clip's initial offset, not at Position. Painting therefore differs
             // from Cabinet in position, but shares its heading.
-            Painting = World.CreatePropNoOffset(RequestModel("h4_prop_h4_painting_01a"), vector, false);
+            Painting = World.CreatePropNoOffset(RequestModel("h4_prop_h4_painting_01a"), paintingPosition, false);
             Painting.Heading = Heading;
         }
 
