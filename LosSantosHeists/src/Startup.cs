@@ -147,14 +147,14 @@ namespace LosSantosHeists
                         var scriptSettings = ScriptSettings.Load(GlobalStats.SaveDataPath);
                         HeistIntroCutscene.IsComplete = scriptSettings.GetValue("Intro", "HeistIntroComplete", false);
                         // The apartment pool is rebuilt only once the intro is done, and the Owns
-                        // flag is read into the apartment's uParam0.
+                        // flag is read into the apartment's IsOwned.
                         if (HeistIntroCutscene.IsComplete)
                         {
                             Apartments.ApartmentPool._pool = new List<Apartments.IApartment>()
                             {
                                 new Apartments.EclipseTowers3()
                             };
-                            Apartments.ApartmentPool._pool[0].uParam0 = scriptSettings.GetValue("EclipseTowers3", "Owns", false);
+                            Apartments.ApartmentPool._pool[0].IsOwned = scriptSettings.GetValue("EclipseTowers3", "Owns", false);
                         }
                         else
                         {

@@ -22,7 +22,7 @@ namespace LosSantosHeists.Apartments
     /// </summary>
     public class EclipseTowers3 : IApartment
     {
-        public bool uParam0
+        public bool IsOwned
         {
             get;
             set;
@@ -91,7 +91,7 @@ namespace LosSantosHeists.Apartments
         public FrontendLobbyTabSlot ExitTab;
         public MissionSelectedArgs MissionSelectedArgs;
         public bool HasApartmentLoaded { get; set; }
-        public HeistPlanningController iParam0 { get; set; }
+        public HeistPlanningController PlanningController { get; set; }
         public int iParam1; // _scaleformMovie
         public int iParam2 = -1;
         public int iParam3 = -1; // iAptState
@@ -248,13 +248,13 @@ namespace LosSantosHeists.Apartments
             HeistBoardBlip.Name = "Planning Board";
             
             // Create Heist Planning module
-            iParam0 = new HeistPlanningController();
-            iParam0?.Request();
+            PlanningController = new HeistPlanningController();
+            PlanningController?.Request();
             // Both the board setup and CurrentState read the same saved state, with 69 used when
             // the profile has none.
-            iParam0?.CreateSetupBoard((HeistPlanningController.State)GTA.ScriptSettings.Load(GlobalStats.SaveDataPath).GetValue<int>("Profile", "State", 69));
-            // iParam0 is assigned just above, so this line dereferences it without a null check.
-            iParam0.CurrentState = (HeistPlanningController.State)GTA.ScriptSettings.Load(GlobalStats.SaveDataPath).GetValue<int>("Profile", "State", 69);
+            PlanningController?.CreateSetupBoard((HeistPlanningController.State)GTA.ScriptSettings.Load(GlobalStats.SaveDataPath).GetValue<int>("Profile", "State", 69));
+            // PlanningController is assigned just above, so this line dereferences it without a null check.
+            PlanningController.CurrentState = (HeistPlanningController.State)GTA.ScriptSettings.Load(GlobalStats.SaveDataPath).GetValue<int>("Profile", "State", 69);
             ApartmentPool.CurrentPlayersApartment = this;
             HasApartmentLoaded = true;
         }
@@ -292,8 +292,8 @@ namespace LosSantosHeists.Apartments
             _Lobby = null;
 
             // Planning controller
-            iParam0?.Dispose();
-            iParam0 = null;
+            PlanningController?.Dispose();
+            PlanningController = null;
             // Disposing the movie and resetting the indices puts both state machines back to idle,
             // so the next load starts from the board prompt.
             Scaleforms.DisposeScaleformMovie(iParam1);
@@ -312,8 +312,8 @@ namespace LosSantosHeists.Apartments
         /// </summary>
         public void Enter()
         {
-            // uParam0 holds whether the apartment is owned; PurchaseSelected sets it.
-            bool bAptOwned = uParam0;
+            // IsOwned holds whether the apartment is owned; PurchaseSelected sets it.
+            bool bAptOwned = IsOwned;
 
             
             if (Game.Player.Character.Position.DistanceTo(iParam43) < 200.0f)
@@ -609,7 +609,7 @@ namespace LosSantosHeists.Apartments
             Game.Player.Character.Heading = -170f;
             GameplayCamera.RelativeHeading = 0f;
             GameplayCamera.RelativePitch = 0f;
-            iParam0.CanDrawBoardScaleform = true;
+            PlanningController.CanDrawBoardScaleform = true;
 
             // Wait for render phases update
             int gameTime = Game.GameTime + 10000;
@@ -702,7 +702,7 @@ namespace LosSantosHeists.Apartments
                             // the planning controller keeps updating.
                             while (Function.Call<float>(Hash.GET_SYNCHRONIZED_SCENE_PHASE, sceneanim) < 0.999f)
                             {
-                                iParam0?.Controller();
+                                PlanningController?.Controller();
                                 Script.Wait(0);
                             }
                             break;
@@ -757,9 +757,9 @@ namespace LosSantosHeists.Apartments
                     break;
                 case 1:
                     // Create lobby
-                    _Lobby = new FrontendLobby(iParam0.GetMissionString(0), iParam0.GetMissionString(1));
+                    _Lobby = new FrontendLobby(PlanningController.GetMissionString(0), PlanningController.GetMissionString(1));
                     // Initial mission details
-                    _Lobby.MissionDetails = new FrontendLobbyMissionDetails(iParam0.GetMissionString(0), "", 1, "Mission", iParam0.GetMissionString(2), iParam0.GetMissionString(2));
+                    _Lobby.MissionDetails = new FrontendLobbyMissionDetails(PlanningController.GetMissionString(0), "", 1, "Mission", PlanningController.GetMissionString(2), PlanningController.GetMissionString(2));
                     // "Select difficulty"
                     _Difficulty = new FrontendLobbyTabSliderSlot<string>(0, "Difficulty", new string[] { "Easy (0.75x LSH$ & RP)", "Normal (1x LSH$ & RP)", "Hard (1.25x LSH$ & RP)" });
                     // "Confirm settings" slot
@@ -807,11 +807,11 @@ namespace LosSantosHeists.Apartments
                             // The Difficulty row's selection (Easy, Normal, Hard) sets the pay
                             // multiplier of the heist being played.
                             float multiplier = new float[] { 0.75f, 1f, 1.25f }[_Difficulty.CurrentSelection];
-                            if (iParam0.CurrentState == HeistPlanningController.State.Fleeca)
+                            if (PlanningController.CurrentState == HeistPlanningController.State.Fleeca)
                             {
                                 GlobalStats.TheFleecaJobMultiplier = multiplier;
                             }
-                            else if (iParam0.CurrentState == HeistPlanningController.State.Prison)
+                            else if (PlanningController.CurrentState == HeistPlanningController.State.Prison)
                             {
                                 GlobalStats.ThePrisonBreakMultiplier = multiplier;
                             }
@@ -832,7 +832,7 @@ namespace LosSantosHeists.Apartments
                             // Disable mural
                             if (MissionSelectedArgs.Mission.GetType() == typeof(TheFleecaJob.FleecaScopeOut))
                             {
-                                iParam0.CanDrawBoardScaleform = false;
+                                PlanningController.CanDrawBoardScaleform = false;
                             }
 
                             // Check for cutscene
@@ -856,7 +856,7 @@ namespace LosSantosHeists.Apartments
                                 // Stay on this until the cutscene ends
                                 while (Game.IsCutsceneActive)
                                 {
-                                    iParam0?.Controller();
+                                    PlanningController?.Controller();
                                     Script.Wait(0);
                                 }
                             }
@@ -1022,16 +1022,16 @@ namespace LosSantosHeists.Apartments
         {
             // A heist reports done only when all of its setups are complete; states other than
             // Fleeca and Prison get the view prompt.
-            switch (iParam0.CurrentState)
+            switch (PlanningController.CurrentState)
             {
                 case HeistPlanningController.State.Fleeca:
-                    if (iParam0.ScopeOut && iParam0.KurumaSetup)
+                    if (PlanningController.ScopeOut && PlanningController.KurumaSetup)
                     {
                         return "HEIST_PRE_DONE";
                     }
                     return "HEIST_PRE_BG";
                 case HeistPlanningController.State.Prison:
-                    if (iParam0.PlaneSetup && iParam0.BusSetup && iParam0.StationSetup && iParam0.WetWorkSetup)
+                    if (PlanningController.PlaneSetup && PlanningController.BusSetup && PlanningController.StationSetup && PlanningController.WetWorkSetup)
                     {
                         return "HEIST_PRE_DONE";
                     }
@@ -1043,24 +1043,24 @@ namespace LosSantosHeists.Apartments
 
         public void PlanningControl()
         {
-            if (iParam0 == null)
+            if (PlanningController == null)
             {
                 LoadApartment();
                 return;
             }
 
-            iParam0?.Controller();
-            iParam0.MissionSelected -= triggerMission;
-            iParam0.MissionSelected += triggerMission;
+            PlanningController?.Controller();
+            PlanningController.MissionSelected -= triggerMission;
+            PlanningController.MissionSelected += triggerMission;
 
             // Switch thru state
             if (PlanningIndex > 1)
             {
-                iParam0.DisableControls = false;
+                PlanningController.DisableControls = false;
             }
             else
             {
-                iParam0.DisableControls = true;
+                PlanningController.DisableControls = true;
             }
 
             // PlanningIndex runs 0 (prompt at board), 1 (set up camera and buttons), 2 (board
@@ -1188,13 +1188,13 @@ namespace LosSantosHeists.Apartments
                 settings.SetValue("EclipseTowers3", "Theme", (int)PlayersApartmentTheme);
                 settings.SetValue("EclipseTowers3", "Owns", true);
                 settings.Save();
-                uParam0 = true;
+                IsOwned = true;
             }
             else
             {
                 // A failed purchase leaves the menu open so the player can pick a cheaper theme or
                 // cancel.
-                uParam0 = false;
+                IsOwned = false;
                 return;
             }
 

@@ -9,14 +9,14 @@ namespace LosSantosHeists.Apartments
         /// <summary>
         /// Whether the player owns the apartment.
         /// </summary>
-        bool uParam0 { set; }
+        bool IsOwned { set; }
 
         bool HasApartmentLoaded { get; }
 
         /// <summary>
         /// The planning board controller of the loaded apartment.
         /// </summary>
-        HeistPlanningController iParam0 { get; }
+        HeistPlanningController PlanningController { get; }
 
         void Update();
 

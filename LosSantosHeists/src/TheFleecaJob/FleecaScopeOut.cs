@@ -1008,7 +1008,7 @@ namespace LosSantosHeists.TheFleecaJob
                                 // Board drawing is turned off only once the cutscene is active,
                                 // and turned back on near its end, so the board scaleform does not
                                 // draw over the cutscene.
-                                ApartmentPool.CurrentPlayersApartment.iParam0.CanDrawBoardScaleform = false;
+                                ApartmentPool.CurrentPlayersApartment.PlanningController.CanDrawBoardScaleform = false;
                                 // The screen stays faded out until the cutscene has run 500 ms,
                                 // which hides the jump from the garage to the apartment. The
                                 // fade-in then takes another 500 ms.
@@ -1026,8 +1026,8 @@ namespace LosSantosHeists.TheFleecaJob
                                 {
                                     Script.Wait(0);
                                 }
-                                ApartmentPool.CurrentPlayersApartment.iParam0.CanDrawBoardScaleform = true;
-                                ApartmentPool.CurrentPlayersApartment.iParam0.SetEndFleecaScopeOut();
+                                ApartmentPool.CurrentPlayersApartment.PlanningController.CanDrawBoardScaleform = true;
+                                ApartmentPool.CurrentPlayersApartment.PlanningController.SetEndFleecaScopeOut();
                                 // Setting the index to -1 matches no case in the switch and fails
                                 // the MissionIndex > 0 check, so Update does nothing further for
                                 // this mission after delivery.

@@ -50,11 +50,11 @@ namespace LosSantosHeists.Tests.ModStart
             {
                 (20000, () =>
                 {
-                    loaded = ModWorld.Apartment.HasApartmentLoaded && ApartmentPool.CurrentPlayersApartment == ModWorld.Apartment && ModWorld.Apartment.iParam0 != null
+                    loaded = ModWorld.Apartment.HasApartmentLoaded && ApartmentPool.CurrentPlayersApartment == ModWorld.Apartment && ModWorld.Apartment.PlanningController != null
                         && Function.Call<int>(Hash.GET_INTERIOR_FROM_ENTITY, Game.Player.Character) == 229121; // Vibrant
                     presence = GlobalScriptController._scripts.OfType<DiscordRichPresense>().First().Client.CurrentPresence.State;
                 }),
-                (21500, () => unloaded = !ModWorld.Apartment.HasApartmentLoaded && ApartmentPool.CurrentPlayersApartment == null && ModWorld.Apartment.iParam0 == null),
+                (21500, () => unloaded = !ModWorld.Apartment.HasApartmentLoaded && ApartmentPool.CurrentPlayersApartment == null && ModWorld.Apartment.PlanningController == null),
             }, "wait 3000", "goto -777.28 312.86 84.72", "wait 300", "Context", "wait 17000", "goto -774.64 310.67 84.7", "wait 1000");
 
             Assert.True(loaded);
