@@ -92,9 +92,9 @@ namespace LosSantosHeists.Apartments
         public MissionSelectedArgs MissionSelectedArgs;
         public bool HasApartmentLoaded { get; set; }
         public HeistPlanningController PlanningController { get; set; }
-        public int iParam1; // _scaleformMovie
-        public int iParam2 = -1;
-        public int iParam3 = -1; // iAptState
+        public int InstructionalButtons; // _scaleformMovie
+        public int MissionStartState = -1;
+        public int MenuState = -1; // iAptState
 
         public static int sceneanim = 0;
 
@@ -130,7 +130,7 @@ namespace LosSantosHeists.Apartments
             "", // Aqua
         };
 
-        public static Vector3[] iLocal_98 = {
+        public static Vector3[] InsideDoorPositions = {
             new Vector3( 0f, 0f, 0f ),
             new Vector3( -778.5566f, 340.2328f, 196.8354f), // MODERN
             new Vector3(-778.5568f, 340.2256f, 196.8354f), // MOODY
@@ -140,7 +140,7 @@ namespace LosSantosHeists.Apartments
             new Vector3(-778.5568f, 340.2256f, 196.8354f), // SEDUCTIVE
             new Vector3(-778.5568f, 340.2225f, 196.8354f), // REGAL
         };
-        public static Vector3 iParam43 = new Vector3(-777.2805f, 312.86f, 84.71805f);
+        public static Vector3 EntrancePosition = new Vector3(-777.2805f, 312.86f, 84.71805f);
 
         public enum ApartmentTheme
         {
@@ -296,10 +296,10 @@ namespace LosSantosHeists.Apartments
             PlanningController = null;
             // Disposing the movie and resetting the indices puts both state machines back to idle,
             // so the next load starts from the board prompt.
-            Scaleforms.DisposeScaleformMovie(iParam1);
-            iParam1 = 0;
-            iParam2 = -1;
-            iParam3 = -1;
+            Scaleforms.DisposeScaleformMovie(InstructionalButtons);
+            InstructionalButtons = 0;
+            MissionStartState = -1;
+            MenuState = -1;
             PlanningIndex = 0;
             HasApartmentLoaded = false;
 
@@ -316,14 +316,14 @@ namespace LosSantosHeists.Apartments
             bool bAptOwned = IsOwned;
 
             
-            if (Game.Player.Character.Position.DistanceTo(iParam43) < 200.0f)
+            if (Game.Player.Character.Position.DistanceTo(EntrancePosition) < 200.0f)
             {
-                World.DrawMarker(MarkerType.VerticalCylinder, iParam43, Vector3.Zero, Vector3.Zero, new Vector3(0.5f, 0.5f, 1.0f), Color.FromArgb(3, 152, 252));
+                World.DrawMarker(MarkerType.VerticalCylinder, EntrancePosition, Vector3.Zero, Vector3.Zero, new Vector3(0.5f, 0.5f, 1.0f), Color.FromArgb(3, 152, 252));
             }
 
             // The entry prompt appears only inside 3 of the door marker and only when no menu is
             // open.
-            if (Game.Player.Character.Position.DistanceTo(iParam43) < 3.0f && iParam3 == -1)
+            if (Game.Player.Character.Position.DistanceTo(EntrancePosition) < 3.0f && MenuState == -1)
             {
                 string helpText = "Press ~INPUT_CONTEXT~ to enter your Apartment. " +
                     "~n~Press ~INPUT_CONTEXT_SECONDARY~ to change the Apartment style.";
@@ -341,14 +341,14 @@ namespace LosSantosHeists.Apartments
                     {
                         // Open the preview menu
                         ShowApartmentMenu(isChange: false);
-                        iParam3 = 0;
+                        MenuState = 0;
                         return;
                     }
 
                     // Enter apartment
                     ScriptSettings settings = ScriptSettings.Load(GlobalStats.SaveDataPath);
                     // The stored theme defaults to 1 (Modern) when the save file has no entry,
-                    // keeping the index into InteriorIDs and iLocal_98 above zero.
+                    // keeping the index into InteriorIDs and InsideDoorPositions above zero.
                     int iOwned = settings.GetValue("EclipseTowers3", "Theme", 1);
                     PlayersApartmentTheme = (ApartmentTheme)iOwned;
 
@@ -427,9 +427,9 @@ namespace LosSantosHeists.Apartments
 
                     // Teleport player
                     LoadApartment();
-                    // iLocal_98 has entries only for indices 0 to 7, so the Aqua theme (8) indexes
+                    // InsideDoorPositions has entries only for indices 0 to 7, so the Aqua theme (8) indexes
                     // past the end of this array here and in the bedroom door lookups below.
-                    Game.Player.Character.Position = iLocal_98[(int)PlayersApartmentTheme];
+                    Game.Player.Character.Position = InsideDoorPositions[(int)PlayersApartmentTheme];
 
                     // Show loading prompt
                     LoadingPrompt.Show(null, LoadingSpinnerType.RegularClockwise);
@@ -442,7 +442,7 @@ namespace LosSantosHeists.Apartments
                         // The search radius is 0.5 around the spawn point, so the door must sit on
                         // the theme's entry position for the loop to end; an empty model name for
                         // Aqua gives no match.
-                        Prop[] doorProps1 = World.GetNearbyProps(iLocal_98[(int)PlayersApartmentTheme], 0.5f, new Model(ApartmentDoorModels[(int)PlayersApartmentTheme]));
+                        Prop[] doorProps1 = World.GetNearbyProps(InsideDoorPositions[(int)PlayersApartmentTheme], 0.5f, new Model(ApartmentDoorModels[(int)PlayersApartmentTheme]));
 
                         if (doorProps1.Length > 0)
                         {
@@ -467,7 +467,7 @@ namespace LosSantosHeists.Apartments
                     Streamings.RequestAnimDict("mp_doorbell", 5000);
 
                     // Handle synchronized scene creation on BEDROOM DOOR
-                    sceneanim = Function.Call<int>(Hash.CREATE_SYNCHRONIZED_SCENE, iLocal_98[(int)PlayersApartmentTheme].X, iLocal_98[(int)PlayersApartmentTheme].Y, iLocal_98[(int)PlayersApartmentTheme].Z, 0f, 0f, 0f);
+                    sceneanim = Function.Call<int>(Hash.CREATE_SYNCHRONIZED_SCENE, InsideDoorPositions[(int)PlayersApartmentTheme].X, InsideDoorPositions[(int)PlayersApartmentTheme].Y, InsideDoorPositions[(int)PlayersApartmentTheme].Z, 0f, 0f, 0f);
                     Function.Call(Hash.TASK_SYNCHRONIZED_SCENE, Game.Player.Character, sceneanim, "mp_doorbell", "player_enter_l_peda", 1.0f, 1.0f, 0, 1148846080, 0);
                     Function.Call(Hash.PLAY_SYNCHRONIZED_ENTITY_ANIM, InsideApartmentDoor, sceneanim, "player_enter_l_door", "mp_doorbell", 1.0f, -1.0f, 0, 1148846080);
                     Function.Call(Hash.PLAY_SYNCHRONIZED_CAM_ANIM, DefaultAnimatedCamera, sceneanim, "player_enter_l_cam", "mp_doorbell", 1.0f, -1.0f, 0, 1148846080);
@@ -525,13 +525,13 @@ namespace LosSantosHeists.Apartments
                 if (Game.IsControlJustPressed(GTA.Control.ContextSecondary))
                 {
                     ShowApartmentMenu(isChange: true);
-                    iParam3 = 0;
+                    MenuState = 0;
                 }
             }
 
-            // iParam3 is -1 when idle and 0 while the purchase or style menu is open; the prompt
+            // MenuState is -1 when idle and 0 while the purchase or style menu is open; the prompt
             // above is only shown in the idle state.
-            switch (iParam3)
+            switch (MenuState)
             {
                 case 0:
                     int iPrice;
@@ -558,7 +558,7 @@ namespace LosSantosHeists.Apartments
                     if (!apartmentNodeMenu.Visible)
                     {
                         apartmentNodeMenu?.CleanUp();
-                        iParam3 = -1;
+                        MenuState = -1;
                     }
                     break;
             }
@@ -642,7 +642,7 @@ namespace LosSantosHeists.Apartments
             {
                 // The blip is created on one frame and styled on the next, and this frame skips
                 // all other apartment handling.
-                ApartmentBlip = World.CreateBlip(iParam43);
+                ApartmentBlip = World.CreateBlip(EntrancePosition);
                 return;
             }
             else
@@ -652,9 +652,9 @@ namespace LosSantosHeists.Apartments
                 ApartmentBlip.Name = "Eclipse Towers";
             }
             
-            // iParam2 drives the mission start flow: -1 idle, 0 intro animation, 1 build lobby, 2
+            // MissionStartState drives the mission start flow: -1 idle, 0 intro animation, 1 build lobby, 2
             // run lobby; triggerMission sets it to 0.
-            switch (iParam2)
+            switch (MissionStartState)
             {
                 case 0:
                     Game.Player.Character.IsVisible = true;
@@ -665,7 +665,7 @@ namespace LosSantosHeists.Apartments
                     // idle.
                     if (MissionSelectedArgs == null)
                     {
-                        iParam2 = -1;
+                        MissionStartState = -1;
                         return;
                     }
 
@@ -753,7 +753,7 @@ namespace LosSantosHeists.Apartments
                     MissionStartProp = null;
 
                     // Show lobby
-                    iParam2 = 1;
+                    MissionStartState = 1;
                     break;
                 case 1:
                     // Create lobby
@@ -772,25 +772,25 @@ namespace LosSantosHeists.Apartments
                     _Lobby.Call(true);
 
                     // Handle instructional_scaleform
-                    Scaleforms.DisposeScaleformMovie(iParam1);
-                    iParam1 = 0;
-                    iParam1 = Scaleforms.RequestScaleformMovie("instructional_buttons");
+                    Scaleforms.DisposeScaleformMovie(InstructionalButtons);
+                    InstructionalButtons = 0;
+                    InstructionalButtons = Scaleforms.RequestScaleformMovie("instructional_buttons");
 
                     // Set state that we don't want to do anything for player side
-                    iParam2 = 2;
+                    MissionStartState = 2;
                     break;
                 case 2:
                     _Lobby?.Process();
-                    Scaleforms.CallFunction(iParam1, "CLEAR_ALL");
-                    Scaleforms.CallFunction(iParam1, "TOGGLE_MOUSE_BUTTONS", 0);
-                    Scaleforms.CallFunction(iParam1, "CREATE_CONTAINER");
-                    Scaleforms.CallFunction(iParam1, "SET_DATA_SLOT", 0, Function.Call<string>(Hash.GET_CONTROL_INSTRUCTIONAL_BUTTONS_STRING, 0, 201, 0), "Select");
-                    Scaleforms.CallFunction(iParam1, "SET_DATA_SLOT", 1, Function.Call<string>(Hash.GET_CONTROL_INSTRUCTIONAL_BUTTONS_STRING, 0, 188, 0), "");
-                    Scaleforms.CallFunction(iParam1, "SET_DATA_SLOT", 2, Function.Call<string>(Hash.GET_CONTROL_INSTRUCTIONAL_BUTTONS_STRING, 0, 187, 0), "Navigate");
-                    Scaleforms.CallFunction(iParam1, "SET_DATA_SLOT", 3, Function.Call<string>(Hash.GET_CONTROL_INSTRUCTIONAL_BUTTONS_STRING, 0, 202, 0), "Exit");
-                    Scaleforms.CallFunction(iParam1, "DRAW_INSTRUCTIONAL_BUTTONS", -1);
+                    Scaleforms.CallFunction(InstructionalButtons, "CLEAR_ALL");
+                    Scaleforms.CallFunction(InstructionalButtons, "TOGGLE_MOUSE_BUTTONS", 0);
+                    Scaleforms.CallFunction(InstructionalButtons, "CREATE_CONTAINER");
+                    Scaleforms.CallFunction(InstructionalButtons, "SET_DATA_SLOT", 0, Function.Call<string>(Hash.GET_CONTROL_INSTRUCTIONAL_BUTTONS_STRING, 0, 201, 0), "Select");
+                    Scaleforms.CallFunction(InstructionalButtons, "SET_DATA_SLOT", 1, Function.Call<string>(Hash.GET_CONTROL_INSTRUCTIONAL_BUTTONS_STRING, 0, 188, 0), "");
+                    Scaleforms.CallFunction(InstructionalButtons, "SET_DATA_SLOT", 2, Function.Call<string>(Hash.GET_CONTROL_INSTRUCTIONAL_BUTTONS_STRING, 0, 187, 0), "Navigate");
+                    Scaleforms.CallFunction(InstructionalButtons, "SET_DATA_SLOT", 3, Function.Call<string>(Hash.GET_CONTROL_INSTRUCTIONAL_BUTTONS_STRING, 0, 202, 0), "Exit");
+                    Scaleforms.CallFunction(InstructionalButtons, "DRAW_INSTRUCTIONAL_BUTTONS", -1);
                     Function.Call(Hash.SET_SCRIPT_GFX_DRAW_BEHIND_PAUSEMENU, true);
-                    Scaleforms.DrawScaleformMovieFullscreen(iParam1);
+                    Scaleforms.DrawScaleformMovieFullscreen(InstructionalButtons);
                     Function.Call(Hash.RESET_SCRIPT_GFX_ALIGN);
 
                     // Check for menu press state
@@ -819,8 +819,8 @@ namespace LosSantosHeists.Apartments
                             // Dispose everything
                             _Lobby?.Dispose();
                             _Lobby = null;
-                            Scaleforms.DisposeScaleformMovie(iParam1);
-                            iParam1 = 0;
+                            Scaleforms.DisposeScaleformMovie(InstructionalButtons);
+                            InstructionalButtons = 0;
 
                             // Fade out
                             Screen.FadeOut(500);
@@ -895,7 +895,7 @@ namespace LosSantosHeists.Apartments
 
                             // Update states
                             ApartmentPool.CurrentPlayersApartment = this;
-                            iParam2 = -1;
+                            MissionStartState = -1;
                         }
                     }
 
@@ -907,8 +907,8 @@ namespace LosSantosHeists.Apartments
                         // Dispose all
                         _Lobby?.Dispose();
                         _Lobby = null;
-                        Scaleforms.DisposeScaleformMovie(iParam1);
-                        iParam1 = 0;
+                        Scaleforms.DisposeScaleformMovie(InstructionalButtons);
+                        InstructionalButtons = 0;
 
                         // Fade out
                         Screen.FadeOut(500);
@@ -930,7 +930,7 @@ namespace LosSantosHeists.Apartments
 
                         // Update states
                         ApartmentPool.CurrentPlayersApartment = null;
-                        iParam2 = -1;
+                        MissionStartState = -1;
                     }
                     break;
             }
@@ -955,7 +955,7 @@ namespace LosSantosHeists.Apartments
                 }
 
                 // Planning process
-                if (iParam2 == -1)
+                if (MissionStartState == -1)
                 {
                     PlanningControl();
                 }
@@ -980,7 +980,7 @@ namespace LosSantosHeists.Apartments
                 }
 
                 // Handle doors
-                if (Game.Player.Character.Position.DistanceTo(iParam43) < 100.0f)
+                if (Game.Player.Character.Position.DistanceTo(EntrancePosition) < 100.0f)
                 {
                     // Check for doors
                     Prop[] DoorProps = World.GetNearbyProps(new Vector3(-778.3578f, 313.5395f, 86.14334f), 0.5f, new Model("apa_prop_ss1_mpint_door_l"));
@@ -1105,9 +1105,9 @@ namespace LosSantosHeists.Apartments
                     World.RenderingCamera = DefaultScriptedCamera;
 
                     // Prepare menu buttons
-                    Scaleforms.DisposeScaleformMovie(iParam1);
-                    iParam1 = 0;
-                    iParam1 = Scaleforms.RequestScaleformMovie("instructional_buttons");
+                    Scaleforms.DisposeScaleformMovie(InstructionalButtons);
+                    InstructionalButtons = 0;
+                    InstructionalButtons = Scaleforms.RequestScaleformMovie("instructional_buttons");
                     PlanningIndex = 2;
                     break;
                 case 2:
@@ -1116,17 +1116,17 @@ namespace LosSantosHeists.Apartments
                     Function.Call(Hash.TERMINATE_ALL_SCRIPTS_WITH_THIS_NAME, "cellphone_controller");
                     Function.Call(Hash.TERMINATE_ALL_SCRIPTS_WITH_THIS_NAME, "cellphone_flashhand");
                     Function.Call(Hash.HIDE_HUD_AND_RADAR_THIS_FRAME);
-                    Scaleforms.CallFunction(iParam1, "CLEAR_ALL");
-                    Scaleforms.CallFunction(iParam1, "TOGGLE_MOUSE_BUTTONS", 0);
-                    Scaleforms.CallFunction(iParam1, "CREATE_CONTAINER");
-                    Scaleforms.CallFunction(iParam1, "SET_DATA_SLOT", 0, Function.Call<string>(Hash.GET_CONTROL_INSTRUCTIONAL_BUTTONS_STRING, 0, 201, 0), "Select Heist");
-                    Scaleforms.CallFunction(iParam1, "SET_DATA_SLOT", 1, Function.Call<string>(Hash.GET_CONTROL_INSTRUCTIONAL_BUTTONS_STRING, 0, 214, 0), "Exit");
+                    Scaleforms.CallFunction(InstructionalButtons, "CLEAR_ALL");
+                    Scaleforms.CallFunction(InstructionalButtons, "TOGGLE_MOUSE_BUTTONS", 0);
+                    Scaleforms.CallFunction(InstructionalButtons, "CREATE_CONTAINER");
+                    Scaleforms.CallFunction(InstructionalButtons, "SET_DATA_SLOT", 0, Function.Call<string>(Hash.GET_CONTROL_INSTRUCTIONAL_BUTTONS_STRING, 0, 201, 0), "Select Heist");
+                    Scaleforms.CallFunction(InstructionalButtons, "SET_DATA_SLOT", 1, Function.Call<string>(Hash.GET_CONTROL_INSTRUCTIONAL_BUTTONS_STRING, 0, 214, 0), "Exit");
                     // This slot uses a control group rather than a single control to show all
                     // navigation inputs.
-                    Scaleforms.CallFunction(iParam1, "SET_DATA_SLOT", 2, Function.Call<string>(Hash.GET_CONTROL_INSTRUCTIONAL_BUTTONS_STRING, 2, 8), "Navigate");
-                    Scaleforms.CallFunction(iParam1, "DRAW_INSTRUCTIONAL_BUTTONS", -1);
+                    Scaleforms.CallFunction(InstructionalButtons, "SET_DATA_SLOT", 2, Function.Call<string>(Hash.GET_CONTROL_INSTRUCTIONAL_BUTTONS_STRING, 2, 8), "Navigate");
+                    Scaleforms.CallFunction(InstructionalButtons, "DRAW_INSTRUCTIONAL_BUTTONS", -1);
                     Function.Call(Hash.SET_SCRIPT_GFX_DRAW_BEHIND_PAUSEMENU, true);
-                    Scaleforms.DrawScaleformMovieFullscreen(iParam1);
+                    Scaleforms.DrawScaleformMovieFullscreen(InstructionalButtons);
                     Function.Call(Hash.RESET_SCRIPT_GFX_ALIGN);
 
                     // Leaving the board view also happens on its own when a cutscene starts or the
@@ -1136,8 +1136,8 @@ namespace LosSantosHeists.Apartments
                         Game.Player.Character.IsVisible = true;
                         Game.Player.CanControlCharacter = true;
                         Game.Player.Character.CanSwitchWeapons = true;
-                        Scaleforms.DisposeScaleformMovie(iParam1);
-                        iParam1 = 0;
+                        Scaleforms.DisposeScaleformMovie(InstructionalButtons);
+                        InstructionalButtons = 0;
                         World.RenderingCamera = null;
                         DefaultScriptedCamera?.Delete();
                         DefaultScriptedCamera = null;
@@ -1159,7 +1159,7 @@ namespace LosSantosHeists.Apartments
         {
             MissionSelectedArgs = e;
             // Setting state 0 starts the intro animation on the next Update.
-            iParam2 = 0;
+            MissionStartState = 0;
         }
 
         private void PurchaseSelected(object sender, ItemSelectedEventArgs e)
@@ -1199,7 +1199,7 @@ namespace LosSantosHeists.Apartments
             }
 
             // Hiding the menu lets the state 0 branch in Enter see it as closed, clean it up and
-            // return iParam3 to -1.
+            // return MenuState to -1.
             apartmentNodeMenu.Visible = false;
         }
     }

@@ -54,7 +54,7 @@ namespace LosSantosHeists.Tests.ModStart
             TestWorld.SavedCharacter();
             TestWorld.SaveData(Save.Select(l => l == "State=69" ? "State=0" : l).Concat(new[] { "[TheFleecaJob]", "ScopeOut=False", "Kuruma=False" }).ToArray());
             int lobby = 0;
-            var lines = ModWorld.Play(new (int, System.Action)[] { (23000, () => lobby = ModWorld.Apartment.iParam2) },
+            var lines = ModWorld.Play(new (int, System.Action)[] { (23000, () => lobby = ModWorld.Apartment.MissionStartState) },
                 ModWorld.ToTheBoard.Concat(new[] { "MoveUpOnly", "FrontendAccept", "wait 2000" }).ToArray());
 
             Assert.Contains("help: This setup is unavailable. Complete The Fleeca Job - Scope Out first.", lines);

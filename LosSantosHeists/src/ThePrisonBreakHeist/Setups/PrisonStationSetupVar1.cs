@@ -415,7 +415,7 @@ public class PrisonStationSetupVar1 : MissionBase
 		case 5:
 			if (ApartmentBlip == null)
 			{
-				ApartmentBlip = World.CreateBlip(EclipseTowers3.iParam43);
+				ApartmentBlip = World.CreateBlip(EclipseTowers3.EntrancePosition);
 				break;
 			}
 			ApartmentBlip.Sprite = BlipSprite.Standard;
@@ -430,7 +430,7 @@ public class PrisonStationSetupVar1 : MissionBase
 				ApartmentBlip.ShowRoute = false;
 			}
 			ShowSubtitle("Take the ~g~schedule ~w~to the ~y~planning room.", 2500);
-			if (!(Game.Player.Character.Position.DistanceTo(EclipseTowers3.iParam43) > 2f))
+			if (!(Game.Player.Character.Position.DistanceTo(EclipseTowers3.EntrancePosition) > 2f))
 			{
 				GlobalMissionSettings?.StopAndClear();
 				GlobalMissionSettings = null;

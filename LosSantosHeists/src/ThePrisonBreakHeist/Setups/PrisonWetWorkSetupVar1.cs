@@ -571,7 +571,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
                 case 7:
                     // The delivery marker always uses this one apartment's coordinate, whichever
                     // apartment is set as current.
-                    Vector3 value = Apartments.EclipseTowers3.iParam43;
+                    Vector3 value = Apartments.EclipseTowers3.EntrancePosition;
                     if (ApartmentBlip == null)
                     {
                         ApartmentBlip = Function.Call<Blip>(Hash.ADD_BLIP_FOR_COORD, value.X, value.Y, value.Z);
