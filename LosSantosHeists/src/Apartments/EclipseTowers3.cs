@@ -252,9 +252,9 @@ namespace LosSantosHeists.Apartments
             PlanningController?.Request();
             // Both the board setup and CurrentState read the same saved state, with 69 used when
             // the profile has none.
-            PlanningController?.CreateSetupBoard((HeistPlanningController.State)GTA.ScriptSettings.Load(GlobalStats.SaveDataPath).GetValue<int>("Profile", "State", 69));
+            PlanningController?.CreateSetupBoard((HeistPlanningController.State)GTA.ScriptSettings.Load(GlobalStats.SaveDataPath).GetValue<int>("Profile", "State", (int)HeistPlanningController.State.Strand));
             // PlanningController is assigned just above, so this line dereferences it without a null check.
-            PlanningController.CurrentState = (HeistPlanningController.State)GTA.ScriptSettings.Load(GlobalStats.SaveDataPath).GetValue<int>("Profile", "State", 69);
+            PlanningController.CurrentState = (HeistPlanningController.State)GTA.ScriptSettings.Load(GlobalStats.SaveDataPath).GetValue<int>("Profile", "State", (int)HeistPlanningController.State.Strand);
             ApartmentPool.CurrentPlayersApartment = this;
             HasApartmentLoaded = true;
         }
@@ -313,7 +313,6 @@ namespace LosSantosHeists.Apartments
         public void Enter()
         {
             // IsOwned holds whether the apartment is owned; PurchaseSelected sets it.
-            bool bAptOwned = IsOwned;
 
             
             if (Game.Player.Character.Position.DistanceTo(EntrancePosition) < 200.0f)
@@ -328,7 +327,7 @@ namespace LosSantosHeists.Apartments
                 string helpText = "Press ~INPUT_CONTEXT~ to enter your Apartment. " +
                     "~n~Press ~INPUT_CONTEXT_SECONDARY~ to change the Apartment style.";
 
-                if (!bAptOwned)
+                if (!IsOwned)
                 {
                     helpText = "Press ~INPUT_CONTEXT~ to purchase this Apartment.";
                 }
@@ -337,7 +336,7 @@ namespace LosSantosHeists.Apartments
 
                 if (Game.IsControlJustPressed(GTA.Control.Context))
                 {
-                    if (!bAptOwned)
+                    if (!IsOwned)
                     {
                         // Open the preview menu
                         ShowApartmentMenu(isChange: false);
@@ -349,8 +348,7 @@ namespace LosSantosHeists.Apartments
                     ScriptSettings settings = ScriptSettings.Load(GlobalStats.SaveDataPath);
                     // The stored theme defaults to 1 (Modern) when the save file has no entry,
                     // keeping the index into InteriorIDs and InsideDoorPositions above zero.
-                    int iOwned = settings.GetValue("EclipseTowers3", "Theme", 1);
-                    PlayersApartmentTheme = (ApartmentTheme)iOwned;
+                    PlayersApartmentTheme = (ApartmentTheme)settings.GetValue("EclipseTowers3", "Theme", (int)ApartmentTheme.Modern);
 
                     // Use our custom cutscene handler
                     // First config cinematic mode
@@ -416,8 +414,8 @@ namespace LosSantosHeists.Apartments
                     World.RenderingCamera = DefaultScriptedCamera2;
 
                     // Wait another 5 seconds before loading interior
-                    var iLocal_359 = Game.GameTime + 5000;
-                    while (Game.GameTime < iLocal_359)
+                    var panEndTime = Game.GameTime + 5000;
+                    while (Game.GameTime < panEndTime)
                     {
                         Script.Wait(0);
                     }
@@ -496,8 +494,8 @@ namespace LosSantosHeists.Apartments
                     Function.Call(Hash.RENDER_SCRIPT_CAMS, 0, 1, 1000, 1, 0, 0);
 
                     // Wait for render script cams
-                    var iLocal_528 = Game.GameTime + 1000;
-                    while (Game.GameTime < iLocal_528)
+                    var fadeEndTime = Game.GameTime + 1000;
+                    while (Game.GameTime < fadeEndTime)
                     {
                         Script.Wait(0);
                     }
