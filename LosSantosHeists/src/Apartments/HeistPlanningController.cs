@@ -60,31 +60,31 @@ namespace LosSantosHeists.Apartments
         public ScriptSettings _ScriptSettings;
 
         /// <summary>
-        /// Only one board location is listed, so iLocal5 must stay 0 when Controller indexes this
+        /// Only one board location is listed, so BoardLocationIndex must stay 0 when Controller indexes this
         /// array.
         /// </summary>
-        public Vector3[] iLocal4 = new Vector3[] // Locations for each heist planning board.
+        public Vector3[] BoardLocations = new Vector3[] // Locations for each heist planning board.
         {
             new Vector3(-760.981f, 332.50497f, 197.8285f),
         };
 
         /// <summary>
         /// Strand is the selection board. Fleeca and Prison equal 0 and 1 because CreateSetupBoard
-        /// uses (int)state as an index into iLocal0. Strand is never used that way, since it
+        /// uses (int)state as an index into HeistTitleLabels. Strand is never used that way, since it
         /// returns before that point.
         /// </summary>
         public State CurrentState = State.Strand; // Represents the current state of the Heist Planning Board scaleform.
 
         // Embedded Strings Files
-        public string[] iLocal0 = new string[] // An array of title labels for the heist finales.
+        public string[] HeistTitleLabels = new string[] // An array of title labels for the heist finales.
         {
             "HTITLE_TUT", // 0. The Heist Planning Board title for The Fleeca Job.
             "HTITLE_PRISON" // 1. The Heist Planning Board title for The Prison Break.
         };
         /// <summary>
-        /// Entries 0 and 1 line up with iLocal0 and with State.Fleeca and State.Prison.
+        /// Entries 0 and 1 line up with HeistTitleLabels and with State.Fleeca and State.Prison.
         /// </summary>
-        public string[] iLocal1 = new string[] // An array of description labels for the heist finales.
+        public string[] HeistDescriptionLabels = new string[] // An array of description labels for the heist finales.
         {
             "HEI_G_HD0", // 0. The description label for The Fleeca Job.
             "HEI_G_HD1", // 1. The description label for The Prison Break.
@@ -95,9 +95,9 @@ namespace LosSantosHeists.Apartments
         };
         /// <summary>
         /// Order matters: CreateSetupBoard reads slot x of a heist as row x plus a per-heist
-        /// offset, and that row must match the same row in iLocal3 and iParam0.
+        /// offset, and that row must match the same row in SetupDescriptions and TextureDictionaries.
         /// </summary>
-        public string[] iLocal2 = new string[] // An array of setup titles for the heist planning boards.
+        public string[] SetupTitles = new string[] // An array of setup titles for the heist planning boards.
         {
             "Fleeca Job - Scope Out", // 0.
             "Fleeca Job - Kuruma", // 1.
@@ -107,10 +107,10 @@ namespace LosSantosHeists.Apartments
             "Prison Break - Wet Work", // 5.
         };
         /// <summary>
-        /// Rows match iLocal2 one for one. Row 4 starts with a line break because it is a verbatim
+        /// Rows match SetupTitles one for one. Row 4 starts with a line break because it is a verbatim
         /// string.
         /// </summary>
-        public string[] iLocal3 = new string[] // An array of setup descriptions for the heist planning boards.
+        public string[] SetupDescriptions = new string[] // An array of setup descriptions for the heist planning boards.
         {
             "Observe security at the Fleeca Bank on the Western Highway. Then collect Paige and some equipment from the factory, and come back to the apartment to plan the score. — Brief. We're driving out to the bank, taking a look at it, picking up some equipment, and then heading back to make our plans.", // 0.
             "Source the getaway car for the Fleeca Job. It's currently being looked after by a Little Seoul stick up crew in a Del Perro parking lot.", // 1.
@@ -122,7 +122,7 @@ Half of the team has to get a police cruiser, pose as cops, and go into a police
         };
 
         // Embedded YTD Files
-        public string[] iParam0 = new string[]
+        public string[] TextureDictionaries = new string[]
         {
             "mpheist_scopeout", // 0 texture dictionary in scaleform texture (StreamedTextures.ytd).
             "mpheist_kuruma", // 1 texture dictionary in scaleform texture (StreamedTextures.ytd).
@@ -141,7 +141,7 @@ Half of the team has to get a police cruiser, pose as cops, and go into a police
         };
 
         /// <summary>
-        /// One entry per setup, in the same row order as iLocal2: Fleeca 0 to 1, Prison 2 to 5.
+        /// One entry per setup, in the same row order as SetupTitles: Fleeca 0 to 1, Prison 2 to 5.
         /// </summary>
         public bool[] uParam0 = new bool[]
         {
@@ -174,9 +174,9 @@ Half of the team has to get a police cruiser, pose as cops, and go into a police
             #endregion
         };
         /// <summary>
-        /// One value per setup, in the same row order as iLocal2.
+        /// One value per setup, in the same row order as SetupTitles.
         /// </summary>
-        public int[] uParam1 = new int[]
+        public int[] SetupCashValues = new int[]
         {
             #region FLEECA JOB CASH VALUES 0 -> 1
 
@@ -252,8 +252,8 @@ Half of the team has to get a police cruiser, pose as cops, and go into a police
         /// <returns></returns>
         public string GetMissionString(int index)
         {
-            // off and sub turn the highlighted control value into a row of iLocal2, iLocal3 and
-            // iParam0, which share one order: Fleeca rows 0 to 1, then Prison rows 2 to 5.
+            // off and sub turn the highlighted control value into a row of SetupTitles, SetupDescriptions and
+            // TextureDictionaries, which share one order: Fleeca rows 0 to 1, then Prison rows 2 to 5.
             int off = 0;
             int sub = 0;
 
@@ -273,11 +273,11 @@ Half of the team has to get a police cruiser, pose as cops, and go into a police
                         switch (index)
                         {
                             case 0:
-                                return Game.GetLocalizedString(iLocal0[0]);
+                                return Game.GetLocalizedString(HeistTitleLabels[0]);
                             case 1:
-                                return Game.GetLocalizedString(iLocal1[0]);
+                                return Game.GetLocalizedString(HeistDescriptionLabels[0]);
                             case 2:
-                                return iParam0[0];
+                                return TextureDictionaries[0];
                             default:
                                 break;
                         }
@@ -305,11 +305,11 @@ Half of the team has to get a police cruiser, pose as cops, and go into a police
                                 switch (index)
                                 {
                                     case 0:
-                                        return Game.GetLocalizedString(iLocal0[1]);
+                                        return Game.GetLocalizedString(HeistTitleLabels[1]);
                                     case 1:
-                                        return Game.GetLocalizedString(iLocal1[1]);
+                                        return Game.GetLocalizedString(HeistDescriptionLabels[1]);
                                     case 2:
-                                        return iParam0[6];
+                                        return TextureDictionaries[6];
                                     default:
                                         break;
                                 }
@@ -325,11 +325,11 @@ Half of the team has to get a police cruiser, pose as cops, and go into a police
             switch (index)
             {
                 case 0:
-                    return iLocal2[sub + off];
+                    return SetupTitles[sub + off];
                 case 1:
-                    return iLocal3[sub + off];
+                    return SetupDescriptions[sub + off];
                 case 2:
-                    return iParam0[sub + off];
+                    return TextureDictionaries[sub + off];
                 default:
                     break;
             }
@@ -341,7 +341,7 @@ Half of the team has to get a police cruiser, pose as cops, and go into a police
         /// <summary>
         /// The index of the heist planning board location in use.
         /// </summary>
-        public int iLocal5 { get; private set; }
+        public int BoardLocationIndex { get; private set; }
 
         /// <summary>
         /// Disables any controls when using the instructional buttons at the top of the screen.
@@ -389,8 +389,8 @@ Half of the team has to get a police cruiser, pose as cops, and go into a police
             _RenderTarget = new RenderTarget("heist_brd", 695737472);
 
             // Load TXD's.
-            if (iParam0?.Length > 0)
-                foreach (string s in iParam0)
+            if (TextureDictionaries?.Length > 0)
+                foreach (string s in TextureDictionaries)
                     Streamings.RequestStreamedTextureDict(s, 120000);
         }
 
@@ -416,8 +416,8 @@ Half of the team has to get a police cruiser, pose as cops, and go into a police
             _RenderTarget = null;
 
             // [Unload TXDs]
-            if (iParam0?.Length > 0)
-                foreach (string s in iParam0)
+            if (TextureDictionaries?.Length > 0)
+                foreach (string s in TextureDictionaries)
                     Function.Call(Hash.SET_STREAMED_TEXTURE_DICT_AS_NO_LONGER_NEEDED, s);
 
             // Set the state to default.
@@ -482,7 +482,7 @@ Half of the team has to get a police cruiser, pose as cops, and go into a police
             Function.Call(Hash.SET_TEXT_RENDER_ID, Function.Call<int>(Hash.GET_DEFAULT_SCRIPT_RENDERTARGET_RENDER_ID));
 
             Function.Call(Hash.DRAW_SCALEFORM_MOVIE_3D, HeistBoardScaleform, // Heist Planning Board Headset Screen Scaleform Movie Reference
-                iLocal4[iLocal5].X, iLocal4[iLocal5].Y, iLocal4[iLocal5].Z, // Coordinates
+                BoardLocations[BoardLocationIndex].X, BoardLocations[BoardLocationIndex].Y, BoardLocations[BoardLocationIndex].Z, // Coordinates
                 180f, 0f, -90f, // Rotation
                 0.5, 0.5, 0.5, // Scale
                 4f, 2f, 1f,
@@ -760,13 +760,13 @@ Half of the team has to get a police cruiser, pose as cops, and go into a police
             Function.Call(Hash.BEGIN_SCALEFORM_MOVIE_METHOD, HeistBoardScaleform, "SET_STRAND_BOARD_TITLE");
             Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_PLAYER_NAME_STRING, "OG HEISTS");
             Function.Call(Hash.END_SCALEFORM_MOVIE_METHOD);
-            // Slot 0 is the Fleeca Job and uses rows 0 of iLocal0 and iLocal1. Slot 1 uses rows 1
+            // Slot 0 is the Fleeca Job and uses rows 0 of HeistTitleLabels and HeistDescriptionLabels. Slot 1 uses rows 1
             // for the Prison Break.
             Function.Call(Hash.BEGIN_SCALEFORM_MOVIE_METHOD, HeistBoardScaleform, "ADD_STRAND_SLOT");
             Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, 0);
             Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_TEXTURE_NAME_STRING, "mpheist_scopeout");
-            Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_LITERAL_STRING, Game.GetLocalizedString(iLocal0[0]));
-            Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_LITERAL_STRING, Game.GetLocalizedString(iLocal1[0]));
+            Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_LITERAL_STRING, Game.GetLocalizedString(HeistTitleLabels[0]));
+            Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_LITERAL_STRING, Game.GetLocalizedString(HeistDescriptionLabels[0]));
             Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_TEXTURE_NAME_STRING, "mpheist_scopeout");
             Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, 0);
             Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, 1);
@@ -774,8 +774,8 @@ Half of the team has to get a police cruiser, pose as cops, and go into a police
             Function.Call(Hash.BEGIN_SCALEFORM_MOVIE_METHOD, HeistBoardScaleform, "ADD_STRAND_SLOT");
             Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, 1);
             Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_TEXTURE_NAME_STRING, "mpheist_prison");
-            Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_LITERAL_STRING, Game.GetLocalizedString(iLocal0[1]));
-            Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_LITERAL_STRING, Game.GetLocalizedString(iLocal1[1]));
+            Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_LITERAL_STRING, Game.GetLocalizedString(HeistTitleLabels[1]));
+            Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_LITERAL_STRING, Game.GetLocalizedString(HeistDescriptionLabels[1]));
             Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_TEXTURE_NAME_STRING, "mpheist_prison");
             Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, 0);
             Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, 1);
@@ -786,8 +786,8 @@ Half of the team has to get a police cruiser, pose as cops, and go into a police
             Function.Call(Hash.BEGIN_SCALEFORM_MOVIE_METHOD, HeistBoardScaleform, "UPDATE_STRAND_SLOT");
             Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, 0);
             Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_TEXTURE_NAME_STRING, "mpheist_scopeout");
-            Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_LITERAL_STRING, Game.GetLocalizedString(iLocal0[0]));
-            Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_LITERAL_STRING, Game.GetLocalizedString(iLocal1[0]));
+            Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_LITERAL_STRING, Game.GetLocalizedString(HeistTitleLabels[0]));
+            Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_LITERAL_STRING, Game.GetLocalizedString(HeistDescriptionLabels[0]));
             Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_TEXTURE_NAME_STRING, "mpheist_scopeout");
             Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, 0);
             Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, 1);
@@ -795,8 +795,8 @@ Half of the team has to get a police cruiser, pose as cops, and go into a police
             Function.Call(Hash.BEGIN_SCALEFORM_MOVIE_METHOD, HeistBoardScaleform, "UPDATE_STRAND_SLOT");
             Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, 1);
             Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_TEXTURE_NAME_STRING, "mpheist_prison");
-            Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_LITERAL_STRING, Game.GetLocalizedString(iLocal0[1]));
-            Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_LITERAL_STRING, Game.GetLocalizedString(iLocal1[1]));
+            Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_LITERAL_STRING, Game.GetLocalizedString(HeistTitleLabels[1]));
+            Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_LITERAL_STRING, Game.GetLocalizedString(HeistDescriptionLabels[1]));
             Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_TEXTURE_NAME_STRING, "mpheist_prison");
             Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, 0);
             Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, 1);
@@ -819,27 +819,27 @@ Half of the team has to get a police cruiser, pose as cops, and go into a police
             Request();
 
             Scaleforms.CallFunction(HeistBoardScaleform, "CLEANUP");
-            Scaleforms.CallFunction(HeistBoardScaleform, "SET_HEIST_NAME", Game.GetLocalizedString(iLocal0[0]), "Info", "Crew", Game.GetLocalizedString(iLocal0[0]));
+            Scaleforms.CallFunction(HeistBoardScaleform, "SET_HEIST_NAME", Game.GetLocalizedString(HeistTitleLabels[0]), "Info", "Crew", Game.GetLocalizedString(HeistTitleLabels[0]));
             // Slot 0 is sent with 0 and slot 1 with -1. CreateSetupBoard uses 0 for a completed
             // setup and -1 otherwise.
             Scaleforms.CallFunction(HeistBoardScaleform, "ADD_PLANNING_SLOT",
-            0, iParam0[0], iLocal2[0], iParam0[0], "", "", "", "", "", 0, true, false, false);
+            0, TextureDictionaries[0], SetupTitles[0], TextureDictionaries[0], "", "", "", "", "", 0, true, false, false);
             Scaleforms.CallFunction(HeistBoardScaleform, "ADD_PLANNING_SLOT",
-            1, iParam0[1], iLocal2[1], iParam0[1], "", "", "", "", "", -1, true, false, false);
+            1, TextureDictionaries[1], SetupTitles[1], TextureDictionaries[1], "", "", "", "", "", -1, true, false, false);
             Scaleforms.CallFunction(HeistBoardScaleform, "INITIALISE_PLANNINGBOARD");
 
-            Scaleforms.CallFunction(HeistBoardScaleform, "UPDATE_HEIST_NAME", Game.GetLocalizedString(iLocal0[0]), "Info", "Crew", Game.GetLocalizedString(iLocal0[0]));
+            Scaleforms.CallFunction(HeistBoardScaleform, "UPDATE_HEIST_NAME", Game.GetLocalizedString(HeistTitleLabels[0]), "Info", "Crew", Game.GetLocalizedString(HeistTitleLabels[0]));
             Scaleforms.CallFunction(HeistBoardScaleform, "UPDATE_PLANNING_SLOT",
-            0, iParam0[0], iLocal2[0], iParam0[0], "", "", "", "", "", 0, true, false, false);
+            0, TextureDictionaries[0], SetupTitles[0], TextureDictionaries[0], "", "", "", "", "", 0, true, false, false);
             Scaleforms.CallFunction(HeistBoardScaleform, "UPDATE_PLANNING_SLOT",
-            1, iParam0[1], iLocal2[1], iParam0[1], "", "", "", "", "", -1, true, false, false);
+            1, TextureDictionaries[1], SetupTitles[1], TextureDictionaries[1], "", "", "", "", "", -1, true, false, false);
             Function.Call(Hash.BEGIN_SCALEFORM_MOVIE_METHOD, HeistBoardScaleform, "UPDATE_PLANNING_SLOT_LEFT");
             Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, 0);
-            Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_LITERAL_STRING, iLocal3[0]);
+            Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_LITERAL_STRING, SetupDescriptions[0]);
             Function.Call(Hash.END_SCALEFORM_MOVIE_METHOD);
             Function.Call(Hash.BEGIN_SCALEFORM_MOVIE_METHOD, HeistBoardScaleform, "UPDATE_PLANNING_SLOT_LEFT");
             Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, 1);
-            Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_LITERAL_STRING, iLocal3[1]);
+            Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_LITERAL_STRING, SetupDescriptions[1]);
             Function.Call(Hash.END_SCALEFORM_MOVIE_METHOD);
             // The board is shown before the save is written, so it does not depend on the ScopeOut
             // flag read later.
@@ -861,11 +861,11 @@ Half of the team has to get a police cruiser, pose as cops, and go into a police
         /// 
         public void CreateSetupBoard(State state)
         {
-            // heista is the number of setup slots and index is the first row of that heist in
-            // iLocal2, iLocal3 and iParam0. Fleeca uses 2 slots from row 0; Prison uses 4 slots
+            // slotCount is the number of setup slots and firstRow is the first row of that heist in
+            // SetupTitles, SetupDescriptions and TextureDictionaries. Fleeca uses 2 slots from row 0; Prison uses 4 slots
             // from row 2, so slot x reads row x plus 2.
-            int heista = 0;
-            int index = 0;
+            int slotCount = 0;
+            int firstRow = 0;
 
             // Every flag is read once from the save file so this method decides from a single
             // snapshot and the properties match it.
@@ -894,8 +894,8 @@ Half of the team has to get a police cruiser, pose as cops, and go into a police
             }
             else if (state == State.Fleeca)
             {
-                heista = 2;
-                index = 0;
+                slotCount = 2;
+                firstRow = 0;
 
                 // The finale board is built only when both setups are done. It returns without
                 // reaching the setup board or the CurrentState assignment.
@@ -954,8 +954,8 @@ Half of the team has to get a police cruiser, pose as cops, and go into a police
             }
             else if (state == State.Prison)
             {
-                heista = 4;
-                index = 2;
+                slotCount = 4;
+                firstRow = 2;
 
                 // The Prison finale board needs all four Prison setups saved. Otherwise it falls
                 // through to the setup board below.
@@ -964,7 +964,7 @@ Half of the team has to get a police cruiser, pose as cops, and go into a police
                     PedHeadshot MyHeadshot = new PedHeadshot(Game.Player.Character);
                     MyHeadshot.Register();
 
-                    Scaleforms.CallFunction(HeistBoardScaleform, "SET_LABELS", Game.GetLocalizedString(iLocal0[1]), Game.GetLocalizedString("HEIST_LAUN_0"), Game.GetLocalizedString("HEIST_TAKE"), Game.GetLocalizedString("HEIST_PLAN"), Game.GetLocalizedString("HEIST_TOTAL"), "", "ROLE", "CUT", "STATUS", "", "");
+                    Scaleforms.CallFunction(HeistBoardScaleform, "SET_LABELS", Game.GetLocalizedString(HeistTitleLabels[1]), Game.GetLocalizedString("HEIST_LAUN_0"), Game.GetLocalizedString("HEIST_TAKE"), Game.GetLocalizedString("HEIST_PLAN"), Game.GetLocalizedString("HEIST_TOTAL"), "", "ROLE", "CUT", "STATUS", "", "");
                     Scaleforms.CallFunction(HeistBoardScaleform, "ADD_CREW_MEMBER", 0, Game.Player.Name, GlobalScripts.GlobalScriptController.ProgressionHandler.PlayerLevel, "", "Prison Guard/Evac", 0, Game.GetLocalizedString("HEIST_RDY_NO"), 7, 150000f * GlobalScripts.GlobalStats.ThePrisonBreakMultiplier, "100", 0, "", "", 1);
                     Scaleforms.CallFunction(HeistBoardScaleform, "ADD_PLAYERCARD", 0, Game.Player.Name, GlobalScripts.GlobalScriptController.ProgressionHandler.PlayerLevel, "Prison Guard/Evac", MyHeadshot.TxdString, true, true, true, true, 1.0, "Heist Leader", "Clean Player", 100f, 100f, 100f, 100f, 100f, 100f, 100f);
                     // The pie chart total is 500000 times the Prison's multiplier, while the crew
@@ -973,7 +973,7 @@ Half of the team has to get a police cruiser, pose as cops, and go into a police
 
                     Scaleforms.CallFunction(HeistBoardScaleform, "ADD_PREVIEW", 0, Game.GetLocalizedString("HEIST_GEAR"), "");
                     Scaleforms.CallFunction(HeistBoardScaleform, "ADD_PREVIEW", 1, Game.GetLocalizedString("HEIST_VEH"), "");
-                    Scaleforms.CallFunction(HeistBoardScaleform, "SET_HEIST_NAME", Game.GetLocalizedString(iLocal0[1]), "HEIST", "HEIST", "HEIST");
+                    Scaleforms.CallFunction(HeistBoardScaleform, "SET_HEIST_NAME", Game.GetLocalizedString(HeistTitleLabels[1]), "HEIST", "HEIST", "HEIST");
                     Scaleforms.CallFunction(HeistBoardScaleform, "ADD_TODO_LIST", "Get in the ~d~prison bus.~n~- ~w~Park inside the ~y~prison.~w~ ~n~- Collect Rashkovsky.", "Clear the area of ~r~NOOSE.~w~ ~n~- Get in the Velum.", "Regroup on the ~y~beach.~w~~n~- Get in the Buzzard.");
 
                     Scaleforms.CallFunction(HeistBoardScaleform, "ADD_LAUNCH_BUTTON");
@@ -996,34 +996,34 @@ Half of the team has to get a police cruiser, pose as cops, and go into a police
             }
 
             // Loop through and load heist planning board texture dictionaries.
-            foreach (string txd in iParam0)
+            foreach (string txd in TextureDictionaries)
             {
                 // Request.
                 Function.Call(Hash.REQUEST_STREAMED_TEXTURE_DICT, txd);
             }
 
-            // From here on a setup board is built for Fleeca or Prison, slots 0 to heista minus 1.
+            // From here on a setup board is built for Fleeca or Prison, slots 0 to slotCount minus 1.
             Scaleforms.CallFunction(HeistBoardScaleform, "CLEANUP");
-            Scaleforms.CallFunction(HeistBoardScaleform, "SET_HEIST_NAME", Game.GetLocalizedString(iLocal0[(int)state]), "Info", "Crew", Game.GetLocalizedString(iLocal0[(int)state]));
+            Scaleforms.CallFunction(HeistBoardScaleform, "SET_HEIST_NAME", Game.GetLocalizedString(HeistTitleLabels[(int)state]), "Info", "Crew", Game.GetLocalizedString(HeistTitleLabels[(int)state]));
 
             // Slots are first added as not done (-1) and are marked done in the switch below from
             // the saved flags.
-            for (int x = 0; x < heista; x++)
+            for (int x = 0; x < slotCount; x++)
                 Scaleforms.CallFunction(HeistBoardScaleform, "ADD_PLANNING_SLOT",
-                x, iParam0[x + index], iLocal2[x + index], iParam0[x + index], "", "", "", "", "", -1, true, false, false);
+                x, TextureDictionaries[x + firstRow], SetupTitles[x + firstRow], TextureDictionaries[x + firstRow], "", "", "", "", "", -1, true, false, false);
 
             Scaleforms.CallFunction(HeistBoardScaleform, "INITIALISE_PLANNINGBOARD");
-            Scaleforms.CallFunction(HeistBoardScaleform, "UPDATE_HEIST_NAME", Game.GetLocalizedString(iLocal0[(int)state]), "Info", "Crew", Game.GetLocalizedString(iLocal0[(int)state]));
+            Scaleforms.CallFunction(HeistBoardScaleform, "UPDATE_HEIST_NAME", Game.GetLocalizedString(HeistTitleLabels[(int)state]), "Info", "Crew", Game.GetLocalizedString(HeistTitleLabels[(int)state]));
 
-            for (int x = 0; x < heista; x++)
+            for (int x = 0; x < slotCount; x++)
             {
                 Scaleforms.CallFunction(HeistBoardScaleform, "UPDATE_PLANNING_SLOT",
-                    x, iParam0[x + index], iLocal2[x + index], iParam0[x + index], "", "", "", "", "", -1, true, false, false);
+                    x, TextureDictionaries[x + firstRow], SetupTitles[x + firstRow], TextureDictionaries[x + firstRow], "", "", "", "", "", -1, true, false, false);
 
                 // Updates the description information of the plan.
                 Function.Call(Hash.BEGIN_SCALEFORM_MOVIE_METHOD, HeistBoardScaleform, "UPDATE_PLANNING_SLOT_LEFT");
                 Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, x);
-                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_LITERAL_STRING, iLocal3[x + index]);
+                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_LITERAL_STRING, SetupDescriptions[x + firstRow]);
                 Function.Call(Hash.END_SCALEFORM_MOVIE_METHOD);
             }
 
@@ -1036,7 +1036,7 @@ Half of the team has to get a police cruiser, pose as cops, and go into a police
                         if (fleecaKuruma == false)
                         {
                             Scaleforms.CallFunction(HeistBoardScaleform, "UPDATE_PLANNING_SLOT",
-                                1, iParam0[1], iLocal2[1], iParam0[1], "", "", "", "", "", -1, true, false, false);
+                                1, TextureDictionaries[1], SetupTitles[1], TextureDictionaries[1], "", "", "", "", "", -1, true, false, false);
                         }
                     }
                     else if (fleecaScopeOut == true)
@@ -1044,9 +1044,9 @@ Half of the team has to get a police cruiser, pose as cops, and go into a police
                         if (fleecaKuruma == false)
                         {
                             Scaleforms.CallFunction(HeistBoardScaleform, "UPDATE_PLANNING_SLOT",
-                                0, iParam0[0], iLocal2[0], iParam0[0], "", "", "", "", "", 0, true, false, false);
+                                0, TextureDictionaries[0], SetupTitles[0], TextureDictionaries[0], "", "", "", "", "", 0, true, false, false);
                             Scaleforms.CallFunction(HeistBoardScaleform, "UPDATE_PLANNING_SLOT",
-                                1, iParam0[1], iLocal2[1], iParam0[1], "", "", "", "", "", -1, true, false, false);
+                                1, TextureDictionaries[1], SetupTitles[1], TextureDictionaries[1], "", "", "", "", "", -1, true, false, false);
                         }
                     }
                     break;
@@ -1056,19 +1056,19 @@ Half of the team has to get a police cruiser, pose as cops, and go into a police
                     // reads row 5.
                     if (prisonPlane)
                         Scaleforms.CallFunction(HeistBoardScaleform, "UPDATE_PLANNING_SLOT",
-                        0, iParam0[2], iLocal2[2], iParam0[2], "", "", "", "", "", 0, true, false, false);
+                        0, TextureDictionaries[2], SetupTitles[2], TextureDictionaries[2], "", "", "", "", "", 0, true, false, false);
 
                     if (prisonBus)
                         Scaleforms.CallFunction(HeistBoardScaleform, "UPDATE_PLANNING_SLOT",
-                        1, iParam0[3], iLocal2[3], iParam0[3], "", "", "", "", "", 0, true, false, false);
+                        1, TextureDictionaries[3], SetupTitles[3], TextureDictionaries[3], "", "", "", "", "", 0, true, false, false);
 
                     if (prisonStation)
                         Scaleforms.CallFunction(HeistBoardScaleform, "UPDATE_PLANNING_SLOT",
-                        2, iParam0[4], iLocal2[4], iParam0[4], "", "", "", "", "", 0, true, false, false);
+                        2, TextureDictionaries[4], SetupTitles[4], TextureDictionaries[4], "", "", "", "", "", 0, true, false, false);
 
                     if (prisonWetWork)
                         Scaleforms.CallFunction(HeistBoardScaleform, "UPDATE_PLANNING_SLOT",
-                        3, iParam0[5], iLocal2[5], iParam0[5], "", "", "", "", "", 0, true, false, false);
+                        3, TextureDictionaries[5], SetupTitles[5], TextureDictionaries[5], "", "", "", "", "", 0, true, false, false);
 
                     break;
             }
