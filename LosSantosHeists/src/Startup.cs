@@ -158,7 +158,7 @@ namespace LosSantosHeists
                         }
                         else
                         {
-                            HeistIntroCutscene.iParam0 = 0;
+                            HeistIntroCutscene.Stage = 0;
                         }
                         GlobalStats.GoochEnterprisesProgress = scriptSettings.GetValue("TheGoochEnterprises", "Progress", 0);
                     }
@@ -180,7 +180,7 @@ namespace LosSantosHeists
                         scriptSettings.SetValue("TheGoochEnterprises", "Progress", 0);
                         scriptSettings.Save();
                         HeistIntroCutscene.IsComplete = false;
-                        HeistIntroCutscene.iParam0 = 0;
+                        HeistIntroCutscene.Stage = 0;
                     }
                     // Global scripts start only after the save data exists and its values are
                     // loaded, because they read HeistIntroComplete and the progress values.

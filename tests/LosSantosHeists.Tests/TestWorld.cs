@@ -52,7 +52,7 @@ namespace LosSantosHeists.Tests
             StandIn.Output = null;
             LosSantosHeists.CharacterCreation.CharacterCreator.scriptRunning = false;
             LosSantosHeists.CharacterCreation.CharacterCreator.isEditingExistingCharacter = false;
-            LosSantosHeists.GlobalScripts.HeistIntroCutscene.iParam0 = -1;
+            LosSantosHeists.GlobalScripts.HeistIntroCutscene.Stage = -1;
             LosSantosHeists.GlobalScripts.HeistIntroCutscene.IsComplete = false;
             LosSantosHeists.GlobalScripts.GlobalStats.GoochEnterprisesProgress = 0;
             LosSantosHeists.GlobalScripts.GlobalStats.TheFleecaJobMultiplier = LosSantosHeists.GlobalScripts.GlobalStats.ThePrisonBreakMultiplier = 1f;

@@ -18,18 +18,18 @@ namespace LosSantosHeists.GlobalScripts
         /// Stage: 0 waits for the player, 1 waits for the cutscene to finish, -1 does nothing. It
         /// starts at -1, so stage 0 must be set from elsewhere.
         /// </summary>
-        public static int iParam0 { get; set; } = -1;
+        public static int Stage { get; set; } = -1;
 
         public static bool IsComplete { get; set; }
 
-        public Vector3 iLocal0 = new Vector3(709.9813f, -963.5311f, 30.5453f);
-        public Blip iLocal1;
-        public Vector3 iLocal3 = new Vector3(718.7808f, -975.4207f, 25f);
+        public Vector3 MeetingPoint = new Vector3(709.9813f, -963.5311f, 30.5453f);
+        public Blip LesterBlip;
+        public Vector3 EntranceDoorsPosition = new Vector3(718.7808f, -975.4207f, 25f);
 
         public void Aborted()
         {
-            iLocal1?.Delete();
-            iLocal1 = null;
+            LesterBlip?.Delete();
+            LesterBlip = null;
 
             GC.Collect();
         }
@@ -38,24 +38,24 @@ namespace LosSantosHeists.GlobalScripts
         {
             if (IsComplete) return;
 
-            switch (iParam0)
+            switch (Stage)
             {
                 case 0:
-                    if (iLocal1 == null)
+                    if (LesterBlip == null)
                     {
-                        iLocal1 = World.CreateBlip(iLocal0);
+                        LesterBlip = World.CreateBlip(MeetingPoint);
                         return;
                     }
-                    iLocal1.Sprite = BlipSprite.Lester;
-                    iLocal1.Color = BlipColor.Yellow;
-                    iLocal1.Name = "Lester";
+                    LesterBlip.Sprite = BlipSprite.Lester;
+                    LesterBlip.Color = BlipColor.Yellow;
+                    LesterBlip.Name = "Lester";
 
-                    if (Game.Player.Character.Position.DistanceTo(iLocal0) < 800f)
+                    if (Game.Player.Character.Position.DistanceTo(MeetingPoint) < 800f)
                     {
                         // Within 800 units the two door models near the entrance are unfrozen so
                         // the player can get through.
-                        Prop[] door8Props = World.GetNearbyProps(iLocal3, 10f, new Model[] { "v_ilev_ss_door8" });
-                        Prop[] door7Props = World.GetNearbyProps(iLocal3, 10f, new Model[] { "v_ilev_ss_door7" });
+                        Prop[] door8Props = World.GetNearbyProps(EntranceDoorsPosition, 10f, new Model[] { "v_ilev_ss_door8" });
+                        Prop[] door7Props = World.GetNearbyProps(EntranceDoorsPosition, 10f, new Model[] { "v_ilev_ss_door7" });
 
                         if (door8Props.Length != 0)
                         {
@@ -68,7 +68,7 @@ namespace LosSantosHeists.GlobalScripts
                         }
                     }
 
-                    if (Game.Player.Character.Position.DistanceTo(iLocal0) < 4.0f)
+                    if (Game.Player.Character.Position.DistanceTo(MeetingPoint) < 4.0f)
                     {
                         // The wanted level is cleared before the cutscene so police are not
                         // waiting when it ends.
@@ -76,7 +76,7 @@ namespace LosSantosHeists.GlobalScripts
 
                         Cutscenes.LoadCutscene("heist_int");
                         Cutscenes.StartCutscene();
-                        iParam0 = 1;
+                        Stage = 1;
                     }
                     return;
 
@@ -89,8 +89,8 @@ namespace LosSantosHeists.GlobalScripts
                         Script.Wait(0);
                     }
 
-                    iLocal1?.Delete();
-                    iLocal1 = null;
+                    LesterBlip?.Delete();
+                    LesterBlip = null;
 
                     LoadingPrompt.Show(null, LoadingSpinnerType.RegularClockwise);
                     var settings = ScriptSettings.Load(GlobalStats.SaveDataPath);
@@ -105,7 +105,7 @@ namespace LosSantosHeists.GlobalScripts
                     ApartmentPool._pool = new System.Collections.Generic.List<IApartment>() { new EclipseTowers3() };
                     // Returning to -1 stops the intro from repeating this session; IsComplete is
                     // not set here.
-                    iParam0 = -1;
+                    Stage = -1;
                     return;
             }
         }
