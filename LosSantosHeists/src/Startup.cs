@@ -170,7 +170,7 @@ namespace LosSantosHeists
                         File.Create(GlobalStats.SaveDataPath).Close(); // the SHVDN-Runtime's handling isn't consistent for newly made files when accessing them.
                         var scriptSettings = ScriptSettings.Load(GlobalStats.SaveDataPath);
                         scriptSettings.SetValue("Intro", "HeistIntroComplete", false);
-                        scriptSettings.SetValue("Profile", "State", 69);
+                        scriptSettings.SetValue("Profile", "State", (int)Apartments.HeistPlanningController.State.Strand);
                         scriptSettings.SetValue("TheFleecaJob", "ScopeOut", false);
                         scriptSettings.SetValue("TheFleecaJob", "Kuruma", false);
                         scriptSettings.SetValue("ThePrisonBreak", "PlaneSetup", false);
