@@ -161,7 +161,7 @@ namespace LosSantosHeists.Apartments
             Script.Wait(1000);
 
             // Easier to get prop than native handle
-            Prop returnProp = World.GetClosestProp(new Vector3(-767.0649f, 333.1606f, 196.2355f), 5.0f, "apa_p_mp_door_apart_door");
+            Prop bedroomDoor = World.GetClosestProp(new Vector3(-767.0649f, 333.1606f, 196.2355f), 5.0f, "apa_p_mp_door_apart_door");
             // Get Chair native
             int cloneChair = Function.Call<int>(Hash.GET_CLOSEST_OBJECT_OF_TYPE, -763.7079f, 335.7027f, 195.095f, 5.0f, CoreWorld.joaat("prop_off_chair_01"), false, false, false);
             if (cloneChair != 0)
@@ -178,9 +178,9 @@ namespace LosSantosHeists.Apartments
                 LanviTec.Core.Cutscenes.LoadCutsceneWithPlaybackList(cutscene, 60, 8);
 
                 // Door registration for inside
-                if (returnProp != null)
+                if (bedroomDoor != null)
                 {
-                    LanviTec.Core.Cutscenes.RegisterEntityForCutscene(returnProp, "bedroom_door");
+                    LanviTec.Core.Cutscenes.RegisterEntityForCutscene(bedroomDoor, "bedroom_door");
                 }
 
                 // Start cutscene
@@ -204,9 +204,9 @@ namespace LosSantosHeists.Apartments
                 LanviTec.Core.Cutscenes.LoadCutscene(cutscene);
 
                 // Door registration for inside
-                if (returnProp != null)
+                if (bedroomDoor != null)
                 {
-                    LanviTec.Core.Cutscenes.RegisterEntityForCutscene(returnProp, "bedroom_door");
+                    LanviTec.Core.Cutscenes.RegisterEntityForCutscene(bedroomDoor, "bedroom_door");
                 }
 
                 Function.Call(Hash.SET_CUTSCENE_ORIGIN, -771.3888f, 322.205f, 188.9085f, 273.048f, 0);
