@@ -23,7 +23,7 @@ namespace LosSantosHeists.CharacterCreation
             public int f_28, f_35, f_467, f_504, f_507, f_508, f_509;
         }
 
-        // The names CharacterCreator.10.cs calls the frontend and preview helpers by; each one is
+        // The names CharacterCreator.Control.cs calls the frontend and preview helpers by; each one is
         // the func_ helper beside it that does the work.
         private void UpdateHeritagePreview(uParam0 data, bool update) => func_1497(data, update);
 
