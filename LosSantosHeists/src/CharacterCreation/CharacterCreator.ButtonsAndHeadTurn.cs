@@ -67,14 +67,14 @@ namespace LosSantosHeists.CharacterCreation
         {
             // The steps below run in this order to build the main menu; clearButtons is called
             // before the menu items are set up.
-            func_1478(0);
-            func_1476(0, bannerText, "FACE_MMT", "", 0, 0);
-            func_1465(0);
-            func_1469(0, GenderSelection);
+            SetDataSlotEmpty(0);
+            SetColumnTitle(0, bannerText, "FACE_MMT", "", 0, 0);
+            ShowOnlyColumn(0);
+            SetMainMenuRows(0, GenderSelection);
             clearButtons();
-            func_1238(0);
-            func_1471(0, 1, 1);
-            func_1620(0, 0, 0);
+            DisplayDataSlot(0);
+            SetColumnFocus(0, 1, 1);
+            SetColumnHighlight(0, 0, 0);
         }
 
         private unsafe void headMoveAnimControl()
@@ -107,7 +107,7 @@ namespace LosSantosHeists.CharacterCreation
                 Function.Call(Hash.OPEN_SEQUENCE_TASK, (void*)&prevTask);
                 // The ped argument is 0 because tasks added between OPEN_SEQUENCE_TASK and
                 // CLOSE_SEQUENCE_TASK go into the open sequence, not onto a ped.
-                Function.Call(Hash.TASK_PLAY_ANIM_ADVANCED, 0, sVar1, "profile_l_intro", func_1617().X, func_1617().Y, func_1617().Z, func_1616().X, func_1616().Y, func_1616().Z, 8.0f, -8.0f, -1, 0x1200, 0.0f, 2, 0);
+                Function.Call(Hash.TASK_PLAY_ANIM_ADVANCED, 0, sVar1, "profile_l_intro", GetCreatorPosition().X, GetCreatorPosition().Y, GetCreatorPosition().Z, GetCreatorRotation().X, GetCreatorRotation().Y, GetCreatorRotation().Z, 8.0f, -8.0f, -1, 0x1200, 0.0f, 2, 0);
                 Function.Call(Hash.TASK_PLAY_ANIM, 0, sVar1, "profile_l_loop", 8.0f, -4.0f, -1, 0x0201, 0.0f, false, false, false);
                 Function.Call(Hash.CLOSE_SEQUENCE_TASK, prevTask);
                 // The sequence is handed to the player's character before it is cleared; clearing
@@ -121,7 +121,7 @@ namespace LosSantosHeists.CharacterCreation
             if (Function.Call<bool>(Hash.IS_ENTITY_PLAYING_ANIM, Game.Player.Character, sVar1, "profile_l_loop", 3) && !Game.IsControlJustPressed(GTA.Control.ContextSecondary))
             {
                 Function.Call(Hash.OPEN_SEQUENCE_TASK, (void*)&prevTask);
-                Function.Call(Hash.TASK_PLAY_ANIM_ADVANCED, 0, sVar1, "profile_l_outro", func_1617().X, func_1617().Y, func_1617().Z, func_1616().X, func_1616().Y, func_1616().Z, 8.0f, -8.0f, -1, 0x1200, 0.0f, 2, 0);
+                Function.Call(Hash.TASK_PLAY_ANIM_ADVANCED, 0, sVar1, "profile_l_outro", GetCreatorPosition().X, GetCreatorPosition().Y, GetCreatorPosition().Z, GetCreatorRotation().X, GetCreatorRotation().Y, GetCreatorRotation().Z, 8.0f, -8.0f, -1, 0x1200, 0.0f, 2, 0);
                 Function.Call(Hash.TASK_PLAY_ANIM, 0, sVar1, "Loop", 8.0f, -4.0f, -1, 0x0201, 0.0f, false, false, false);
                 Function.Call(Hash.CLOSE_SEQUENCE_TASK, prevTask);
                 Function.Call(Hash.TASK_PERFORM_SEQUENCE, Game.Player.Character, prevTask);
@@ -132,7 +132,7 @@ namespace LosSantosHeists.CharacterCreation
             if (!Function.Call<bool>(Hash.IS_ENTITY_PLAYING_ANIM, Game.Player.Character, sVar1, "profile_r_intro", 3) && !Function.Call<bool>(Hash.IS_ENTITY_PLAYING_ANIM, Game.Player.Character, sVar1, "profile_r_loop", 3) && Game.IsControlJustPressed(GTA.Control.Context))
             {
                 Function.Call(Hash.OPEN_SEQUENCE_TASK, (void*)&prevTask);
-                Function.Call(Hash.TASK_PLAY_ANIM_ADVANCED, 0, sVar1, "profile_r_intro", func_1617().X, func_1617().Y, func_1617().Z, func_1616().X, func_1616().Y, func_1616().Z, 8.0f, -8.0f, -1, 0x1200, 0.0f, 2, 0);
+                Function.Call(Hash.TASK_PLAY_ANIM_ADVANCED, 0, sVar1, "profile_r_intro", GetCreatorPosition().X, GetCreatorPosition().Y, GetCreatorPosition().Z, GetCreatorRotation().X, GetCreatorRotation().Y, GetCreatorRotation().Z, 8.0f, -8.0f, -1, 0x1200, 0.0f, 2, 0);
                 Function.Call(Hash.TASK_PLAY_ANIM, 0, sVar1, "profile_r_loop", 8.0f, -4.0f, -1, 0x0201, 0.0f, false, false, false);
                 Function.Call(Hash.CLOSE_SEQUENCE_TASK, prevTask);
                 Function.Call(Hash.TASK_PERFORM_SEQUENCE, Game.Player.Character, prevTask);
@@ -144,7 +144,7 @@ namespace LosSantosHeists.CharacterCreation
             if (Function.Call<bool>(Hash.IS_ENTITY_PLAYING_ANIM, Game.Player.Character, sVar1, "profile_r_loop", 3) && !Game.IsControlJustPressed(GTA.Control.Context))
             {
                 Function.Call(Hash.OPEN_SEQUENCE_TASK, (void*)&prevTask);
-                Function.Call(Hash.TASK_PLAY_ANIM_ADVANCED, 0, sVar1, "profile_r_outro", func_1617().X, func_1617().Y, func_1617().Z, func_1616().X, func_1616().Y, func_1616().Z, 8.0f, -8.0f, -1, 0x1200, 0.0f, 2, 0);
+                Function.Call(Hash.TASK_PLAY_ANIM_ADVANCED, 0, sVar1, "profile_r_outro", GetCreatorPosition().X, GetCreatorPosition().Y, GetCreatorPosition().Z, GetCreatorRotation().X, GetCreatorRotation().Y, GetCreatorRotation().Z, 8.0f, -8.0f, -1, 0x1200, 0.0f, 2, 0);
                 Function.Call(Hash.TASK_PLAY_ANIM, 0, sVar1, "Loop", 8.0f, -4.0f, -1, 0x0201, 0.0f, false, false, false);
                 Function.Call(Hash.CLOSE_SEQUENCE_TASK, prevTask);
                 Function.Call(Hash.TASK_PERFORM_SEQUENCE, Game.Player.Character, prevTask);

@@ -9,12 +9,12 @@ namespace LosSantosHeists.CharacterCreation
 {
     public partial class CharacterCreator : Script
     {
-        private unsafe void func_1534(uParam0 uParam0, bool isLipStick, bool bVar34 = true)
+        private unsafe void InitColorPanel(uParam0 uParam0, bool isLipStick, bool bVar34 = true)
         {
             uParam0 _uParam0 = uParam0;
 
             uParam0 _uvar0 = uParam0;
-            int iVar0 = this.func_1621(uParam0);
+            int iVar0 = this.GetAppearanceAttribute(uParam0);
             int iVar1 = _uvar0.f_4;
             int iVar2 = this.func_1541(uParam0, iVar0);
             int iVar3 = 0;
@@ -22,11 +22,11 @@ namespace LosSantosHeists.CharacterCreation
             int iVar5 = 0;
             int iVar6 = 0;
             int iVar7 = 0;
-            this.func_1305(_uParam0, iVar0);
+            this.FillAppearanceOption(_uParam0, iVar0);
             // The column-7 call is made twice before the new slots are written. Keep both calls so
             // any existing data is cleared before the colours are added.
-            this.func_1478(7);
-            this.func_1478(7);
+            this.SetDataSlotEmpty(7);
+            this.SetDataSlotEmpty(7);
             bool flag = bVar34;
             // All 28 tint indices are visited, and the slot index iVar4 advances only when a
             // colour is written. When bVar34 is false, no slots are filled, but the loop still
@@ -41,13 +41,13 @@ namespace LosSantosHeists.CharacterCreation
                     Function.Call(Hash.GET_PED_HAIR_TINT_COLOR, iVar3, (void*)&iVar5, (void*)&iVar6, (void*)&iVar7);
                     // The arguments are column 7, the running slot index, then the red, green and
                     // blue values read for this tint.
-                    func_1537(7, iVar4, iVar5, iVar6, iVar7);
+                    SetColorDataSlot(7, iVar4, iVar5, iVar6, iVar7);
                     ++iVar4;
                 }
                 else if (flag && isLipStick)
                 {
                     Function.Call(Hash.GET_PED_MAKEUP_TINT_COLOR, iVar3, (void*)&iVar5, (void*)&iVar6, (void*)&iVar7);
-                    func_1537(7, iVar4, iVar5, iVar6, iVar7);
+                    SetColorDataSlot(7, iVar4, iVar5, iVar6, iVar7);
                     ++iVar4;
                 }
                 ++iVar3;
@@ -57,12 +57,12 @@ namespace LosSantosHeists.CharacterCreation
             }
             // Column 7 is shown only after every slot is filled, and then its first entry is
             // highlighted.
-            this.func_1472(7);
-            this.func_1539(_uParam0, true, true, -1f, 0, 0);
-            this.func_1536(7, 0);
+            this.DisplayColumn(7);
+            this.UpdateAppearancePanel(_uParam0, true, true, -1f, 0, 0);
+            this.SetColumnHighlight(7, 0);
         }
 
-        private int func_1538(int iParam0, int iParam1)
+        private int IsCreatorTint(int iParam0, int iParam1)
         {
             switch (iParam0)
             {
@@ -79,14 +79,14 @@ namespace LosSantosHeists.CharacterCreation
             return Function.Call<int>(GTA.Native.Hash.IS_PED_HAIR_TINT_FOR_CREATOR, iParam1);
         }
 
-        private void func_1540(int iParam0, string sParam1, string sParam2, float fParam3, int iParam4, int iParam5, bool bParam6)
+        private void SetColumnTitleWithOpacity(int iParam0, string sParam1, string sParam2, float fParam3, int iParam4, int iParam5, bool bParam6)
         {
             // Each BEGIN must be followed by its END. The parameters are pushed only when the
             // frontend accepted the call, and their order must match the method's signature.
             if (Function.Call<bool>(Hash.BEGIN_SCALEFORM_MOVIE_METHOD_ON_FRONTEND, "SET_COLUMN_TITLE"))
             {
                 Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam0);
-                this.func_1219(sParam1);
+                this.AddScaleformLabel(sParam1);
                 Function.Call(Hash.BEGIN_TEXT_COMMAND_SCALEFORM_STRING, sParam2);
                 // A value of -1 means "no number". Zero, one or two integers are inserted into the
                 // title's text in the order given.
@@ -127,7 +127,7 @@ namespace LosSantosHeists.CharacterCreation
             return 1;
         }
 
-        private void func_1537(int iParam0, int iParam1, int iParam2, int iParam3, int iParam4)
+        private void SetColorDataSlot(int iParam0, int iParam1, int iParam2, int iParam3, int iParam4)
         {
             if (Function.Call<bool>(Hash.BEGIN_SCALEFORM_MOVIE_METHOD_ON_FRONTEND, "SET_DATA_SLOT"))
             {
@@ -153,11 +153,11 @@ namespace LosSantosHeists.CharacterCreation
             }
         }
 
-        private Vector3 func_1616() => new Vector3(0f, 0f, -40f);
+        private Vector3 GetCreatorRotation() => new Vector3(0f, 0f, -40f);
 
-        private Vector3 func_1617() => new Vector3(404.834f, -997.838f, -98.841f);
+        private Vector3 GetCreatorPosition() => new Vector3(404.834f, -997.838f, -98.841f);
 
-        private void func_1536(int iParam0, int iParam1)
+        private void SetColumnHighlight(int iParam0, int iParam1)
         {
             if (Function.Call<bool>(Hash.BEGIN_SCALEFORM_MOVIE_METHOD_ON_FRONTEND, "SET_COLUMN_HIGHLIGHT"))
             {
@@ -167,23 +167,23 @@ namespace LosSantosHeists.CharacterCreation
             }
         }
 
-        private void func_1620(int iParam0, int iParam1, int bParam2)
+        private void SetColumnHighlight(int iParam0, int iParam1, int bParam2)
         {
             if (Function.Call<bool>(Hash.BEGIN_SCALEFORM_MOVIE_METHOD_ON_FRONTEND, "SET_COLUMN_HIGHLIGHT"))
             {
                 Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam0);
                 Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam1);
                 // This form of SET_COLUMN_HIGHLIGHT sends two extra booleans, and the first is
-                // always false. func_1536 sends only the column and the index.
+                // always false. The two-argument SetColumnHighlight sends only the column and the index.
                 Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_BOOL, false);
                 Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_BOOL, bParam2);
                 Function.Call(Hash.END_SCALEFORM_MOVIE_METHOD);
             }
         }
 
-        private int func_1621(uParam0 uParam0) => uParam0.f_35;
+        private int GetAppearanceAttribute(uParam0 uParam0) => uParam0.f_35;
 
-        private void func_1757(Camera uParam0, float fParam1, float fParam2, float fParam3, float fParam4)
+        private void SetCamDepthOfField(Camera uParam0, float fParam1, float fParam2, float fParam3, float fParam4)
         {
             // All four depth-of-field values apply to the given camera's handle. The focus
             // distance and its blend level are set together.
@@ -209,10 +209,10 @@ namespace LosSantosHeists.CharacterCreation
         private unsafe void GenderChange()
         {
             string[] s = new string[2] { "FACE_MALE", "FACE_FEMALE" };
-            func_1473(0, 0, 0, 0, "FACE_SEX", s[GenderSelection], 0, 4, 1, -1, -1, 0, 0);
+            SetMenuRow(0, 0, 0, 0, "FACE_SEX", s[GenderSelection], 0, 4, 1, -1, -1, 0, 0);
             PedHash pedHash = PedHash.FreemodeMale01;
             // The gender is read back from the label array, so GenderSelection must already be 0
-            // or 1 here. Any other value throws IndexOutOfRange in the func_1473 call above.
+            // or 1 here. Any other value throws IndexOutOfRange in the SetMenuRow call above.
             if (s[GenderSelection] == "FACE_FEMALE")
             {
                 pedHash = PedHash.FreemodeFemale01;

@@ -35,7 +35,7 @@ namespace LosSantosHeists.CharacterCreation
                     UpdateCurrentSelection(1);
                     break;
                 case MenuIndex.Appearance:
-                    UpdateCurrentSelection(GetInstructionalButtonsCountPerState(4));
+                    UpdateCurrentSelection(GetMenuColumn(4));
                     break;
             }
 
@@ -135,7 +135,7 @@ namespace LosSantosHeists.CharacterCreation
                                 // already in FacePreviews.
                                 FacePreviews = default(uParam0);
                                 UpdateHeritagePreview(FacePreviews, false);
-                                SetPreviewState(2, 1, 0);
+                                SetColumnHighlight(2, 1, 0);
                                 SetMenuTitle(0, bannerText, "FACE_HERT", "", -1, -1);
                                 // This wait matches the 500 ms blend, so Cam2 is deleted only
                                 // after the blend completes.
@@ -168,8 +168,8 @@ namespace LosSantosHeists.CharacterCreation
                                 FacePreviews = default(uParam0);
                                 UpdateFeaturePreview(FacePreviews, 0, 0, false, true);
                                 UpdateFeaturePreview(FacePreviews, 0, 0, true, true);
-                                SetPreviewState(GetInstructionalButtonsCountPerState(2), 0, 0);
-                                SetMenuTitle(GetInstructionalButtonsCountPerState(2), bannerText, "FACE_FEATT", "", 0, 0);
+                                SetColumnHighlight(GetMenuColumn(2), 0, 0);
+                                SetMenuTitle(GetMenuColumn(2), bannerText, "FACE_FEATT", "", 0, 0);
                                 int featuresCamTime = Game.GameTime + 500;
                                 while (Game.GameTime < featuresCamTime)
                                 { Wait(0); }
@@ -265,7 +265,7 @@ namespace LosSantosHeists.CharacterCreation
                                 Function.Call(Hash.END_SCALEFORM_MOVIE_METHOD);
 
                                
-                                SetHelpText(-1);
+                                ShowOnlyColumn(-1);
                                 Function.Call(Hash.PLAY_SOUND, -1, "Zoom_In", "MUGSHOT_CHARACTER_CREATION_SOUNDS", false, 0, true);
                                 // The target rotation differs by gender. Females get (3, 0, -1.5)
                                 // and males (2, 0, 1), and both use a 10-degree FOV.
@@ -303,7 +303,7 @@ namespace LosSantosHeists.CharacterCreation
                     if (Game.IsControlJustPressed(GTA.Control.FrontendCancel))
                     {
                         CurrentSelection = 0;
-                        SetPreviewState(0, 0, 0);
+                        SetColumnHighlight(0, 0, 0);
                     }
                     break;
                 case MenuIndex.Heritage:

@@ -14,14 +14,14 @@ namespace LosSantosHeists.CharacterCreation
         /// presets, 3 custom. With bParam1 false the columns are cleared and rebuilt; with bParam1
         /// true the existing slots are updated in place.
         /// </summary>
-        void func_1506(uParam0 _uParam0, int index, int type, bool bParam1, bool updateSelection = true)
+        void UpdateFeaturePreview(uParam0 _uParam0, int index, int type, bool bParam1, bool updateSelection = true)
         {
 
-            int iVar0 = func_1477(2);
+            int iVar0 = GetMenuColumn(2);
             if (!(bParam1))
             {
-                func_1478(iVar0);
-                func_1478(3);
+                SetDataSlotEmpty(iVar0);
+                SetDataSlotEmpty(3);
             }
             int iVar1 = 0;
             if (bParam1)
@@ -45,17 +45,17 @@ namespace LosSantosHeists.CharacterCreation
 
             // iVar1 is 1 when updating, so these rows are sent as updates rather than fresh
             // entries.
-            func_1473(iVar0, 0, 0, 0, "FACE_F_BROW", p11[BrowSelection], 0, 4, iVar1, -1, -1, 0, 0);
-            func_1473(iVar0, 1, 0, 0, "FACE_F_EYES", p12[EyeSelection], 0, 4, iVar1, -1, -1, 0, 0);
-            func_1473(iVar0, 2, 0, 0, "FACE_F_NOSE", p13[NoseSelection], 0, 4, iVar1, -1, -1, 0, 0);
-            func_1473(iVar0, 3, 0, 0, "FACE_F_NOSEP", p14[NoseProfileSelection], 0, 4, iVar1, -1, -1, 0, 0);
-            func_1473(iVar0, 4, 0, 0, "FACE_F_NOSET", p15[NoseTipSelection], 0, 4, iVar1, -1, -1, 0, 0);
-            func_1473(iVar0, 5, 0, 0, "FACE_F_CHEEK", p16[CheekboneSelection], 0, 4, iVar1, -1, -1, 0, 0);
-            func_1473(iVar0, 6, 0, 0, "FACE_F_CHEEKS", p17[CheeksSelection], 0, 4, iVar1, -1, -1, 0, 0);
-            func_1473(iVar0, 7, 0, 0, "FACE_F_LIPS", p18[LipsSelection], 0, 4, iVar1, -1, -1, 0, 0);
-            func_1473(iVar0, 8, 0, 0, "FACE_F_JAW", p19[JawSelection], 0, 4, iVar1, -1, -1, 0, 0);
-            func_1473(iVar0, 9, 0, 0, "FACE_F_CHIN", p20[ChinProfileSelection], 0, 4, iVar1, -1, -1, 0, 0);
-            func_1473(iVar0, 10, 0, 0, "FACE_F_CHINS", p21[ChinShapeSelection], 0, 4, iVar1, -1, -1, 0, 0);
+            SetMenuRow(iVar0, 0, 0, 0, "FACE_F_BROW", p11[BrowSelection], 0, 4, iVar1, -1, -1, 0, 0);
+            SetMenuRow(iVar0, 1, 0, 0, "FACE_F_EYES", p12[EyeSelection], 0, 4, iVar1, -1, -1, 0, 0);
+            SetMenuRow(iVar0, 2, 0, 0, "FACE_F_NOSE", p13[NoseSelection], 0, 4, iVar1, -1, -1, 0, 0);
+            SetMenuRow(iVar0, 3, 0, 0, "FACE_F_NOSEP", p14[NoseProfileSelection], 0, 4, iVar1, -1, -1, 0, 0);
+            SetMenuRow(iVar0, 4, 0, 0, "FACE_F_NOSET", p15[NoseTipSelection], 0, 4, iVar1, -1, -1, 0, 0);
+            SetMenuRow(iVar0, 5, 0, 0, "FACE_F_CHEEK", p16[CheekboneSelection], 0, 4, iVar1, -1, -1, 0, 0);
+            SetMenuRow(iVar0, 6, 0, 0, "FACE_F_CHEEKS", p17[CheeksSelection], 0, 4, iVar1, -1, -1, 0, 0);
+            SetMenuRow(iVar0, 7, 0, 0, "FACE_F_LIPS", p18[LipsSelection], 0, 4, iVar1, -1, -1, 0, 0);
+            SetMenuRow(iVar0, 8, 0, 0, "FACE_F_JAW", p19[JawSelection], 0, 4, iVar1, -1, -1, 0, 0);
+            SetMenuRow(iVar0, 9, 0, 0, "FACE_F_CHIN", p20[ChinProfileSelection], 0, 4, iVar1, -1, -1, 0, 0);
+            SetMenuRow(iVar0, 10, 0, 0, "FACE_F_CHINS", p21[ChinShapeSelection], 0, 4, iVar1, -1, -1, 0, 0);
 
             // The type is stored before the switch because every branch below reads it back from
             // FeaturesType rather than from the parameter.
@@ -105,7 +105,7 @@ namespace LosSantosHeists.CharacterCreation
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 6, BrowUpDown);
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 7, BrowInOut);
 
-                    func_1509(3, 0, 0, 0, "FACE_F_UP_B", "FACE_F_DOWN_B", "FACE_F_IN_B", "FACE_F_OUT_B", fVar0, fVar1, 0, bParam1, true);
+                    SetFeatureGridSlot(3, 0, 0, 0, "FACE_F_UP_B", "FACE_F_DOWN_B", "FACE_F_IN_B", "FACE_F_OUT_B", fVar0, fVar1, 0, bParam1, true);
                     break;
                 case 1:
                     if (FeaturesType[index] == 0)
@@ -131,7 +131,7 @@ namespace LosSantosHeists.CharacterCreation
                     // For one-axis features the first and third labels are empty and the integer 1
                     // is passed instead of 0. fVar1 still goes to the menu but is never applied to
                     // the model.
-                    func_1509(3, 0, 0, 0, "", "FACE_F_WIDE_E", "", "FACE_F_SQUINT", fVar0, fVar1, 1, bParam1, true);
+                    SetFeatureGridSlot(3, 0, 0, 0, "", "FACE_F_WIDE_E", "", "FACE_F_SQUINT", fVar0, fVar1, 1, bParam1, true);
                     break;
                 case 2:
                     if (FeaturesType[index] == 0)
@@ -156,7 +156,7 @@ namespace LosSantosHeists.CharacterCreation
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 0, NoseNarrowWide);
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 1, NoseUpDown);
 
-                    func_1509(3, 0, 0, 0, "FACE_F_UP_B", "FACE_F_DOWN_B", "FACE_F_NAR_J", "FACE_F_WIDE_J", fVar0, fVar1, 0, bParam1, true);
+                    SetFeatureGridSlot(3, 0, 0, 0, "FACE_F_UP_B", "FACE_F_DOWN_B", "FACE_F_NAR_J", "FACE_F_WIDE_J", fVar0, fVar1, 0, bParam1, true);
                     break;
                 case 3:
                     if (FeaturesType[index] == 0)
@@ -181,7 +181,7 @@ namespace LosSantosHeists.CharacterCreation
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 2, NoseLength);
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 3, NoseCurve);
 
-                    func_1509(3, 0, 0, 0, "FACE_F_P1_0", "FACE_F_SHORT", "FACE_F_P1_1", "FACE_F_LONG", fVar0, fVar1, 0, bParam1, true);
+                    SetFeatureGridSlot(3, 0, 0, 0, "FACE_F_P1_0", "FACE_F_SHORT", "FACE_F_P1_1", "FACE_F_LONG", fVar0, fVar1, 0, bParam1, true);
                     break;
                 case 4:
                     if (FeaturesType[index] == 0)
@@ -206,7 +206,7 @@ namespace LosSantosHeists.CharacterCreation
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 4, NoseTip);
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 5, NoseBoneTwist);
 
-                    func_1509(3, 0, 0, 0, "FACE_F_TIPU", "FACE_F_BRL", "FACE_F_TIPD", "FACE_F_BRR", fVar0, fVar1, 0, bParam1, true);
+                    SetFeatureGridSlot(3, 0, 0, 0, "FACE_F_TIPU", "FACE_F_BRL", "FACE_F_TIPD", "FACE_F_BRR", fVar0, fVar1, 0, bParam1, true);
                     break;
                 case 5:
                     if (FeaturesType[index] == 0)
@@ -231,7 +231,7 @@ namespace LosSantosHeists.CharacterCreation
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 8, CheekbonesInOut);
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 9, CheekbonesUpDown);
 
-                    func_1509(3, 0, 0, 0, "FACE_F_UP_B", "FACE_F_DOWN_B", "FACE_F_IN_B", "FACE_F_OUT_B", fVar0, fVar1, 0, bParam1, true);
+                    SetFeatureGridSlot(3, 0, 0, 0, "FACE_F_UP_B", "FACE_F_DOWN_B", "FACE_F_IN_B", "FACE_F_OUT_B", fVar0, fVar1, 0, bParam1, true);
                     break;
                 case 6:
                     if (FeaturesType[index] == 0)
@@ -254,7 +254,7 @@ namespace LosSantosHeists.CharacterCreation
 
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 10, Cheeks);
 
-                    func_1509(3, 0, 0, 0, "", "FACE_F_PUFF", "", "FACE_F_GAUNT", fVar0, fVar1, 1, bParam1, true);
+                    SetFeatureGridSlot(3, 0, 0, 0, "", "FACE_F_PUFF", "", "FACE_F_GAUNT", fVar0, fVar1, 1, bParam1, true);
                     break;
                 case 7:
                     if (FeaturesType[index] == 0)
@@ -277,7 +277,7 @@ namespace LosSantosHeists.CharacterCreation
 
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 12, Lips);
 
-                    func_1509(3, 0, 0, 0, "", "FACE_F_THIN", "", "FACE_F_FAT", fVar0, fVar1, 1, bParam1, true);
+                    SetFeatureGridSlot(3, 0, 0, 0, "", "FACE_F_THIN", "", "FACE_F_FAT", fVar0, fVar1, 1, bParam1, true);
                     break;
                 case 8:
                     if (FeaturesType[index] == 0)
@@ -302,7 +302,7 @@ namespace LosSantosHeists.CharacterCreation
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 13, JawNarrowWide);
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 14, JawRoundSquare);
 
-                    func_1509(3, 0, 0, 0, "FACE_F_RND", "FACE_F_NAR_J", "FACE_F_SQ_J", "FACE_F_WIDE_J", fVar0, fVar1, 0, bParam1, true);
+                    SetFeatureGridSlot(3, 0, 0, 0, "FACE_F_RND", "FACE_F_NAR_J", "FACE_F_SQ_J", "FACE_F_WIDE_J", fVar0, fVar1, 0, bParam1, true);
                     break;
                 case 9:
                     if (FeaturesType[index] == 0)
@@ -327,7 +327,7 @@ namespace LosSantosHeists.CharacterCreation
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 15, ChinProfileUpDown);
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 16, ChinProfileInOut);
 
-                    func_1509(3, 0, 0, 0, "FACE_F_UP_B", "FACE_F_DOWN_B", "FACE_F_IN_B", "FACE_F_OUT_B", fVar0, fVar1, 0, bParam1, true);
+                    SetFeatureGridSlot(3, 0, 0, 0, "FACE_F_UP_B", "FACE_F_DOWN_B", "FACE_F_IN_B", "FACE_F_OUT_B", fVar0, fVar1, 0, bParam1, true);
                     break;
                 case 10:
                     if (FeaturesType[index] == 0)
@@ -354,24 +354,24 @@ namespace LosSantosHeists.CharacterCreation
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 18, ChinRoundedBum);
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 17, ChinSquarePointed);
 
-                    func_1509(3, 0, 0, 0, "FACE_F_RDD", "FACE_F_BUM", "FACE_F_SQ_CH", "FACE_F_PTD", fVar0, fVar1, 0, bParam1, true);
+                    SetFeatureGridSlot(3, 0, 0, 0, "FACE_F_RDD", "FACE_F_BUM", "FACE_F_SQ_CH", "FACE_F_PTD", fVar0, fVar1, 0, bParam1, true);
                     break;
             }
 
             // The help text is set before the column is rebuilt or updated, on both paths.
-            func_1489(1, "FACE_FEAT_H", false, -1, "");
+            SetDescription(1, "FACE_FEAT_H", false, -1, "");
             if (!(bParam1))
             {
                 // Column 3 is set up before the list column iVar0, matching the reverse order in
                 // which the two were cleared above.
-                func_1472(3);
-                func_1472(iVar0);
-                func_1471(iVar0, 1, 1);
-                func_1507(iVar0, 1, 1, 1, 0, 0);
-                func_1620(iVar0, 0, 1);
-                func_1470(iVar0, 1);
-                func_1465(iVar0);
-                func_1466(3, 1);
+                DisplayColumn(3);
+                DisplayColumn(iVar0);
+                SetColumnFocus(iVar0, 1, 1);
+                InitColumnScroll(iVar0, 1, 1, 1, 0, 0);
+                SetColumnHighlight(iVar0, 0, 1);
+                SetColumnCanJump(iVar0, 1);
+                ShowOnlyColumn(iVar0);
+                ShowColumn(3, 1);
             }
             else
             {
@@ -382,7 +382,7 @@ namespace LosSantosHeists.CharacterCreation
                 {
                     if (updateSelection)
                     {
-                        func_1620(iVar0, CurrentSelection, 1);
+                        SetColumnHighlight(iVar0, CurrentSelection, 1);
                     }
                 }
             }
@@ -391,7 +391,7 @@ namespace LosSantosHeists.CharacterCreation
         /// Sends INIT_COLUMN_SCROLL for a column. The two fixed booleans sit between the caller's
         /// integers in the order the frontend method reads its parameters.
         /// </summary>
-        void func_1507(int iParam0, int iParam1, int iParam2, int iParam3, int iParam4, int bParam5)
+        void InitColumnScroll(int iParam0, int iParam1, int iParam2, int iParam3, int iParam4, int bParam5)
         {
             Function.Call(Hash.BEGIN_SCALEFORM_MOVIE_METHOD_ON_FRONTEND, "INIT_COLUMN_SCROLL");
             Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam0);
@@ -411,7 +411,7 @@ namespace LosSantosHeists.CharacterCreation
         /// UPDATE_SLOT over SET_DATA_SLOT. Parameters are pushed only if the method could be
         /// started, so a failed begin sends nothing and skips the end call.
         /// </summary>
-        void func_1509(int iParam0, int iParam1, int iParam2, int iParam3, string sParam4, string sParam5, string sParam6, string sParam7, float fParam8, float fParam9, int iParam10, bool bParam11, bool bParam12)
+        void SetFeatureGridSlot(int iParam0, int iParam1, int iParam2, int iParam3, string sParam4, string sParam5, string sParam6, string sParam7, float fParam8, float fParam9, int iParam10, bool bParam11, bool bParam12)
         {
             string sVar0 = "SET_DATA_SLOT";
             if (bParam11)
@@ -427,10 +427,10 @@ namespace LosSantosHeists.CharacterCreation
                 Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, 0);
                 Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, 0);
                 Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, 1);
-                func_1219(sParam4);
-                func_1219(sParam5);
-                func_1219(sParam6);
-                func_1219(sParam7);
+                AddScaleformLabel(sParam4);
+                AddScaleformLabel(sParam5);
+                AddScaleformLabel(sParam6);
+                AddScaleformLabel(sParam7);
                 Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_FLOAT, fParam8);
                 Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_FLOAT, fParam9);
                 Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam10);
@@ -445,16 +445,16 @@ namespace LosSantosHeists.CharacterCreation
         /// appearance menu column. With bParam1 false the columns are cleared first and the column
         /// is initialised and focused afterwards.
         /// </summary>
-        void func_1533(uParam0 _uParam0, bool bParam1)
+        void UpdateAppearancePreview(uParam0 _uParam0, bool bParam1)
         {
             uParam0 _uParam00 = _uParam0;
-            int iVar0 = func_1477(4);
+            int iVar0 = GetMenuColumn(4);
 
             if (!(bParam1))
             {
-                func_1400(_uParam0, 4);
-                func_1478(iVar0);
-                func_1478(7);
+                SetOpenMenu(_uParam0, 4);
+                SetDataSlotEmpty(iVar0);
+                SetDataSlotEmpty(7);
             }
             // iVar1 is set to -1 and then at once to 0, so the initial row is always 0.
             int iVar1 = -1;
@@ -617,37 +617,37 @@ namespace LosSantosHeists.CharacterCreation
 
             // The hair label depends on gender because the male and female hair lists differ;
             // GenderSelection 1 picks F and any other value picks M.
-            func_1473(iVar0, 0, 0, 0, "FACE_HAIR", "CC_" + sGender + "_HS_" + (HairSelection).ToString(), 0, 4, iVar3, -1, -1, 0, 0);
-            func_1473(iVar0, 1, 0, 0, "FACE_F_EYEBR", sVar0, 0, 4, iVar3, -1, -1, 0, 0);
-            func_1473(iVar0, 2, 0, 0, "FACE_F_BEARD", sVar1, 0, 4, iVar3, -1, -1, 0, 0);
-            func_1473(iVar0, 3, 0, 0, "FACE_F_SKINB", sVar2, 0, 4, iVar3, -1, -1, 0, 0);
-            func_1473(iVar0, 4, 0, 0, "FACE_F_SKINA", sVar3, 0, 4, iVar3, -1, -1, 0, 0);
-            func_1473(iVar0, 5, 0, 0, "FACE_F_SKC", sVar4, 0, 4, iVar3, -1, -1, 0, 0);
-            func_1473(iVar0, 6, 0, 0, "FACE_F_MOLE", sVar5, 0, 4, iVar3, -1, -1, 0, 0);
-            func_1473(iVar0, 7, 0, 0, "FACE_F_SUND", sVar6, 0, 4, iVar3, -1, -1, 0, 0);
-            func_1473(iVar0, 8, 0, 0, "FACE_APP_EYE", sVar7, 0, 4, iVar3, -1, -1, 0, 0);
-            func_1473(iVar0, 9, 0, 0, "FACE_F_EYEM", sVar9, 0, 4, iVar3, -1, -1, 0, 0);
-            func_1473(iVar0, 10, 0, 0, "FACE_F_LIPST", sVar10, 0, 4, iVar3, -1, -1, 0, 0);
-            func_1476(iVar0, bannerText, "FACE_APPT", "", 0, 0);
-            int iVar20 = func_1621(_uParam0);
+            SetMenuRow(iVar0, 0, 0, 0, "FACE_HAIR", "CC_" + sGender + "_HS_" + (HairSelection).ToString(), 0, 4, iVar3, -1, -1, 0, 0);
+            SetMenuRow(iVar0, 1, 0, 0, "FACE_F_EYEBR", sVar0, 0, 4, iVar3, -1, -1, 0, 0);
+            SetMenuRow(iVar0, 2, 0, 0, "FACE_F_BEARD", sVar1, 0, 4, iVar3, -1, -1, 0, 0);
+            SetMenuRow(iVar0, 3, 0, 0, "FACE_F_SKINB", sVar2, 0, 4, iVar3, -1, -1, 0, 0);
+            SetMenuRow(iVar0, 4, 0, 0, "FACE_F_SKINA", sVar3, 0, 4, iVar3, -1, -1, 0, 0);
+            SetMenuRow(iVar0, 5, 0, 0, "FACE_F_SKC", sVar4, 0, 4, iVar3, -1, -1, 0, 0);
+            SetMenuRow(iVar0, 6, 0, 0, "FACE_F_MOLE", sVar5, 0, 4, iVar3, -1, -1, 0, 0);
+            SetMenuRow(iVar0, 7, 0, 0, "FACE_F_SUND", sVar6, 0, 4, iVar3, -1, -1, 0, 0);
+            SetMenuRow(iVar0, 8, 0, 0, "FACE_APP_EYE", sVar7, 0, 4, iVar3, -1, -1, 0, 0);
+            SetMenuRow(iVar0, 9, 0, 0, "FACE_F_EYEM", sVar9, 0, 4, iVar3, -1, -1, 0, 0);
+            SetMenuRow(iVar0, 10, 0, 0, "FACE_F_LIPST", sVar10, 0, 4, iVar3, -1, -1, 0, 0);
+            SetColumnTitle(iVar0, bannerText, "FACE_APPT", "", 0, 0);
+            int iVar20 = GetAppearanceAttribute(_uParam0);
             // If the stored selection for this menu cannot be restored, selection falls back to
             // row 0.
-            if (!(func_1305(_uParam00, iVar20)))
+            if (!(FillAppearanceOption(_uParam00, iVar20)))
             {
-                func_1305(_uParam00, 0);
+                FillAppearanceOption(_uParam00, 0);
             }
             if (!(bParam1))
             {
-                func_1472(iVar0);
-                func_1471(iVar0, 1, 1);
-                func_1620(iVar0, iVar1, 1);
-                func_1470(iVar0, 1);
-                func_1465(iVar0);
-                func_1466(7, 1);
-                func_1507(iVar0, 1, 1, 1, 0, 0);
-                func_1489(iVar0, "FACE_APP_H", false, -1, "");
-                func_1536(7, 0);
-                func_1534(_uParam0, false, true);
+                DisplayColumn(iVar0);
+                SetColumnFocus(iVar0, 1, 1);
+                SetColumnHighlight(iVar0, iVar1, 1);
+                SetColumnCanJump(iVar0, 1);
+                ShowOnlyColumn(iVar0);
+                ShowColumn(7, 1);
+                InitColumnScroll(iVar0, 1, 1, 1, 0, 0);
+                SetDescription(iVar0, "FACE_APP_H", false, -1, "");
+                SetColumnHighlight(7, 0);
+                InitColorPanel(_uParam0, false, true);
             }
         }
 

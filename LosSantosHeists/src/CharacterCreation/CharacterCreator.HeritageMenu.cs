@@ -11,7 +11,7 @@ namespace LosSantosHeists.CharacterCreation {
 		/// Sends one menu row to the frontend movie; bParam8 chooses UPDATE_SLOT to change an
 		/// existing row instead of SET_DATA_SLOT to add one.
 		/// </summary>
-		private void func_1473(int iParam0, int iParam1, int iParam2, int iParam3, string sParam4, string sParam5, int iParam6, int iParam7, bool bParam8, int iParam9, int iParam10, string sParam11, bool bParam12) { string LV_000b = null;
+		private void SetMenuRow(int iParam0, int iParam1, int iParam2, int iParam3, string sParam4, string sParam5, int iParam6, int iParam7, bool bParam8, int iParam9, int iParam10, string sParam11, bool bParam12) { string LV_000b = null;
 			LV_000b = "SET_DATA_SLOT";
 			if (bParam8) {
 				LV_000b = "UPDATE_SLOT";
@@ -29,7 +29,7 @@ namespace LosSantosHeists.CharacterCreation {
 					Function.Call(Hash.BEGIN_TEXT_COMMAND_SCALEFORM_STRING, sParam4);
 					Function.Call(Hash.END_TEXT_COMMAND_SCALEFORM_STRING);
 				} else {
-					func_1219("");
+					AddScaleformLabel("");
 				}
 				Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, 0);
 				Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, 0);
@@ -79,7 +79,7 @@ namespace LosSantosHeists.CharacterCreation {
 					Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, 116);
 				}
 				else {
-					func_1219("");
+					AddScaleformLabel("");
 				}
 				Function.Call(Hash.END_SCALEFORM_MOVIE_METHOD);
 			}
@@ -89,20 +89,20 @@ namespace LosSantosHeists.CharacterCreation {
 		/// Maps a menu index to a menu id; 0 and 5 both give 0, and anything outside 0 to 5 gives
 		/// 0.
 		/// </summary>
-		private int func_1477(int iParam0) {
-			int func_1477 = 0;
+		private int GetMenuColumn(int iParam0) {
+			int menuColumn = 0;
 
 			switch (iParam0) {
-				case 0: func_1477 = 0; break;
-				case 1: func_1477 = 2; break;
-				case 2: func_1477 = 1; break;
-				case 3: func_1477 = 4; break;
-				case 4: func_1477 = 6; break;
-				case 5: func_1477 = 0; break;
+				case 0: menuColumn = 0; break;
+				case 1: menuColumn = 2; break;
+				case 2: menuColumn = 1; break;
+				case 3: menuColumn = 4; break;
+				case 4: menuColumn = 6; break;
+				case 5: menuColumn = 0; break;
 				default: break;
 			}
 
-			return func_1477;
+			return menuColumn;
 		}
 
 		/// <summary>
@@ -110,7 +110,7 @@ namespace LosSantosHeists.CharacterCreation {
 		/// when bParam1 is true every row is sent as UPDATE_SLOT and the menu setup calls after the
 		/// rows are skipped.
 		/// </summary>
-		private void func_1497(uParam0 uParam0, bool bParam1) { int LV_0000 = 0;
+		private void UpdateHeritagePreview(uParam0 uParam0, bool bParam1) { int LV_0000 = 0;
 			string LV_0002 = null;
 			string LV_0003 = null;
 			string LV_0004 = null;
@@ -121,11 +121,11 @@ namespace LosSantosHeists.CharacterCreation {
 			LV_0002 = "CHAR_CREATOR_PORTRAITS";
 			LV_0003 = "Female_";
 			LV_0004 = "Male_";
-			LV_0000 = func_1477(1);
+			LV_0000 = GetMenuColumn(1);
 
 
 			if (!bParam1) {
-				func_1478(LV_0000);
+				SetDataSlotEmpty(LV_0000);
 			}
 			// Mom above 20 switches the mother portrait to the Special_Female_ set with suffix 0,
 			// because LV_0007 is left at 0 in that case.
@@ -163,32 +163,32 @@ namespace LosSantosHeists.CharacterCreation {
 			// Row 0 takes the portrait names as the texture arguments and passes the portrait
 			// dictionary as sParam14, so both images are drawn only when the dictionary and each
 			// name are non-empty.
-			func_1498(LV_0000, 0, uParam0.f_504, 0, 0, 0f, "", 0, 0, 0, bParam1, 1, LV_0003, LV_0004, LV_0002);
-			func_1498(LV_0000, 1, uParam0.f_504, 1, 2, 0f, "FACE_MUMS", LV_0003, 1, 1, bParam1, 1, 0, 0, 0);
-			func_1498(LV_0000, 2, uParam0.f_504, 2, 2, 0f, "FACE_DADS", LV_0004, 1, 1, bParam1, 1, 0, 0, 0);
+			SetHeritageRow(LV_0000, 0, uParam0.f_504, 0, 0, 0f, "", 0, 0, 0, bParam1, 1, LV_0003, LV_0004, LV_0002);
+			SetHeritageRow(LV_0000, 1, uParam0.f_504, 1, 2, 0f, "FACE_MUMS", LV_0003, 1, 1, bParam1, 1, 0, 0, 0);
+			SetHeritageRow(LV_0000, 2, uParam0.f_504, 2, 2, 0f, "FACE_DADS", LV_0004, 1, 1, bParam1, 1, 0, 0, 0);
 			// These two rows repeat the ones just above with the same slot numbers.
-			func_1498(LV_0000, 1, uParam0.f_504, 1, 2, 0f, "FACE_MUMS", LV_0003, 1, 1, bParam1, 1, 0, 0, 0);
-			func_1498(LV_0000, 2, uParam0.f_504, 2, 2, 0f, "FACE_DADS", LV_0004, 1, 1, bParam1, 1, 0, 0, 0);
+			SetHeritageRow(LV_0000, 1, uParam0.f_504, 1, 2, 0f, "FACE_MUMS", LV_0003, 1, 1, bParam1, 1, 0, 0, 0);
+			SetHeritageRow(LV_0000, 2, uParam0.f_504, 2, 2, 0f, "FACE_DADS", LV_0004, 1, 1, bParam1, 1, 0, 0, 0);
 			// Slider rows use type 1 and iParam11 -1, so no integer is added to the label and the
 			// row ends with the fixed value 116.
-			func_1498(LV_0000, 3, uParam0.f_504, 3, 1, Resemblance, "FACE_H_DOM", 0, 0, 1, bParam1, -1, 0, 0, 0);
-			func_1498(LV_0000, 4, uParam0.f_504, 4, 1, SkinTone, "FACE_H_STON", 0, 0, 1, bParam1, -1, 0, 0, 0);
+			SetHeritageRow(LV_0000, 3, uParam0.f_504, 3, 1, Resemblance, "FACE_H_DOM", 0, 0, 1, bParam1, -1, 0, 0, 0);
+			SetHeritageRow(LV_0000, 4, uParam0.f_504, 4, 1, SkinTone, "FACE_H_STON", 0, 0, 1, bParam1, -1, 0, 0, 0);
 			if (!bParam1) {
-				func_1472(LV_0000);
-				func_1471(LV_0000, 1, 1);
-				func_1470(LV_0000, 1);
-				func_1465(LV_0000);
-				func_1478(0);
-				func_1466(0, true);
+				DisplayColumn(LV_0000);
+				SetColumnFocus(LV_0000, 1, 1);
+				SetColumnCanJump(LV_0000, 1);
+				ShowOnlyColumn(LV_0000);
+				SetDataSlotEmpty(0);
+				ShowColumn(0, true);
 			}
 		}
 		
 		/// <summary>
-		/// Three overloads of func_1498 share one body and differ only in whether the label and
+		/// Three overloads of SetHeritageRow share one body and differ only in whether the label and
 		/// texture arguments are strings or ints; keep the bodies in step, since the parameter
 		/// order is the order the movie reads them.
 		/// </summary>
-		private void func_1498(int iParam0, int iParam1, int iParam2, int iParam3, int iParam4, float fParam5, string sParam6, int sParam7, int bParam8, int bParam9, bool bParam10, int iParam11, int sParam12, int sParam13, int sParam14) { string LV_0015 = null;
+		private void SetHeritageRow(int iParam0, int iParam1, int iParam2, int iParam3, int iParam4, float fParam5, string sParam6, int sParam7, int bParam8, int bParam9, bool bParam10, int iParam11, int sParam12, int sParam13, int sParam14) { string LV_0015 = null;
 			LV_0015 = "SET_DATA_SLOT";
 			if (bParam10) {
 				LV_0015 = "UPDATE_SLOT";
@@ -200,10 +200,10 @@ namespace LosSantosHeists.CharacterCreation {
 				Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam3);
 				Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam4);
 				Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_FLOAT, fParam5);
-				Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, func_891(bParam9, 1, 0));
+				Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, Choose(bParam9, 1, 0));
 				// Every SET_DATA_SLOT/UPDATE_SLOT call must push the same number of parameters in
 				// the same order, so empty strings are pushed instead of skipping a slot.
-				func_1219(sParam6);
+				AddScaleformLabel(sParam6);
 				if (!Function.Call<bool>(Hash.IS_STRING_NULL_OR_EMPTY, sParam7)) {
 					Function.Call(Hash.BEGIN_TEXT_COMMAND_SCALEFORM_STRING, sParam7);
 					if (iParam11 != -1) {
@@ -216,7 +216,7 @@ namespace LosSantosHeists.CharacterCreation {
 				if (iParam4 == 1) {
 					Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, 116);
 				} else if (iParam4 == 0) {
-					func_1219("");
+					AddScaleformLabel("");
 					// Each image is pushed as a dictionary and texture pair; if either is empty a
 					// single 0 is pushed in its place.
 					if (!Function.Call<bool>(Hash.IS_STRING_NULL_OR_EMPTY, sParam12) && !Function.Call<bool>(Hash.IS_STRING_NULL_OR_EMPTY, sParam14)) {
@@ -238,7 +238,7 @@ namespace LosSantosHeists.CharacterCreation {
 			}
 		}
 
-		private void func_1498(int iParam0, int iParam1, int iParam2, int iParam3, int iParam4, float fParam5, string sParam6, string sParam7, int bParam8, int bParam9, bool bParam10, int iParam11, int sParam12, int sParam13, int sParam14) { string LV_0014 = null;
+		private void SetHeritageRow(int iParam0, int iParam1, int iParam2, int iParam3, int iParam4, float fParam5, string sParam6, string sParam7, int bParam8, int bParam9, bool bParam10, int iParam11, int sParam12, int sParam13, int sParam14) { string LV_0014 = null;
 			LV_0014 = "SET_DATA_SLOT";
 			if (bParam10) {
 				LV_0014 = "UPDATE_SLOT";
@@ -250,8 +250,8 @@ namespace LosSantosHeists.CharacterCreation {
 				Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam3);
 				Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam4);
 				Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_FLOAT, fParam5);
-				Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, func_891(bParam9, 1, 0));
-				func_1219(sParam6);
+				Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, Choose(bParam9, 1, 0));
+				AddScaleformLabel(sParam6);
 				if (!Function.Call<bool>(Hash.IS_STRING_NULL_OR_EMPTY, sParam7)) {
 					Function.Call(Hash.BEGIN_TEXT_COMMAND_SCALEFORM_STRING, sParam7);
 					if (iParam11 != -1) {
@@ -262,7 +262,7 @@ namespace LosSantosHeists.CharacterCreation {
 				if (iParam4 == 1) {
 					Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, 116);
 				} else if (iParam4 == 0) {
-					func_1219("");
+					AddScaleformLabel("");
 					if (!Function.Call<bool>(Hash.IS_STRING_NULL_OR_EMPTY, sParam12) && !Function.Call<bool>(Hash.IS_STRING_NULL_OR_EMPTY, sParam14)) {
 						Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_TEXTURE_NAME_STRING, sParam14);
 						Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_TEXTURE_NAME_STRING, sParam12);
@@ -286,7 +286,7 @@ namespace LosSantosHeists.CharacterCreation {
 		/// Sets the description text for menu iParam0; iParam3 -1 adds no number and an empty
 		/// sParam4 adds no name.
 		/// </summary>
-		private void func_1489(int iParam0, string sParam1, bool bParam2, int iParam3, string sParam4) {
+		private void SetDescription(int iParam0, string sParam1, bool bParam2, int iParam3, string sParam4) {
 			if (Function.Call<bool>(Hash.BEGIN_SCALEFORM_MOVIE_METHOD_ON_FRONTEND, "SET_DESCRIPTION")) {
 				Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam0);
 				Function.Call(Hash.BEGIN_TEXT_COMMAND_SCALEFORM_STRING, sParam1);
@@ -303,7 +303,7 @@ namespace LosSantosHeists.CharacterCreation {
 			}
 		}
 
-		private void func_1498(int iParam0, int iParam1, int iParam2, int iParam3, int iParam4, float fParam5, string sParam6, int sParam7, int bParam8, int bParam9, bool bParam10, int iParam11, string sParam12, string sParam13, string sParam14) { string LV_0015 = null;
+		private void SetHeritageRow(int iParam0, int iParam1, int iParam2, int iParam3, int iParam4, float fParam5, string sParam6, int sParam7, int bParam8, int bParam9, bool bParam10, int iParam11, string sParam12, string sParam13, string sParam14) { string LV_0015 = null;
 			LV_0015 = "SET_DATA_SLOT";
 			if (bParam10) {
 				LV_0015 = "UPDATE_SLOT";
@@ -315,8 +315,8 @@ namespace LosSantosHeists.CharacterCreation {
 				Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam3);
 				Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam4);
 				Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_FLOAT, fParam5);
-				Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, func_891(bParam9, 1, 0));
-				func_1219(sParam6);
+				Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, Choose(bParam9, 1, 0));
+				AddScaleformLabel(sParam6);
 				if (!Function.Call<bool>(Hash.IS_STRING_NULL_OR_EMPTY, sParam7)) {
 					Function.Call(Hash.BEGIN_TEXT_COMMAND_SCALEFORM_STRING, sParam7);
 					if (iParam11 != -1) {
@@ -327,7 +327,7 @@ namespace LosSantosHeists.CharacterCreation {
 				if (iParam4 == 1) {
 					Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, 116);
 				} else if (iParam4 == 0) {
-					func_1219("");
+					AddScaleformLabel("");
 					if (!Function.Call<bool>(Hash.IS_STRING_NULL_OR_EMPTY, sParam12) && !Function.Call<bool>(Hash.IS_STRING_NULL_OR_EMPTY, sParam14)) {
 						Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_TEXTURE_NAME_STRING, sParam14);
 						Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_TEXTURE_NAME_STRING, sParam12);
@@ -351,42 +351,42 @@ namespace LosSantosHeists.CharacterCreation {
 		/// Returns the stored value for the facial feature picked by CurrentSelection 0 to 10; any
 		/// other value gives 0.
 		/// </summary>
-		private int func_1505() {
-			int func_1505 = 0;
+		private int SelectedValue() {
+			int value = 0;
 			if (CurrentSelection == 0) {
-				func_1505 = BrowSelection;
+				value = BrowSelection;
 			}
 			else if (CurrentSelection == 1) {
-				func_1505 = EyeSelection;
+				value = EyeSelection;
 			}
 			else if (CurrentSelection == 2) {
-				func_1505 = NoseSelection;
+				value = NoseSelection;
 			}
 			else if (CurrentSelection == 3) {
-				func_1505 = NoseProfileSelection;
+				value = NoseProfileSelection;
 			}
 			else if (CurrentSelection == 4) {
-				func_1505 = NoseTipSelection;
+				value = NoseTipSelection;
 			}
 			else if (CurrentSelection == 5) {
-				func_1505 = CheekboneSelection;
+				value = CheekboneSelection;
 			}
 			else if (CurrentSelection == 6) {
-				func_1505 = CheeksSelection;
+				value = CheeksSelection;
 			}
 			else if (CurrentSelection == 7) {
-				func_1505 = LipsSelection;
+				value = LipsSelection;
 			}
 			else if (CurrentSelection == 8) {
-				func_1505 = JawSelection;
+				value = JawSelection;
 			}
 			else if (CurrentSelection == 9) {
-				func_1505 = ChinProfileSelection;
+				value = ChinProfileSelection;
 			}
 			else if (CurrentSelection == 10) {
-				func_1505 = ChinShapeSelection;
+				value = ChinShapeSelection;
 			}
-			return func_1505;
+			return value;
 		}
 	}
 }

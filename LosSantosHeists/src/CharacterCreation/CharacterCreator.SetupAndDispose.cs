@@ -19,10 +19,10 @@ namespace LosSantosHeists.CharacterCreation
     {
         /// <summary>
         /// When the colour column is enabled, iParam4 is shown as a one-based number, so a value of
-        /// 2 is shown as 3. When it is disabled, both numbers are set to -1, and func_1540 then
+        /// 2 is shown as 3. When it is disabled, both numbers are set to -1, and SetColumnTitleWithOpacity then
         /// adds no integer text components.
         /// </summary>
-        private void func_1539(LosSantosHeists.CharacterCreation.CharacterCreator.uParam0 uParam0, bool bParam1, bool iParam2, float fParam3, int iParam4, int iParam5)
+        private void UpdateAppearancePanel(LosSantosHeists.CharacterCreation.CharacterCreator.uParam0 uParam0, bool bParam1, bool iParam2, float fParam3, int iParam4, int iParam5)
         {
             // An opacity of -1 and an empty title are the values passed when the opacity column is
             // turned off.
@@ -40,21 +40,21 @@ namespace LosSantosHeists.CharacterCreation
             else {
                 iParam4 = -1;
                 iParam5 = -1;
-                // func_1478(7) is called twice with the same argument before the column title is
+                // SetDataSlotEmpty(7) is called twice with the same argument before the column title is
                 // written.
-                func_1478(7);
-                func_1478(7);
+                SetDataSlotEmpty(7);
+                SetDataSlotEmpty(7);
             }
-            func_1540(7, opacityTitle, colourTitle, opacity, iParam4, iParam5, false);
+            SetColumnTitleWithOpacity(7, opacityTitle, colourTitle, opacity, iParam4, iParam5, false);
         }
-        private void func_1540(int iParam0, String sParam1, dynamic sParam2, dynamic fParam3, int iParam4, int iParam5, bool bParam6)
+        private void SetColumnTitleWithOpacity(int iParam0, String sParam1, dynamic sParam2, dynamic fParam3, int iParam4, int iParam5, bool bParam6)
         {
             // Parameters are pushed only when the frontend method call could be started. The order
             // must match what SET_COLUMN_TITLE expects: column index, title, formatted string,
             // opacity, flag.
             if (GTA.Native.Function.Call<bool>(GTA.Native.Hash.BEGIN_SCALEFORM_MOVIE_METHOD_ON_FRONTEND, "SET_COLUMN_TITLE")) {
                 GTA.Native.Function.Call(GTA.Native.Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam0);
-                func_1219(sParam1);
+                AddScaleformLabel(sParam1);
                 GTA.Native.Function.Call(GTA.Native.Hash.BEGIN_TEXT_COMMAND_SCALEFORM_STRING, sParam2);
                 // A value of -1 means "no number", so the scaleform string gets zero, one or two
                 // integer components.
@@ -171,20 +171,20 @@ namespace LosSantosHeists.CharacterCreation
             }
 
 
-            GTA.Game.Player.Character.Position = func_1617();
-            GTA.Game.Player.Character.Rotation = func_1616();
+            GTA.Game.Player.Character.Position = GetCreatorPosition();
+            GTA.Game.Player.Character.Rotation = GetCreatorRotation();
 
             // The sphere has a 60 unit radius around the staging point and is streamed in before
             // the props are spawned there, so they do not appear in an unloaded area.
-            GTA.Native.Function.Call<bool>(Hash.NEW_LOAD_SCENE_START_SPHERE, func_1617().X, func_1617().Y, func_1617().Z, 60f, 0);
+            GTA.Native.Function.Call<bool>(Hash.NEW_LOAD_SCENE_START_SPHERE, GetCreatorPosition().X, GetCreatorPosition().Y, GetCreatorPosition().Z, 60f, 0);
             while (!GTA.Native.Function.Call<bool>(Hash.IS_NEW_LOAD_SCENE_LOADED))
             {
                 Script.Wait(0);
             }
             GTA.Native.Function.Call(Hash.NEW_LOAD_SCENE_STOP);
 
-            MugshotBoard = GTA.World.CreateProp(EntityBase.RequestModel("prop_police_id_board"), func_1617(), new Vector3(0f, 0f, 0f), false, false);
-            MugshotIDText = GTA.World.CreateProp(EntityBase.RequestModel("prop_police_id_text"), func_1617(), new Vector3(0f, 0f, 0f), false, false);
+            MugshotBoard = GTA.World.CreateProp(EntityBase.RequestModel("prop_police_id_board"), GetCreatorPosition(), new Vector3(0f, 0f, 0f), false, false);
+            MugshotIDText = GTA.World.CreateProp(EntityBase.RequestModel("prop_police_id_text"), GetCreatorPosition(), new Vector3(0f, 0f, 0f), false, false);
 
             MugshotIDText.AttachTo(MugshotBoard, new Vector3(), new Vector3());
             MugshotBoard.IsPositionFrozen = false;
@@ -207,13 +207,13 @@ namespace LosSantosHeists.CharacterCreation
             GTA.Native.Function.Call(Hash.SET_CAM_COORD, Cam1.Handle, 402.7391f, -1003.981f, -98.434395f);
             GTA.Native.Function.Call(Hash.SET_CAM_ROT, Cam1.Handle, -3.589798f, 0f, -0.276381f, 2);
             GTA.Native.Function.Call(Hash.SET_CAM_FOV, Cam1.Handle, 36.95373f);
-            func_1757(Cam1, 7f, 1.0f, 1f, 1f);
+            SetCamDepthOfField(Cam1, 7f, 1.0f, 1f, 1f);
 
             Cam2 = GTA.Native.Function.Call<Camera>(Hash.CREATE_CAM, "DEFAULT_SCRIPTED_CAMERA", false);
             GTA.Native.Function.Call(Hash.SET_CAM_COORD, Cam2.Handle, 402.75528f, -1000.6215f, -98.48412f);
             GTA.Native.Function.Call(Hash.SET_CAM_ROT, Cam2.Handle, -6.716503f, 0f, -0.276376f, 2);
             GTA.Native.Function.Call(Hash.SET_CAM_FOV, Cam2.Handle, 36.95373f);
-            func_1757(Cam2, 3f, 1f, 1.2f, 1f);
+            SetCamDepthOfField(Cam2, 3f, 1f, 1.2f, 1f);
 
             GTA.Native.Function.Call(Hash.SET_CAM_ACTIVE, Cam1.Handle, true);
             // Cam1 must be active and script cameras rendered before InterpTo, so the move starts
@@ -241,7 +241,7 @@ namespace LosSantosHeists.CharacterCreation
 
             // The intro plays at the fixed staging position and rotation, then the looping idle
             // runs with a -1 duration until the tasks are cleared on exit.
-            GTA.Native.Function.Call(Hash.TASK_PLAY_ANIM_ADVANCED, 0, gender, "Intro", func_1617().X, func_1617().Y, func_1617().Z, func_1616().X, func_1616().Y, func_1616().Z, 8f, -8f, -1, 4608, 0f, 2, 0);
+            GTA.Native.Function.Call(Hash.TASK_PLAY_ANIM_ADVANCED, 0, gender, "Intro", GetCreatorPosition().X, GetCreatorPosition().Y, GetCreatorPosition().Z, GetCreatorRotation().X, GetCreatorRotation().Y, GetCreatorRotation().Z, 8f, -8f, -1, 4608, 0f, 2, 0);
             GTA.Native.Function.Call(Hash.TASK_PLAY_ANIM, 0, gender, "Loop", 8f, -4f, -1, 513, 0.0f, false, false, false);
 
             GTA.Native.Function.Call(Hash.CLOSE_SEQUENCE_TASK, sequence);

@@ -84,7 +84,7 @@ namespace LosSantosHeists.CharacterCreation
 		/// <summary>
 		/// Integer overloads take only 1 as true; every other value picks whenFalse.
 		/// </summary>
-		private int func_891(bool condition, int whenTrue, int whenFalse)
+		private int Choose(bool condition, int whenTrue, int whenFalse)
 		{
 			if (condition)
 			{
@@ -92,7 +92,7 @@ namespace LosSantosHeists.CharacterCreation
 			}
 			return whenFalse;
 		}
-		private int func_891(int condition, int whenTrue, int whenFalse)
+		private int Choose(int condition, int whenTrue, int whenFalse)
 		{
 			if (condition == 1)
 			{
@@ -100,12 +100,12 @@ namespace LosSantosHeists.CharacterCreation
 			}
 			return whenFalse;
 		}
-		private void func_1219(string label)
+		private void AddScaleformLabel(string label)
 		{
 			Function.Call(Hash.BEGIN_TEXT_COMMAND_SCALEFORM_STRING, label);
 			Function.Call(Hash.END_TEXT_COMMAND_SCALEFORM_STRING);
 		}
-		private void func_1238(int slot)
+		private void DisplayDataSlot(int slot)
 		{
 			if (Function.Call<bool>(Hash.BEGIN_SCALEFORM_MOVIE_METHOD_ON_FRONTEND, new InputArgument[]
 			{
@@ -119,11 +119,11 @@ namespace LosSantosHeists.CharacterCreation
 				Function.Call(Hash.END_SCALEFORM_MOVIE_METHOD, new InputArgument[0]);
 			}
 		}
-		private bool func_1305(uParam0 appearance, int attribute)
+		private bool FillAppearanceOption(uParam0 appearance, int attribute)
 		{
 			// f_19 is cleared first so that an attribute index outside 0 to 20 leaves it at zero
 			// and the method returns false; only a matched case sets it back to 1 through
-			// func_1306.
+			// SetAppearanceOption.
 			appearance.f_19 = 0;
 			switch (attribute)
 			{
@@ -131,15 +131,15 @@ namespace LosSantosHeists.CharacterCreation
 				// Cases 0 and 1 share the hair settings and differ only in the default value (11
 				// against 1) and the last argument (1 against 2); both draw their colour count
 				// from the game's hair tint total.
-				this.func_1306(appearance, "FACE_A_HS", 0, 7, 0, 1, 1, 11, 100f, 0, 0, 7, 100f, 100f, 0, Function.Call<int>(Hash.GET_NUM_PED_HAIR_TINTS, new InputArgument[0]), 1);
+				this.SetAppearanceOption(appearance, "FACE_A_HS", 0, 7, 0, 1, 1, 11, 100f, 0, 0, 7, 100f, 100f, 0, Function.Call<int>(Hash.GET_NUM_PED_HAIR_TINTS, new InputArgument[0]), 1);
 				break;
 			case 1:
-				this.func_1306(appearance, "FACE_A_HS", 0, 7, 0, 1, 1, 1, 100f, 0, 0, 7, 100f, 100f, 0, Function.Call<int>(Hash.GET_NUM_PED_HAIR_TINTS, new InputArgument[0]), 2);
+				this.SetAppearanceOption(appearance, "FACE_A_HS", 0, 7, 0, 1, 1, 1, 100f, 0, 0, 7, 100f, 100f, 0, Function.Call<int>(Hash.GET_NUM_PED_HAIR_TINTS, new InputArgument[0]), 2);
 				break;
 			case 2:
 				// The default brow style is picked at random on each call, from 1 to 12 here; the
 				// native's upper bound is exclusive.
-				this.func_1306(appearance, "FACE_F_EYEBR", 1, 2, 1, 1, 1, Function.Call<int>(Hash.GET_RANDOM_INT_IN_RANGE, new InputArgument[]
+				this.SetAppearanceOption(appearance, "FACE_F_EYEBR", 1, 2, 1, 1, 1, Function.Call<int>(Hash.GET_RANDOM_INT_IN_RANGE, new InputArgument[]
 				{
 					1,
 					13
@@ -151,7 +151,7 @@ namespace LosSantosHeists.CharacterCreation
 			case 3:
 				// Same brow settings as case 2, except that the random default comes from 13 to 27
 				// and the last argument is 2.
-				this.func_1306(appearance, "FACE_F_EYEBR", 1, 2, 1, 1, 1, Function.Call<int>(Hash.GET_RANDOM_INT_IN_RANGE, new InputArgument[]
+				this.SetAppearanceOption(appearance, "FACE_F_EYEBR", 1, 2, 1, 1, 1, Function.Call<int>(Hash.GET_RANDOM_INT_IN_RANGE, new InputArgument[]
 				{
 					13,
 					28
@@ -163,7 +163,7 @@ namespace LosSantosHeists.CharacterCreation
 			case 4:
 				// A default of -1 with a minimum index of -1 lets the beard start out unset, one
 				// step below the first overlay.
-				this.func_1306(appearance, "FACE_F_BEARD", 1, 1, 1, 1, 1, -1, 100f, 0, -1, Function.Call<int>(Hash.GET_PED_HEAD_OVERLAY_NUM, new InputArgument[]
+				this.SetAppearanceOption(appearance, "FACE_F_BEARD", 1, 1, 1, 1, 1, -1, 100f, 0, -1, Function.Call<int>(Hash.GET_PED_HEAD_OVERLAY_NUM, new InputArgument[]
 				{
 					1
 				}), 0f, 100f, 0, Function.Call<int>(Hash.GET_NUM_PED_HAIR_TINTS, new InputArgument[0]), 2);
@@ -172,31 +172,31 @@ namespace LosSantosHeists.CharacterCreation
 				// Cases 5 to 9 are skin overlays: they have opacity but no colour, start at -1 and
 				// take their upper bound from the number of styles the game has for that overlay
 				// slot.
-				this.func_1306(appearance, "FACE_F_SKINB", 1, 0, 1, 0, 0, -1, 100f, 0, -1, Function.Call<int>(Hash.GET_PED_HEAD_OVERLAY_NUM, new InputArgument[]
+				this.SetAppearanceOption(appearance, "FACE_F_SKINB", 1, 0, 1, 0, 0, -1, 100f, 0, -1, Function.Call<int>(Hash.GET_PED_HEAD_OVERLAY_NUM, new InputArgument[]
 				{
 					0
 				}), 0f, 100f, 0, 5, 0);
 				break;
 			case 6:
-				this.func_1306(appearance, "FACE_F_SKINA", 1, 3, 1, 0, 0, -1, 100f, 0, -1, Function.Call<int>(Hash.GET_PED_HEAD_OVERLAY_NUM, new InputArgument[]
+				this.SetAppearanceOption(appearance, "FACE_F_SKINA", 1, 3, 1, 0, 0, -1, 100f, 0, -1, Function.Call<int>(Hash.GET_PED_HEAD_OVERLAY_NUM, new InputArgument[]
 				{
 					3
 				}), 0f, 100f, 0, 5, 0);
 				break;
 			case 7:
-				this.func_1306(appearance, "FACE_F_SKC", 1, 6, 1, 0, 0, -1, 100f, 0, -1, Function.Call<int>(Hash.GET_PED_HEAD_OVERLAY_NUM, new InputArgument[]
+				this.SetAppearanceOption(appearance, "FACE_F_SKC", 1, 6, 1, 0, 0, -1, 100f, 0, -1, Function.Call<int>(Hash.GET_PED_HEAD_OVERLAY_NUM, new InputArgument[]
 				{
 					6
 				}), 0f, 100f, 0, 5, 0);
 				break;
 			case 8:
-				this.func_1306(appearance, "FACE_F_MOLE", 1, 9, 1, 0, 0, -1, 100f, 0, -1, Function.Call<int>(Hash.GET_PED_HEAD_OVERLAY_NUM, new InputArgument[]
+				this.SetAppearanceOption(appearance, "FACE_F_MOLE", 1, 9, 1, 0, 0, -1, 100f, 0, -1, Function.Call<int>(Hash.GET_PED_HEAD_OVERLAY_NUM, new InputArgument[]
 				{
 					9
 				}), 0f, 100f, 0, 5, 0);
 				break;
 			case 9:
-				this.func_1306(appearance, "FACE_F_SUND", 1, 7, 1, 0, 0, -1, 100f, 0, -1, Function.Call<int>(Hash.GET_PED_HEAD_OVERLAY_NUM, new InputArgument[]
+				this.SetAppearanceOption(appearance, "FACE_F_SUND", 1, 7, 1, 0, 0, -1, 100f, 0, -1, Function.Call<int>(Hash.GET_PED_HEAD_OVERLAY_NUM, new InputArgument[]
 				{
 					7
 				}), 0f, 100f, 0, 5, 0);
@@ -204,13 +204,13 @@ namespace LosSantosHeists.CharacterCreation
 			case 10:
 				// Eye colour is not an overlay, so its range is the fixed 0 to 8 rather than a
 				// count read from the game.
-				this.func_1306(appearance, "FACE_APP_EYE", 0, 7, 0, 0, 0, 0, 100f, 0, 0, 8, 0f, 100f, 0, 5, 0);
+				this.SetAppearanceOption(appearance, "FACE_APP_EYE", 0, 7, 0, 0, 0, 0, 100f, 0, 0, 8, 0f, 100f, 0, 5, 0);
 				break;
 			case 11:
 				// Cases 11 and 14 share the eye makeup overlay; only the default (4 against -1)
 				// and the last argument (1 against 2) differ. Cases 13 and 15 pair up the same way
 				// for lipstick.
-				this.func_1306(appearance, "FACE_F_EYEM", 1, 4, 1, 0, 0, 4, 50f, 0, -1, Function.Call<int>(Hash.GET_PED_HEAD_OVERLAY_NUM, new InputArgument[]
+				this.SetAppearanceOption(appearance, "FACE_F_EYEM", 1, 4, 1, 0, 0, 4, 50f, 0, -1, Function.Call<int>(Hash.GET_PED_HEAD_OVERLAY_NUM, new InputArgument[]
 				{
 					4
 				}), 0f, 100f, 0, 5, 1);
@@ -218,25 +218,25 @@ namespace LosSantosHeists.CharacterCreation
 			case 12:
 				// Blush and lipstick take their colour range from the makeup tints, not the hair
 				// tints, and pass 2 as the colour type where hair and brows pass 1.
-				this.func_1306(appearance, "FACE_F_BLUSH", 1, 5, 1, 1, 2, -1, 25f, 0, -1, Function.Call<int>(Hash.GET_PED_HEAD_OVERLAY_NUM, new InputArgument[]
+				this.SetAppearanceOption(appearance, "FACE_F_BLUSH", 1, 5, 1, 1, 2, -1, 25f, 0, -1, Function.Call<int>(Hash.GET_PED_HEAD_OVERLAY_NUM, new InputArgument[]
 				{
 					5
 				}), 0f, 100f, 0, Function.Call<int>(Hash.GET_NUM_PED_MAKEUP_TINTS, new InputArgument[0]), 1);
 				break;
 			case 13:
-				this.func_1306(appearance, "FACE_F_LIPST", 1, 8, 1, 1, 2, 4, 50f, 0, -1, Function.Call<int>(Hash.GET_PED_HEAD_OVERLAY_NUM, new InputArgument[]
+				this.SetAppearanceOption(appearance, "FACE_F_LIPST", 1, 8, 1, 1, 2, 4, 50f, 0, -1, Function.Call<int>(Hash.GET_PED_HEAD_OVERLAY_NUM, new InputArgument[]
 				{
 					8
 				}), 0f, 100f, 0, Function.Call<int>(Hash.GET_NUM_PED_MAKEUP_TINTS, new InputArgument[0]), 1);
 				break;
 			case 14:
-				this.func_1306(appearance, "FACE_F_EYEM", 1, 4, 1, 0, 0, -1, 50f, 0, -1, Function.Call<int>(Hash.GET_PED_HEAD_OVERLAY_NUM, new InputArgument[]
+				this.SetAppearanceOption(appearance, "FACE_F_EYEM", 1, 4, 1, 0, 0, -1, 50f, 0, -1, Function.Call<int>(Hash.GET_PED_HEAD_OVERLAY_NUM, new InputArgument[]
 				{
 					4
 				}), 0f, 100f, 0, 5, 2);
 				break;
 			case 15:
-				this.func_1306(appearance, "FACE_F_LIPST", 1, 8, 1, 1, 2, -1, 50f, 0, -1, Function.Call<int>(Hash.GET_PED_HEAD_OVERLAY_NUM, new InputArgument[]
+				this.SetAppearanceOption(appearance, "FACE_F_LIPST", 1, 8, 1, 1, 2, -1, 50f, 0, -1, Function.Call<int>(Hash.GET_PED_HEAD_OVERLAY_NUM, new InputArgument[]
 				{
 					8
 				}), 0f, 100f, 0, Function.Call<int>(Hash.GET_NUM_PED_MAKEUP_TINTS, new InputArgument[0]), 2);
@@ -244,31 +244,31 @@ namespace LosSantosHeists.CharacterCreation
 			case 16:
 				// Cases 16 to 20 have no label, a minimum opacity equal to the maximum (both 100)
 				// and a colour range of 0 to 0.
-				this.func_1306(appearance, "", 1, 11, 0, 0, 0, -1, 100f, 0, -1, Function.Call<int>(Hash.GET_PED_HEAD_OVERLAY_NUM, new InputArgument[]
+				this.SetAppearanceOption(appearance, "", 1, 11, 0, 0, 0, -1, 100f, 0, -1, Function.Call<int>(Hash.GET_PED_HEAD_OVERLAY_NUM, new InputArgument[]
 				{
 					11
 				}), 100f, 100f, 0, 0, 3);
 				break;
 			case 17:
-				this.func_1306(appearance, "", 1, 12, 0, 0, 0, -1, 100f, 0, -1, Function.Call<int>(Hash.GET_PED_HEAD_OVERLAY_NUM, new InputArgument[]
+				this.SetAppearanceOption(appearance, "", 1, 12, 0, 0, 0, -1, 100f, 0, -1, Function.Call<int>(Hash.GET_PED_HEAD_OVERLAY_NUM, new InputArgument[]
 				{
 					12
 				}), 100f, 100f, 0, 0, 3);
 				break;
 			case 18:
-				this.func_1306(appearance, "", 1, 10, 0, 1, 1, -1, 100f, 0, -1, Function.Call<int>(Hash.GET_PED_HEAD_OVERLAY_NUM, new InputArgument[]
+				this.SetAppearanceOption(appearance, "", 1, 10, 0, 1, 1, -1, 100f, 0, -1, Function.Call<int>(Hash.GET_PED_HEAD_OVERLAY_NUM, new InputArgument[]
 				{
 					10
 				}), 100f, 100f, 0, 0, 4);
 				break;
 			case 19:
-				this.func_1306(appearance, "", 1, 11, 0, 0, 0, -1, 100f, 0, -1, Function.Call<int>(Hash.GET_PED_HEAD_OVERLAY_NUM, new InputArgument[]
+				this.SetAppearanceOption(appearance, "", 1, 11, 0, 0, 0, -1, 100f, 0, -1, Function.Call<int>(Hash.GET_PED_HEAD_OVERLAY_NUM, new InputArgument[]
 				{
 					11
 				}), 100f, 100f, 0, 0, 4);
 				break;
 			case 20:
-				this.func_1306(appearance, "", 1, 12, 0, 0, 0, -1, 100f, 0, -1, Function.Call<int>(Hash.GET_PED_HEAD_OVERLAY_NUM, new InputArgument[]
+				this.SetAppearanceOption(appearance, "", 1, 12, 0, 0, 0, -1, 100f, 0, -1, Function.Call<int>(Hash.GET_PED_HEAD_OVERLAY_NUM, new InputArgument[]
 				{
 					12
 				}), 100f, 100f, 0, 0, 4);
@@ -281,9 +281,9 @@ namespace LosSantosHeists.CharacterCreation
 		/// <summary>
 		/// Copies one option's ranges into f_4 to f_18 and sets f_19 to 1 to mark the record as
 		/// filled. The argument order must match the field order here, because every call in
-		/// func_1305 passes them by position.
+		/// FillAppearanceOption passes them by position.
 		/// </summary>
-		private void func_1306(uParam0 appearance, string label, int isOverlay, int overlayIndex, int hasOpacity, int hasColor, int colorType, int defaultValue, float defaultOpacity, int minValue, int minIndex, int maxIndex, float minOpacity, float maxOpacity, int minColor, int maxColor, int colorGroup)
+		private void SetAppearanceOption(uParam0 appearance, string label, int isOverlay, int overlayIndex, int hasOpacity, int hasColor, int colorType, int defaultValue, float defaultOpacity, int minValue, int minIndex, int maxIndex, float minOpacity, float maxOpacity, int minColor, int maxColor, int colorGroup)
 		{
 			appearance.f_4 = isOverlay;
 			appearance.f_5 = overlayIndex;
@@ -306,7 +306,7 @@ namespace LosSantosHeists.CharacterCreation
 		{
 			return state.f_467 == 0;
 		}
-		private void func_1400(uParam0 state, int value)
+		private void SetOpenMenu(uParam0 state, int value)
 		{
 			state.f_28 = value;
 		}
@@ -315,21 +315,21 @@ namespace LosSantosHeists.CharacterCreation
 		/// leaves them all hidden. The Wait(0) yields a frame after each hide, so this takes at
 		/// least eight ticks.
 		/// </summary>
-		private void func_1465(int visibleColumn)
+		private void ShowOnlyColumn(int visibleColumn)
 		{
 			int column = 0;
 			while (column <= 7)
 			{
-				this.func_1466(column, false);
+				this.ShowColumn(column, false);
 				column++;
 				CharacterCreator.Wait(0);
 			}
 			if (visibleColumn >= 0)
 			{
-				this.func_1466(visibleColumn, true);
+				this.ShowColumn(visibleColumn, true);
 			}
 		}
-		private void func_1466(int column, bool visible)
+		private void ShowColumn(int column, bool visible)
 		{
 			if (Function.Call<bool>(Hash.BEGIN_SCALEFORM_MOVIE_METHOD_ON_FRONTEND, new InputArgument[]
 			{
@@ -347,7 +347,7 @@ namespace LosSantosHeists.CharacterCreation
 				Function.Call(Hash.END_SCALEFORM_MOVIE_METHOD, new InputArgument[0]);
 			}
 		}
-		private void func_1466(int column, int visible)
+		private void ShowColumn(int column, int visible)
 		{
 			bool isVisible = Convert.ToBoolean(visible);
 			if (Function.Call<bool>(Hash.BEGIN_SCALEFORM_MOVIE_METHOD_ON_FRONTEND, new InputArgument[]
@@ -371,11 +371,11 @@ namespace LosSantosHeists.CharacterCreation
 		/// are added with SET_DATA_SLOT and column 0 alone is shown; with update 1 the rows are
 		/// rewritten in place with UPDATE_SLOT.
 		/// </summary>
-		private void func_1469(int update, int gender)
+		private void SetMainMenuRows(int update, int gender)
 		{
 			if (update == 0)
 			{
-				this.func_1478(0);
+				this.SetDataSlotEmpty(0);
 			}
 			int slot = 0;
 			string[] genderLabels = new string[]
@@ -385,26 +385,26 @@ namespace LosSantosHeists.CharacterCreation
 			};
 			// gender indexes genderLabels, so it must be 0 for male or 1 for female; any other
 			// value throws.
-			this.func_1473(0, slot, 0, 0, "FACE_SEX", genderLabels[gender], 0, 4, update, -1, -1, 0, 0);
+			this.SetMenuRow(0, slot, 0, 0, "FACE_SEX", genderLabels[gender], 0, 4, update, -1, -1, 0, 0);
 			slot++;
-			this.func_1473(0, slot, 0, 1, "FACE_HERI", "", 1, 4, update, -1, -1, 0, 0);
+			this.SetMenuRow(0, slot, 0, 1, "FACE_HERI", "", 1, 4, update, -1, -1, 0, 0);
 			slot++;
-			this.func_1473(0, slot, 0, 2, "FACE_FEAT", "", 1, 4, update, -1, -1, 0, 0);
+			this.SetMenuRow(0, slot, 0, 2, "FACE_FEAT", "", 1, 4, update, -1, -1, 0, 0);
 			slot++;
-			this.func_1473(0, slot, 0, 3, "FACE_APP", "", 1, 4, update, -1, -1, 0, 0);
+			this.SetMenuRow(0, slot, 0, 3, "FACE_APP", "", 1, 4, update, -1, -1, 0, 0);
 			slot++;
-			// The save row uses type 2, which makes func_1473 push the number 116 as its final
+			// The save row uses type 2, which makes SetMenuRow push the number 116 as its final
 			// argument in place of an empty string.
-			this.func_1473(0, slot, 0, 6, "FACE_SAVE", "", 2, 1, update, -1, -1, 0, 0);
+			this.SetMenuRow(0, slot, 0, 6, "FACE_SAVE", "", 2, 1, update, -1, -1, 0, 0);
 			// The data is only drawn once DISPLAY_DATA_SLOT is called for the column, after all
 			// rows are set.
-			this.func_1238(0);
+			this.DisplayDataSlot(0);
 			if (update == 0)
 			{
-				this.func_1465(0);
+				this.ShowOnlyColumn(0);
 			}
 		}
-		private void func_1471(int column, int hasFocus, int highlight)
+		private void SetColumnFocus(int column, int hasFocus, int highlight)
 		{
 			if (Function.Call<bool>(Hash.BEGIN_SCALEFORM_MOVIE_METHOD_ON_FRONTEND, new InputArgument[]
 			{
@@ -434,7 +434,7 @@ namespace LosSantosHeists.CharacterCreation
 		/// Sends one menu row to the frontend movie. The parameters must be pushed in exactly this
 		/// order, since the movie reads them by position.
 		/// </summary>
-		private void func_1473(int column, int slot, int menuId, int uniqueId, string label, string valueLabel, int type, int initialIndex, int update, int firstNumber, int secondNumber, int substring, int isPlayerName)
+		private void SetMenuRow(int column, int slot, int menuId, int uniqueId, string label, string valueLabel, int type, int initialIndex, int update, int firstNumber, int secondNumber, int substring, int isPlayerName)
 		{
 			string method = "SET_DATA_SLOT";
 			if (update == 1)
@@ -488,7 +488,7 @@ namespace LosSantosHeists.CharacterCreation
 				}
 				else
 				{
-					this.func_1219("");
+					this.AddScaleformLabel("");
 				}
 				Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, new InputArgument[]
 				{
@@ -592,7 +592,7 @@ namespace LosSantosHeists.CharacterCreation
 				}
 				else
 				{
-					this.func_1219("");
+					this.AddScaleformLabel("");
 				}
 				Function.Call(Hash.END_SCALEFORM_MOVIE_METHOD, new InputArgument[0]);
 			}
@@ -602,7 +602,7 @@ namespace LosSantosHeists.CharacterCreation
 		/// as an empty string so the movie still receives the full parameter list; -1 leaves a
 		/// number out of the count label.
 		/// </summary>
-		private void func_1476(int column, string title, string subtitle, string countLabel, int firstNumber, int secondNumber)
+		private void SetColumnTitle(int column, string title, string subtitle, string countLabel, int firstNumber, int secondNumber)
 		{
 			if (Function.Call<bool>(Hash.BEGIN_SCALEFORM_MOVIE_METHOD_ON_FRONTEND, new InputArgument[]
 			{
@@ -613,17 +613,17 @@ namespace LosSantosHeists.CharacterCreation
 				{
 					column
 				});
-				this.func_1219(title);
+				this.AddScaleformLabel(title);
 				if (!Function.Call<bool>(Hash.IS_STRING_NULL_OR_EMPTY, new InputArgument[]
 				{
 					subtitle
 				}))
 				{
-					this.func_1219(subtitle);
+					this.AddScaleformLabel(subtitle);
 				}
 				else
 				{
-					this.func_1219("");
+					this.AddScaleformLabel("");
 				}
 				if (!Function.Call<bool>(Hash.IS_STRING_NULL_OR_EMPTY, new InputArgument[]
 				{
@@ -652,12 +652,12 @@ namespace LosSantosHeists.CharacterCreation
 				}
 				else
 				{
-					this.func_1219("");
+					this.AddScaleformLabel("");
 				}
 				Function.Call(Hash.END_SCALEFORM_MOVIE_METHOD, new InputArgument[0]);
 			}
 		}
-		public void func_1478(int slot)
+		public void SetDataSlotEmpty(int slot)
 		{
 			Function.Call(Hash.BEGIN_SCALEFORM_MOVIE_METHOD_ON_FRONTEND, new InputArgument[]
 			{
@@ -673,7 +673,7 @@ namespace LosSantosHeists.CharacterCreation
 		/// The movie's flag means the column can jump, so the caller's blockJump is inverted before
 		/// it is pushed.
 		/// </summary>
-		private void func_1470(int column, bool blockJump)
+		private void SetColumnCanJump(int column, bool blockJump)
 		{
 			if (Function.Call<bool>(Hash.BEGIN_SCALEFORM_MOVIE_METHOD_ON_FRONTEND, new InputArgument[]
 			{
@@ -694,7 +694,7 @@ namespace LosSantosHeists.CharacterCreation
 		/// <summary>
 		/// Integer form of the overload above; any non-zero blockJump counts as blocked.
 		/// </summary>
-		private void func_1470(int column, int blockJump)
+		private void SetColumnCanJump(int column, int blockJump)
 		{
 			if (Function.Call<bool>(Hash.BEGIN_SCALEFORM_MOVIE_METHOD_ON_FRONTEND, new InputArgument[]
 			{
@@ -713,9 +713,9 @@ namespace LosSantosHeists.CharacterCreation
 				Function.Call(Hash.END_SCALEFORM_MOVIE_METHOD, new InputArgument[0]);
 			}
 		}
-		private void func_1472(int slot)
+		private void DisplayColumn(int slot)
 		{
-			this.func_1238(slot);
+			this.DisplayDataSlot(slot);
 		}
 		private int SoundID;
 		private string sVar1;
