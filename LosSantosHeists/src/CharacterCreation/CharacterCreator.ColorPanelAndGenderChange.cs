@@ -9,14 +9,14 @@ namespace LosSantosHeists.CharacterCreation
 {
     public partial class CharacterCreator : Script
     {
-        private unsafe void InitColorPanel(uParam0 uParam0, bool isLipStick, bool bVar34 = true)
+        private unsafe void InitColorPanel(PreviewData data, bool isLipStick, bool bVar34 = true)
         {
-            uParam0 _uParam0 = uParam0;
+            PreviewData _uParam0 = data;
 
-            uParam0 _uvar0 = uParam0;
-            int iVar0 = this.GetAppearanceAttribute(uParam0);
-            int iVar1 = _uvar0.f_4;
-            int iVar2 = this.func_1541(uParam0, iVar0);
+            PreviewData _uvar0 = data;
+            int iVar0 = this.GetAppearanceAttribute(data);
+            int iVar1 = _uvar0.IsOverlay;
+            int iVar2 = this.func_1541(data, iVar0);
             int iVar3 = 0;
             int iVar4 = 0;
             int iVar5 = 0;
@@ -107,21 +107,21 @@ namespace LosSantosHeists.CharacterCreation
             }
         }
 
-        private int func_1541(uParam0 uParam0, int iParam1)
+        private int func_1541(PreviewData data, int iParam1)
         {
             switch (iParam1)
             {
                 case 13:
                 case 15:
-                    return uParam0.f_509;
+                    return data.f_509;
                 case 12:
-                    return uParam0.f_508;
+                    return data.f_508;
                 case 0:
                 case 1:
                 case 2:
                 case 3:
                 case 4:
-                    return uParam0.f_507;
+                    return data.f_507;
             }
             // Any category outside 0–4, 12, 13 and 15 reports 1 instead of reading a stored field.
             return 1;
@@ -181,29 +181,29 @@ namespace LosSantosHeists.CharacterCreation
             }
         }
 
-        private int GetAppearanceAttribute(uParam0 uParam0) => uParam0.f_35;
+        private int GetAppearanceAttribute(PreviewData data) => data.AppearanceAttribute;
 
-        private void SetCamDepthOfField(Camera uParam0, float fParam1, float fParam2, float fParam3, float fParam4)
+        private void SetCamDepthOfField(Camera camera, float focusDistance, float focusBlend, float fNumber, float nearBlend)
         {
             // All four depth-of-field values apply to the given camera's handle. The focus
             // distance and its blend level are set together.
-            Function.Call(Hash.SET_CAM_DOF_OVERRIDDEN_FOCUS_DISTANCE, uParam0.Handle, fParam1);
-            Function.Call(Hash.SET_CAM_DOF_OVERRIDDEN_FOCUS_DISTANCE_BLEND_LEVEL, uParam0.Handle, fParam2);
-            Function.Call(Hash.SET_CAM_DOF_FNUMBER_OF_LENS, uParam0.Handle, fParam3);
-            Function.Call(Hash.SET_CAM_DOF_MAX_NEAR_IN_FOCUS_DISTANCE_BLEND_LEVEL, uParam0.Handle, fParam4);
+            Function.Call(Hash.SET_CAM_DOF_OVERRIDDEN_FOCUS_DISTANCE, camera.Handle, focusDistance);
+            Function.Call(Hash.SET_CAM_DOF_OVERRIDDEN_FOCUS_DISTANCE_BLEND_LEVEL, camera.Handle, focusBlend);
+            Function.Call(Hash.SET_CAM_DOF_FNUMBER_OF_LENS, camera.Handle, fNumber);
+            Function.Call(Hash.SET_CAM_DOF_MAX_NEAR_IN_FOCUS_DISTANCE_BLEND_LEVEL, camera.Handle, nearBlend);
         }
 
-        private void func_3888(ref uParam0 uParam0, int iParam1, string sParam2, bool bParam3, int iParam4)
+        private void func_3888(ref PreviewData data, int iParam1, string sParam2, bool bParam3, int iParam4)
         {
-            uParam0.f_9 = 0;
-            // Both f_8 and f_6 take the same flag, stored as 0 or 1. The string argument is not
+            data.DefaultValue = 0;
+            // Both ColorType and HasOpacity take the same flag, stored as 0 or 1. The string argument is not
             // stored.
-            uParam0.value = iParam1;
-            uParam0.f_8 = Convert.ToInt32(bParam3);
-            uParam0.f_6 = Convert.ToInt32(bParam3);
-            // f_10 starts at -1 and f_9 at 0 for every new entry.
-            uParam0.f_10 = -1f;
-            uParam0.f_11 = iParam4;
+            data.value = iParam1;
+            data.ColorType = Convert.ToInt32(bParam3);
+            data.HasOpacity = Convert.ToInt32(bParam3);
+            // DefaultOpacity starts at -1 and DefaultValue at 0 for every new entry.
+            data.DefaultOpacity = -1f;
+            data.MinValue = iParam4;
         }
 
         private unsafe void GenderChange()

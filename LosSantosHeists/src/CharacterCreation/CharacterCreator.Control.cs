@@ -133,7 +133,7 @@ namespace LosSantosHeists.CharacterCreation
                                 // The preview data is reset to default when entering Heritage and
                                 // Features, but not Appearance. Appearance reuses whatever is
                                 // already in FacePreviews.
-                                FacePreviews = default(uParam0);
+                                FacePreviews = default(PreviewData);
                                 UpdateHeritagePreview(FacePreviews, false);
                                 SetColumnHighlight(2, 1, 0);
                                 SetMenuTitle(0, bannerText, "FACE_HERT", "", -1, -1);
@@ -165,7 +165,7 @@ namespace LosSantosHeists.CharacterCreation
                                 SetCamDepthOfField(Cam2, 3.8f, 1f, 1.2f, 1f);
                                 Cam2.InterpTo(Cam3, 500, CamFrameInterpolatorCurveType.SinAccelDecel, CamFrameInterpolatorCurveType.SinAccelDecel, EulerRotationOrder.YXZ);
                                 World.RenderingCamera = Cam3;
-                                FacePreviews = default(uParam0);
+                                FacePreviews = default(PreviewData);
                                 UpdateFeaturePreview(FacePreviews, 0, 0, false, true);
                                 UpdateFeaturePreview(FacePreviews, 0, 0, true, true);
                                 SetColumnHighlight(GetMenuColumn(2), 0, 0);

@@ -14,7 +14,7 @@ namespace LosSantosHeists.CharacterCreation
         /// presets, 3 custom. With bParam1 false the columns are cleared and rebuilt; with bParam1
         /// true the existing slots are updated in place.
         /// </summary>
-        void UpdateFeaturePreview(uParam0 _uParam0, int index, int type, bool bParam1, bool updateSelection = true)
+        void UpdateFeaturePreview(PreviewData data, int index, int type, bool bParam1, bool updateSelection = true)
         {
 
             int iVar0 = GetMenuColumn(2);
@@ -445,14 +445,14 @@ namespace LosSantosHeists.CharacterCreation
         /// appearance menu column. With bParam1 false the columns are cleared first and the column
         /// is initialised and focused afterwards.
         /// </summary>
-        void UpdateAppearancePreview(uParam0 _uParam0, bool bParam1)
+        void UpdateAppearancePreview(PreviewData data, bool bParam1)
         {
-            uParam0 _uParam00 = _uParam0;
+            PreviewData _uParam00 = data;
             int iVar0 = GetMenuColumn(4);
 
             if (!(bParam1))
             {
-                SetOpenMenu(_uParam0, 4);
+                SetOpenMenu(data, 4);
                 SetDataSlotEmpty(iVar0);
                 SetDataSlotEmpty(7);
             }
@@ -629,7 +629,7 @@ namespace LosSantosHeists.CharacterCreation
             SetMenuRow(iVar0, 9, 0, 0, "FACE_F_EYEM", sVar9, 0, 4, iVar3, -1, -1, 0, 0);
             SetMenuRow(iVar0, 10, 0, 0, "FACE_F_LIPST", sVar10, 0, 4, iVar3, -1, -1, 0, 0);
             SetColumnTitle(iVar0, bannerText, "FACE_APPT", "", 0, 0);
-            int iVar20 = GetAppearanceAttribute(_uParam0);
+            int iVar20 = GetAppearanceAttribute(data);
             // If the stored selection for this menu cannot be restored, selection falls back to
             // row 0.
             if (!(FillAppearanceOption(_uParam00, iVar20)))
@@ -647,7 +647,7 @@ namespace LosSantosHeists.CharacterCreation
                 InitColumnScroll(iVar0, 1, 1, 1, 0, 0);
                 SetDescription(iVar0, "FACE_APP_H", false, -1, "");
                 SetColumnHighlight(7, 0);
-                InitColorPanel(_uParam0, false, true);
+                InitColorPanel(data, false, true);
             }
         }
 

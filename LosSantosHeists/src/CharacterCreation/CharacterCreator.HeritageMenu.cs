@@ -110,7 +110,7 @@ namespace LosSantosHeists.CharacterCreation {
 		/// when bParam1 is true every row is sent as UPDATE_SLOT and the menu setup calls after the
 		/// rows are skipped.
 		/// </summary>
-		private void UpdateHeritagePreview(uParam0 uParam0, bool bParam1) { int LV_0000 = 0;
+		private void UpdateHeritagePreview(PreviewData data, bool bParam1) { int LV_0000 = 0;
 			string LV_0002 = null;
 			string LV_0003 = null;
 			string LV_0004 = null;
@@ -163,16 +163,16 @@ namespace LosSantosHeists.CharacterCreation {
 			// Row 0 takes the portrait names as the texture arguments and passes the portrait
 			// dictionary as sParam14, so both images are drawn only when the dictionary and each
 			// name are non-empty.
-			SetHeritageRow(LV_0000, 0, uParam0.f_504, 0, 0, 0f, "", 0, 0, 0, bParam1, 1, LV_0003, LV_0004, LV_0002);
-			SetHeritageRow(LV_0000, 1, uParam0.f_504, 1, 2, 0f, "FACE_MUMS", LV_0003, 1, 1, bParam1, 1, 0, 0, 0);
-			SetHeritageRow(LV_0000, 2, uParam0.f_504, 2, 2, 0f, "FACE_DADS", LV_0004, 1, 1, bParam1, 1, 0, 0, 0);
+			SetHeritageRow(LV_0000, 0, data.HeritageMenuId, 0, 0, 0f, "", 0, 0, 0, bParam1, 1, LV_0003, LV_0004, LV_0002);
+			SetHeritageRow(LV_0000, 1, data.HeritageMenuId, 1, 2, 0f, "FACE_MUMS", LV_0003, 1, 1, bParam1, 1, 0, 0, 0);
+			SetHeritageRow(LV_0000, 2, data.HeritageMenuId, 2, 2, 0f, "FACE_DADS", LV_0004, 1, 1, bParam1, 1, 0, 0, 0);
 			// These two rows repeat the ones just above with the same slot numbers.
-			SetHeritageRow(LV_0000, 1, uParam0.f_504, 1, 2, 0f, "FACE_MUMS", LV_0003, 1, 1, bParam1, 1, 0, 0, 0);
-			SetHeritageRow(LV_0000, 2, uParam0.f_504, 2, 2, 0f, "FACE_DADS", LV_0004, 1, 1, bParam1, 1, 0, 0, 0);
+			SetHeritageRow(LV_0000, 1, data.HeritageMenuId, 1, 2, 0f, "FACE_MUMS", LV_0003, 1, 1, bParam1, 1, 0, 0, 0);
+			SetHeritageRow(LV_0000, 2, data.HeritageMenuId, 2, 2, 0f, "FACE_DADS", LV_0004, 1, 1, bParam1, 1, 0, 0, 0);
 			// Slider rows use type 1 and iParam11 -1, so no integer is added to the label and the
 			// row ends with the fixed value 116.
-			SetHeritageRow(LV_0000, 3, uParam0.f_504, 3, 1, Resemblance, "FACE_H_DOM", 0, 0, 1, bParam1, -1, 0, 0, 0);
-			SetHeritageRow(LV_0000, 4, uParam0.f_504, 4, 1, SkinTone, "FACE_H_STON", 0, 0, 1, bParam1, -1, 0, 0, 0);
+			SetHeritageRow(LV_0000, 3, data.HeritageMenuId, 3, 1, Resemblance, "FACE_H_DOM", 0, 0, 1, bParam1, -1, 0, 0, 0);
+			SetHeritageRow(LV_0000, 4, data.HeritageMenuId, 4, 1, SkinTone, "FACE_H_STON", 0, 0, 1, bParam1, -1, 0, 0, 0);
 			if (!bParam1) {
 				DisplayColumn(LV_0000);
 				SetColumnFocus(LV_0000, 1, 1);

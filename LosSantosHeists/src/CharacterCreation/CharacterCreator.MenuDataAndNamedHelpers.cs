@@ -7,20 +7,21 @@ namespace LosSantosHeists.CharacterCreation
     {
         /// <summary>
         /// The creator's menu state that the preview helpers pass around (the FacePreviews field).
-        /// f_4 to f_19 hold one appearance option's ranges as SetAppearanceOption fills them, f_28 the open
-        /// menu (SetOpenMenu), f_35 the appearance attribute UpdateAppearancePreview looks up, f_504 the menu id of
-        /// the heritage rows and f_507 to f_509 the per-category values func_1541 returns. A struct,
+        /// IsOverlay to IsFilled hold one appearance option's ranges as SetAppearanceOption fills them,
+        /// OpenMenu the open menu (SetOpenMenu), AppearanceAttribute the appearance attribute
+        /// UpdateAppearancePreview looks up, HeritageMenuId the menu id of the heritage rows and f_507
+        /// to f_509 the per-category values func_1541 returns. A struct,
         /// so helpers that take it by value change only their own copy.
         /// </summary>
-        private struct uParam0
+        private struct PreviewData
         {
             public int value;
-            public int f_4, f_5, f_6, f_7, f_8, f_9;
-            public float f_10;
-            public int f_11, f_12, f_13;
-            public float f_14, f_15;
-            public int f_16, f_17, f_18, f_19;
-            public int f_28, f_35, f_467, f_504, f_507, f_508, f_509;
+            public int IsOverlay, OverlayIndex, HasOpacity, HasColor, ColorType, DefaultValue;
+            public float DefaultOpacity;
+            public int MinValue, MinIndex, MaxIndex;
+            public float MinOpacity, MaxOpacity;
+            public int MinColor, MaxColor, ColorGroup, IsFilled;
+            public int OpenMenu, AppearanceAttribute, f_467, HeritageMenuId, f_507, f_508, f_509;
         }
 
         // The names CharacterCreator.Control.cs calls the colour panel (column 7) and the menu title

@@ -22,7 +22,7 @@ namespace LosSantosHeists.CharacterCreation
         /// 2 is shown as 3. When it is disabled, both numbers are set to -1, and SetColumnTitleWithOpacity then
         /// adds no integer text components.
         /// </summary>
-        private void UpdateAppearancePanel(LosSantosHeists.CharacterCreation.CharacterCreator.uParam0 uParam0, bool bParam1, bool iParam2, float fParam3, int iParam4, int iParam5)
+        private void UpdateAppearancePanel(PreviewData data, bool bParam1, bool iParam2, float fParam3, int iParam4, int iParam5)
         {
             // An opacity of -1 and an empty title are the values passed when the opacity column is
             // turned off.

@@ -80,7 +80,7 @@ namespace LosSantosHeists.CharacterCreation
 
 		private CharacterCreator.MenuIndex MenuState;
 		private CharacterCreator.MenuIndex ButtonsState;
-		private uParam0 FacePreviews;
+		private PreviewData FacePreviews;
 		/// <summary>
 		/// Integer overloads take only 1 as true; every other value picks whenFalse.
 		/// </summary>
@@ -119,12 +119,12 @@ namespace LosSantosHeists.CharacterCreation
 				Function.Call(Hash.END_SCALEFORM_MOVIE_METHOD, new InputArgument[0]);
 			}
 		}
-		private bool FillAppearanceOption(uParam0 appearance, int attribute)
+		private bool FillAppearanceOption(PreviewData appearance, int attribute)
 		{
-			// f_19 is cleared first so that an attribute index outside 0 to 20 leaves it at zero
+			// IsFilled is cleared first so that an attribute index outside 0 to 20 leaves it at zero
 			// and the method returns false; only a matched case sets it back to 1 through
 			// SetAppearanceOption.
-			appearance.f_19 = 0;
+			appearance.IsFilled = 0;
 			switch (attribute)
 			{
 			case 0:
@@ -276,39 +276,39 @@ namespace LosSantosHeists.CharacterCreation
 			}
 			// True only when one of the switch cases filled in the ranges, so callers can tell an
 			// unknown attribute from a known one.
-			return Convert.ToBoolean(appearance.f_19);
+			return Convert.ToBoolean(appearance.IsFilled);
 		}
 		/// <summary>
-		/// Copies one option's ranges into f_4 to f_18 and sets f_19 to 1 to mark the record as
+		/// Copies one option's ranges into IsOverlay to ColorGroup and sets IsFilled to 1 to mark the record as
 		/// filled. The argument order must match the field order here, because every call in
 		/// FillAppearanceOption passes them by position.
 		/// </summary>
-		private void SetAppearanceOption(uParam0 appearance, string label, int isOverlay, int overlayIndex, int hasOpacity, int hasColor, int colorType, int defaultValue, float defaultOpacity, int minValue, int minIndex, int maxIndex, float minOpacity, float maxOpacity, int minColor, int maxColor, int colorGroup)
+		private void SetAppearanceOption(PreviewData appearance, string label, int isOverlay, int overlayIndex, int hasOpacity, int hasColor, int colorType, int defaultValue, float defaultOpacity, int minValue, int minIndex, int maxIndex, float minOpacity, float maxOpacity, int minColor, int maxColor, int colorGroup)
 		{
-			appearance.f_4 = isOverlay;
-			appearance.f_5 = overlayIndex;
-			appearance.f_6 = hasOpacity;
-			appearance.f_7 = hasColor;
-			appearance.f_8 = colorType;
-			appearance.f_9 = defaultValue;
-			appearance.f_10 = defaultOpacity;
-			appearance.f_11 = minValue;
-			appearance.f_12 = minIndex;
-			appearance.f_13 = maxIndex;
-			appearance.f_14 = minOpacity;
-			appearance.f_15 = maxOpacity;
-			appearance.f_16 = minColor;
-			appearance.f_17 = maxColor;
-			appearance.f_18 = colorGroup;
-			appearance.f_19 = 1;
+			appearance.IsOverlay = isOverlay;
+			appearance.OverlayIndex = overlayIndex;
+			appearance.HasOpacity = hasOpacity;
+			appearance.HasColor = hasColor;
+			appearance.ColorType = colorType;
+			appearance.DefaultValue = defaultValue;
+			appearance.DefaultOpacity = defaultOpacity;
+			appearance.MinValue = minValue;
+			appearance.MinIndex = minIndex;
+			appearance.MaxIndex = maxIndex;
+			appearance.MinOpacity = minOpacity;
+			appearance.MaxOpacity = maxOpacity;
+			appearance.MinColor = minColor;
+			appearance.MaxColor = maxColor;
+			appearance.ColorGroup = colorGroup;
+			appearance.IsFilled = 1;
 		}
-		private bool func_1312(uParam0 state)
+		private bool func_1312(PreviewData state)
 		{
 			return state.f_467 == 0;
 		}
-		private void SetOpenMenu(uParam0 state, int value)
+		private void SetOpenMenu(PreviewData state, int value)
 		{
-			state.f_28 = value;
+			state.OpenMenu = value;
 		}
 		/// <summary>
 		/// Hides all eight columns, 0 to 7, and then shows only the requested one; a negative index
