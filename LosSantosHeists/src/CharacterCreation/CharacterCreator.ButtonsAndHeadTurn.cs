@@ -83,17 +83,17 @@ namespace LosSantosHeists.CharacterCreation
             // the male one.
             if (GenderSelection == 1)
             {
-                sVar1 = "mp_character_creation@customise@female_a";
+                customiseAnimDict = "mp_character_creation@customise@female_a";
             }
             else
             {
-                sVar1 = "mp_character_creation@customise@male_a";
+                customiseAnimDict = "mp_character_creation@customise@male_a";
             }
             // If the dictionary is not in memory yet, it is requested and the method returns; the
             // animations start on a later call once loading has finished.
-            if (!Function.Call<bool>(Hash.HAS_ANIM_DICT_LOADED, sVar1))
+            if (!Function.Call<bool>(Hash.HAS_ANIM_DICT_LOADED, customiseAnimDict))
             {
-                Function.Call(Hash.REQUEST_ANIM_DICT, sVar1);
+                Function.Call(Hash.REQUEST_ANIM_DICT, customiseAnimDict);
                 return;
             }
 
@@ -102,13 +102,13 @@ namespace LosSantosHeists.CharacterCreation
             int prevTask = 0;
 
             // Left Animation
-            if (!Function.Call<bool>(Hash.IS_ENTITY_PLAYING_ANIM, Game.Player.Character, sVar1, "profile_l_intro", 3) && !Function.Call<bool>(Hash.IS_ENTITY_PLAYING_ANIM, Game.Player.Character, sVar1, "profile_l_loop", 3) && Game.IsControlJustPressed(GTA.Control.ContextSecondary))
+            if (!Function.Call<bool>(Hash.IS_ENTITY_PLAYING_ANIM, Game.Player.Character, customiseAnimDict, "profile_l_intro", 3) && !Function.Call<bool>(Hash.IS_ENTITY_PLAYING_ANIM, Game.Player.Character, customiseAnimDict, "profile_l_loop", 3) && Game.IsControlJustPressed(GTA.Control.ContextSecondary))
             {
                 Function.Call(Hash.OPEN_SEQUENCE_TASK, (void*)&prevTask);
                 // The ped argument is 0 because tasks added between OPEN_SEQUENCE_TASK and
                 // CLOSE_SEQUENCE_TASK go into the open sequence, not onto a ped.
-                Function.Call(Hash.TASK_PLAY_ANIM_ADVANCED, 0, sVar1, "profile_l_intro", GetCreatorPosition().X, GetCreatorPosition().Y, GetCreatorPosition().Z, GetCreatorRotation().X, GetCreatorRotation().Y, GetCreatorRotation().Z, 8.0f, -8.0f, -1, 0x1200, 0.0f, 2, 0);
-                Function.Call(Hash.TASK_PLAY_ANIM, 0, sVar1, "profile_l_loop", 8.0f, -4.0f, -1, 0x0201, 0.0f, false, false, false);
+                Function.Call(Hash.TASK_PLAY_ANIM_ADVANCED, 0, customiseAnimDict, "profile_l_intro", GetCreatorPosition().X, GetCreatorPosition().Y, GetCreatorPosition().Z, GetCreatorRotation().X, GetCreatorRotation().Y, GetCreatorRotation().Z, 8.0f, -8.0f, -1, 0x1200, 0.0f, 2, 0);
+                Function.Call(Hash.TASK_PLAY_ANIM, 0, customiseAnimDict, "profile_l_loop", 8.0f, -4.0f, -1, 0x0201, 0.0f, false, false, false);
                 Function.Call(Hash.CLOSE_SEQUENCE_TASK, prevTask);
                 // The sequence is handed to the player's character before it is cleared; clearing
                 // only frees the handle and leaves the queued tasks in place.
@@ -118,22 +118,22 @@ namespace LosSantosHeists.CharacterCreation
 
             // While the left loop plays, any frame without a fresh ContextSecondary press starts
             // the outro, which then returns to the idle "Loop" animation.
-            if (Function.Call<bool>(Hash.IS_ENTITY_PLAYING_ANIM, Game.Player.Character, sVar1, "profile_l_loop", 3) && !Game.IsControlJustPressed(GTA.Control.ContextSecondary))
+            if (Function.Call<bool>(Hash.IS_ENTITY_PLAYING_ANIM, Game.Player.Character, customiseAnimDict, "profile_l_loop", 3) && !Game.IsControlJustPressed(GTA.Control.ContextSecondary))
             {
                 Function.Call(Hash.OPEN_SEQUENCE_TASK, (void*)&prevTask);
-                Function.Call(Hash.TASK_PLAY_ANIM_ADVANCED, 0, sVar1, "profile_l_outro", GetCreatorPosition().X, GetCreatorPosition().Y, GetCreatorPosition().Z, GetCreatorRotation().X, GetCreatorRotation().Y, GetCreatorRotation().Z, 8.0f, -8.0f, -1, 0x1200, 0.0f, 2, 0);
-                Function.Call(Hash.TASK_PLAY_ANIM, 0, sVar1, "Loop", 8.0f, -4.0f, -1, 0x0201, 0.0f, false, false, false);
+                Function.Call(Hash.TASK_PLAY_ANIM_ADVANCED, 0, customiseAnimDict, "profile_l_outro", GetCreatorPosition().X, GetCreatorPosition().Y, GetCreatorPosition().Z, GetCreatorRotation().X, GetCreatorRotation().Y, GetCreatorRotation().Z, 8.0f, -8.0f, -1, 0x1200, 0.0f, 2, 0);
+                Function.Call(Hash.TASK_PLAY_ANIM, 0, customiseAnimDict, "Loop", 8.0f, -4.0f, -1, 0x0201, 0.0f, false, false, false);
                 Function.Call(Hash.CLOSE_SEQUENCE_TASK, prevTask);
                 Function.Call(Hash.TASK_PERFORM_SEQUENCE, Game.Player.Character, prevTask);
                 Function.Call(Hash.CLEAR_SEQUENCE_TASK, (void*)&prevTask);
             }
 
             // Right Animation
-            if (!Function.Call<bool>(Hash.IS_ENTITY_PLAYING_ANIM, Game.Player.Character, sVar1, "profile_r_intro", 3) && !Function.Call<bool>(Hash.IS_ENTITY_PLAYING_ANIM, Game.Player.Character, sVar1, "profile_r_loop", 3) && Game.IsControlJustPressed(GTA.Control.Context))
+            if (!Function.Call<bool>(Hash.IS_ENTITY_PLAYING_ANIM, Game.Player.Character, customiseAnimDict, "profile_r_intro", 3) && !Function.Call<bool>(Hash.IS_ENTITY_PLAYING_ANIM, Game.Player.Character, customiseAnimDict, "profile_r_loop", 3) && Game.IsControlJustPressed(GTA.Control.Context))
             {
                 Function.Call(Hash.OPEN_SEQUENCE_TASK, (void*)&prevTask);
-                Function.Call(Hash.TASK_PLAY_ANIM_ADVANCED, 0, sVar1, "profile_r_intro", GetCreatorPosition().X, GetCreatorPosition().Y, GetCreatorPosition().Z, GetCreatorRotation().X, GetCreatorRotation().Y, GetCreatorRotation().Z, 8.0f, -8.0f, -1, 0x1200, 0.0f, 2, 0);
-                Function.Call(Hash.TASK_PLAY_ANIM, 0, sVar1, "profile_r_loop", 8.0f, -4.0f, -1, 0x0201, 0.0f, false, false, false);
+                Function.Call(Hash.TASK_PLAY_ANIM_ADVANCED, 0, customiseAnimDict, "profile_r_intro", GetCreatorPosition().X, GetCreatorPosition().Y, GetCreatorPosition().Z, GetCreatorRotation().X, GetCreatorRotation().Y, GetCreatorRotation().Z, 8.0f, -8.0f, -1, 0x1200, 0.0f, 2, 0);
+                Function.Call(Hash.TASK_PLAY_ANIM, 0, customiseAnimDict, "profile_r_loop", 8.0f, -4.0f, -1, 0x0201, 0.0f, false, false, false);
                 Function.Call(Hash.CLOSE_SEQUENCE_TASK, prevTask);
                 Function.Call(Hash.TASK_PERFORM_SEQUENCE, Game.Player.Character, prevTask);
                 Function.Call(Hash.CLEAR_SEQUENCE_TASK, (void*)&prevTask);
@@ -141,11 +141,11 @@ namespace LosSantosHeists.CharacterCreation
 
             // The right turn ends the same way as the left: the outro plays when the loop is
             // running and Context was not just pressed.
-            if (Function.Call<bool>(Hash.IS_ENTITY_PLAYING_ANIM, Game.Player.Character, sVar1, "profile_r_loop", 3) && !Game.IsControlJustPressed(GTA.Control.Context))
+            if (Function.Call<bool>(Hash.IS_ENTITY_PLAYING_ANIM, Game.Player.Character, customiseAnimDict, "profile_r_loop", 3) && !Game.IsControlJustPressed(GTA.Control.Context))
             {
                 Function.Call(Hash.OPEN_SEQUENCE_TASK, (void*)&prevTask);
-                Function.Call(Hash.TASK_PLAY_ANIM_ADVANCED, 0, sVar1, "profile_r_outro", GetCreatorPosition().X, GetCreatorPosition().Y, GetCreatorPosition().Z, GetCreatorRotation().X, GetCreatorRotation().Y, GetCreatorRotation().Z, 8.0f, -8.0f, -1, 0x1200, 0.0f, 2, 0);
-                Function.Call(Hash.TASK_PLAY_ANIM, 0, sVar1, "Loop", 8.0f, -4.0f, -1, 0x0201, 0.0f, false, false, false);
+                Function.Call(Hash.TASK_PLAY_ANIM_ADVANCED, 0, customiseAnimDict, "profile_r_outro", GetCreatorPosition().X, GetCreatorPosition().Y, GetCreatorPosition().Z, GetCreatorRotation().X, GetCreatorRotation().Y, GetCreatorRotation().Z, 8.0f, -8.0f, -1, 0x1200, 0.0f, 2, 0);
+                Function.Call(Hash.TASK_PLAY_ANIM, 0, customiseAnimDict, "Loop", 8.0f, -4.0f, -1, 0x0201, 0.0f, false, false, false);
                 Function.Call(Hash.CLOSE_SEQUENCE_TASK, prevTask);
                 Function.Call(Hash.TASK_PERFORM_SEQUENCE, Game.Player.Character, prevTask);
                 Function.Call(Hash.CLEAR_SEQUENCE_TASK, (void*)&prevTask);

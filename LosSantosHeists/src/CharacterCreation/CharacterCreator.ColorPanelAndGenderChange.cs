@@ -9,48 +9,48 @@ namespace LosSantosHeists.CharacterCreation
 {
     public partial class CharacterCreator : Script
     {
-        private unsafe void InitColorPanel(PreviewData data, bool isLipStick, bool bVar34 = true)
+        private unsafe void InitColorPanel(PreviewData data, bool isLipStick, bool fillColours = true)
         {
             PreviewData _uParam0 = data;
 
             PreviewData _uvar0 = data;
-            int iVar0 = this.GetAppearanceAttribute(data);
-            int iVar1 = _uvar0.IsOverlay;
-            int iVar2 = this.func_1541(data, iVar0);
-            int iVar3 = 0;
-            int iVar4 = 0;
-            int iVar5 = 0;
-            int iVar6 = 0;
-            int iVar7 = 0;
-            this.FillAppearanceOption(_uParam0, iVar0);
+            int attribute = this.GetAppearanceAttribute(data);
+            int isOverlay = _uvar0.IsOverlay;
+            int iVar2 = this.func_1541(data, attribute);
+            int tint = 0;
+            int slot = 0;
+            int red = 0;
+            int green = 0;
+            int blue = 0;
+            this.FillAppearanceOption(_uParam0, attribute);
             // The column-7 call is made twice before the new slots are written. Keep both calls so
             // any existing data is cleared before the colours are added.
             this.SetDataSlotEmpty(7);
             this.SetDataSlotEmpty(7);
-            bool flag = bVar34;
-            // All 28 tint indices are visited, and the slot index iVar4 advances only when a
-            // colour is written. When bVar34 is false, no slots are filled, but the loop still
+            bool flag = fillColours;
+            // All 28 tint indices are visited, and the slot index slot advances only when a
+            // colour is written. When fillColours is false, no slots are filled, but the loop still
             // waits 28 frames.
-            while (iVar3 < 28)
+            while (tint < 28)
             {
                 if (flag && !isLipStick)
                 {
                     // The native writes the red, green and blue parts through the pointers into
                     // the locals. This is why the method is unsafe and why the locals are set to
                     // zero first.
-                    Function.Call(Hash.GET_PED_HAIR_TINT_COLOR, iVar3, (void*)&iVar5, (void*)&iVar6, (void*)&iVar7);
+                    Function.Call(Hash.GET_PED_HAIR_TINT_COLOR, tint, (void*)&red, (void*)&green, (void*)&blue);
                     // The arguments are column 7, the running slot index, then the red, green and
                     // blue values read for this tint.
-                    SetColorDataSlot(7, iVar4, iVar5, iVar6, iVar7);
-                    ++iVar4;
+                    SetColorDataSlot(7, slot, red, green, blue);
+                    ++slot;
                 }
                 else if (flag && isLipStick)
                 {
-                    Function.Call(Hash.GET_PED_MAKEUP_TINT_COLOR, iVar3, (void*)&iVar5, (void*)&iVar6, (void*)&iVar7);
-                    SetColorDataSlot(7, iVar4, iVar5, iVar6, iVar7);
-                    ++iVar4;
+                    Function.Call(Hash.GET_PED_MAKEUP_TINT_COLOR, tint, (void*)&red, (void*)&green, (void*)&blue);
+                    SetColorDataSlot(7, slot, red, green, blue);
+                    ++slot;
                 }
-                ++iVar3;
+                ++tint;
                 // The method yields one frame for every tint, so filling the column takes at least
                 // 28 frames.
                 Script.Wait(0);
@@ -62,54 +62,54 @@ namespace LosSantosHeists.CharacterCreation
             this.SetColumnHighlight(7, 0);
         }
 
-        private int IsCreatorTint(int iParam0, int iParam1)
+        private int IsCreatorTint(int category, int tint)
         {
-            switch (iParam0)
+            switch (category)
             {
                 case 1:
                 case 2:
                     // Categories 1 and 2 share the hair palette. Every category not listed here
                     // also falls back to the hair check.
-                    return Function.Call<int>(GTA.Native.Hash.IS_PED_HAIR_TINT_FOR_CREATOR, iParam1);
+                    return Function.Call<int>(GTA.Native.Hash.IS_PED_HAIR_TINT_FOR_CREATOR, tint);
                 case 5:
-                    return Function.Call<int>(GTA.Native.Hash.IS_PED_BLUSH_TINT_FOR_CREATOR, iParam1);
+                    return Function.Call<int>(GTA.Native.Hash.IS_PED_BLUSH_TINT_FOR_CREATOR, tint);
                 case 8:
-                    return Function.Call<int>(GTA.Native.Hash.IS_PED_LIPSTICK_TINT_FOR_CREATOR, iParam1);
+                    return Function.Call<int>(GTA.Native.Hash.IS_PED_LIPSTICK_TINT_FOR_CREATOR, tint);
             }
-            return Function.Call<int>(GTA.Native.Hash.IS_PED_HAIR_TINT_FOR_CREATOR, iParam1);
+            return Function.Call<int>(GTA.Native.Hash.IS_PED_HAIR_TINT_FOR_CREATOR, tint);
         }
 
-        private void SetColumnTitleWithOpacity(int iParam0, string sParam1, string sParam2, float fParam3, int iParam4, int iParam5, bool bParam6)
+        private void SetColumnTitleWithOpacity(int column, string title, string countLabel, float opacity, int firstNumber, int secondNumber, bool bParam6)
         {
             // Each BEGIN must be followed by its END. The parameters are pushed only when the
             // frontend accepted the call, and their order must match the method's signature.
             if (Function.Call<bool>(Hash.BEGIN_SCALEFORM_MOVIE_METHOD_ON_FRONTEND, "SET_COLUMN_TITLE"))
             {
-                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam0);
-                this.AddScaleformLabel(sParam1);
-                Function.Call(Hash.BEGIN_TEXT_COMMAND_SCALEFORM_STRING, sParam2);
+                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, column);
+                this.AddScaleformLabel(title);
+                Function.Call(Hash.BEGIN_TEXT_COMMAND_SCALEFORM_STRING, countLabel);
                 // A value of -1 means "no number". Zero, one or two integers are inserted into the
                 // title's text in the order given.
-                if (iParam4 != -1)
+                if (firstNumber != -1)
                 {
-                    Function.Call(Hash.ADD_TEXT_COMPONENT_INTEGER, iParam4);
+                    Function.Call(Hash.ADD_TEXT_COMPONENT_INTEGER, firstNumber);
                 }
-                if (iParam5 != -1)
+                if (secondNumber != -1)
                 {
-                    Function.Call(Hash.ADD_TEXT_COMPONENT_INTEGER, iParam5);
+                    Function.Call(Hash.ADD_TEXT_COMPONENT_INTEGER, secondNumber);
                 }
                 Function.Call(Hash.END_TEXT_COMMAND_SCALEFORM_STRING);
                 // The float and bool go after the closing text string, so they must stay in this
                 // position.
-                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_FLOAT, fParam3);
+                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_FLOAT, opacity);
                 Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_BOOL, bParam6);
                 Function.Call(Hash.END_SCALEFORM_MOVIE_METHOD);
             }
         }
 
-        private int func_1541(PreviewData data, int iParam1)
+        private int func_1541(PreviewData data, int attribute)
         {
-            switch (iParam1)
+            switch (attribute)
             {
                 case 13:
                 case 15:
@@ -127,15 +127,15 @@ namespace LosSantosHeists.CharacterCreation
             return 1;
         }
 
-        private void SetColorDataSlot(int iParam0, int iParam1, int iParam2, int iParam3, int iParam4)
+        private void SetColorDataSlot(int column, int slot, int red, int green, int blue)
         {
             if (Function.Call<bool>(Hash.BEGIN_SCALEFORM_MOVIE_METHOD_ON_FRONTEND, "SET_DATA_SLOT"))
             {
-                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam0);
-                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam1);
-                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam2);
-                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam3);
-                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam4);
+                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, column);
+                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, slot);
+                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, red);
+                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, green);
+                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, blue);
                 Function.Call(Hash.END_SCALEFORM_MOVIE_METHOD);
             }
         }
@@ -157,22 +157,22 @@ namespace LosSantosHeists.CharacterCreation
 
         private Vector3 GetCreatorPosition() => new Vector3(404.834f, -997.838f, -98.841f);
 
-        private void SetColumnHighlight(int iParam0, int iParam1)
+        private void SetColumnHighlight(int column, int index)
         {
             if (Function.Call<bool>(Hash.BEGIN_SCALEFORM_MOVIE_METHOD_ON_FRONTEND, "SET_COLUMN_HIGHLIGHT"))
             {
-                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam0);
-                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam1);
+                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, column);
+                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, index);
                 Function.Call(Hash.END_SCALEFORM_MOVIE_METHOD);
             }
         }
 
-        private void SetColumnHighlight(int iParam0, int iParam1, int bParam2)
+        private void SetColumnHighlight(int column, int index, int bParam2)
         {
             if (Function.Call<bool>(Hash.BEGIN_SCALEFORM_MOVIE_METHOD_ON_FRONTEND, "SET_COLUMN_HIGHLIGHT"))
             {
-                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam0);
-                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam1);
+                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, column);
+                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, index);
                 // This form of SET_COLUMN_HIGHLIGHT sends two extra booleans, and the first is
                 // always false. The two-argument SetColumnHighlight sends only the column and the index.
                 Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_BOOL, false);
@@ -217,11 +217,11 @@ namespace LosSantosHeists.CharacterCreation
             {
                 pedHash = PedHash.FreemodeFemale01;
                 GenderSelection = 1;
-                sVar1 = "mp_character_creation@customise@female_a";
+                customiseAnimDict = "mp_character_creation@customise@female_a";
             }
             else
             {
-                sVar1 = "mp_character_creation@customise@male_a";
+                customiseAnimDict = "mp_character_creation@customise@male_a";
             }
             // Hair and eyebrow picks are reset because their indices are tied to the previous
             // model and may not carry over.
@@ -286,17 +286,17 @@ namespace LosSantosHeists.CharacterCreation
             // The board is attached before the animation starts, so it follows that bone as the
             // pose plays.
             Function.Call(Hash.ATTACH_ENTITY_TO_ENTITY, MugshotBoard, Game.Player.Character, Function.Call<int>(Hash.GET_PED_BONE_INDEX, Game.Player.Character, 28422), 0f, 0.0f, 0.0f, 0.0f, 0.0f, 0.0f, false, false, false, false, 2, true, 0);
-            Function.Call(Hash.REQUEST_ANIM_DICT, sVar1);
+            Function.Call(Hash.REQUEST_ANIM_DICT, customiseAnimDict);
             // This is a ten-second budget in game-clock milliseconds. For example, if GameTime is
             // 50000 at the request, the wait throws once GameTime passes 60000.
             int num1 = Game.GameTime + 10000;
             // The loop yields each frame with Wait(0), so the dictionary can stream in across
             // frames. It ends only when the dictionary has loaded or when the timeout throws.
-            while (!Function.Call<bool>(Hash.HAS_ANIM_DICT_LOADED, sVar1))
+            while (!Function.Call<bool>(Hash.HAS_ANIM_DICT_LOADED, customiseAnimDict))
             {
                 if (Game.GameTime > num1)
                 {
-                    throw new Exception("ERROR: Timed out while loading the following animation: " + sVar1);
+                    throw new Exception("ERROR: Timed out while loading the following animation: " + customiseAnimDict);
                 }
                 GTA.Script.Wait(0);
             }
@@ -305,7 +305,7 @@ namespace LosSantosHeists.CharacterCreation
             // The sequence is built with ped argument 0 so the animation is stored in the open
             // sequence instead of running on a ped. It only plays once TASK_PERFORM_SEQUENCE hands
             // it to the player's character.
-            Function.Call(Hash.TASK_PLAY_ANIM, 0, sVar1, "Loop", 8.0f, -4f, -1, 513, 0.0f, false, false, false);
+            Function.Call(Hash.TASK_PLAY_ANIM, 0, customiseAnimDict, "Loop", 8.0f, -4f, -1, 513, 0.0f, false, false, false);
             Function.Call(Hash.CLOSE_SEQUENCE_TASK, index);
             Function.Call(Hash.TASK_PERFORM_SEQUENCE, Game.Player.Character, index);
             // Clearing right after TASK_PERFORM_SEQUENCE releases the sequence slot while the

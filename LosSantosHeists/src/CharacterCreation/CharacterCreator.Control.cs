@@ -58,7 +58,7 @@ namespace LosSantosHeists.CharacterCreation
                 // removed mid-blend.
                 Cam3.InterpTo(Cam2, 500, CamFrameInterpolatorCurveType.SinAccelDecel, CamFrameInterpolatorCurveType.SinAccelDecel, EulerRotationOrder.YXZ);
                 World.RenderingCamera = Cam2;
-                Function.Call(Hash.TASK_PLAY_ANIM, Game.Player.Character, sVar1, "Loop", 8f, -4f, -1, 513, 0f, false, false, false);
+                Function.Call(Hash.TASK_PLAY_ANIM, Game.Player.Character, customiseAnimDict, "Loop", 8f, -4f, -1, 513, 0f, false, false, false);
                 // This loop blocks the script for 500 ms. It redraws the main menu every frame and
                 // hides the frontend, so the menu stays visible while control is held here.
                 // Wait(0) yields exactly one frame.
@@ -211,17 +211,17 @@ namespace LosSantosHeists.CharacterCreation
                                 //Preview
                                 int PREVIEW_CLIP_NUM = 0;
                                 // The dictionary is picked from GenderSelection (1 selects the
-                                // female set). The choice is stored in sVar1 because the Cancel
+                                // female set). The choice is stored in customiseAnimDict because the Cancel
                                 // paths replay its "Loop" clip later.
-                                sVar1 = "mp_character_creation@customise@male_a";
+                                customiseAnimDict = "mp_character_creation@customise@male_a";
                                 if (GenderSelection == 1)
-                                { sVar1 = "mp_character_creation@customise@female_a"; }
+                                { customiseAnimDict = "mp_character_creation@customise@female_a"; }
                                 // The dictionary is requested every frame until it reports loaded.
                                 // There is no timeout, so this branch blocks for as long as the
                                 // dictionary takes to load.
-                                while (!Function.Call<bool>(Hash.HAS_ANIM_DICT_LOADED, sVar1))
+                                while (!Function.Call<bool>(Hash.HAS_ANIM_DICT_LOADED, customiseAnimDict))
                                 {
-                                    Function.Call(Hash.REQUEST_ANIM_DICT, sVar1);
+                                    Function.Call(Hash.REQUEST_ANIM_DICT, customiseAnimDict);
                                     Wait(0);
                                 }
                                 // The order is fixed: open, add tasks, close, perform, clear.
@@ -229,8 +229,8 @@ namespace LosSantosHeists.CharacterCreation
                                 // sequence is handed to the player ped only when
                                 // TASK_PERFORM_SEQUENCE runs.
                                 Function.Call(Hash.OPEN_SEQUENCE_TASK, &PREVIEW_CLIP_NUM);
-                                Function.Call(Hash.TASK_PLAY_ANIM_ADVANCED, 0, sVar1, "outro", GetCreatorPosition().X, GetCreatorPosition().Y, GetCreatorPosition().Z, GetCreatorRotation().X, GetCreatorRotation().Y, GetCreatorRotation().Z, 8f, -8f, -1, 4608, 0f, 2, 0);
-                                Function.Call(Hash.TASK_PLAY_ANIM, 0, sVar1, "outro_loop", 8f, -4f, -1, 513, 0f, false, false, false);
+                                Function.Call(Hash.TASK_PLAY_ANIM_ADVANCED, 0, customiseAnimDict, "outro", GetCreatorPosition().X, GetCreatorPosition().Y, GetCreatorPosition().Z, GetCreatorRotation().X, GetCreatorRotation().Y, GetCreatorRotation().Z, 8f, -8f, -1, 4608, 0f, 2, 0);
+                                Function.Call(Hash.TASK_PLAY_ANIM, 0, customiseAnimDict, "outro_loop", 8f, -4f, -1, 513, 0f, false, false, false);
                                 Function.Call(Hash.CLOSE_SEQUENCE_TASK, PREVIEW_CLIP_NUM);
                                 Function.Call(Hash.TASK_PERFORM_SEQUENCE, Game.Player.Character, PREVIEW_CLIP_NUM);
                                 // Clearing only releases the sequence id. The ped keeps the tasks
@@ -1456,12 +1456,12 @@ namespace LosSantosHeists.CharacterCreation
                         World.RenderingCamera = Cam2;
                         // The animation dictionary is requested again until it reports loaded, so
                         // that the "Loop" clip below can play.
-                        while (!Function.Call<bool>(Hash.HAS_ANIM_DICT_LOADED, sVar1))
+                        while (!Function.Call<bool>(Hash.HAS_ANIM_DICT_LOADED, customiseAnimDict))
                         {
-                            Function.Call(Hash.REQUEST_ANIM_DICT, sVar1);
+                            Function.Call(Hash.REQUEST_ANIM_DICT, customiseAnimDict);
                             Wait(0);
                         }
-                        Function.Call(Hash.TASK_PLAY_ANIM, Game.Player.Character, sVar1, "Loop", 8f, -4f, -1, 513, 0f, false, false, false);
+                        Function.Call(Hash.TASK_PLAY_ANIM, Game.Player.Character, customiseAnimDict, "Loop", 8f, -4f, -1, 513, 0f, false, false, false);
                         createMainMenu();
                         Cam3?.Delete();
                         Cam3 = null;

@@ -11,22 +11,22 @@ namespace LosSantosHeists.CharacterCreation
         /// <summary>
         /// Applies one face-feature preset and rebuilds the feature menu. index picks the feature
         /// (0 brow through 10 chin shape) and type picks the preset: 0 standard, 1 and 2 fixed
-        /// presets, 3 custom. With bParam1 false the columns are cleared and rebuilt; with bParam1
+        /// presets, 3 custom. With update false the columns are cleared and rebuilt; with update
         /// true the existing slots are updated in place.
         /// </summary>
-        void UpdateFeaturePreview(PreviewData data, int index, int type, bool bParam1, bool updateSelection = true)
+        void UpdateFeaturePreview(PreviewData data, int index, int type, bool update, bool updateSelection = true)
         {
 
-            int iVar0 = GetMenuColumn(2);
-            if (!(bParam1))
+            int column = GetMenuColumn(2);
+            if (!(update))
             {
-                SetDataSlotEmpty(iVar0);
+                SetDataSlotEmpty(column);
                 SetDataSlotEmpty(3);
             }
-            int iVar1 = 0;
-            if (bParam1)
+            int updateFlag = 0;
+            if (update)
             {
-                iVar1 = 1;
+                updateFlag = 1;
             }   
             // Each array is indexed directly by its selection field, so a selection past its
             // array's end throws IndexOutOfRangeException. Most arrays hold three entries, the
@@ -43,19 +43,19 @@ namespace LosSantosHeists.CharacterCreation
             string[] p20 = { "FACE_F_P_ST", "FACE_F_P4_0", "FACE_F_P4_1" };
             string[] p21 = { "FACE_F_P_ST", "FACE_F_P4_0", "FACE_F_P4_1" };
 
-            // iVar1 is 1 when updating, so these rows are sent as updates rather than fresh
+            // updateFlag is 1 when updating, so these rows are sent as updates rather than fresh
             // entries.
-            SetMenuRow(iVar0, 0, 0, 0, "FACE_F_BROW", p11[BrowSelection], 0, 4, iVar1, -1, -1, 0, 0);
-            SetMenuRow(iVar0, 1, 0, 0, "FACE_F_EYES", p12[EyeSelection], 0, 4, iVar1, -1, -1, 0, 0);
-            SetMenuRow(iVar0, 2, 0, 0, "FACE_F_NOSE", p13[NoseSelection], 0, 4, iVar1, -1, -1, 0, 0);
-            SetMenuRow(iVar0, 3, 0, 0, "FACE_F_NOSEP", p14[NoseProfileSelection], 0, 4, iVar1, -1, -1, 0, 0);
-            SetMenuRow(iVar0, 4, 0, 0, "FACE_F_NOSET", p15[NoseTipSelection], 0, 4, iVar1, -1, -1, 0, 0);
-            SetMenuRow(iVar0, 5, 0, 0, "FACE_F_CHEEK", p16[CheekboneSelection], 0, 4, iVar1, -1, -1, 0, 0);
-            SetMenuRow(iVar0, 6, 0, 0, "FACE_F_CHEEKS", p17[CheeksSelection], 0, 4, iVar1, -1, -1, 0, 0);
-            SetMenuRow(iVar0, 7, 0, 0, "FACE_F_LIPS", p18[LipsSelection], 0, 4, iVar1, -1, -1, 0, 0);
-            SetMenuRow(iVar0, 8, 0, 0, "FACE_F_JAW", p19[JawSelection], 0, 4, iVar1, -1, -1, 0, 0);
-            SetMenuRow(iVar0, 9, 0, 0, "FACE_F_CHIN", p20[ChinProfileSelection], 0, 4, iVar1, -1, -1, 0, 0);
-            SetMenuRow(iVar0, 10, 0, 0, "FACE_F_CHINS", p21[ChinShapeSelection], 0, 4, iVar1, -1, -1, 0, 0);
+            SetMenuRow(column, 0, 0, 0, "FACE_F_BROW", p11[BrowSelection], 0, 4, updateFlag, -1, -1, 0, 0);
+            SetMenuRow(column, 1, 0, 0, "FACE_F_EYES", p12[EyeSelection], 0, 4, updateFlag, -1, -1, 0, 0);
+            SetMenuRow(column, 2, 0, 0, "FACE_F_NOSE", p13[NoseSelection], 0, 4, updateFlag, -1, -1, 0, 0);
+            SetMenuRow(column, 3, 0, 0, "FACE_F_NOSEP", p14[NoseProfileSelection], 0, 4, updateFlag, -1, -1, 0, 0);
+            SetMenuRow(column, 4, 0, 0, "FACE_F_NOSET", p15[NoseTipSelection], 0, 4, updateFlag, -1, -1, 0, 0);
+            SetMenuRow(column, 5, 0, 0, "FACE_F_CHEEK", p16[CheekboneSelection], 0, 4, updateFlag, -1, -1, 0, 0);
+            SetMenuRow(column, 6, 0, 0, "FACE_F_CHEEKS", p17[CheeksSelection], 0, 4, updateFlag, -1, -1, 0, 0);
+            SetMenuRow(column, 7, 0, 0, "FACE_F_LIPS", p18[LipsSelection], 0, 4, updateFlag, -1, -1, 0, 0);
+            SetMenuRow(column, 8, 0, 0, "FACE_F_JAW", p19[JawSelection], 0, 4, updateFlag, -1, -1, 0, 0);
+            SetMenuRow(column, 9, 0, 0, "FACE_F_CHIN", p20[ChinProfileSelection], 0, 4, updateFlag, -1, -1, 0, 0);
+            SetMenuRow(column, 10, 0, 0, "FACE_F_CHINS", p21[ChinShapeSelection], 0, 4, updateFlag, -1, -1, 0, 0);
 
             // The type is stored before the switch because every branch below reads it back from
             // FeaturesType rather than from the parameter.
@@ -105,7 +105,7 @@ namespace LosSantosHeists.CharacterCreation
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 6, BrowUpDown);
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 7, BrowInOut);
 
-                    SetFeatureGridSlot(3, 0, 0, 0, "FACE_F_UP_B", "FACE_F_DOWN_B", "FACE_F_IN_B", "FACE_F_OUT_B", fVar0, fVar1, 0, bParam1, true);
+                    SetFeatureGridSlot(3, 0, 0, 0, "FACE_F_UP_B", "FACE_F_DOWN_B", "FACE_F_IN_B", "FACE_F_OUT_B", fVar0, fVar1, 0, update, true);
                     break;
                 case 1:
                     if (FeaturesType[index] == 0)
@@ -131,7 +131,7 @@ namespace LosSantosHeists.CharacterCreation
                     // For one-axis features the first and third labels are empty and the integer 1
                     // is passed instead of 0. fVar1 still goes to the menu but is never applied to
                     // the model.
-                    SetFeatureGridSlot(3, 0, 0, 0, "", "FACE_F_WIDE_E", "", "FACE_F_SQUINT", fVar0, fVar1, 1, bParam1, true);
+                    SetFeatureGridSlot(3, 0, 0, 0, "", "FACE_F_WIDE_E", "", "FACE_F_SQUINT", fVar0, fVar1, 1, update, true);
                     break;
                 case 2:
                     if (FeaturesType[index] == 0)
@@ -156,7 +156,7 @@ namespace LosSantosHeists.CharacterCreation
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 0, NoseNarrowWide);
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 1, NoseUpDown);
 
-                    SetFeatureGridSlot(3, 0, 0, 0, "FACE_F_UP_B", "FACE_F_DOWN_B", "FACE_F_NAR_J", "FACE_F_WIDE_J", fVar0, fVar1, 0, bParam1, true);
+                    SetFeatureGridSlot(3, 0, 0, 0, "FACE_F_UP_B", "FACE_F_DOWN_B", "FACE_F_NAR_J", "FACE_F_WIDE_J", fVar0, fVar1, 0, update, true);
                     break;
                 case 3:
                     if (FeaturesType[index] == 0)
@@ -181,7 +181,7 @@ namespace LosSantosHeists.CharacterCreation
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 2, NoseLength);
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 3, NoseCurve);
 
-                    SetFeatureGridSlot(3, 0, 0, 0, "FACE_F_P1_0", "FACE_F_SHORT", "FACE_F_P1_1", "FACE_F_LONG", fVar0, fVar1, 0, bParam1, true);
+                    SetFeatureGridSlot(3, 0, 0, 0, "FACE_F_P1_0", "FACE_F_SHORT", "FACE_F_P1_1", "FACE_F_LONG", fVar0, fVar1, 0, update, true);
                     break;
                 case 4:
                     if (FeaturesType[index] == 0)
@@ -206,7 +206,7 @@ namespace LosSantosHeists.CharacterCreation
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 4, NoseTip);
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 5, NoseBoneTwist);
 
-                    SetFeatureGridSlot(3, 0, 0, 0, "FACE_F_TIPU", "FACE_F_BRL", "FACE_F_TIPD", "FACE_F_BRR", fVar0, fVar1, 0, bParam1, true);
+                    SetFeatureGridSlot(3, 0, 0, 0, "FACE_F_TIPU", "FACE_F_BRL", "FACE_F_TIPD", "FACE_F_BRR", fVar0, fVar1, 0, update, true);
                     break;
                 case 5:
                     if (FeaturesType[index] == 0)
@@ -231,7 +231,7 @@ namespace LosSantosHeists.CharacterCreation
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 8, CheekbonesInOut);
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 9, CheekbonesUpDown);
 
-                    SetFeatureGridSlot(3, 0, 0, 0, "FACE_F_UP_B", "FACE_F_DOWN_B", "FACE_F_IN_B", "FACE_F_OUT_B", fVar0, fVar1, 0, bParam1, true);
+                    SetFeatureGridSlot(3, 0, 0, 0, "FACE_F_UP_B", "FACE_F_DOWN_B", "FACE_F_IN_B", "FACE_F_OUT_B", fVar0, fVar1, 0, update, true);
                     break;
                 case 6:
                     if (FeaturesType[index] == 0)
@@ -254,7 +254,7 @@ namespace LosSantosHeists.CharacterCreation
 
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 10, Cheeks);
 
-                    SetFeatureGridSlot(3, 0, 0, 0, "", "FACE_F_PUFF", "", "FACE_F_GAUNT", fVar0, fVar1, 1, bParam1, true);
+                    SetFeatureGridSlot(3, 0, 0, 0, "", "FACE_F_PUFF", "", "FACE_F_GAUNT", fVar0, fVar1, 1, update, true);
                     break;
                 case 7:
                     if (FeaturesType[index] == 0)
@@ -277,7 +277,7 @@ namespace LosSantosHeists.CharacterCreation
 
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 12, Lips);
 
-                    SetFeatureGridSlot(3, 0, 0, 0, "", "FACE_F_THIN", "", "FACE_F_FAT", fVar0, fVar1, 1, bParam1, true);
+                    SetFeatureGridSlot(3, 0, 0, 0, "", "FACE_F_THIN", "", "FACE_F_FAT", fVar0, fVar1, 1, update, true);
                     break;
                 case 8:
                     if (FeaturesType[index] == 0)
@@ -302,7 +302,7 @@ namespace LosSantosHeists.CharacterCreation
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 13, JawNarrowWide);
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 14, JawRoundSquare);
 
-                    SetFeatureGridSlot(3, 0, 0, 0, "FACE_F_RND", "FACE_F_NAR_J", "FACE_F_SQ_J", "FACE_F_WIDE_J", fVar0, fVar1, 0, bParam1, true);
+                    SetFeatureGridSlot(3, 0, 0, 0, "FACE_F_RND", "FACE_F_NAR_J", "FACE_F_SQ_J", "FACE_F_WIDE_J", fVar0, fVar1, 0, update, true);
                     break;
                 case 9:
                     if (FeaturesType[index] == 0)
@@ -327,7 +327,7 @@ namespace LosSantosHeists.CharacterCreation
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 15, ChinProfileUpDown);
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 16, ChinProfileInOut);
 
-                    SetFeatureGridSlot(3, 0, 0, 0, "FACE_F_UP_B", "FACE_F_DOWN_B", "FACE_F_IN_B", "FACE_F_OUT_B", fVar0, fVar1, 0, bParam1, true);
+                    SetFeatureGridSlot(3, 0, 0, 0, "FACE_F_UP_B", "FACE_F_DOWN_B", "FACE_F_IN_B", "FACE_F_OUT_B", fVar0, fVar1, 0, update, true);
                     break;
                 case 10:
                     if (FeaturesType[index] == 0)
@@ -354,23 +354,23 @@ namespace LosSantosHeists.CharacterCreation
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 18, ChinRoundedBum);
                     Function.Call(Hash.SET_PED_MICRO_MORPH, Game.Player.Character, 17, ChinSquarePointed);
 
-                    SetFeatureGridSlot(3, 0, 0, 0, "FACE_F_RDD", "FACE_F_BUM", "FACE_F_SQ_CH", "FACE_F_PTD", fVar0, fVar1, 0, bParam1, true);
+                    SetFeatureGridSlot(3, 0, 0, 0, "FACE_F_RDD", "FACE_F_BUM", "FACE_F_SQ_CH", "FACE_F_PTD", fVar0, fVar1, 0, update, true);
                     break;
             }
 
             // The help text is set before the column is rebuilt or updated, on both paths.
             SetDescription(1, "FACE_FEAT_H", false, -1, "");
-            if (!(bParam1))
+            if (!(update))
             {
-                // Column 3 is set up before the list column iVar0, matching the reverse order in
+                // Column 3 is set up before the list column (column), matching the reverse order in
                 // which the two were cleared above.
                 DisplayColumn(3);
-                DisplayColumn(iVar0);
-                SetColumnFocus(iVar0, 1, 1);
-                InitColumnScroll(iVar0, 1, 1, 1, 0, 0);
-                SetColumnHighlight(iVar0, 0, 1);
-                SetColumnCanJump(iVar0, 1);
-                ShowOnlyColumn(iVar0);
+                DisplayColumn(column);
+                SetColumnFocus(column, 1, 1);
+                InitColumnScroll(column, 1, 1, 1, 0, 0);
+                SetColumnHighlight(column, 0, 1);
+                SetColumnCanJump(column, 1);
+                ShowOnlyColumn(column);
                 ShowColumn(3, 1);
             }
             else
@@ -378,11 +378,11 @@ namespace LosSantosHeists.CharacterCreation
                 // On the update path the highlighted row is moved to CurrentSelection only when
                 // updateSelection is true, so repeated slider updates can leave the cursor where
                 // it is.
-                if (bParam1)
+                if (update)
                 {
                     if (updateSelection)
                     {
-                        SetColumnHighlight(iVar0, CurrentSelection, 1);
+                        SetColumnHighlight(column, CurrentSelection, 1);
                     }
                 }
             }
@@ -391,10 +391,10 @@ namespace LosSantosHeists.CharacterCreation
         /// Sends INIT_COLUMN_SCROLL for a column. The two fixed booleans sit between the caller's
         /// integers in the order the frontend method reads its parameters.
         /// </summary>
-        void InitColumnScroll(int iParam0, int iParam1, int iParam2, int iParam3, int iParam4, int bParam5)
+        void InitColumnScroll(int column, int iParam1, int iParam2, int iParam3, int iParam4, int bParam5)
         {
             Function.Call(Hash.BEGIN_SCALEFORM_MOVIE_METHOD_ON_FRONTEND, "INIT_COLUMN_SCROLL");
-            Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam0);
+            Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, column);
             Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_BOOL, false);
             Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam1);
             Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam2);
@@ -407,23 +407,23 @@ namespace LosSantosHeists.CharacterCreation
 
 
         /// <summary>
-        /// Writes one grid slot with four edge labels and two slider values. bParam11 selects
+        /// Writes one grid slot with four edge labels and two slider values. update selects
         /// UPDATE_SLOT over SET_DATA_SLOT. Parameters are pushed only if the method could be
         /// started, so a failed begin sends nothing and skips the end call.
         /// </summary>
-        void SetFeatureGridSlot(int iParam0, int iParam1, int iParam2, int iParam3, string sParam4, string sParam5, string sParam6, string sParam7, float fParam8, float fParam9, int iParam10, bool bParam11, bool bParam12)
+        void SetFeatureGridSlot(int column, int slot, int menuId, int uniqueId, string sParam4, string sParam5, string sParam6, string sParam7, float fParam8, float fParam9, int iParam10, bool update, bool bParam12)
         {
-            string sVar0 = "SET_DATA_SLOT";
-            if (bParam11)
+            string method = "SET_DATA_SLOT";
+            if (update)
             {
-                sVar0 = "UPDATE_SLOT";
+                method = "UPDATE_SLOT";
             }
-            if (Function.Call<bool>(Hash.BEGIN_SCALEFORM_MOVIE_METHOD_ON_FRONTEND, sVar0))
+            if (Function.Call<bool>(Hash.BEGIN_SCALEFORM_MOVIE_METHOD_ON_FRONTEND, method))
             {
-                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam0);
-                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam1);
-                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam2);
-                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam3);
+                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, column);
+                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, slot);
+                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, menuId);
+                Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, uniqueId);
                 Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, 0);
                 Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, 0);
                 Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, 1);
@@ -442,169 +442,169 @@ namespace LosSantosHeists.CharacterCreation
 
         /// <summary>
         /// Applies every appearance layer (hair, overlays, eye colour) to the player and fills the
-        /// appearance menu column. With bParam1 false the columns are cleared first and the column
+        /// appearance menu column. With update false the columns are cleared first and the column
         /// is initialised and focused afterwards.
         /// </summary>
-        void UpdateAppearancePreview(PreviewData data, bool bParam1)
+        void UpdateAppearancePreview(PreviewData data, bool update)
         {
             PreviewData _uParam00 = data;
-            int iVar0 = GetMenuColumn(4);
+            int column = GetMenuColumn(4);
 
-            if (!(bParam1))
+            if (!(update))
             {
                 SetOpenMenu(data, 4);
-                SetDataSlotEmpty(iVar0);
+                SetDataSlotEmpty(column);
                 SetDataSlotEmpty(7);
             }
-            // iVar1 is set to -1 and then at once to 0, so the initial row is always 0.
-            int iVar1 = -1;
-            if (iVar1 == -1)
+            // initialRow is set to -1 and then at once to 0, so the initial row is always 0.
+            int initialRow = -1;
+            if (initialRow == -1)
             {
-                iVar1 = 0;
+                initialRow = 0;
             }
-            int iVar3 = Convert.ToInt32(bParam1);
-            string sVar0 = "";
-            int iVar9;
+            int updateFlag = Convert.ToInt32(update);
+            string eyebrowLabel = "";
+            int eyebrowOverlay;
             // Selection 0 means the layer is off. It sends overlay index 255 and shows the NONE
             // label. Otherwise the eyebrow uses the selection itself as both label and overlay
             // index. The layers below use selection minus one, so selection 3 shows label suffix 2
             // and applies overlay 2.
             if (EyeBrowSelection == 0)
             {
-                sVar0 = "NONE";
-                iVar9 = 255;
+                eyebrowLabel = "NONE";
+                eyebrowOverlay = 255;
             }
             else
             {
-                sVar0 = "CC_EYEBRW_" + (EyeBrowSelection).ToString();
-                iVar9 = EyeBrowSelection;
+                eyebrowLabel = "CC_EYEBRW_" + (EyeBrowSelection).ToString();
+                eyebrowOverlay = EyeBrowSelection;
             }
-            string sVar1 = "";
-            int iVar10;
+            string beardLabel = "";
+            int beardOverlay;
             if (FacialHairSelection == 0)
             {
                 // The off-state label for the beard is a named entry instead of NONE, but 255 is
                 // still sent.
-                sVar1 = "BERD_P1_0_0";
-                iVar10 = 255;
+                beardLabel = "BERD_P1_0_0";
+                beardOverlay = 255;
             }
             else
             {
-                int iVar11 = FacialHairSelection - 1;
-                sVar1 = "CC_BEARD_" + (iVar11).ToString();
-                iVar10 = iVar11;
+                int beardIndex = FacialHairSelection - 1;
+                beardLabel = "CC_BEARD_" + (beardIndex).ToString();
+                beardOverlay = beardIndex;
             }
-            string sVar2 = "";
-            int iVar2;
+            string blemishesLabel = "";
+            int blemishesOverlay;
             if (SkinBlemishesSelection == 0)
             {
-                sVar2 = "NONE";
-                iVar2 = 255;
+                blemishesLabel = "NONE";
+                blemishesOverlay = 255;
             }
             else
             {
-                int iVar12 = SkinBlemishesSelection - 1;
-                sVar2 = "CC_SKINBLEM_" + (iVar12).ToString();
-                iVar2 = iVar12;
+                int blemishesIndex = SkinBlemishesSelection - 1;
+                blemishesLabel = "CC_SKINBLEM_" + (blemishesIndex).ToString();
+                blemishesOverlay = blemishesIndex;
             }
-            string sVar3 = "";
-            int iVar4;
+            string agingLabel = "";
+            int agingOverlay;
             if (SkinAgingSelection == 0)
             {
-                sVar3 = "NONE";
-                iVar4 = 255;
+                agingLabel = "NONE";
+                agingOverlay = 255;
             }
             else
             {
-                int iVar13 = SkinAgingSelection - 1;
-                sVar3 = "CC_SKINAGE_" + (iVar13).ToString();
-                iVar4 = iVar13;
+                int agingIndex = SkinAgingSelection - 1;
+                agingLabel = "CC_SKINAGE_" + (agingIndex).ToString();
+                agingOverlay = agingIndex;
             }
-            string sVar4 = "";
-            int iVar5;
+            string complexionLabel = "";
+            int complexionOverlay;
             if (SkinCompSelection == 0)
             {
-                sVar4 = "NONE";
-                iVar5 = 255;
+                complexionLabel = "NONE";
+                complexionOverlay = 255;
             }
             else
             {
-                int iVar14 = SkinCompSelection - 1;
-                sVar4 = "CC_SKINCOM_" + (iVar14).ToString();
-                iVar5 = iVar14;
+                int complexionIndex = SkinCompSelection - 1;
+                complexionLabel = "CC_SKINCOM_" + (complexionIndex).ToString();
+                complexionOverlay = complexionIndex;
             }
-            string sVar5 = "";
-            int iVar6;
+            string molesLabel = "";
+            int molesOverlay;
             if (MoleFrecklesSelection == 0)
             {
-                sVar5 = "NONE";
-                iVar6 = 255;
+                molesLabel = "NONE";
+                molesOverlay = 255;
             }
             else
             {
-                int iVar15 = MoleFrecklesSelection - 1;
-                sVar5 = "CC_MOLEFRECK_" + (iVar15).ToString();
-                iVar6 = iVar15;
+                int molesIndex = MoleFrecklesSelection - 1;
+                molesLabel = "CC_MOLEFRECK_" + (molesIndex).ToString();
+                molesOverlay = molesIndex;
             }
-            string sVar6 = "";
-            int iVar7;
+            string damageLabel = "";
+            int damageOverlay;
             if (SkinDamageSelection == 0)
             {
-                sVar6 = "NONE";
-                iVar7 = 255;
+                damageLabel = "NONE";
+                damageOverlay = 255;
             }
             else
             {
-                int iVar16 = SkinDamageSelection - 1;
-                sVar6 = "CC_SUND_" + (iVar16).ToString();
-                iVar7 = iVar16;
+                int damageIndex = SkinDamageSelection - 1;
+                damageLabel = "CC_SUND_" + (damageIndex).ToString();
+                damageOverlay = damageIndex;
             }
             // Eye colour has no off state, so the label suffix is the selection as given.
-            string sVar7 = "FACE_E_C_" + (EyeColorSelection).ToString();
-            string sVar9 = "";
-            int iVar8;
+            string eyeColorLabel = "FACE_E_C_" + (EyeColorSelection).ToString();
+            string eyeMakeupLabel = "";
+            int eyeMakeupOverlay;
             if (EyeMakeupSelection == 0)
             {
-                sVar9 = "NONE";
-                iVar8 = 255;
+                eyeMakeupLabel = "NONE";
+                eyeMakeupOverlay = 255;
             }
             else
             {
-                int iVar18 = EyeMakeupSelection - 1;
-                sVar9 = "CC_MKUP_" + (iVar18).ToString();
-                iVar8 = iVar18;
+                int eyeMakeupIndex = EyeMakeupSelection - 1;
+                eyeMakeupLabel = "CC_MKUP_" + (eyeMakeupIndex).ToString();
+                eyeMakeupOverlay = eyeMakeupIndex;
             }
-            string sVar10 = "";
-            int iVar17;
+            string lipstickLabel = "";
+            int lipstickOverlay;
             if (LipstickSelection == 0)
             {
-                sVar10 = "NONE";
-                iVar17 = 255;
+                lipstickLabel = "NONE";
+                lipstickOverlay = 255;
             }
             else
             {
-                int iVar19 = LipstickSelection - 1;
-                sVar10 = "CC_LIPSTICK_" + (iVar19).ToString();
-                iVar17 = iVar19;
+                int lipstickIndex = LipstickSelection - 1;
+                lipstickLabel = "CC_LIPSTICK_" + (lipstickIndex).ToString();
+                lipstickOverlay = lipstickIndex;
             }
 
             // Every layer is applied on each call, not just the changed one, so the model always
             // matches all current selections.
             Function.Call(Hash.SET_PED_COMPONENT_VARIATION, Game.Player.Character, 2, HairSelection, 0, false);
             Function.Call(Hash.SET_PED_HAIR_TINT, Game.Player.Character, HairColor, 0);
-            Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 2, iVar9, EyeBrowOpacity);
+            Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 2, eyebrowOverlay, EyeBrowOpacity);
             // The cast to dynamic changes how the colour value is passed to Function.Call. Eyebrow
             // and beard use tint type 1 and lipstick uses tint type 2.
             Function.Call(Hash.SET_PED_HEAD_OVERLAY_TINT, Game.Player.Character, 2, 1, (dynamic)EyeBrowColor, 0);
-            Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 1, iVar10, FacialHairOpacity);
+            Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 1, beardOverlay, FacialHairOpacity);
             Function.Call(Hash.SET_PED_HEAD_OVERLAY_TINT, Game.Player.Character, 1, 1, (dynamic)FacialHairColor, 0);
-            Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 0, iVar2, SkinBlemishesOpacity);
-            Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 3, iVar4, SkinAgingOpacity);
-            Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 6, iVar5, SkinCompOpacity);
-            Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 9, iVar6, MoleFrecklesOpacity);
-            Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 7, iVar7, SkinDamageOpacity);
-            Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 4, iVar8, EyeMakeupOpacity);
-            Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 8, iVar17, LipstickOpacity);
+            Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 0, blemishesOverlay, SkinBlemishesOpacity);
+            Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 3, agingOverlay, SkinAgingOpacity);
+            Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 6, complexionOverlay, SkinCompOpacity);
+            Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 9, molesOverlay, MoleFrecklesOpacity);
+            Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 7, damageOverlay, SkinDamageOpacity);
+            Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 4, eyeMakeupOverlay, EyeMakeupOpacity);
+            Function.Call(Hash.SET_PED_HEAD_OVERLAY, Game.Player.Character, 8, lipstickOverlay, LipstickOpacity);
             Function.Call(Hash.SET_PED_HEAD_OVERLAY_TINT, Game.Player.Character, 8, 2, (dynamic)LipstickColor, 0);
             Function.Call(Hash.SET_HEAD_BLEND_EYE_COLOR, Game.Player.Character, EyeColorSelection);
 
@@ -617,35 +617,35 @@ namespace LosSantosHeists.CharacterCreation
 
             // The hair label depends on gender because the male and female hair lists differ;
             // GenderSelection 1 picks F and any other value picks M.
-            SetMenuRow(iVar0, 0, 0, 0, "FACE_HAIR", "CC_" + sGender + "_HS_" + (HairSelection).ToString(), 0, 4, iVar3, -1, -1, 0, 0);
-            SetMenuRow(iVar0, 1, 0, 0, "FACE_F_EYEBR", sVar0, 0, 4, iVar3, -1, -1, 0, 0);
-            SetMenuRow(iVar0, 2, 0, 0, "FACE_F_BEARD", sVar1, 0, 4, iVar3, -1, -1, 0, 0);
-            SetMenuRow(iVar0, 3, 0, 0, "FACE_F_SKINB", sVar2, 0, 4, iVar3, -1, -1, 0, 0);
-            SetMenuRow(iVar0, 4, 0, 0, "FACE_F_SKINA", sVar3, 0, 4, iVar3, -1, -1, 0, 0);
-            SetMenuRow(iVar0, 5, 0, 0, "FACE_F_SKC", sVar4, 0, 4, iVar3, -1, -1, 0, 0);
-            SetMenuRow(iVar0, 6, 0, 0, "FACE_F_MOLE", sVar5, 0, 4, iVar3, -1, -1, 0, 0);
-            SetMenuRow(iVar0, 7, 0, 0, "FACE_F_SUND", sVar6, 0, 4, iVar3, -1, -1, 0, 0);
-            SetMenuRow(iVar0, 8, 0, 0, "FACE_APP_EYE", sVar7, 0, 4, iVar3, -1, -1, 0, 0);
-            SetMenuRow(iVar0, 9, 0, 0, "FACE_F_EYEM", sVar9, 0, 4, iVar3, -1, -1, 0, 0);
-            SetMenuRow(iVar0, 10, 0, 0, "FACE_F_LIPST", sVar10, 0, 4, iVar3, -1, -1, 0, 0);
-            SetColumnTitle(iVar0, bannerText, "FACE_APPT", "", 0, 0);
-            int iVar20 = GetAppearanceAttribute(data);
+            SetMenuRow(column, 0, 0, 0, "FACE_HAIR", "CC_" + sGender + "_HS_" + (HairSelection).ToString(), 0, 4, updateFlag, -1, -1, 0, 0);
+            SetMenuRow(column, 1, 0, 0, "FACE_F_EYEBR", eyebrowLabel, 0, 4, updateFlag, -1, -1, 0, 0);
+            SetMenuRow(column, 2, 0, 0, "FACE_F_BEARD", beardLabel, 0, 4, updateFlag, -1, -1, 0, 0);
+            SetMenuRow(column, 3, 0, 0, "FACE_F_SKINB", blemishesLabel, 0, 4, updateFlag, -1, -1, 0, 0);
+            SetMenuRow(column, 4, 0, 0, "FACE_F_SKINA", agingLabel, 0, 4, updateFlag, -1, -1, 0, 0);
+            SetMenuRow(column, 5, 0, 0, "FACE_F_SKC", complexionLabel, 0, 4, updateFlag, -1, -1, 0, 0);
+            SetMenuRow(column, 6, 0, 0, "FACE_F_MOLE", molesLabel, 0, 4, updateFlag, -1, -1, 0, 0);
+            SetMenuRow(column, 7, 0, 0, "FACE_F_SUND", damageLabel, 0, 4, updateFlag, -1, -1, 0, 0);
+            SetMenuRow(column, 8, 0, 0, "FACE_APP_EYE", eyeColorLabel, 0, 4, updateFlag, -1, -1, 0, 0);
+            SetMenuRow(column, 9, 0, 0, "FACE_F_EYEM", eyeMakeupLabel, 0, 4, updateFlag, -1, -1, 0, 0);
+            SetMenuRow(column, 10, 0, 0, "FACE_F_LIPST", lipstickLabel, 0, 4, updateFlag, -1, -1, 0, 0);
+            SetColumnTitle(column, bannerText, "FACE_APPT", "", 0, 0);
+            int attribute = GetAppearanceAttribute(data);
             // If the stored selection for this menu cannot be restored, selection falls back to
             // row 0.
-            if (!(FillAppearanceOption(_uParam00, iVar20)))
+            if (!(FillAppearanceOption(_uParam00, attribute)))
             {
                 FillAppearanceOption(_uParam00, 0);
             }
-            if (!(bParam1))
+            if (!(update))
             {
-                DisplayColumn(iVar0);
-                SetColumnFocus(iVar0, 1, 1);
-                SetColumnHighlight(iVar0, iVar1, 1);
-                SetColumnCanJump(iVar0, 1);
-                ShowOnlyColumn(iVar0);
+                DisplayColumn(column);
+                SetColumnFocus(column, 1, 1);
+                SetColumnHighlight(column, initialRow, 1);
+                SetColumnCanJump(column, 1);
+                ShowOnlyColumn(column);
                 ShowColumn(7, 1);
-                InitColumnScroll(iVar0, 1, 1, 1, 0, 0);
-                SetDescription(iVar0, "FACE_APP_H", false, -1, "");
+                InitColumnScroll(column, 1, 1, 1, 0, 0);
+                SetDescription(column, "FACE_APP_H", false, -1, "");
                 SetColumnHighlight(7, 0);
                 InitColorPanel(data, false, true);
             }

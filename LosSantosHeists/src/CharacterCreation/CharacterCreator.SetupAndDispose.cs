@@ -18,54 +18,54 @@ namespace LosSantosHeists.CharacterCreation
     public partial class CharacterCreator : Script 
     {
         /// <summary>
-        /// When the colour column is enabled, iParam4 is shown as a one-based number, so a value of
+        /// When the colour column is enabled, colour is shown as a one-based number, so a value of
         /// 2 is shown as 3. When it is disabled, both numbers are set to -1, and SetColumnTitleWithOpacity then
         /// adds no integer text components.
         /// </summary>
-        private void UpdateAppearancePanel(PreviewData data, bool bParam1, bool iParam2, float fParam3, int iParam4, int iParam5)
+        private void UpdateAppearancePanel(PreviewData data, bool showColour, bool showOpacity, float opacityValue, int colour, int colourCount)
         {
             // An opacity of -1 and an empty title are the values passed when the opacity column is
             // turned off.
             float opacity = -1;
             string opacityTitle = string.Empty;
             string colourTitle = String.Empty;
-            if (iParam2) {
-                opacity = fParam3;
+            if (showOpacity) {
+                opacity = opacityValue;
                 opacityTitle = "FACE_OPAC";
             }
-            if (bParam1) {
+            if (showColour) {
                 colourTitle = "FACE_COLOUR";
-                iParam4 = iParam4 + 1;
+                colour = colour + 1;
             }
             else {
-                iParam4 = -1;
-                iParam5 = -1;
+                colour = -1;
+                colourCount = -1;
                 // SetDataSlotEmpty(7) is called twice with the same argument before the column title is
                 // written.
                 SetDataSlotEmpty(7);
                 SetDataSlotEmpty(7);
             }
-            SetColumnTitleWithOpacity(7, opacityTitle, colourTitle, opacity, iParam4, iParam5, false);
+            SetColumnTitleWithOpacity(7, opacityTitle, colourTitle, opacity, colour, colourCount, false);
         }
-        private void SetColumnTitleWithOpacity(int iParam0, String sParam1, dynamic sParam2, dynamic fParam3, int iParam4, int iParam5, bool bParam6)
+        private void SetColumnTitleWithOpacity(int column, String title, dynamic countLabel, dynamic opacity, int firstNumber, int secondNumber, bool bParam6)
         {
             // Parameters are pushed only when the frontend method call could be started. The order
             // must match what SET_COLUMN_TITLE expects: column index, title, formatted string,
             // opacity, flag.
             if (GTA.Native.Function.Call<bool>(GTA.Native.Hash.BEGIN_SCALEFORM_MOVIE_METHOD_ON_FRONTEND, "SET_COLUMN_TITLE")) {
-                GTA.Native.Function.Call(GTA.Native.Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, iParam0);
-                AddScaleformLabel(sParam1);
-                GTA.Native.Function.Call(GTA.Native.Hash.BEGIN_TEXT_COMMAND_SCALEFORM_STRING, sParam2);
+                GTA.Native.Function.Call(GTA.Native.Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, column);
+                AddScaleformLabel(title);
+                GTA.Native.Function.Call(GTA.Native.Hash.BEGIN_TEXT_COMMAND_SCALEFORM_STRING, countLabel);
                 // A value of -1 means "no number", so the scaleform string gets zero, one or two
                 // integer components.
-                if (iParam4 != -1) {
-                    GTA.Native.Function.Call(GTA.Native.Hash.ADD_TEXT_COMPONENT_INTEGER, iParam4);
+                if (firstNumber != -1) {
+                    GTA.Native.Function.Call(GTA.Native.Hash.ADD_TEXT_COMPONENT_INTEGER, firstNumber);
                 }
-                if (iParam5 != -1) {
-                    GTA.Native.Function.Call(GTA.Native.Hash.ADD_TEXT_COMPONENT_INTEGER, iParam5);
+                if (secondNumber != -1) {
+                    GTA.Native.Function.Call(GTA.Native.Hash.ADD_TEXT_COMPONENT_INTEGER, secondNumber);
                 }
                 GTA.Native.Function.Call(GTA.Native.Hash.END_TEXT_COMMAND_SCALEFORM_STRING);
-                GTA.Native.Function.Call(GTA.Native.Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_FLOAT, fParam3);
+                GTA.Native.Function.Call(GTA.Native.Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_FLOAT, opacity);
                 GTA.Native.Function.Call(GTA.Native.Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_BOOL, bParam6);
                 GTA.Native.Function.Call(GTA.Native.Hash.END_SCALEFORM_MOVIE_METHOD);
             }

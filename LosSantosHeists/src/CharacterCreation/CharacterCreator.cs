@@ -718,7 +718,7 @@ namespace LosSantosHeists.CharacterCreation
 			this.DisplayDataSlot(slot);
 		}
 		private int SoundID;
-		private string sVar1;
+		private string customiseAnimDict;
 
 		public CharacterCreator()
 		{
