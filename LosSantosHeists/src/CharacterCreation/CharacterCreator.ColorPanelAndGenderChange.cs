@@ -208,12 +208,12 @@ namespace LosSantosHeists.CharacterCreation
 
         private unsafe void GenderChange()
         {
-            string[] s = new string[2] { "FACE_MALE", "FACE_FEMALE" };
-            SetMenuRow(0, 0, 0, 0, "FACE_SEX", s[GenderSelection], 0, 4, 1, -1, -1, 0, 0);
+            string[] genderLabels = new string[2] { "FACE_MALE", "FACE_FEMALE" };
+            SetMenuRow(0, 0, 0, 0, "FACE_SEX", genderLabels[GenderSelection], 0, 4, 1, -1, -1, 0, 0);
             PedHash pedHash = PedHash.FreemodeMale01;
             // The gender is read back from the label array, so GenderSelection must already be 0
             // or 1 here. Any other value throws IndexOutOfRange in the SetMenuRow call above.
-            if (s[GenderSelection] == "FACE_FEMALE")
+            if (genderLabels[GenderSelection] == "FACE_FEMALE")
             {
                 pedHash = PedHash.FreemodeFemale01;
                 GenderSelection = 1;
@@ -289,29 +289,29 @@ namespace LosSantosHeists.CharacterCreation
             Function.Call(Hash.REQUEST_ANIM_DICT, customiseAnimDict);
             // This is a ten-second budget in game-clock milliseconds. For example, if GameTime is
             // 50000 at the request, the wait throws once GameTime passes 60000.
-            int num1 = Game.GameTime + 10000;
+            int animTimeout = Game.GameTime + 10000;
             // The loop yields each frame with Wait(0), so the dictionary can stream in across
             // frames. It ends only when the dictionary has loaded or when the timeout throws.
             while (!Function.Call<bool>(Hash.HAS_ANIM_DICT_LOADED, customiseAnimDict))
             {
-                if (Game.GameTime > num1)
+                if (Game.GameTime > animTimeout)
                 {
                     throw new Exception("ERROR: Timed out while loading the following animation: " + customiseAnimDict);
                 }
                 GTA.Script.Wait(0);
             }
-            int index = 0;
-            Function.Call(Hash.OPEN_SEQUENCE_TASK, (void*)&index);
+            int sequence = 0;
+            Function.Call(Hash.OPEN_SEQUENCE_TASK, (void*)&sequence);
             // The sequence is built with ped argument 0 so the animation is stored in the open
             // sequence instead of running on a ped. It only plays once TASK_PERFORM_SEQUENCE hands
             // it to the player's character.
             Function.Call(Hash.TASK_PLAY_ANIM, 0, customiseAnimDict, "Loop", 8.0f, -4f, -1, 513, 0.0f, false, false, false);
-            Function.Call(Hash.CLOSE_SEQUENCE_TASK, index);
-            Function.Call(Hash.TASK_PERFORM_SEQUENCE, Game.Player.Character, index);
+            Function.Call(Hash.CLOSE_SEQUENCE_TASK, sequence);
+            Function.Call(Hash.TASK_PERFORM_SEQUENCE, Game.Player.Character, sequence);
             // Clearing right after TASK_PERFORM_SEQUENCE releases the sequence slot while the
             // character keeps the task it was given. Clearing before the perform call would give
             // the character nothing to play.
-            Function.Call(Hash.CLEAR_SEQUENCE_TASK, (void*)&index);
+            Function.Call(Hash.CLEAR_SEQUENCE_TASK, (void*)&sequence);
             Game.Player.Character.IsPositionFrozen = false;
         }
 

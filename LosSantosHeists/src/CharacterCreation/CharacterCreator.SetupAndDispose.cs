@@ -227,10 +227,10 @@ namespace LosSantosHeists.CharacterCreation
             GTA.Native.Function.Call(Hash.STOP_CAM_SHAKING, Cam1.Handle, true);
 
             int sequence = 0;
-            string gender = "mp_character_creation@customise@male_a";
+            string animDict = "mp_character_creation@customise@male_a";
 
-            GTA.Native.Function.Call(Hash.REQUEST_ANIM_DICT, gender);
-            while (!GTA.Native.Function.Call<bool>(Hash.HAS_ANIM_DICT_LOADED, gender))
+            GTA.Native.Function.Call(Hash.REQUEST_ANIM_DICT, animDict);
+            while (!GTA.Native.Function.Call<bool>(Hash.HAS_ANIM_DICT_LOADED, animDict))
             {
                 Script.Wait(0);
             }
@@ -241,8 +241,8 @@ namespace LosSantosHeists.CharacterCreation
 
             // The intro plays at the fixed staging position and rotation, then the looping idle
             // runs with a -1 duration until the tasks are cleared on exit.
-            GTA.Native.Function.Call(Hash.TASK_PLAY_ANIM_ADVANCED, 0, gender, "Intro", GetCreatorPosition().X, GetCreatorPosition().Y, GetCreatorPosition().Z, GetCreatorRotation().X, GetCreatorRotation().Y, GetCreatorRotation().Z, 8f, -8f, -1, 4608, 0f, 2, 0);
-            GTA.Native.Function.Call(Hash.TASK_PLAY_ANIM, 0, gender, "Loop", 8f, -4f, -1, 513, 0.0f, false, false, false);
+            GTA.Native.Function.Call(Hash.TASK_PLAY_ANIM_ADVANCED, 0, animDict, "Intro", GetCreatorPosition().X, GetCreatorPosition().Y, GetCreatorPosition().Z, GetCreatorRotation().X, GetCreatorRotation().Y, GetCreatorRotation().Z, 8f, -8f, -1, 4608, 0f, 2, 0);
+            GTA.Native.Function.Call(Hash.TASK_PLAY_ANIM, 0, animDict, "Loop", 8f, -4f, -1, 513, 0.0f, false, false, false);
 
             GTA.Native.Function.Call(Hash.CLOSE_SEQUENCE_TASK, sequence);
             GTA.Native.Function.Call(Hash.TASK_PERFORM_SEQUENCE, GTA.Game.Player.Character, sequence);

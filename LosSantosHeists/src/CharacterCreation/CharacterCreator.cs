@@ -105,7 +105,7 @@ namespace LosSantosHeists.CharacterCreation
 			Function.Call(Hash.BEGIN_TEXT_COMMAND_SCALEFORM_STRING, label);
 			Function.Call(Hash.END_TEXT_COMMAND_SCALEFORM_STRING);
 		}
-		private void DisplayDataSlot(int slot)
+		private void DisplayDataSlot(int column)
 		{
 			if (Function.Call<bool>(Hash.BEGIN_SCALEFORM_MOVIE_METHOD_ON_FRONTEND, new InputArgument[]
 			{
@@ -114,7 +114,7 @@ namespace LosSantosHeists.CharacterCreation
 			{
 				Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, new InputArgument[]
 				{
-					slot
+					column
 				});
 				Function.Call(Hash.END_SCALEFORM_MOVIE_METHOD, new InputArgument[0]);
 			}
@@ -657,7 +657,7 @@ namespace LosSantosHeists.CharacterCreation
 				Function.Call(Hash.END_SCALEFORM_MOVIE_METHOD, new InputArgument[0]);
 			}
 		}
-		public void SetDataSlotEmpty(int slot)
+		public void SetDataSlotEmpty(int column)
 		{
 			Function.Call(Hash.BEGIN_SCALEFORM_MOVIE_METHOD_ON_FRONTEND, new InputArgument[]
 			{
@@ -665,7 +665,7 @@ namespace LosSantosHeists.CharacterCreation
 			});
 			Function.Call(Hash.SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT, new InputArgument[]
 			{
-				slot
+				column
 			});
 			Function.Call(Hash.END_SCALEFORM_MOVIE_METHOD, new InputArgument[0]);
 		}
@@ -713,9 +713,9 @@ namespace LosSantosHeists.CharacterCreation
 				Function.Call(Hash.END_SCALEFORM_MOVIE_METHOD, new InputArgument[0]);
 			}
 		}
-		private void DisplayColumn(int slot)
+		private void DisplayColumn(int column)
 		{
-			this.DisplayDataSlot(slot);
+			this.DisplayDataSlot(column);
 		}
 		private int SoundID;
 		private string customiseAnimDict;
