@@ -11,29 +11,25 @@ namespace LosSantosHeists.CharacterCreation
     {
         private unsafe void InitColorPanel(PreviewData data, bool isLipStick, bool fillColours = true)
         {
-            PreviewData _uParam0 = data;
-
-            PreviewData _uvar0 = data;
             int attribute = this.GetAppearanceAttribute(data);
-            int isOverlay = _uvar0.IsOverlay;
+            int isOverlay = data.IsOverlay;
             int iVar2 = this.func_1541(data, attribute);
             int tint = 0;
             int slot = 0;
             int red = 0;
             int green = 0;
             int blue = 0;
-            this.FillAppearanceOption(_uParam0, attribute);
+            this.FillAppearanceOption(data, attribute);
             // The column-7 call is made twice before the new slots are written. Keep both calls so
             // any existing data is cleared before the colours are added.
             this.SetDataSlotEmpty(7);
             this.SetDataSlotEmpty(7);
-            bool flag = fillColours;
-            // All 28 tint indices are visited, and the slot index slot advances only when a
+            // All 28 tint indices are visited, and the slot index advances only when a
             // colour is written. When fillColours is false, no slots are filled, but the loop still
             // waits 28 frames.
             while (tint < 28)
             {
-                if (flag && !isLipStick)
+                if (fillColours && !isLipStick)
                 {
                     // The native writes the red, green and blue parts through the pointers into
                     // the locals. This is why the method is unsafe and why the locals are set to
@@ -44,7 +40,7 @@ namespace LosSantosHeists.CharacterCreation
                     SetColorDataSlot(7, slot, red, green, blue);
                     ++slot;
                 }
-                else if (flag && isLipStick)
+                else if (fillColours && isLipStick)
                 {
                     Function.Call(Hash.GET_PED_MAKEUP_TINT_COLOR, tint, (void*)&red, (void*)&green, (void*)&blue);
                     SetColorDataSlot(7, slot, red, green, blue);
@@ -58,7 +54,7 @@ namespace LosSantosHeists.CharacterCreation
             // Column 7 is shown only after every slot is filled, and then its first entry is
             // highlighted.
             this.DisplayColumn(7);
-            this.UpdateAppearancePanel(_uParam0, true, true, -1f, 0, 0);
+            this.UpdateAppearancePanel(data, true, true, -1f, 0, 0);
             this.SetColumnHighlight(7, 0);
         }
 
@@ -250,7 +246,7 @@ namespace LosSantosHeists.CharacterCreation
             SkinTone = 50;
             // Mom and Dad fill both the shape and the skin parents, and the third parent is 0. The
             // mix values are the stored percentages divided by 100.
-            Function.Call(Hash.SET_PED_HEAD_BLEND_DATA, Game.Player.Character, Mom, Dad, 0, Mom, Dad, 0, (float)(Resemblance / 100), (float)(SkinTone / 100), 0.0f, false);
+            Function.Call(Hash.SET_PED_HEAD_BLEND_DATA, Game.Player.Character, Mom, Dad, 0, Mom, Dad, 0, Resemblance / 100, SkinTone / 100, 0.0f, false);
             if (GenderSelection == 0)
             {
                 // Only the male model gets the default variation reset before the explicit outfit.

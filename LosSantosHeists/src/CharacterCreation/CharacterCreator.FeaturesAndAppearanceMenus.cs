@@ -447,7 +447,6 @@ namespace LosSantosHeists.CharacterCreation
         /// </summary>
         void UpdateAppearancePreview(PreviewData data, bool update)
         {
-            PreviewData _uParam00 = data;
             int column = GetMenuColumn(4);
 
             if (!(update))
@@ -632,9 +631,9 @@ namespace LosSantosHeists.CharacterCreation
             int attribute = GetAppearanceAttribute(data);
             // If the stored selection for this menu cannot be restored, selection falls back to
             // row 0.
-            if (!(FillAppearanceOption(_uParam00, attribute)))
+            if (!(FillAppearanceOption(data, attribute)))
             {
-                FillAppearanceOption(_uParam00, 0);
+                FillAppearanceOption(data, 0);
             }
             if (!(update))
             {
