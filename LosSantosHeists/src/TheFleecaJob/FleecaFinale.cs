@@ -19,10 +19,10 @@ namespace LosSantosHeists.TheFleecaJob
     public class FleecaFinale : MissionBase
     {
         /// <summary>
-        /// The iVar0 to iVar5 fields are one-shot flags, each set to 1 once its stage has started a
+        /// The ...DialogueStarted fields are one-shot flags, each set to 1 once its stage has started a
         /// conversation, so the dialogue is not restarted every tick. CleanUp sets them back to 0.
         /// </summary>
-        private int sceneanim, iVar0, iVar1, iVar2, iVar3, iVar4, iVar5, iVar6, AlarmSoundID, TrackifyScaleform, HeistCelebScaleform, HeistCelebBGScaleform, HeistCelebFGScaleform;
+        private int sceneanim, FactoryDialogueStarted, BankDriveDialogueStarted, VaultPromptDialogueStarted, CCTVDialogueStarted, DrillDialogueStarted, PickupDialogueStarted, iVar6, AlarmSoundID, TrackifyScaleform, HeistCelebScaleform, HeistCelebBGScaleform, HeistCelebFGScaleform;
         public MissionStartWall IntroWallScaleform;
         public CCTV CCTVScaleform;
         public HeistCeleb HeistScaleform;
@@ -140,12 +140,12 @@ namespace LosSantosHeists.TheFleecaJob
             CargobobBlip?.Delete();
             CargobobBlip = null;
 
-            iVar0 = 0;
-            iVar1 = 0;
-            iVar2 = 0;
-            iVar3 = 0;
-            iVar4 = 0;
-            iVar5 = 0;
+            FactoryDialogueStarted = 0;
+            BankDriveDialogueStarted = 0;
+            VaultPromptDialogueStarted = 0;
+            CCTVDialogueStarted = 0;
+            DrillDialogueStarted = 0;
+            PickupDialogueStarted = 0;
 
             // The alarm id is only assigned in stage 5. If that stage was never reached, the id is
             // still 0 when it is stopped and released here.
@@ -166,23 +166,23 @@ namespace LosSantosHeists.TheFleecaJob
         /// Destination for the first drive. Stage 1 starts dialogue within 700 m of it and advances
         /// within 10 m.
         /// </summary>
-        Vector3 iLocal_34 = new Vector3(715.6254f, -984.0611f, 23.15436f);
+        Vector3 FactoryPosition = new Vector3(715.6254f, -984.0611f, 23.15436f);
         /// <summary>
         /// Stopping point outside the bank. A marker is drawn within 200 m, and the hacking prompt
         /// appears within 5 m.
         /// </summary>
-        Vector3 iLocal_35 = new Vector3(-2974.804f, 482.0016f, 14.27723f);
-        Vector3 iLocal_36 = new Vector3(-2965.91f, 482.935f, 14.713f);
-        Vector3 iLocal_37 = new Vector3(-2952.47f, 484.8182f, 15.907f);
+        Vector3 BankStopPosition = new Vector3(-2974.804f, 482.0016f, 14.27723f);
+        Vector3 BankEntrancePosition = new Vector3(-2965.91f, 482.935f, 14.713f);
+        Vector3 DepositBoxBlipPosition = new Vector3(-2952.47f, 484.8182f, 15.907f);
         /// <summary>
         /// Pickup area. The Cargobob is spawned once the player is within 600 m of it.
         /// </summary>
-        Vector3 iLocal_38 = new Vector3(-2680.03f, 2464.771f, 27.0f);
+        Vector3 PickupPosition = new Vector3(-2680.03f, 2464.771f, 27.0f);
         /// <summary>
         /// Point at the deposit box. Being within 1.5 m of it switches the subtitle to the drilling
         /// instruction, and the alarm in stage 5 plays from the same coordinates.
         /// </summary>
-        Vector3 iLocal_78 = new Vector3(-2952.311f, 484.3046f, 15.9174f);
+        Vector3 DepositBoxPosition = new Vector3(-2952.311f, 484.3046f, 15.9174f);
         /// <summary>
         /// Per-tick state machine keyed on MissionIndex. Several stages block inside Script.Wait
         /// loops, so one call can last seconds. Setting MissionIndex to -1, or to any value without
@@ -281,7 +281,7 @@ namespace LosSantosHeists.TheFleecaJob
                 case 1:
                     while (FactoryBlip == null)
                     {
-                        FactoryBlip = World.CreateBlip(iLocal_34);
+                        FactoryBlip = World.CreateBlip(FactoryPosition);
                         Script.Wait(0);
                     }
                     FactoryBlip.Sprite = BlipSprite.Standard;
@@ -294,9 +294,9 @@ namespace LosSantosHeists.TheFleecaJob
 
                     // The first conversation starts only once, the first tick the player comes
                     // within 700 m of the destination.
-                    if (iVar0 == 0)
+                    if (FactoryDialogueStarted == 0)
                     {
-                        if (Game.Player.Character.Position.DistanceTo(iLocal_34) < 700.0f)
+                        if (Game.Player.Character.Position.DistanceTo(FactoryPosition) < 700.0f)
                         {
                             if (Function.Call<bool>(Hash.IS_SCRIPTED_CONVERSATION_ONGOING)) Function.Call(Hash.STOP_SCRIPTED_CONVERSATION);
                             Function.Call(Hash.CREATE_NEW_SCRIPTED_CONVERSATION);
@@ -308,13 +308,13 @@ namespace LosSantosHeists.TheFleecaJob
                             Function.Call(Hash.ADD_LINE_TO_CONVERSATION, 0, "tufin_aaah", "lester", 0, 0, false, 0, 0, 0, 0, true, 0, true);
                             Function.Call(Hash.ADD_LINE_TO_CONVERSATION, 0, "tufin_aaai", "lester", 0, 0, false, 0, 0, 0, 0, true, 0, true);
                             Function.Call(Hash.START_SCRIPT_CONVERSATION, 0, 0);
-                            iVar0 = 1;
+                            FactoryDialogueStarted = 1;
                         }
                     }
 
                     // Arriving within 10 m ends any ongoing dialogue, swaps the destination blip
                     // for the Kuruma blip, and spawns the bank peds before stage 2 begins.
-                    if (Game.Player.Character.Position.DistanceTo(iLocal_34) < 10.0f)
+                    if (Game.Player.Character.Position.DistanceTo(FactoryPosition) < 10.0f)
                     {
                         if (Function.Call<bool>(Hash.IS_SCRIPTED_CONVERSATION_ONGOING)) Function.Call(Hash.STOP_SCRIPTED_CONVERSATION);
                         FactoryBlip?.Delete();
@@ -353,7 +353,7 @@ namespace LosSantosHeists.TheFleecaJob
                     // deleted first.
                     while (BankBlip == null)
                     {
-                        BankBlip = World.CreateBlip(iLocal_35);
+                        BankBlip = World.CreateBlip(BankStopPosition);
                         Script.Wait(0);
                     }
                     BankBlip.Sprite = BlipSprite.Standard;
@@ -365,7 +365,7 @@ namespace LosSantosHeists.TheFleecaJob
                     if (Game.Player.Character.IsInVehicle(Kuruma))
                     {
                         if (!BankBlip.ShowRoute) BankBlip.ShowRoute = true;
-                        if (iVar1 == 0)
+                        if (BankDriveDialogueStarted == 0)
                         {
                             if (Function.Call<bool>(Hash.IS_SCRIPTED_CONVERSATION_ONGOING)) Function.Call(Hash.STOP_SCRIPTED_CONVERSATION);
                             Function.Call(Hash.CREATE_NEW_SCRIPTED_CONVERSATION);
@@ -396,16 +396,16 @@ namespace LosSantosHeists.TheFleecaJob
                             Function.Call(Hash.ADD_LINE_TO_CONVERSATION, 0, "tufin_chal", "lester", 0, 0, false, 0, 0, 0, 0, true, 0, true);
                             Function.Call(Hash.ADD_LINE_TO_CONVERSATION, 0, "tufin_cham", "lester", 0, 0, false, 0, 0, 0, 0, true, 0, true);
                             Function.Call(Hash.START_SCRIPT_CONVERSATION, 0, 0);
-                            iVar1 = 1;
+                            BankDriveDialogueStarted = 1;
                         }
-                        if (Game.Player.Character.Position.DistanceTo(iLocal_35) < 200.0f)
+                        if (Game.Player.Character.Position.DistanceTo(BankStopPosition) < 200.0f)
                         {
-                            World.DrawMarker(MarkerType.VerticalCylinder, iLocal_35, Vector3.Zero, Vector3.Zero, new Vector3(2.0f, 2.0f, 1.0f), Color.FromArgb(189, 156, 9));
+                            World.DrawMarker(MarkerType.VerticalCylinder, BankStopPosition, Vector3.Zero, Vector3.Zero, new Vector3(2.0f, 2.0f, 1.0f), Color.FromArgb(189, 156, 9));
                         }
                         // At a distance of exactly 5.0 neither this branch nor the else-if below
                         // runs, so blips and the halt state stay as they were on the previous
                         // tick.
-                        if (Game.Player.Character.Position.DistanceTo(iLocal_35) < 5.0f)
+                        if (Game.Player.Character.Position.DistanceTo(BankStopPosition) < 5.0f)
                         {
                             Screen.ShowSubtitle("Open the vault door.", 2500);
                             Screen.ShowHelpTextThisFrame("Open the VLSI app by pressing ~INPUT_FRONTEND_ACCEPT~.");
@@ -415,14 +415,14 @@ namespace LosSantosHeists.TheFleecaJob
                             // released if the player moves away, and again when the alarm starts
                             // in stage 5.
                             if (!Kuruma.IsBeingBroughtToHalt) Kuruma.BringToHalt(1.0f, -1, false);
-                            if (iVar2 == 0)
+                            if (VaultPromptDialogueStarted == 0)
                             {
                                 if (Function.Call<bool>(Hash.IS_SCRIPTED_CONVERSATION_ONGOING)) Function.Call(Hash.STOP_SCRIPTED_CONVERSATION);
                                 Function.Call(Hash.CREATE_NEW_SCRIPTED_CONVERSATION);
                                 Function.Call(Hash.ADD_PED_TO_CONVERSATION, 0, VOPed, "lester");
                                 Function.Call(Hash.ADD_LINE_TO_CONVERSATION, 0, "tufin_ckaa", "lester", 0, 0, false, 0, 0, 0, 0, true, 0, true);
                                 Function.Call(Hash.START_SCRIPT_CONVERSATION, 0, 0);
-                                iVar2 = 1;
+                                VaultPromptDialogueStarted = 1;
                             }
                             // Pressing accept runs the whole hack and vault sequence in one call.
                             // It blocks for about 1 s of "ACTIVATE?", 4 s of "UNLOCKING", 1 s of
@@ -583,7 +583,7 @@ namespace LosSantosHeists.TheFleecaJob
                                 Function.Call(Hash.START_SCRIPT_CONVERSATION, 0, 0); MissionIndex = 3;
                             }
                         }
-                        else if (Game.Player.Character.Position.DistanceTo(iLocal_35) > 5.0f)
+                        else if (Game.Player.Character.Position.DistanceTo(BankStopPosition) > 5.0f)
                         {
                             Screen.ShowSubtitle("Go to ~y~Fleeca Bank.", 2500);
                             KurumaBlip.Alpha = 0;
@@ -704,7 +704,7 @@ namespace LosSantosHeists.TheFleecaJob
                 case 4:
                     while (BankBlip == null)
                     {
-                        BankBlip = World.CreateBlip(iLocal_36);
+                        BankBlip = World.CreateBlip(BankEntrancePosition);
                         Script.Wait(0);
                     }
                     BankBlip.Sprite = BlipSprite.Standard;
@@ -719,7 +719,7 @@ namespace LosSantosHeists.TheFleecaJob
                         TakeOutCCTVBar.IsCountdownRunning = true;
                         // The customers cower and the line plays once, on the first tick the
                         // player is inside.
-                        if (iVar3 == 0)
+                        if (CCTVDialogueStarted == 0)
                         {
                             Function.Call(Hash.TASK_COWER, BankNPC1, -1);
                             Function.Call(Hash.TASK_COWER, BankNPC2, -1);
@@ -728,7 +728,7 @@ namespace LosSantosHeists.TheFleecaJob
                             Function.Call(Hash.ADD_PED_TO_CONVERSATION, 0, VOPed, "lester");
                             Function.Call(Hash.ADD_LINE_TO_CONVERSATION, 0, "tufin_ciaa", "lester", 0, 0, false, 0, 0, 0, 0, true, 0, true);
                             Function.Call(Hash.START_SCRIPT_CONVERSATION, 0, 0);
-                            iVar3 = 1;
+                            CCTVDialogueStarted = 1;
                         }
                         BankBlip.Alpha = 0;
                         Screen.ShowSubtitle("Take out the ~r~CCTV.", 2500);
@@ -777,7 +777,7 @@ namespace LosSantosHeists.TheFleecaJob
                 case 5:
                     while (DrillBlip == null)
                     {
-                        DrillBlip = World.CreateBlip(iLocal_37);
+                        DrillBlip = World.CreateBlip(DepositBoxBlipPosition);
                         Script.Wait(0);
                     }
                     DrillBlip.Sprite = BlipSprite.Standard;
@@ -793,16 +793,16 @@ namespace LosSantosHeists.TheFleecaJob
                         DrillBlip.Alpha = 255;
                         // Once the controller index is 1, the drill prompt stays even if the
                         // player steps away from the deposit box.
-                        if (DrillingController.Index == 1 || Game.Player.Character.Position.DistanceTo(iLocal_78) < 1.5f)
+                        if (DrillingController.Index == 1 || Game.Player.Character.Position.DistanceTo(DepositBoxPosition) < 1.5f)
                         {
-                            if (iVar4 == 0)
+                            if (DrillDialogueStarted == 0)
                             {
                                 if (Function.Call<bool>(Hash.IS_SCRIPTED_CONVERSATION_ONGOING)) Function.Call(Hash.STOP_SCRIPTED_CONVERSATION);
                                 Function.Call(Hash.CREATE_NEW_SCRIPTED_CONVERSATION);
                                 Function.Call(Hash.ADD_PED_TO_CONVERSATION, 0, VOPed, "lester");
                                 Function.Call(Hash.ADD_LINE_TO_CONVERSATION, 0, "tufin_agaa", "lester", 0, 0, false, 0, 0, 0, 0, true, 0, true);
                                 Function.Call(Hash.START_SCRIPT_CONVERSATION, 0, 0);
-                                iVar4 = 1;
+                                DrillDialogueStarted = 1;
                             }
                             Screen.ShowSubtitle("Drill the ~g~safety deposit box.", 2500);
                         }
@@ -849,7 +849,7 @@ namespace LosSantosHeists.TheFleecaJob
                 case 6:
                     while (PickupBlip == null)
                     {
-                        PickupBlip = World.CreateBlip(iLocal_38);
+                        PickupBlip = World.CreateBlip(PickupPosition);
                         Script.Wait(0);
                     }
                     PickupBlip.Sprite = BlipSprite.Standard;
@@ -871,7 +871,7 @@ namespace LosSantosHeists.TheFleecaJob
                     }
                     else if (Game.Player.Character.IsInVehicle(Kuruma))
                     {
-                        if (iVar5 == 0)
+                        if (PickupDialogueStarted == 0)
                         {
                             if (Function.Call<bool>(Hash.IS_SCRIPTED_CONVERSATION_ONGOING)) Function.Call(Hash.STOP_SCRIPTED_CONVERSATION);
                             Function.Call(Hash.CREATE_NEW_SCRIPTED_CONVERSATION);
@@ -880,7 +880,7 @@ namespace LosSantosHeists.TheFleecaJob
                             Function.Call(Hash.ADD_LINE_TO_CONVERSATION, 0, "tufin_apaa", "lester", 0, 0, false, 0, 0, 0, 0, true, 0, true);
                             Function.Call(Hash.ADD_LINE_TO_CONVERSATION, 0, "tufin_avaa", "lester", 0, 0, false, 0, 0, 0, 0, true, 0, true);
                             Function.Call(Hash.START_SCRIPT_CONVERSATION, 0, 0);
-                            iVar5 = 1;
+                            PickupDialogueStarted = 1;
                         }
                         KurumaBlip.Alpha = 0;
                         PickupBlip.Alpha = 255;
@@ -888,7 +888,7 @@ namespace LosSantosHeists.TheFleecaJob
                         // Coming within 600 m of the pickup deletes its blip and spawns the
                         // helicopter and pilot. From then on the Cargobob blip stands for the
                         // pickup.
-                        if (Game.Player.Character.Position.DistanceTo(iLocal_38) < 600.0f)
+                        if (Game.Player.Character.Position.DistanceTo(PickupPosition) < 600.0f)
                         {
                             PickupBlip?.Delete();
                             PickupBlip = null;
