@@ -57,9 +57,9 @@ namespace LosSantosHeists.TheFleecaJob
         /// These three points are the arrival spots for the bank, the factory and the delivery
         /// garage. Blips, markers and the distance checks all use these values.
         /// </summary>
-        private Vector3 iLocal_97 = new Vector3(-2974.804f, 482.0016f, 14.27723f);
-        private Vector3 iLocal_98 = new Vector3(710.1364f, -979.1141f, 23.12853f);
-        private Vector3 iLocal_99 = new Vector3(-796.1212f, 311.7817f, 84.72735f);
+        private Vector3 BankPosition = new Vector3(-2974.804f, 482.0016f, 14.27723f);
+        private Vector3 FactoryPosition = new Vector3(710.1364f, -979.1141f, 23.12853f);
+        private Vector3 DeliveryGaragePosition = new Vector3(-796.1212f, 311.7817f, 84.72735f);
 
         /// <summary>
         /// This method plays the bank camera montage. It blocks the script for about 25 s, from
@@ -476,7 +476,7 @@ namespace LosSantosHeists.TheFleecaJob
                         LesterCarBlip.Name = "Lester's Car";
                         while (FleecaBlip == null)
                         {
-                            FleecaBlip = World.CreateBlip(iLocal_97);
+                            FleecaBlip = World.CreateBlip(BankPosition);
                             Script.Wait(0);
                         }
                         FleecaBlip.Sprite = BlipSprite.Standard;
@@ -498,14 +498,14 @@ namespace LosSantosHeists.TheFleecaJob
                             // measured from the player rather than the car.
                             if (Game.Player.Character.Position.DistanceTo(FleecaBlip.Position) < 300f)
                             {
-                                World.DrawMarker(MarkerType.VerticalCylinder, iLocal_97,
+                                World.DrawMarker(MarkerType.VerticalCylinder, BankPosition,
                                                            Vector3.Zero, Vector3.Zero, new Vector3(0.5f, 0.5f, 1f), Color.FromArgb(189, 156, 9));
                             }
                             // Once the player is within 5 m, the whole scope-out sequence runs
                             // inside this single Update call through blocking waits. Failure
                             // checks at the top of Update do not run again until the sequence
                             // returns.
-                            if (Game.Player.Character.Position.DistanceTo(iLocal_97) < 5f)
+                            if (Game.Player.Character.Position.DistanceTo(BankPosition) < 5f)
                             {
                                 Streamings.RequestAnimDict("anim@heists@fleeca_bank@scope_out@cashier_loop");
                                 Streamings.RequestAnimDict("amb@world_human_hang_out_street@female_hold_arm@idle_a");
@@ -753,7 +753,7 @@ namespace LosSantosHeists.TheFleecaJob
                     {
                         while (FactoryBlip == null)
                         {
-                            FactoryBlip = World.CreateBlip(iLocal_98);
+                            FactoryBlip = World.CreateBlip(FactoryPosition);
                             Script.Wait(0);
                         }
                         FactoryBlip.Sprite = BlipSprite.Standard;
@@ -768,12 +768,12 @@ namespace LosSantosHeists.TheFleecaJob
                             }
                             LesterCarBlip.Alpha = 0;
                             FactoryBlip.Alpha = 255;
-                            if (LesterCar.Position.DistanceTo(iLocal_98) < 200f && Game.Player.Character.IsInVehicle(LesterCar) && Lester.IsInVehicle(LesterCar))
+                            if (LesterCar.Position.DistanceTo(FactoryPosition) < 200f && Game.Player.Character.IsInVehicle(LesterCar) && Lester.IsInVehicle(LesterCar))
                             {
-                                World.DrawMarker(MarkerType.VerticalCylinder, iLocal_98,
+                                World.DrawMarker(MarkerType.VerticalCylinder, FactoryPosition,
                                                            Vector3.Zero, Vector3.Zero, new Vector3(0.5f, 0.5f, 1f), Color.FromArgb(189, 156, 9));
                             }
-                            if (LesterCar.Position.DistanceTo(iLocal_98) < 5f && Game.Player.Character.IsInVehicle(LesterCar) && Lester.IsInVehicle(LesterCar))
+                            if (LesterCar.Position.DistanceTo(FactoryPosition) < 5f && Game.Player.Character.IsInVehicle(LesterCar) && Lester.IsInVehicle(LesterCar))
                             {
                                 if (Function.Call<bool>(Hash.IS_SCRIPTED_CONVERSATION_ONGOING))
                                 {
@@ -871,7 +871,7 @@ namespace LosSantosHeists.TheFleecaJob
                                 case 2:
                                     // The closing line waits until the car is within 50 m, and it
                                     // stops whatever conversation is still playing.
-                                    if (LesterCar.Position.DistanceTo(iLocal_98) > 50f)
+                                    if (LesterCar.Position.DistanceTo(FactoryPosition) > 50f)
                                     {
                                         break;
                                     }
@@ -895,7 +895,7 @@ namespace LosSantosHeists.TheFleecaJob
                     {
                         while(DeliverBlip == null)
                         {
-                            DeliverBlip = World.CreateBlip(iLocal_99);
+                            DeliverBlip = World.CreateBlip(DeliveryGaragePosition);
                             Script.Wait(0);
                         }
                         DeliverBlip.Sprite = BlipSprite.Standard;
@@ -939,14 +939,14 @@ namespace LosSantosHeists.TheFleecaJob
                                 DeliverBlip.ShowRoute = true;
                             }
                             DeliverBlip.Alpha = 255;
-                            if(Granger.Position.DistanceTo(iLocal_99) < 200f)
+                            if(Granger.Position.DistanceTo(DeliveryGaragePosition) < 200f)
                             {
-                                World.DrawMarker(MarkerType.VerticalCylinder, iLocal_99,
+                                World.DrawMarker(MarkerType.VerticalCylinder, DeliveryGaragePosition,
                                                            Vector3.Zero, Vector3.Zero, new Vector3(0.5f, 0.5f, 1f), Color.FromArgb(189, 156, 9));
                             }
                             // Arrival is checked from the player's position, even though the
                             // marker is drawn when the Granger's position is within 200 m.
-                            if(Game.Player.Character.Position.DistanceTo(iLocal_99) < 5f)
+                            if(Game.Player.Character.Position.DistanceTo(DeliveryGaragePosition) < 5f)
                             {
                                 Granger.BringToHalt(1f, -1, false);
                                 DeliverBlip?.Delete(); DeliverBlip = null;

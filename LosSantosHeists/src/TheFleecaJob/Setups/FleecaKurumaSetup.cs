@@ -26,16 +26,16 @@ namespace LosSantosHeists.TheFleecaJob.Setups
         /// Centre of the parking lot; the approach dialogue plays when the player is within 100
         /// units of it.
         /// </summary>
-        private Vector3 iLocal_52 = new Vector3(-1218.093f, -637.1066f, 39.37743f);
+        private Vector3 ParkingLotPosition = new Vector3(-1218.093f, -637.1066f, 39.37743f);
         /// <summary>
         /// Delivery point; a marker is drawn within 300 units, and delivery needs the player in the
         /// Kuruma within 5 units.
         /// </summary>
-        private Vector3 iLocal_53 = new Vector3(692.9997f, -1005.743f, 21.87957f);
+        private Vector3 DeliveryPoint = new Vector3(692.9997f, -1005.743f, 21.87957f);
         /// <summary>
         /// Spawn points for the two ambush vehicles; index 1 is also the 200-unit trigger point.
         /// </summary>
-        private Vector3[] iLocal_78 = new Vector3[2]
+        private Vector3[] AmbushSpawnPoints = new Vector3[2]
         {
             new Vector3(-783.0735f, -839.718f, 20.9961f),
             new Vector3(-789.2011f, -839.6531f, 20.7874f)
@@ -43,7 +43,7 @@ namespace LosSantosHeists.TheFleecaJob.Setups
         /// <summary>
         /// Headings that go with the spawn points at the same index.
         /// </summary>
-        private float[] iLocal_79 = new float[2]
+        private float[] AmbushSpawnHeadings = new float[2]
         {
             87.4835f, 91.0376f
         };
@@ -406,7 +406,7 @@ namespace LosSantosHeists.TheFleecaJob.Setups
                     // the first time the player is within 100 units of the lot.
                     if (NearCarParkingLotVL == 0)
                     {
-                        if (Game.Player.Character.Position.DistanceTo(iLocal_52) < 100f)
+                        if (Game.Player.Character.Position.DistanceTo(ParkingLotPosition) < 100f)
                         {
                             if (Function.Call<bool>(Hash.IS_SCRIPTED_CONVERSATION_ONGOING))
                             {
@@ -432,7 +432,7 @@ namespace LosSantosHeists.TheFleecaJob.Setups
                     {
                         while (DeliverBlip == null)
                         {
-                            DeliverBlip = World.CreateBlip(iLocal_53);
+                            DeliverBlip = World.CreateBlip(DeliveryPoint);
                             Script.Wait(0);
                         }
                         DeliverBlip.Sprite = BlipSprite.Standard;
@@ -472,9 +472,9 @@ namespace LosSantosHeists.TheFleecaJob.Setups
                             DeliverBlip.ShowRoute = true;
                         }
 
-                        if (Game.Player.Character.Position.DistanceTo(iLocal_53) < 300)
+                        if (Game.Player.Character.Position.DistanceTo(DeliveryPoint) < 300)
                         {
-                            World.DrawMarker(MarkerType.VerticalCylinder, iLocal_53, Vector3.Zero, Vector3.Zero, new Vector3(0.5f, 0.5f, 1f), Color.FromArgb(189, 156, 9));
+                            World.DrawMarker(MarkerType.VerticalCylinder, DeliveryPoint, Vector3.Zero, Vector3.Zero, new Vector3(0.5f, 0.5f, 1f), Color.FromArgb(189, 156, 9));
                         }
 
                         // EnemyVAttackIndex goes 0 to 1 only once, so the two Fugitive ambush
@@ -482,15 +482,15 @@ namespace LosSantosHeists.TheFleecaJob.Setups
                         switch (EnemyVAttackIndex)
                         {
                             case 0:
-                                if (Game.Player.Character.Position.DistanceTo(iLocal_78[1]) > 200f)
+                                if (Game.Player.Character.Position.DistanceTo(AmbushSpawnPoints[1]) > 200f)
                                 {
                                     // Breaking here holds back the ambush until the player comes
                                     // within 200 units of the second ambush spawn point; the
                                     // delivery check below still runs on every frame.
                                     break;
                                 }
-                                EnemyAttackVehicle1 = new EnemyVehicle(VehicleHash.Fugitive, PedHash.Korean01GMY, iLocal_78[0], iLocal_79[0]);
-                                EnemyAttackVehicle2 = new EnemyVehicle(VehicleHash.Fugitive, PedHash.Korean01GMY, iLocal_78[1], iLocal_79[1]);
+                                EnemyAttackVehicle1 = new EnemyVehicle(VehicleHash.Fugitive, PedHash.Korean01GMY, AmbushSpawnPoints[0], AmbushSpawnHeadings[0]);
+                                EnemyAttackVehicle2 = new EnemyVehicle(VehicleHash.Fugitive, PedHash.Korean01GMY, AmbushSpawnPoints[1], AmbushSpawnHeadings[1]);
                                 EnemyVAttackIndex++;
                                 break;
 
@@ -519,7 +519,7 @@ namespace LosSantosHeists.TheFleecaJob.Setups
                                 break;
                         }
 
-                        if (Game.Player.Character.Position.DistanceTo(iLocal_53) < 5f && Game.Player.Character.IsInVehicle(Kuruma))
+                        if (Game.Player.Character.Position.DistanceTo(DeliveryPoint) < 5f && Game.Player.Character.IsInVehicle(Kuruma))
                         {
                             DeliverBlip?.Delete();
                             DeliverBlip = null;
