@@ -65,7 +65,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
         private Vector4 BeachRegroupPoint = new Vector4(2667.7993f, -918.9196f, 1.870500f, 164.3623f);
         private Vector3 CityDropOff = new Vector3(1852.177600f, -959.3f, 149.7869f);
         /// <summary>
-        /// Only declared. The gates are worked by model and coordinates through func_17 instead.
+        /// Only declared. The gates are worked by model and coordinates through OpenPrisonGates instead.
         /// </summary>
         private int PrisonGate01, PrisonGate02;
         /// <summary>
@@ -228,17 +228,17 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
             // Lets other global scripts know the finale has stopped. Update sets it back to true
             // every tick.
             PrisonBreakFinaleExt.ScriptRunning = false;
-            // Deletes the barriers, the bus, Nik and the gate guard spawned by func_2(false). The
+            // Deletes the barriers, the bus, Nik and the gate guard spawned by SpawnOrDisposeStaticSet(false). The
             // bus and Nik are not handled by the earlier block, so without this call they would
             // stay in the world.
-            func_2(true);
+            SpawnOrDisposeStaticSet(true);
         }
 
         /// <summary>
         /// True only while both escorts exist and are alive. Every helper that touches Rashkovsky
         /// or Nik goes through this check first.
         /// </summary>
-        public bool func_0()
+        public bool AreEscortsAlive()
         {
             if (Rashkovsky != null && Rashkovsky.IsAlive && Nik != null && Nik.IsAlive)
             {
@@ -253,16 +253,16 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
         /// the player on foot or get into the player's vehicle. The task status is checked each
         /// tick, so a task is only re-issued once the previous one has stopped, not every frame.
         /// </summary>
-        public void func_1()
+        public void UpdateEscorts()
         {
-            if (!func_0())
+            if (!AreEscortsAlive())
             {
                 return;
             }
 
             // The gate doors are forced open every tick, so the escort route out never gets
             // blocked.
-            func_17();
+            OpenPrisonGates();
 
             if (Rashkovsky.Position.DistanceTo(Game.Player.Character.Position) > 40.0f)
             {
@@ -330,7 +330,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
         /// exception is swallowed and turned into false. Stage 0 only moves on when spawning
         /// returns true, so a failed spawn makes stage 0 run again on the next tick.
         /// </summary>
-        public bool func_2(bool dispose)
+        public bool SpawnOrDisposeStaticSet(bool dispose)
         {
             try
             {
@@ -436,7 +436,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
         /// <summary>
         /// Adds the Velum blip only once. Later calls do nothing while VelumBlip exists.
         /// </summary>
-        public void func_3()
+        public void AddVelumBlip()
         {
             if (VelumBlip != null)
             {
@@ -453,7 +453,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
         /// True while the player is alive and the Velum is still flyable. Stage 7 only moves
         /// forward while this holds.
         /// </summary>
-        public bool func_4()
+        public bool IsVelumUsable()
         {
             if (Game.Player.Character.IsAlive && Velum2 != null && !Velum2.IsConsideredDestroyed && Velum2.IsDriveable)
             {
@@ -467,9 +467,9 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
         /// Stage 7: once Rashkovsky is aboard the Velum, Nik is placed in it directly if he is not
         /// already there, so the flight never waits on his AI.
         /// </summary>
-        public void func_5()
+        public void UpdateVelumBoarding()
         {
-            if (func_4())
+            if (IsVelumUsable())
             {
                 ShowSubtitle("Escort ~b~Rashkoskvy ~w~to the ~d~Velum.");
                 if (Game.Player.Character.IsInVehicle(Velum2))
@@ -481,7 +481,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
                     VelumBlip.Alpha = 255;
                 }
 
-                if (func_0() && Rashkovsky.IsInVehicle(Velum2))
+                if (AreEscortsAlive() && Rashkovsky.IsInVehicle(Velum2))
                 {
                     if (!Nik.IsInVehicle(Velum2))
                     {
@@ -494,41 +494,42 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
         }
 
         /// <summary>
-        /// func_6 to func_9 supply the drop zone and its marker. func_6 is the target point in the
-        /// air. func_7 is the marker direction. func_8 is the rotation. func_9 is a 9 m scale on
+        /// DropZonePosition to DropZoneMarkerScale supply the drop zone and its marker.
+        /// DropZonePosition is the target point in the air. DropZoneMarkerDirection is the marker
+        /// direction. DropZoneMarkerRotation is the rotation. DropZoneMarkerScale is a 9 m scale on
         /// every axis.
         /// </summary>
-        public Vector3 func_6()
+        public Vector3 DropZonePosition()
         {
             return new Vector3(2969.0503f, -787.3865f, 399.268f);
         }
 
-        public Vector3 func_7()
+        public Vector3 DropZoneMarkerDirection()
         {
             return new Vector3(0.0f, 0.0f, 10.0f);
         }
 
-        public Vector3 func_8()
+        public Vector3 DropZoneMarkerRotation()
         {
             return new Vector3(0, 0, 0);
         }
 
-        public Vector3 func_9()
+        public Vector3 DropZoneMarkerScale()
         {
             return new Vector3(9, 9, 9);
         }
 
-        public bool func_10()
+        public bool HasDropZoneBlip()
         {
             return DropzoneBlip != null;
         }
 
-        public void func_11()
+        public void CreateDropZoneBlip()
         {
-            // Created lazily on the first stage 8 tick that passes the wanted-level check. func_13
+            // Created lazily on the first stage 8 tick that passes the wanted-level check. UpdateDropZone
             // then returns straight away, so the subtitle and distance checks begin on the next
             // tick.
-            DropzoneBlip = World.CreateBlip(func_6());
+            DropzoneBlip = World.CreateBlip(DropZonePosition());
             DropzoneBlip.Sprite = BlipSprite.Standard;
             DropzoneBlip.Color = BlipColor.Yellow;
             DropzoneBlip.Name = "Drop zone";
@@ -539,9 +540,9 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
         /// registered under the handles the cutscene expects. Nik is seated before StartCutscene,
         /// so the plane is not missing a passenger in the scene.
         /// </summary>
-        public void func_12()
+        public void PlayVelumJumpCutscene()
         {
-            func_16();
+            DeleteDropZoneBlip();
             Cutscenes.LoadCutscene("mph_pri_fin_mcs2");
             Cutscenes.RegisterEntityForCutscene(Velum2, "velum2");
             Cutscenes.RegisterEntityForCutscene(Rashkovsky, "Rashcovski");
@@ -558,26 +559,26 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
             Cutscenes.SetCutsceneOrigin(Velum2.Position.X, Velum2.Position.Y, Velum2.Position.Z, Velum2.Heading);
         }
 
-        public void func_13()
+        public void UpdateDropZone()
         {
-            if (!func_10())
+            if (!HasDropZoneBlip())
             {
-                func_11();
+                CreateDropZoneBlip();
                 return;
             }
 
             ShowSubtitle("Fly ~b~Rashkovsky ~w~to the ~y~drop zone.");
             // The marker is drawn only within 1000 m, while the cutscene starts within 50 m. Both
             // are measured to the same airborne point.
-            if (Game.Player.Character.Position.DistanceTo(func_6()) < 1000.0f)
+            if (Game.Player.Character.Position.DistanceTo(DropZonePosition()) < 1000.0f)
             {
-                World.DrawMarker(MarkerType.VerticleCircle, func_6(), func_8(),
-                    func_7(), func_9(), Color.FromArgb(155, 240, 200, 80));
+                World.DrawMarker(MarkerType.VerticleCircle, DropZonePosition(), DropZoneMarkerRotation(),
+                    DropZoneMarkerDirection(), DropZoneMarkerScale(), Color.FromArgb(155, 240, 200, 80));
             }
 
-            if (Game.Player.Character.Position.DistanceTo(func_6()) < 50.0f)
+            if (Game.Player.Character.Position.DistanceTo(DropZonePosition()) < 50.0f)
             {
-                func_12();
+                PlayVelumJumpCutscene();
                 // Waits for the cutscene to begin and then to end. Checking only the end would
                 // pass at once, because the cutscene is not active yet when the first check runs.
                 while (!Game.IsCutsceneActive)
@@ -626,7 +627,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
                 Nik.Heading = Game.Player.Character.Heading;
                 Function.Call(Hash.TASK_PARACHUTE_TO_TARGET, Nik, BeachRegroupPoint.X, BeachRegroupPoint.Y,
                     BeachRegroupPoint.Z);
-                // Keeps the parachute task alive when other events try to override it. func_24
+                // Keeps the parachute task alive when other events try to override it. UpdateNikParachute
                 // also re-issues it each tick if it stops anyway.
                 Function.Call(Hash.SET_PED_KEEP_TASK, Nik, true);
                 MissionIndex = 9;
@@ -635,32 +636,32 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
 
         /// <summary>
         /// Stage 8 gate. With any wanted level the drop-zone blip is hidden and flying to it is
-        /// blocked. At zero the blip shows and func_13 runs.
+        /// blocked. At zero the blip shows and UpdateDropZone runs.
         /// </summary>
-        public void func_14()
+        public void UpdateDropZoneStage()
         {
             if (Game.Player.WantedLevel == 0)
             {
-                func_15(255);
-                func_13();
+                SetDropZoneBlipAlpha(255);
+                UpdateDropZone();
                 return;
             }
 
-            func_15(0);
+            SetDropZoneBlipAlpha(0);
             ShowSubtitle("Lose the cops.");
         }
 
-        public void func_15(int alpha)
+        public void SetDropZoneBlipAlpha(int alpha)
         {
-            if (func_10())
+            if (HasDropZoneBlip())
             {
                 DropzoneBlip.Alpha = alpha;
             }
         }
 
-        public void func_16()
+        public void DeleteDropZoneBlip()
         {
-            if (func_10())
+            if (HasDropZoneBlip())
             {
                 DropzoneBlip?.Delete();
                 DropzoneBlip = null;
@@ -672,7 +673,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
         /// ratio passed to the native. The first gate uses the same coordinates as the stage 1
         /// proximity check at (1845, 2605, 45).
         /// </summary>
-        public void func_17()
+        public void OpenPrisonGates()
         {
             Function.Call(Hash.SET_LOCKED_UNSTREAMED_IN_DOOR_OF_TYPE, (uint) joaat("prop_gate_prison_01"), 1845.0f,
                 2605.0f, 45.0f, false, 0.0f, 50.0f, 0.0f);
@@ -681,7 +682,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
                 2608.5369f, 44.6195f, false, 0.0f, 50.0f, 0.0f);
         }
 
-        public bool func_18()
+        public bool HasRegroupBlip()
         {
             return RegroupBlip != null;
         }
@@ -689,7 +690,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
         /// <summary>
         /// The regroup blip has no name, unlike the other mission blips.
         /// </summary>
-        public void func_19()
+        public void CreateRegroupBlip()
         {
             RegroupBlip = World.CreateBlip(BeachRegroupPoint.Position);
             RegroupBlip.Sprite = BlipSprite.Standard;
@@ -700,11 +701,11 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
         /// Stage 9: the first tick only creates the blip. Arriving means the player is within 10 m
         /// of the beach point, whether or not Nik has landed.
         /// </summary>
-        public void func_20()
+        public void UpdateBeachRegroup()
         {
-            if (!func_18())
+            if (!HasRegroupBlip())
             {
-                func_19();
+                CreateRegroupBlip();
                 return;
             }
 
@@ -717,17 +718,17 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
             }
         }
 
-        public bool func_21()
+        public bool HasNikBlip()
         {
             return NikBlip != null;
         }
 
-        public bool func_22()
+        public bool IsNikAlive()
         {
             return Nik.IsAlive;
         }
 
-        public void func_23()
+        public void CreateNikBlip()
         {
             NikBlip = Nik.AddBlip();
             NikBlip.Sprite = BlipSprite.Friend;
@@ -740,11 +741,11 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
         /// restarted whenever it is not running. After he lands the restart keeps firing, which
         /// holds him heading toward the same beach point.
         /// </summary>
-        public void func_24()
+        public void UpdateNikParachute()
         {
-            if (!func_21() && func_22())
+            if (!HasNikBlip() && IsNikAlive())
             {
-                func_23();
+                CreateNikBlip();
             }
 
             if (Function.Call<int>(Hash.GET_SCRIPT_TASK_STATUS, Nik,
@@ -760,7 +761,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
         /// and returns. Styling and the arrival check begin on the next tick. The drop-off only
         /// counts once Nik is aboard too.
         /// </summary>
-        public void func_25()
+        public void UpdateBuzzardReturn()
         {
             if (Nik.IsInVehicle(Buzzard))
             {
@@ -1018,7 +1019,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
 
                     // If the spawn fails, MissionIndex stays 0 and this whole intro, including the
                     // 4 s wait, runs again on the next tick.
-                    if (func_2(false))
+                    if (SpawnOrDisposeStaticSet(false))
                     {
                         Streamings.RequestAnimDict("ANIM@HEISTS@PRISON_HEISTIG1_P1_GUARD_CHECKS_BUS");
                         // These are the guard's position and heading from GateGuardPosition. The
@@ -1157,7 +1158,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
 
                         // Keeps the gates open, in case the player leaves and comes back with the
                         // bus.
-                        func_17();
+                        OpenPrisonGates();
                         Screen.ShowSubtitle("Park inside the ~y~prison.", 2500);
                         if (PrisonBus.Position.DistanceTo(PrisonParkingPosition) < 9.0f)
                         {
@@ -1193,7 +1194,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
 
                             DefaultAnimatedCamera =
                                 Function.Call<Camera>(Hash.CREATE_CAM, "DEFAULT_ANIMATED_CAMERA", false);
-                            // Seat -1 is the driver and seat 2 is the prisoner seat where func_2
+                            // Seat -1 is the driver and seat 2 is the prisoner seat where SpawnOrDisposeStaticSet
                             // placed Nik. The scene assumes the player drives and Nik sits there.
                             Ped godPed = Function.Call<Ped>(Hash.GET_PED_IN_VEHICLE_SEAT, PrisonBus, -1, false);
                             Ped cuffedPed = Function.Call<Ped>(Hash.GET_PED_IN_VEHICLE_SEAT, PrisonBus, 2, false);
@@ -1583,7 +1584,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
                     // instead of the fight tasks.
                     if (Game.Player.Character.Position.DistanceTo(Rashkovsky.Position) > 40.0f)
                     {
-                        func_1();
+                        UpdateEscorts();
                         return;
                     }
 
@@ -1613,7 +1614,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
 
                     break;
                 case 6:
-                    func_1();
+                    UpdateEscorts();
                     if (Game.Player.Character.Position.DistanceTo(Rashkovsky.Position) < 40.0f)
                     {
                         PrisonBlip.Alpha = 255;
@@ -1634,23 +1635,23 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
                             PrisonBlip = null;
                             Velum2 = World.CreateVehicle(EntityBase.RequestModel(VehicleHash.Velum2), VelumSpawn.Position,
                                 VelumSpawn.Heading);
-                            func_3();
+                            AddVelumBlip();
                             MissionIndex = 7;
                         }
                     }
 
                     break;
                 case 7:
-                    func_1();
-                    func_5();
+                    UpdateEscorts();
+                    UpdateVelumBoarding();
                     break;
                 case 8:
-                    func_1();
-                    func_14();
+                    UpdateEscorts();
+                    UpdateDropZoneStage();
                     break;
                 case 9:
-                    func_24();
-                    func_20();
+                    UpdateNikParachute();
+                    UpdateBeachRegroup();
                     break;
                 case 10:
                     // Unfreezes the Buzzard once the player is within 500 m, so it cannot drift or
@@ -1666,7 +1667,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
                     }
                     else
                     {
-                        func_25();
+                        UpdateBuzzardReturn();
                     }
 
                     break;
