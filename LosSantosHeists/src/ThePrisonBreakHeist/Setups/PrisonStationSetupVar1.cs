@@ -29,19 +29,19 @@ public class PrisonStationSetupVar1 : MissionBase
 
 	private HeistCeleb SetupScaleform;
 
-	public Vector3 iLocal_13 = new Vector3(408.0535f, -979.621f, 28.2885f);
+	public Vector3 StationPosition = new Vector3(408.0535f, -979.621f, 28.2885f);
 
-	public Vector3 iLocal_14 = new Vector3(438.0322f, -995.6794f, 30.595f);
+	public Vector3 TimetablePosition = new Vector3(438.0322f, -995.6794f, 30.595f);
 
-	public Vector3 iLocal_15 = new Vector3(1112.978f, -1236.145f, 19.627f);
+	public Vector3 UnderpassPosition = new Vector3(1112.978f, -1236.145f, 19.627f);
 
-	public Vector3 iLocal_16 = new Vector3(442.096f, -981.226f, 29.69f);
+	public Vector3 HookerPosition = new Vector3(442.096f, -981.226f, 29.69f);
 
-	public Vector3 iLocal_17 = new Vector3(437.0661f, -986.3209f, 30.6854f);
+	public Vector3 CopCoffeePosition = new Vector3(437.0661f, -986.3209f, 30.6854f);
 
-	public Vector3 iLocal_18 = new Vector3(441.6675f, -978.1397f, 30.694f);
+	public Vector3 CopDeskPosition = new Vector3(441.6675f, -978.1397f, 30.694f);
 
-	public Vector3 iLocal_19 = new Vector3(440.4483f, -975.8435f, 30.6938f);
+	public Vector3 Cop2DeskPosition = new Vector3(440.4483f, -975.8435f, 30.6938f);
 
 	private Blip StationBlip;
 
@@ -77,7 +77,7 @@ public class PrisonStationSetupVar1 : MissionBase
 
 	private int sceneanim;
 
-	private int iVar1;
+	private int DialogueStep;
 
 	/// <summary>
 	/// Releases every entity, blip, camera and conversation the mission owns. Each call is
@@ -96,7 +96,7 @@ public class PrisonStationSetupVar1 : MissionBase
 		SetupScaleform = null;
 		WantedLevelActionScore = 0;
 		sceneanim = 0;
-		iVar1 = 0;
+		DialogueStep = 0;
 		Game.Player.Character.IsInvincible = false;
 		if (Function.Call<bool>(Hash.IS_SCRIPTED_CONVERSATION_ONGOING))
 		{
@@ -156,14 +156,14 @@ public class PrisonStationSetupVar1 : MissionBase
 			// The reference is dropped right after Call, so CleanUp has nothing left to delete for
 			// the intro wall.
 			IntroWallScaleform = null;
-			Hooker = World.CreatePed(EntityBase.RequestModel(PedHash.Hooker02SFY), iLocal_16, 0f);
-			Function.Call(Hash.TASK_START_SCENARIO_AT_POSITION, Hooker, "WORLD_HUMAN_STAND_IMPATIENT", iLocal_16.X, iLocal_16.Y, iLocal_16.Z, 0f, -1, false, true);
-			CopCoffee = World.CreatePed(EntityBase.RequestModel(PedHash.Cop01SMY), iLocal_17, -36.5945f);
-			Function.Call(Hash.TASK_START_SCENARIO_AT_POSITION, CopCoffee, "WORLD_HUMAN_AA_COFFEE", iLocal_17.X, iLocal_17.Y, iLocal_17.Z, -36.5945f, -1, false, true);
-			CopDesk = World.CreatePed(EntityBase.RequestModel(PedHash.Cop01SMY), iLocal_18, 180f);
-			Function.Call(Hash.TASK_START_SCENARIO_AT_POSITION, CopDesk, "WORLD_HUMAN_COP_IDLES", iLocal_18.X, iLocal_18.Y, iLocal_18.Z, 180f, -1, false, true);
-			Cop2Desk = World.CreatePed(EntityBase.RequestModel(PedHash.Cop01SFY), iLocal_19, 3.267f);
-			Function.Call(Hash.TASK_START_SCENARIO_AT_POSITION, Cop2Desk, "WORLD_HUMAN_COP_IDLES", iLocal_19.X, iLocal_19.Y, iLocal_19.Z, 3.267f, -1, false, true);
+			Hooker = World.CreatePed(EntityBase.RequestModel(PedHash.Hooker02SFY), HookerPosition, 0f);
+			Function.Call(Hash.TASK_START_SCENARIO_AT_POSITION, Hooker, "WORLD_HUMAN_STAND_IMPATIENT", HookerPosition.X, HookerPosition.Y, HookerPosition.Z, 0f, -1, false, true);
+			CopCoffee = World.CreatePed(EntityBase.RequestModel(PedHash.Cop01SMY), CopCoffeePosition, -36.5945f);
+			Function.Call(Hash.TASK_START_SCENARIO_AT_POSITION, CopCoffee, "WORLD_HUMAN_AA_COFFEE", CopCoffeePosition.X, CopCoffeePosition.Y, CopCoffeePosition.Z, -36.5945f, -1, false, true);
+			CopDesk = World.CreatePed(EntityBase.RequestModel(PedHash.Cop01SMY), CopDeskPosition, 180f);
+			Function.Call(Hash.TASK_START_SCENARIO_AT_POSITION, CopDesk, "WORLD_HUMAN_COP_IDLES", CopDeskPosition.X, CopDeskPosition.Y, CopDeskPosition.Z, 180f, -1, false, true);
+			Cop2Desk = World.CreatePed(EntityBase.RequestModel(PedHash.Cop01SFY), Cop2DeskPosition, 3.267f);
+			Function.Call(Hash.TASK_START_SCENARIO_AT_POSITION, Cop2Desk, "WORLD_HUMAN_COP_IDLES", Cop2DeskPosition.X, Cop2DeskPosition.Y, Cop2DeskPosition.Z, 3.267f, -1, false, true);
 			SpeechTimer = Game.GameTime + 15000;
 			MissionIndex = 1;
 			break;
@@ -172,7 +172,7 @@ public class PrisonStationSetupVar1 : MissionBase
 			// step logic starts a frame later. The same pattern is used in steps 2, 3 and 5.
 			if (StationBlip == null)
 			{
-				StationBlip = World.CreateBlip(iLocal_13);
+				StationBlip = World.CreateBlip(StationPosition);
 				break;
 			}
 			StationBlip.Sprite = BlipSprite.Standard;
@@ -210,12 +210,12 @@ public class PrisonStationSetupVar1 : MissionBase
 						WantedLevelActionScore = 0;
 					}
 					ShowSubtitle("Go to the ~y~Police Station.", 2500);
-					if (Game.Player.Character.CurrentVehicle.Position.DistanceTo(iLocal_13) > 200f)
+					if (Game.Player.Character.CurrentVehicle.Position.DistanceTo(StationPosition) > 200f)
 					{
 						break;
 					}
-					World.DrawMarker(MarkerType.VerticalCylinder, iLocal_13, Vector3.Zero, Vector3.Zero, new Vector3(0.5f, 0.5f, 0.7f), Color.FromArgb(189, 156, 9));
-					if (Game.Player.Character.CurrentVehicle.Position.DistanceTo(iLocal_13) > 3f)
+					World.DrawMarker(MarkerType.VerticalCylinder, StationPosition, Vector3.Zero, Vector3.Zero, new Vector3(0.5f, 0.5f, 0.7f), Color.FromArgb(189, 156, 9));
+					if (Game.Player.Character.CurrentVehicle.Position.DistanceTo(StationPosition) > 3f)
 					{
 						break;
 					}
@@ -229,11 +229,11 @@ public class PrisonStationSetupVar1 : MissionBase
 					StationBlip = null;
 					Function.Call(Hash.PLAY_SOUND_FRONTEND, -1, "CHECKPOINT_PERFECT", "HUD_MINI_GAME_SOUNDSET");
 					// Blocks the script until a timetable prop is found within 2 units of
-					// iLocal_14. If none ever spawns there, this loop never exits and the game
+					// TimetablePosition. If none ever spawns there, this loop never exits and the game
 					// script hangs here.
 					while (PoliceTimetable == null)
 					{
-						Prop[] nearbyProps = World.GetNearbyProps(iLocal_14, 2f, "hei_prop_hei_timetable");
+						Prop[] nearbyProps = World.GetNearbyProps(TimetablePosition, 2f, "hei_prop_hei_timetable");
 						if (nearbyProps.Length != 0)
 						{
 							Prop[] array = nearbyProps;
@@ -249,7 +249,7 @@ public class PrisonStationSetupVar1 : MissionBase
 					}
 					MissionIndex = 2;
 				}
-				else if (Game.Player.Character.CurrentVehicle.Position.DistanceTo(iLocal_13) < 500f)
+				else if (Game.Player.Character.CurrentVehicle.Position.DistanceTo(StationPosition) < 500f)
 				{
 					Screen.ShowHelpTextThisFrame("You can't enter the Police Station without a cop car. TIP: Steal one by getting a Wanted Level.");
 					ShowSubtitle("Steal a Police Cruiser.", 2500);
@@ -268,38 +268,38 @@ public class PrisonStationSetupVar1 : MissionBase
 				}
 				ShowSubtitle("Steal a Police Cruiser.", 2500);
 			}
-			// iVar1 sequences the dialogue: 0 waits for SpeechTimer, which is 15 seconds after
+			// DialogueStep sequences the dialogue: 0 waits for SpeechTimer, which is 15 seconds after
 			// setup, 1 waits for the first conversation to end, and 2 means both have played.
-			if (iVar1 == 0 && Game.GameTime > SpeechTimer)
+			if (DialogueStep == 0 && Game.GameTime > SpeechTimer)
 			{
 				DialogueController.RunDialogue("pbst", new Dictionary<int, string> { 
 				{
 					4,
 					"AGENT14"
 				} }, "PBST_TWOT");
-				iVar1 = 1;
+				DialogueStep = 1;
 			}
-			if (iVar1 == 1 && DialogueController._convStatus == eConvStatus.Ended)
+			if (DialogueStep == 1 && DialogueController._convStatus == eConvStatus.Ended)
 			{
 				DialogueController.RunDialogue("pbst", new Dictionary<int, string> { 
 				{
 					4,
 					"AGENT14"
 				} }, "PBST_SLEAVE");
-				iVar1 = 2;
+				DialogueStep = 2;
 			}
 			break;
 		case 2:
 			if (TimetableBlip == null)
 			{
-				TimetableBlip = World.CreateBlip(iLocal_14);
+				TimetableBlip = World.CreateBlip(TimetablePosition);
 				break;
 			}
 			TimetableBlip.Sprite = BlipSprite.Standard;
 			TimetableBlip.Color = BlipColor.Green;
 			TimetableBlip.Name = "Police Schedule";
 			ShowSubtitle("Steal the ~g~prison bus schedule.", 2500);
-			if (Game.Player.Character.Position.DistanceTo(iLocal_14) > 2f)
+			if (Game.Player.Character.Position.DistanceTo(TimetablePosition) > 2f)
 			{
 				break;
 			}
@@ -360,7 +360,7 @@ public class PrisonStationSetupVar1 : MissionBase
 			CruiserBlip.Name = "Police Crusiser";
 			if (UnderpassBlip == null)
 			{
-				UnderpassBlip = World.CreateBlip(iLocal_15);
+				UnderpassBlip = World.CreateBlip(UnderpassPosition);
 				break;
 			}
 			UnderpassBlip.Sprite = BlipSprite.Standard;
@@ -387,10 +387,10 @@ public class PrisonStationSetupVar1 : MissionBase
 			ShowSubtitle("Take the ~d~Police Cruiser ~w~to the ~y~underpass.", 2500);
 			// The corona is only drawn within 200 units. Arrival is judged by the cruiser's own
 			// position within 9 units, so the player has to bring that car, not another one.
-			if (!(Game.Player.Character.CurrentVehicle.Position.DistanceTo(iLocal_15) > 200f))
+			if (!(Game.Player.Character.CurrentVehicle.Position.DistanceTo(UnderpassPosition) > 200f))
 			{
-				DrawCorona(iLocal_15, new Vector3(0.5f, 0.5f, 0.7f));
-				if (!(PoliceCruiser.Position.DistanceTo(iLocal_15) > 9f))
+				DrawCorona(UnderpassPosition, new Vector3(0.5f, 0.5f, 0.7f));
+				if (!(PoliceCruiser.Position.DistanceTo(UnderpassPosition) > 9f))
 				{
 					UnderpassBlip?.Delete();
 					UnderpassBlip = null;
