@@ -22,23 +22,23 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
     /// </summary>
     public class PrisonWetWorkSetupVar2 : MissionBase
     {
-        int iParam0;
-        int iParam1;
-        Vector3 iLocal0 = new Vector3(-1684.548f, 485.1476f, 127.8962f);
+        int DialogueTime;
+        int DialogueStep;
+        Vector3 LookoutPosition = new Vector3(-1684.548f, 485.1476f, 127.8962f);
         /// <summary>
         /// Guard spawn points, one guard per entry, so changing the length changes how many guards
         /// spawn.
         /// </summary>
-        Vector3[] iLocal1 = new Vector3[] { new Vector3(-1786.392f, 440.36f, 127.108f), new Vector3(-1756.776f, 427.613f, 126.685f), new Vector3(-1809.979f, 412.85f, 127.308f), new Vector3(-1796.462f, 393.835f, 111.786f), new Vector3(-1787.719f, 418.359f, 131.308f), new Vector3(-1780.462f, 422.729f, 121.641f), new Vector3(-1796.273f, 453.849f, 127.308f), new Vector3(-1822.079f, 429.552f, 126.907f) };
-        Vector3 iLocal2 = new Vector3(-1806.29f, 426.697f, 131.307f);
+        Vector3[] GuardSpawnPoints = new Vector3[] { new Vector3(-1786.392f, 440.36f, 127.108f), new Vector3(-1756.776f, 427.613f, 126.685f), new Vector3(-1809.979f, 412.85f, 127.308f), new Vector3(-1796.462f, 393.835f, 111.786f), new Vector3(-1787.719f, 418.359f, 131.308f), new Vector3(-1780.462f, 422.729f, 121.641f), new Vector3(-1796.273f, 453.849f, 127.308f), new Vector3(-1822.079f, 429.552f, 126.907f) };
+        Vector3 TargetSpawnPoint = new Vector3(-1806.29f, 426.697f, 131.307f);
         /// <summary>
         /// Model hash cast to PedHash for every guard.
         /// </summary>
-        int iParam2 = -245247470;
+        int GuardModel = -245247470;
         /// <summary>
         /// Model hash cast to PedHash for the target, who is spawned after the guards.
         /// </summary>
-        int iParam3 = 645279998;
+        int TargetModel = 645279998;
 
         int iParam4;
 
@@ -54,15 +54,15 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
             OutlookBlip?.Delete(); OutlookBlip = null;
 
             // Resets all values
-            iLocal0 = new Vector3(-1684.548f, 485.1476f, 127.8962f);
+            LookoutPosition = new Vector3(-1684.548f, 485.1476f, 127.8962f);
             // These values must match the field initializers, so a later run starts from the same
             // positions and models.
-            iLocal1 = new Vector3[] { new Vector3(-1786.392f, 440.36f, 127.108f), new Vector3(-1756.776f, 427.613f, 126.685f), new Vector3(-1809.979f, 412.85f, 127.308f), new Vector3(-1796.462f, 393.835f, 111.786f), new Vector3(-1787.719f, 418.359f, 131.308f), new Vector3(-1780.462f, 422.729f, 121.641f), new Vector3(-1796.273f, 453.849f, 127.308f), new Vector3(-1822.079f, 429.552f, 126.907f) };
-            iLocal2 = new Vector3(-1806.29f, 426.697f, 131.307f);
-            iParam0 = 0;
-            iParam1 = 0;
-            iParam2 = -245247470;
-            iParam3 = 645279998;
+            GuardSpawnPoints = new Vector3[] { new Vector3(-1786.392f, 440.36f, 127.108f), new Vector3(-1756.776f, 427.613f, 126.685f), new Vector3(-1809.979f, 412.85f, 127.308f), new Vector3(-1796.462f, 393.835f, 111.786f), new Vector3(-1787.719f, 418.359f, 131.308f), new Vector3(-1780.462f, 422.729f, 121.641f), new Vector3(-1796.273f, 453.849f, 127.308f), new Vector3(-1822.079f, 429.552f, 126.907f) };
+            TargetSpawnPoint = new Vector3(-1806.29f, 426.697f, 131.307f);
+            DialogueTime = 0;
+            DialogueStep = 0;
+            GuardModel = -245247470;
+            TargetModel = 645279998;
 
             // Clear the pool before dropping the reference, so the spawned peds are handled by the
             // pool rather than left in the world.
@@ -107,21 +107,21 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
                         IntroWallScaleform = null;
 
                         // Intro Done
-                        iParam0 = Game.GameTime + 10000;
+                        DialogueTime = Game.GameTime + 10000;
                         MissionIndex = 1;
                         break;
                     }
                 case 1: // Checkpoints
                     {
                         // Dialogue
-                        switch (iParam1)
+                        switch (DialogueStep)
                         {
                             case 0: // Prologue
                                 {
-                                    if (Game.GameTime > iParam0)
+                                    if (Game.GameTime > DialogueTime)
                                     {
                                         DialogueController.RunDialogue("pbuau", new Dictionary<int, string>() { { 4, "AGENT14" } }, "PBU_LEAVE", null, false, false, false, true);
-                                        iParam1 = 1;
+                                        DialogueStep = 1;
                                     }
                                     break;
                                 }
@@ -130,7 +130,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
                                     if (!Function.Call<bool>(Hash.IS_SCRIPTED_CONVERSATION_ONGOING))
                                     {
                                         DialogueController.RunDialogue("pbuau", new Dictionary<int, string>() { { 4, "AGENT14" } }, "PBU_LBRIEF", null, false, false, false, true);
-                                        iParam1 = 2;
+                                        DialogueStep = 2;
                                     }
                                     break;
                                 }
@@ -139,7 +139,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
                                     if (!Function.Call<bool>(Hash.IS_SCRIPTED_CONVERSATION_ONGOING))
                                     {
                                         DialogueController.RunDialogue("pbuau", new Dictionary<int, string>() { { 4, "AGENT14" } }, "PBU_BBRIEF", null, false, false, false, true);
-                                        iParam1 = 3;
+                                        DialogueStep = 3;
                                     }
                                     break;
                                 }
@@ -150,7 +150,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
                         {
                             // The blip is created on the first frame; sprite, colour and the
                             // subtitle are applied on every later frame.
-                            OutlookBlip = World.CreateBlip(iLocal0);
+                            OutlookBlip = World.CreateBlip(LookoutPosition);
                         }
                         else
                         {
@@ -160,13 +160,13 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
 
                             // The marker is drawn only within 200 units, and arrival counts within
                             // 5 units.
-                            if (Game.Player.Character.Position.DistanceTo(iLocal0) < 200f)
+                            if (Game.Player.Character.Position.DistanceTo(LookoutPosition) < 200f)
                             {
-                                World.DrawMarker(MarkerType.VerticalCylinder, iLocal0,
+                                World.DrawMarker(MarkerType.VerticalCylinder, LookoutPosition,
                                     Vector3.Zero, Vector3.Zero, new Vector3(0.5f, 0.5f, 1f), System.Drawing.Color.FromArgb(240, 200, 80));
                             }
 
-                            if (Game.Player.Character.Position.DistanceTo(iLocal0) < 5f)
+                            if (Game.Player.Character.Position.DistanceTo(LookoutPosition) < 5f)
                             {
                                 // Stop Vehicle
                                 OutlookBlip?.Delete(); OutlookBlip = null;
@@ -189,16 +189,16 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
                                 EnemyHandler = new EnemyPool();
                                 // The pool is new here, so ToList()[i] refers to the guard just
                                 // added at the same index.
-                                for (int i = 0; i < iLocal1.Length; i++)
+                                for (int i = 0; i < GuardSpawnPoints.Length; i++)
                                 {
-                                    EnemyHandler?.Add(new EnemyPed((PedHash)iParam2, iLocal1[i],
+                                    EnemyHandler?.Add(new EnemyPed((PedHash)GuardModel, GuardSpawnPoints[i],
                                        0, 7, 7, 7, 0.7f, BlipSprite.Enemy, BlipColor.Red, true, WeaponHash.Pistol));
                                     EnemyHandler.ToList()[i].PedConeEnabled = true;
                                     Function.Call(Hash.TASK_START_SCENARIO_IN_PLACE, EnemyHandler.ToList()[i].Handle, "WORLD_HUMAN_GUARD_PATROL", 0, 1);
                                 }
                                 // The target must be added last. Every later lookup reaches him
                                 // through the final index of the list.
-                                EnemyHandler?.Add(new EnemyPed((PedHash)iParam3, iLocal2,
+                                EnemyHandler?.Add(new EnemyPed((PedHash)TargetModel, TargetSpawnPoint,
                                    0, 7, 7, 7, 1f, BlipSprite.Standard, BlipColor.Red, true, WeaponHash.Pistol));
                                 EnemyHandler.ToList()[EnemyHandler.ToList().Count - 1].PedConeEnabled = false;
                                 EnemyHandler.ToList()[EnemyHandler.ToList().Count - 1].Handle.CanSwitchWeapons = false;
@@ -251,7 +251,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
                         // Checkpoints
                         ShowSubtitle("Leave the area.", 2500);
                         // The player must be more than 500 units from the target's spawn point.
-                        if (Game.Player.Character.Position.DistanceTo(iLocal2) > 500f)
+                        if (Game.Player.Character.Position.DistanceTo(TargetSpawnPoint) > 500f)
                         {
                             // Dialogue
                             DialogueController.RunDialogue("pbuau", new Dictionary<int, string>() { { 4, "AGENT14" } }, "PBU_EVERY", null, false, false, false, true);
