@@ -25,7 +25,7 @@ namespace LosSantosHeists.TheGoochContactMissions
         private int sceneanim2 = 0;
         private int DepthAlarmSoundID = 0;
         private int AlarmLoopSoundID = 0;
-        private float fLocal_9104 = 0f;
+        private float ModelHideRadius = 0f;
 
         #region --- BLIPS & ENTITIES ************************************************************************************************************************************
 
@@ -55,17 +55,17 @@ namespace LosSantosHeists.TheGoochContactMissions
 
         #endregion
 
-        private Vector4 iLocal0 = new Vector4(-962.3905f, 5614.5137f, 0f, 41.6211f);
-        private Vector4 iLocal1 = new Vector4(-1207.907f, 7064.272f, 0f, -134f);
-        private Vector4 iLocal2 = new Vector4(1559.491f, 387.753f, -49.6868f, 0f);
-        private GTA.Math.Vector3[] iLocal3 = new GTA.Math.Vector3[] { new GTA.Math.Vector3(1557.6997f, 420.5833f, -54.1799f), new GTA.Math.Vector3(1558.851f, 420.4325f, -54.1799f), new GTA.Math.Vector3(1564.318f, 437.776f, -53.241f), new GTA.Math.Vector3(1558.093f, 427.689f, -53.241f), new GTA.Math.Vector3(1561.149f, 438.259f, -52.871f), new GTA.Math.Vector3(1559.489f, 409.408f, -49.667f), new GTA.Math.Vector3(1558.153f, 423.475f, -49.858f), new GTA.Math.Vector3(1561.161f, 408.881f, -49.667f), new GTA.Math.Vector3(1561.285f, 368.171f, -56.089f), new GTA.Math.Vector3(1560.574f, 381.855f, -56.104f), new GTA.Math.Vector3(1560.796f, 383.23f, -56.095f), new GTA.Math.Vector3(1558.78f, 382.145f, -49.7f), new GTA.Math.Vector3(1564.027f, 376.22f, -49.683f), new GTA.Math.Vector3(1563.115f, 376.998f, -49.683f), new GTA.Math.Vector3(1563.805f, 376.895f, -49.69f) };
-        private GTA.Math.Vector3[] iLocal10 = new GTA.Math.Vector3[] { new GTA.Math.Vector3(0f, 0f, -101.7177f), new GTA.Math.Vector3(0f, 0f, 88.642f), new GTA.Math.Vector3(0f, 0f, -177.085f), new GTA.Math.Vector3(0f, 0f, -172.732f), new GTA.Math.Vector3(0f, 0f, -83.423f), new GTA.Math.Vector3(0f, 0f, -44.432f), new GTA.Math.Vector3(0f, 0f, 0f), new GTA.Math.Vector3(-0.005f, 0.001f, 0.181f), new GTA.Math.Vector3(0f, 0f, 3.941f), new GTA.Math.Vector3(0f, 0f, -7.678f), new GTA.Math.Vector3(0f, 0f, -177.956f), new GTA.Math.Vector3(0f, 0f, -9.321f), new GTA.Math.Vector3(-0.003f, 0f, 0.134f), new GTA.Math.Vector3(0f, 0f, -0.577f), new GTA.Math.Vector3(0f, 0f, 0.653f) };
+        private Vector4 PaletoCoveSpawn = new Vector4(-962.3905f, 5614.5137f, 0f, 41.6211f);
+        private Vector4 KosatkaSpawn = new Vector4(-1207.907f, 7064.272f, 0f, -134f);
+        private Vector4 YetiSpawn = new Vector4(1559.491f, 387.753f, -49.6868f, 0f);
+        private GTA.Math.Vector3[] SubCrewSpawnPoints = new GTA.Math.Vector3[] { new GTA.Math.Vector3(1557.6997f, 420.5833f, -54.1799f), new GTA.Math.Vector3(1558.851f, 420.4325f, -54.1799f), new GTA.Math.Vector3(1564.318f, 437.776f, -53.241f), new GTA.Math.Vector3(1558.093f, 427.689f, -53.241f), new GTA.Math.Vector3(1561.149f, 438.259f, -52.871f), new GTA.Math.Vector3(1559.489f, 409.408f, -49.667f), new GTA.Math.Vector3(1558.153f, 423.475f, -49.858f), new GTA.Math.Vector3(1561.161f, 408.881f, -49.667f), new GTA.Math.Vector3(1561.285f, 368.171f, -56.089f), new GTA.Math.Vector3(1560.574f, 381.855f, -56.104f), new GTA.Math.Vector3(1560.796f, 383.23f, -56.095f), new GTA.Math.Vector3(1558.78f, 382.145f, -49.7f), new GTA.Math.Vector3(1564.027f, 376.22f, -49.683f), new GTA.Math.Vector3(1563.115f, 376.998f, -49.683f), new GTA.Math.Vector3(1563.805f, 376.895f, -49.69f) };
+        private GTA.Math.Vector3[] SubCrewSpawnRotations = new GTA.Math.Vector3[] { new GTA.Math.Vector3(0f, 0f, -101.7177f), new GTA.Math.Vector3(0f, 0f, 88.642f), new GTA.Math.Vector3(0f, 0f, -177.085f), new GTA.Math.Vector3(0f, 0f, -172.732f), new GTA.Math.Vector3(0f, 0f, -83.423f), new GTA.Math.Vector3(0f, 0f, -44.432f), new GTA.Math.Vector3(0f, 0f, 0f), new GTA.Math.Vector3(-0.005f, 0.001f, 0.181f), new GTA.Math.Vector3(0f, 0f, 3.941f), new GTA.Math.Vector3(0f, 0f, -7.678f), new GTA.Math.Vector3(0f, 0f, -177.956f), new GTA.Math.Vector3(0f, 0f, -9.321f), new GTA.Math.Vector3(-0.003f, 0f, 0.134f), new GTA.Math.Vector3(0f, 0f, -0.577f), new GTA.Math.Vector3(0f, 0f, 0.653f) };
         private GTA.Math.Vector3 iLocal11 = new GTA.Math.Vector3(1561.545f, 437.322f, -53.8455f);
-        private Vector4[] iLocal4 = new Vector4[] { new Vector4(1563.885f, 435.54f, -54.2327f, 90.668f), new Vector4(1558.379f, 440.51f, -54.2325f, 90f), new Vector4(1561.165f, 439.3f, -53.8625f, 0f) };
-        private GTA.Math.Vector3 iLocal5 = new GTA.Math.Vector3(1561.1565f, 385.55f, -50.673f);
-        private GTA.Math.Vector3 iLocal6 = new GTA.Math.Vector3(-564.761f, 6408.942f, 1.673f);
-        private Vector4 iLocal7 = new Vector4(1561.6f, 412.5f, -50.3445f, 180f);
-        private GTA.Math.Vector3 iLocal8 = new GTA.Math.Vector3(-193.9015f, 6268.271f, 30.5092f);
+        private Vector4[] ConsolePropSpawns = new Vector4[] { new Vector4(1563.885f, 435.54f, -54.2327f, 90.668f), new Vector4(1558.379f, 440.51f, -54.2325f, 90f), new Vector4(1561.165f, 439.3f, -53.8625f, 0f) };
+        private GTA.Math.Vector3 BridgePosition = new GTA.Math.Vector3(1561.1565f, 385.55f, -50.673f);
+        private GTA.Math.Vector3 BeachSubPosition = new GTA.Math.Vector3(-564.761f, 6408.942f, 1.673f);
+        private Vector4 YetisVehicleSpawn = new Vector4(1561.6f, 412.5f, -50.3445f, 180f);
+        private GTA.Math.Vector3 GoochGaragePosition = new GTA.Math.Vector3(-193.9015f, 6268.271f, 30.5092f);
 
         public override void CleanUp()
         {
@@ -74,7 +74,7 @@ namespace LosSantosHeists.TheGoochContactMissions
             InteriorID = 0;
             sceneanim = 0;
             InsideSubMissionIndex = 0;
-            fLocal_9104 = 0f;
+            ModelHideRadius = 0f;
 
             // Each resource is released and its field set to null, so CleanUp can run more than
             // once without touching a stale handle.
@@ -101,7 +101,7 @@ namespace LosSantosHeists.TheGoochContactMissions
             HatchR?.Delete(); HatchR?.MarkAsNoLongerNeeded(); HatchR = null;
             // Passing false restores the built-in hatch models that were hidden on entering the
             // sub.
-            func_6340(false);
+            SetMoonpoolHatchesHidden(false);
 
            if (SubDoors?.Count > 0)
             {
@@ -144,26 +144,26 @@ namespace LosSantosHeists.TheGoochContactMissions
         }
 
         /// <summary>
-        /// Adds or removes a model hide at a point: bParam4 true hides instances of the model
+        /// Adds or removes a model hide at a point: hide true hides instances of the model
         /// within the radius, false removes that hide again.
         /// </summary>
-        private void func_6336(GTA.Math.Vector3 Param0, GTA.Native.Hash iParam3, bool bParam4, float fParam5, int bParam6)
+        private void SetModelHide(GTA.Math.Vector3 position, GTA.Native.Hash model, bool hide, float radius, int bParam6)
         {
-			// fParam5 overrides the stored radius only when positive; zero or a negative value
-			// falls back to fLocal_9104.
-			float Local_9130 = fLocal_9104;
-			if (fParam5 > 0.0f)
+			// radius overrides the stored radius only when positive; zero or a negative value
+			// falls back to ModelHideRadius.
+			float hideRadius = ModelHideRadius;
+			if (radius > 0.0f)
 			{
-				Local_9130 = fParam5;
+				hideRadius = radius;
 			}
 
-			if (bParam4)
+			if (hide)
 			{
-				GTA.Native.Function.Call(GTA.Native.Hash.CREATE_MODEL_HIDE_EXCLUDING_SCRIPT_OBJECTS, Param0.X, Param0.Y, Param0.Z, Local_9130, iParam3, bParam6);
+				GTA.Native.Function.Call(GTA.Native.Hash.CREATE_MODEL_HIDE_EXCLUDING_SCRIPT_OBJECTS, position.X, position.Y, position.Z, hideRadius, model, bParam6);
 			}
 			else
 			{
-				GTA.Native.Function.Call(GTA.Native.Hash.REMOVE_MODEL_HIDE, Param0.X, Param0.Y, Param0.Z, Local_9130, iParam3, bParam6);
+				GTA.Native.Function.Call(GTA.Native.Hash.REMOVE_MODEL_HIDE, position.X, position.Y, position.Z, hideRadius, model, bParam6);
 			}
 		}
 
@@ -171,17 +171,17 @@ namespace LosSantosHeists.TheGoochContactMissions
 		/// Toggles the hide of both built-in moonpool hatch models at the same point and radius, so
 		/// they can be swapped for the scripted hatch props.
 		/// </summary>
-		private void func_6340(bool bParam0)
+		private void SetMoonpoolHatchesHidden(bool hide)
         {
-			func_6336(new GTA.Math.Vector3(1561.487f, 410.6379f, -55.4424f), joaat("h4_prop_sub_pool_hatch_l_01a"), bParam0, 4f, 1);
-			func_6336(new GTA.Math.Vector3(1561.487f, 410.6379f, -55.4424f), joaat("h4_prop_sub_pool_hatch_r_01a"), bParam0, 4f, 1);
+			SetModelHide(new GTA.Math.Vector3(1561.487f, 410.6379f, -55.4424f), joaat("h4_prop_sub_pool_hatch_l_01a"), hide, 4f, 1);
+			SetModelHide(new GTA.Math.Vector3(1561.487f, 410.6379f, -55.4424f), joaat("h4_prop_sub_pool_hatch_r_01a"), hide, 4f, 1);
 		}
 
         /// <summary>
         /// Disables a fixed set of controls on pad 0 for the current frame only, so it must be
         /// called every tick while it should apply.
         /// </summary>
-        private void func_6661()
+        private void DisableKosatkaControls()
         {
             GTA.Native.Function.Call(GTA.Native.Hash.DISABLE_CONTROL_ACTION, 0, 81, true);
             GTA.Native.Function.Call(GTA.Native.Hash.DISABLE_CONTROL_ACTION, 0, 82, true);
@@ -215,7 +215,7 @@ namespace LosSantosHeists.TheGoochContactMissions
             GTA.Native.Function.Call(GTA.Native.Hash.REQUEST_SCRIPT_AUDIO_BANK, "DLC_23_2/DLC_23_2_Freemode_1", -1, false);
 
             Yeti = new EnemyPed(
-                GTA.PedHash.YetiUMM, iLocal2.Position, iLocal2.Heading,
+                GTA.PedHash.YetiUMM, YetiSpawn.Position, YetiSpawn.Heading,
                 7f, 7f, 7f, 0.7f,
                 GTA.BlipSprite.Enemy, GTA.BlipColor.Red,
                 true,
@@ -361,8 +361,8 @@ namespace LosSantosHeists.TheGoochContactMissions
                         LosSantosHeists.Xmas.XmasSnow.Setup();
 
                         // World Spawn(s).
-                        Avisa = GTA.World.CreateVehicle(LanviTec.Entity.EntityBase.RequestModel(GTA.VehicleHash.Avisa), iLocal0.Position, iLocal0.Heading);
-                        Kosatka = GTA.World.CreateVehicle(LanviTec.Entity.EntityBase.RequestModel(GTA.VehicleHash.Kosatka), iLocal1.Position, iLocal1.Heading);
+                        Avisa = GTA.World.CreateVehicle(LanviTec.Entity.EntityBase.RequestModel(GTA.VehicleHash.Avisa), PaletoCoveSpawn.Position, PaletoCoveSpawn.Heading);
+                        Kosatka = GTA.World.CreateVehicle(LanviTec.Entity.EntityBase.RequestModel(GTA.VehicleHash.Kosatka), KosatkaSpawn.Position, KosatkaSpawn.Heading);
 
                         GlobalMissionSettings?.TriggerMusicEvent("MP_MC_242_START_MUSIC_STA");
                         GlobalMissionSettings?.TriggerMusicEvent("MP_MC_242_SUSPENSE");
@@ -392,15 +392,15 @@ namespace LosSantosHeists.TheGoochContactMissions
                         // distance check start on the next tick.
                         if (GoToPaletoCoveBlip == null)
                         {
-                            GoToPaletoCoveBlip = GTA.World.CreateBlip(iLocal0.Position);
+                            GoToPaletoCoveBlip = GTA.World.CreateBlip(PaletoCoveSpawn.Position);
                             break;
                         }
 
                         ShowSubtitle("Go to ~y~Paleto Cove.", 2500);
 
-                        // Coming within 200 units of iLocal0 is enough to clear the blip and move
+                        // Coming within 200 units of PaletoCoveSpawn is enough to clear the blip and move
                         // to the Avisa stage.
-                        if (GTA.Game.Player.Character.Position.DistanceTo(iLocal0.Position) < 200f)
+                        if (GTA.Game.Player.Character.Position.DistanceTo(PaletoCoveSpawn.Position) < 200f)
                         {
                             GoToPaletoCoveBlip?.Delete();
                             GoToPaletoCoveBlip = null;
@@ -484,7 +484,7 @@ namespace LosSantosHeists.TheGoochContactMissions
                                         // 4-unit radius so the animated script hatches spawned
                                         // below do not overlap them; CleanUp reverses this with
                                         // false.
-                                        func_6340(true);
+                                        SetMoonpoolHatchesHidden(true);
                                         // The fixed 5000 ms wait under a loading prompt gives the
                                         // interior time to stream before entities are placed into
                                         // it.
@@ -494,7 +494,7 @@ namespace LosSantosHeists.TheGoochContactMissions
                                         HatchR = GTA.World.CreateProp(LanviTec.Entity.EntityBase.RequestModel("h4_prop_sub_pool_hatch_r_01a"), new GTA.Math.Vector3(1563.666f, 410.6379f, -56f), false, false);
                                         HatchL = GTA.World.CreateProp(LanviTec.Entity.EntityBase.RequestModel("h4_prop_sub_pool_hatch_l_01a"), new GTA.Math.Vector3(1559.302f, 410.6379f, -56f), false, false);
 
-                                        YetisPersonalVehicle = GTA.World.CreateVehicle(LanviTec.Entity.EntityBase.RequestModel(GTA.VehicleHash.Deveste), iLocal7.Position, iLocal7.Heading);
+                                        YetisPersonalVehicle = GTA.World.CreateVehicle(LanviTec.Entity.EntityBase.RequestModel(GTA.VehicleHash.Deveste), YetisVehicleSpawn.Position, YetisVehicleSpawn.Heading);
                                         // The car is held in place and locked until the sub is
                                         // taken, when stage 5 unlocks it.
                                         YetisPersonalVehicle.BringToHalt(0f, -1, false);
@@ -586,13 +586,13 @@ namespace LosSantosHeists.TheGoochContactMissions
                         EnemyPool = new EnemyPool();
 
                         // The loop is driven by the pool count rather than the index, so it stops
-                        // once 15 crew exist; iLocal3 and iLocal10 each hold 15 entries, and
+                        // once 15 crew exist; SubCrewSpawnPoints and SubCrewSpawnRotations each hold 15 entries, and
                         // yetSpots indexes both, so the arrays must stay the same length and hold
                         // at least as many entries as the target count.
                         for (int yetSpots = 0; EnemyPool?.Count < 15; yetSpots++)
                         {
                             EnemyPool?.Add(new LanviTec.Entity.EnemyPed(
-                                "S_M_M_SubCrew_01", iLocal3[yetSpots], iLocal10[yetSpots].Z,
+                                "S_M_M_SubCrew_01", SubCrewSpawnPoints[yetSpots], SubCrewSpawnRotations[yetSpots].Z,
                                 7f, 7f, 7f, 0.7f,
                                 GTA.BlipSprite.Enemy, GTA.BlipColor.Red,
                                 true,
@@ -617,12 +617,12 @@ namespace LosSantosHeists.TheGoochContactMissions
                         spawnSubDoors();
 
                         ConsoleProps = new System.Collections.Generic.List<GTA.Prop>();
-                        // The loop is bounded by ConsoleProps.Count, so iLocal4 must hold at least
+                        // The loop is bounded by ConsoleProps.Count, so ConsolePropSpawns must hold at least
                         // three entries or the index runs past its end.
                         for (int consoleProps = 0; ConsoleProps.Count < 3; consoleProps++)
                         {
                             ConsoleProps?.Add(GTA.World.CreateProp(
-                                LanviTec.Entity.EntityBase.RequestModel("m23_2_prop_m32_sub_console_01a"), iLocal4[consoleProps].Position, new GTA.Math.Vector3(0f,0f, iLocal4[consoleProps].Heading), true, false));
+                                LanviTec.Entity.EntityBase.RequestModel("m23_2_prop_m32_sub_console_01a"), ConsolePropSpawns[consoleProps].Position, new GTA.Math.Vector3(0f,0f, ConsolePropSpawns[consoleProps].Heading), true, false));
                         }
                         GTA.Native.Function.Call(GTA.Native.Hash.FORCE_ROOM_FOR_ENTITY, ConsoleProps[0], InteriorID, GTA.Native.Function.Call<GTA.Native.Hash>(GTA.Native.Hash.GET_ROOM_KEY_FROM_ENTITY, ConsoleProps[0]));
                         GTA.Native.Function.Call(GTA.Native.Hash.FORCE_ROOM_FOR_ENTITY, ConsoleProps[1], InteriorID, GTA.Native.Function.Call<GTA.Native.Hash>(GTA.Native.Hash.GET_ROOM_KEY_FROM_ENTITY, ConsoleProps[1]));
@@ -749,7 +749,7 @@ namespace LosSantosHeists.TheGoochContactMissions
                             {
                                 if (GetToBridgeBlip == null)
                                 {
-                                    GetToBridgeBlip = GTA.World.CreateBlip(iLocal5);
+                                    GetToBridgeBlip = GTA.World.CreateBlip(BridgePosition);
                                 }
                                 else
                                 {
@@ -758,9 +758,9 @@ namespace LosSantosHeists.TheGoochContactMissions
                                     {
                                         ShowSubtitle("Get to the ~y~bridge.", 2500);
 
-                                        // Arriving within 20 units of iLocal5 spawns the Yeti, so
+                                        // Arriving within 20 units of BridgePosition spawns the Yeti, so
                                         // it is created only once the player is near the bridge.
-                                        if (GTA.Game.Player.Character.Position.DistanceTo(iLocal5) < 20f)
+                                        if (GTA.Game.Player.Character.Position.DistanceTo(BridgePosition) < 20f)
                                         {
                                             GetToBridgeBlip?.Delete(); GetToBridgeBlip = null;
                                             HudHandler.FlashMinimap();
@@ -912,10 +912,10 @@ namespace LosSantosHeists.TheGoochContactMissions
                                         GTA.Script.Wait(1000);
                                         GTA.UI.Screen.FadeOut(250); GTA.Script.Wait(250);
 
-                                        // The sub is moved back to iLocal1, its spawn point,
+                                        // The sub is moved back to KosatkaSpawn, its spawn point,
                                         // before the player is seated in it.
-                                        Kosatka.Position = iLocal1.Position;
-                                        Kosatka.Heading = iLocal1.Heading;
+                                        Kosatka.Position = KosatkaSpawn.Position;
+                                        Kosatka.Heading = KosatkaSpawn.Heading;
                                         GTA.Game.Player.Character.SetIntoVehicle(Kosatka, GTA.VehicleSeat.Driver);
 
                                         GTA.Script.Wait(1000);
@@ -947,7 +947,7 @@ namespace LosSantosHeists.TheGoochContactMissions
                     {
                         if (BeachSubBlip == null)
                         {
-                            BeachSubBlip = GTA.World.CreateBlip(iLocal6);
+                            BeachSubBlip = GTA.World.CreateBlip(BeachSubPosition);
                         }
                         else
                         {
@@ -957,7 +957,7 @@ namespace LosSantosHeists.TheGoochContactMissions
 
                             // Called every tick in this stage because the disable only lasts one
                             // frame.
-                            func_6661();
+                            DisableKosatkaControls();
 
                             // The player is forced back into the driver seat each tick, so the
                             // Kosatka cannot be left before reaching the beach.
@@ -967,8 +967,8 @@ namespace LosSantosHeists.TheGoochContactMissions
                             }
                             else
                             {
-                                // Reaching within 200 units of iLocal6 counts as beaching the sub.
-                                if (Kosatka.Position.DistanceTo(iLocal6) < 200f)
+                                // Reaching within 200 units of BeachSubPosition counts as beaching the sub.
+                                if (Kosatka.Position.DistanceTo(BeachSubPosition) < 200f)
                                 {
                                     BeachSubBlip?.Delete(); BeachSubBlip = null;
 
@@ -1027,8 +1027,8 @@ namespace LosSantosHeists.TheGoochContactMissions
                                     GTA.Game.Player.Character.Task.ClearAll();
                                     // The car is moved back to its spawn point, since it was only
                                     // held and locked until now.
-                                    YetisPersonalVehicle.Position = iLocal7.Position;
-                                    YetisPersonalVehicle.Heading = iLocal7.Heading;
+                                    YetisPersonalVehicle.Position = YetisVehicleSpawn.Position;
+                                    YetisPersonalVehicle.Heading = YetisVehicleSpawn.Heading;
                                     YetisPersonalVehicle.LockStatus = GTA.VehicleLockStatus.Unlocked;
 
                                     GTA.Native.Function.Call(GTA.Native.Hash.STOP_SCRIPTED_CONVERSATION);
@@ -1067,8 +1067,8 @@ namespace LosSantosHeists.TheGoochContactMissions
                                     YetisPersonalVehicle.StopBringingToHalt();
                                 }
 
-                                YetisPersonalVehicle.Position = iLocal7.Position;
-                                YetisPersonalVehicle.Heading = iLocal7.Heading;
+                                YetisPersonalVehicle.Position = YetisVehicleSpawn.Position;
+                                YetisPersonalVehicle.Heading = YetisVehicleSpawn.Heading;
 
                                 Streamings.RequestAnimDict("anim@scripted@submarine@vehicle_trans@helipad", 5000);
 
@@ -1134,7 +1134,7 @@ namespace LosSantosHeists.TheGoochContactMissions
                     {
                         if (GoochGarageBlip == null)
                         {
-                            GoochGarageBlip = GTA.World.CreateBlip(iLocal8);
+                            GoochGarageBlip = GTA.World.CreateBlip(GoochGaragePosition);
                         }
                         else
                         {
@@ -1149,9 +1149,9 @@ namespace LosSantosHeists.TheGoochContactMissions
 
                                 // The corona is drawn only within 200 units of the garage, and
                                 // delivery counts within 10 units.
-                                if(YetisPersonalVehicle.Position.DistanceTo(iLocal8) < 200f) { DrawCorona(iLocal8, new GTA.Math.Vector3(0.5f, 0.5f, 1f)); }
+                                if(YetisPersonalVehicle.Position.DistanceTo(GoochGaragePosition) < 200f) { DrawCorona(GoochGaragePosition, new GTA.Math.Vector3(0.5f, 0.5f, 1f)); }
 
-                                if (YetisPersonalVehicle.Position.DistanceTo(iLocal8) < 10.0f)
+                                if (YetisPersonalVehicle.Position.DistanceTo(GoochGaragePosition) < 10.0f)
                                 {
                                     GoochGarageBlip?.Delete(); GoochGarageBlip = null;
 
