@@ -35,10 +35,10 @@ namespace LosSantosHeists.TheFleecaJob
         /// </summary>
         public void SetStats(float speed, float hole, float pos, float temp)
         {
-            Scaleforms.CallFunction(Scaleform, "SET_SPEED", (float)speed);
-            Scaleforms.CallFunction(Scaleform, "SET_HOLE_DEPTH", (float)hole);
-            Scaleforms.CallFunction(Scaleform, "SET_DRILL_POSITION", (float)pos);
-            Scaleforms.CallFunction(Scaleform, "SET_TEMPERATURE", (float)temp);
+            Scaleforms.CallFunction(Scaleform, "SET_SPEED", speed);
+            Scaleforms.CallFunction(Scaleform, "SET_HOLE_DEPTH", hole);
+            Scaleforms.CallFunction(Scaleform, "SET_DRILL_POSITION", pos);
+            Scaleforms.CallFunction(Scaleform, "SET_TEMPERATURE", temp);
         }
     }
 }
