@@ -236,8 +236,7 @@ public class PrisonStationSetupVar1 : MissionBase
 						Prop[] nearbyProps = World.GetNearbyProps(TimetablePosition, 2f, "hei_prop_hei_timetable");
 						if (nearbyProps.Length != 0)
 						{
-							Prop[] array = nearbyProps;
-							foreach (Prop prop in array)
+							foreach (Prop prop in nearbyProps)
 							{
 								if (prop.Model == "hei_prop_hei_timetable")
 								{
@@ -441,15 +440,14 @@ public class PrisonStationSetupVar1 : MissionBase
 				// frozen, because the door sync scene below needs it.
 				while (EclipseTowers3.apa_prop_ss1_mpint_door_r == null)
 				{
-					Model arg = new Model("apa_prop_ss1_mpint_door_r");
-					Prop[] nearbyProps2 = World.GetNearbyProps(new Vector3(-776.1967f, 313.5395f, 86.1433f), 0.5f, arg);
-					if (nearbyProps2.Length != 0)
+					Prop[] nearbyDoors = World.GetNearbyProps(new Vector3(-776.1967f, 313.5395f, 86.1433f), 0.5f, new Model("apa_prop_ss1_mpint_door_r"));
+					if (nearbyDoors.Length != 0)
 					{
-						for (int j = 0; j < nearbyProps2.Length; j++)
+						for (int j = 0; j < nearbyDoors.Length; j++)
 						{
-							if (nearbyProps2[j].Model == new Model("apa_prop_ss1_mpint_door_r"))
+							if (nearbyDoors[j].Model == new Model("apa_prop_ss1_mpint_door_r"))
 							{
-								EclipseTowers3.apa_prop_ss1_mpint_door_r = nearbyProps2[j];
+								EclipseTowers3.apa_prop_ss1_mpint_door_r = nearbyDoors[j];
 								EclipseTowers3.apa_prop_ss1_mpint_door_r.IsPositionFrozen = true;
 							}
 						}
@@ -494,14 +492,14 @@ public class PrisonStationSetupVar1 : MissionBase
 				scriptSettings.Save();
 				// The ranges are cash 5000 to 9000, RP 2000 to 4000 and a third value of 5 to 10.
 				// The same cash and RP values are displayed and then credited.
-				int randomIntInRange = Maths.GetRandomIntInRange(5000, 9000);
-				int randomIntInRange2 = Maths.GetRandomIntInRange(2000, 4000);
-				int randomIntInRange3 = Maths.GetRandomIntInRange(5, 10);
+				int totalCash = Maths.GetRandomIntInRange(5000, 9000);
+				int rpEarned = Maths.GetRandomIntInRange(2000, 4000);
+				int pointsEarned = Maths.GetRandomIntInRange(5, 10);
 				SetupScaleform = new HeistCeleb("SETUP", "PASSED");
-				SetupScaleform.Call(randomIntInRange2, randomIntInRange3, GlobalScriptController.ProgressionHandler.PreviousRP, GlobalScriptController.ProgressionHandler.RPStartLimit, GlobalScriptController.ProgressionHandler.RPEndLimit, GlobalScriptController.ProgressionHandler.PlayerLevel, new HeistCelebStep[] { new HeistCelebCashStep(0, randomIntInRange, "TOTAL CASH EARNED") });
+				SetupScaleform.Call(rpEarned, pointsEarned, GlobalScriptController.ProgressionHandler.PreviousRP, GlobalScriptController.ProgressionHandler.RPStartLimit, GlobalScriptController.ProgressionHandler.RPEndLimit, GlobalScriptController.ProgressionHandler.PlayerLevel, new HeistCelebStep[] { new HeistCelebCashStep(0, totalCash, "TOTAL CASH EARNED") });
 				SetupScaleform = null;
-				GlobalScriptController.ProgressionHandler.AddBank(randomIntInRange);
-				GlobalScriptController.ProgressionHandler.AddRP(randomIntInRange2);
+				GlobalScriptController.ProgressionHandler.AddBank(totalCash);
+				GlobalScriptController.ProgressionHandler.AddRP(rpEarned);
 				World.RenderingCamera = null;
 				// CleanUp runs before MissionIndex is set to -1, so the mission's entities and
 				// blips are released before it is marked finished.
