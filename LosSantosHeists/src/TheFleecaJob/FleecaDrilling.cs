@@ -197,11 +197,11 @@ namespace LosSantosHeists.TheFleecaJob
                     // yaw -90, which is also the origin every synchronized scene below uses, so
                     // the walk lines up with the scene.
                     var startPos = Function.Call<Vector3>(Hash.GET_ANIM_INITIAL_OFFSET_POSITION, "anim@heists@fleeca_bank@drilling", "intro", DepositBoxDoor.Position.X, DepositBoxDoor.Position.Y, DepositBoxDoor.Position.Z, 0.0f, 0.0f, -90f, 0, 2);
-                    var sstartRot = Function.Call<Vector3>(Hash.GET_ANIM_INITIAL_OFFSET_ROTATION, "anim@heists@fleeca_bank@drilling", "intro", DepositBoxDoor.Position.X, DepositBoxDoor.Position.Y, DepositBoxDoor.Position.Z, 0.0f, 0.0f, -90f, 0, 2);
+                    var startRot = Function.Call<Vector3>(Hash.GET_ANIM_INITIAL_OFFSET_ROTATION, "anim@heists@fleeca_bank@drilling", "intro", DepositBoxDoor.Position.X, DepositBoxDoor.Position.Y, DepositBoxDoor.Position.Z, 0.0f, 0.0f, -90f, 0, 2);
                     var seq = 0;
                     Function.Call(Hash.OPEN_SEQUENCE_TASK, &seq);
                     {
-                        Function.Call(Hash.TASK_PED_SLIDE_TO_COORD, 0, startPos.X, startPos.Y, startPos.Z, sstartRot.Z, 0.75f);
+                        Function.Call(Hash.TASK_PED_SLIDE_TO_COORD, 0, startPos.X, startPos.Y, startPos.Z, startRot.Z, 0.75f);
                     }
                     Function.Call(Hash.CLOSE_SEQUENCE_TASK, seq); Function.Call(Hash.TASK_PERFORM_SEQUENCE, Game.Player.Character.Handle, seq);
                     Function.Call(Hash.CLEAR_SEQUENCE_TASK, &seq);

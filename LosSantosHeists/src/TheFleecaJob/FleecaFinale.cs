@@ -970,8 +970,8 @@ namespace LosSantosHeists.TheFleecaJob
                     {
                         Function.Call(Hash.SET_CARGOBOB_PICKUP_MAGNET_ACTIVE, Cargobob, true);
                         Function.Call(Hash.SET_CARGOBOB_PICKUP_MAGNET_ENSURE_PICKUP_ENTITY_UPRIGHT, Cargobob, true);
-                        float HelightFix = Kuruma.Position.DistanceTo(Cargobob.Position - new Vector3(0, 0, 7));
-                        Function.Call(Hash.ATTACH_VEHICLE_TO_CARGOBOB, Cargobob, Kuruma, -1, 0.0f, 0.0f, HelightFix);
+                        float HeightFix = Kuruma.Position.DistanceTo(Cargobob.Position - new Vector3(0, 0, 7));
+                        Function.Call(Hash.ATTACH_VEHICLE_TO_CARGOBOB, Cargobob, Kuruma, -1, 0.0f, 0.0f, HeightFix);
                         // Blocks until the game reports the car as attached.
                         while (!Function.Call<bool>(Hash.IS_VEHICLE_ATTACHED_TO_CARGOBOB, Cargobob, Kuruma))
                         {
