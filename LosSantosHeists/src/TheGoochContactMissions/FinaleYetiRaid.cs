@@ -459,15 +459,15 @@ namespace LosSantosHeists.TheGoochContactMissions
                                         // The interior is looked up by a point inside it after
                                         // requesting the IPL; the entity sets only take effect
                                         // after REFRESH_INTERIOR.
-                                        int MJT_intLoc = GTA.Native.Function.Call<int>(GTA.Native.Hash.GET_INTERIOR_AT_COORDS, 1561.562f, 410.45f, -48f);
-                                        GTA.Native.Function.Call(GTA.Native.Hash.ACTIVATE_INTERIOR_ENTITY_SET, MJT_intLoc, "entity_set_acetylene");
-                                        GTA.Native.Function.Call(GTA.Native.Hash.ACTIVATE_INTERIOR_ENTITY_SET, MJT_intLoc, "entity_set_brig");
-                                        GTA.Native.Function.Call(GTA.Native.Hash.ACTIVATE_INTERIOR_ENTITY_SET, MJT_intLoc, "entity_set_hatch_lights_off");
-                                        GTA.Native.Function.Call(GTA.Native.Hash.REFRESH_INTERIOR, MJT_intLoc);
+                                        int subInteriorID = GTA.Native.Function.Call<int>(GTA.Native.Hash.GET_INTERIOR_AT_COORDS, 1561.562f, 410.45f, -48f);
+                                        GTA.Native.Function.Call(GTA.Native.Hash.ACTIVATE_INTERIOR_ENTITY_SET, subInteriorID, "entity_set_acetylene");
+                                        GTA.Native.Function.Call(GTA.Native.Hash.ACTIVATE_INTERIOR_ENTITY_SET, subInteriorID, "entity_set_brig");
+                                        GTA.Native.Function.Call(GTA.Native.Hash.ACTIVATE_INTERIOR_ENTITY_SET, subInteriorID, "entity_set_hatch_lights_off");
+                                        GTA.Native.Function.Call(GTA.Native.Hash.REFRESH_INTERIOR, subInteriorID);
 
                                         // Stored because the props spawned in stage 3 are forced
                                         // into the same interior with this ID.
-                                        InteriorID = MJT_intLoc;
+                                        InteriorID = subInteriorID;
 
                                         if (GTA.Game.Player.Character.IsInVehicle(Avisa) == false) { GTA.Game.Player.Character.SetIntoVehicle(Avisa, GTA.VehicleSeat.Driver); }
                                         Avisa.Position = new GTA.Math.Vector3(1563.666f, 413.979f, -54.9424f);
@@ -504,10 +504,10 @@ namespace LosSantosHeists.TheGoochContactMissions
                                         // Each entity spawned inside the sub is forced into the
                                         // interior room it stands in, so it renders and collides
                                         // as part of that interior.
-                                        GTA.Native.Function.Call(GTA.Native.Hash.FORCE_ROOM_FOR_ENTITY, HatchR, MJT_intLoc, GTA.Native.Function.Call<GTA.Native.Hash>(GTA.Native.Hash.GET_ROOM_KEY_FROM_ENTITY, HatchR));
-                                        GTA.Native.Function.Call(GTA.Native.Hash.FORCE_ROOM_FOR_ENTITY, HatchL, MJT_intLoc, GTA.Native.Function.Call<GTA.Native.Hash>(GTA.Native.Hash.GET_ROOM_KEY_FROM_ENTITY, HatchL));
-                                        GTA.Native.Function.Call(GTA.Native.Hash.FORCE_ROOM_FOR_ENTITY, Avisa, MJT_intLoc, GTA.Native.Function.Call<GTA.Native.Hash>(GTA.Native.Hash.GET_ROOM_KEY_FROM_ENTITY, Avisa));
-                                        GTA.Native.Function.Call(GTA.Native.Hash.FORCE_ROOM_FOR_ENTITY, YetisPersonalVehicle, MJT_intLoc, GTA.Native.Function.Call<GTA.Native.Hash>(GTA.Native.Hash.GET_ROOM_KEY_FROM_ENTITY, YetisPersonalVehicle));
+                                        GTA.Native.Function.Call(GTA.Native.Hash.FORCE_ROOM_FOR_ENTITY, HatchR, subInteriorID, GTA.Native.Function.Call<GTA.Native.Hash>(GTA.Native.Hash.GET_ROOM_KEY_FROM_ENTITY, HatchR));
+                                        GTA.Native.Function.Call(GTA.Native.Hash.FORCE_ROOM_FOR_ENTITY, HatchL, subInteriorID, GTA.Native.Function.Call<GTA.Native.Hash>(GTA.Native.Hash.GET_ROOM_KEY_FROM_ENTITY, HatchL));
+                                        GTA.Native.Function.Call(GTA.Native.Hash.FORCE_ROOM_FOR_ENTITY, Avisa, subInteriorID, GTA.Native.Function.Call<GTA.Native.Hash>(GTA.Native.Hash.GET_ROOM_KEY_FROM_ENTITY, Avisa));
+                                        GTA.Native.Function.Call(GTA.Native.Hash.FORCE_ROOM_FOR_ENTITY, YetisPersonalVehicle, subInteriorID, GTA.Native.Function.Call<GTA.Native.Hash>(GTA.Native.Hash.GET_ROOM_KEY_FROM_ENTITY, YetisPersonalVehicle));
                                         
                                         // The camera is created unbound and is driven entirely by
                                         // the synchronized scene's camera animation.
