@@ -571,10 +571,10 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
                 case 7:
                     // The delivery marker always uses this one apartment's coordinate, whichever
                     // apartment is set as current.
-                    Vector3 value = Apartments.EclipseTowers3.EntrancePosition;
+                    Vector3 apartmentPosition = Apartments.EclipseTowers3.EntrancePosition;
                     if (ApartmentBlip == null)
                     {
-                        ApartmentBlip = Function.Call<Blip>(Hash.ADD_BLIP_FOR_COORD, value.X, value.Y, value.Z);
+                        ApartmentBlip = Function.Call<Blip>(Hash.ADD_BLIP_FOR_COORD, apartmentPosition.X, apartmentPosition.Y, apartmentPosition.Z);
                         Function.Call(Hash.SET_BLIP_SPRITE, ApartmentBlip, 1);
                         Function.Call(Hash.SET_BLIP_COLOUR, ApartmentBlip, 66);
                     }
@@ -597,10 +597,10 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
                             }
                         }
                     }
-                    if (Game.Player.Character.Position.DistanceTo(value) < 200)
-                        World.DrawMarker(MarkerType.VerticalCylinder, value, Vector3.Zero, Vector3.Zero, new Vector3(0.5f, 0.5f, 1f), Color.FromArgb(240, 200, 80));
+                    if (Game.Player.Character.Position.DistanceTo(apartmentPosition) < 200)
+                        World.DrawMarker(MarkerType.VerticalCylinder, apartmentPosition, Vector3.Zero, Vector3.Zero, new Vector3(0.5f, 0.5f, 1f), Color.FromArgb(240, 200, 80));
 
-                    if (Game.Player.Character.Position.DistanceTo(value) < 2.5)
+                    if (Game.Player.Character.Position.DistanceTo(apartmentPosition) < 2.5)
                     {
                         // Being wanted at the door does not fail the mission. It keeps returning
                         // each frame with a hint until the level is cleared.
