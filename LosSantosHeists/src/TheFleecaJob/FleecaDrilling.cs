@@ -30,7 +30,7 @@ namespace LosSantosHeists.TheFleecaJob
         /// one is lost.
         /// </summary>
         public int SoundID = 0, Effect = 0;
-        public Vector3 AnimEnterPositon = new Vector3(0, 0, 0);
+        public Vector3 AnimEnterPositon = Vector3.Zero;
 
         /// <summary>
         /// All props are created by this class and owned by it; CompleteCleanUp deletes whichever

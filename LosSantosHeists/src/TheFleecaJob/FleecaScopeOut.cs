@@ -596,7 +596,7 @@ namespace LosSantosHeists.TheFleecaJob
                                 Granger.Mods.PrimaryColor = VehicleColor.MetallicBlack;
                                 Granger.Mods.SecondaryColor = VehicleColor.MetallicBlack;
                                 Granger.Mods?.InstallModKit();
-                                Equipment = World.CreateProp(EntityBase.RequestModel("hei_prop_hei_ammo_pile_02"), Granger.Position, new Vector3(0f, 0f, 0f), false, false);
+                                Equipment = World.CreateProp(EntityBase.RequestModel("hei_prop_hei_ammo_pile_02"), Granger.Position, Vector3.Zero, false, false);
                                 Equipment?.AttachTo(Granger, new Vector3(0f, -2f, 0.25f), new Vector3(0f, 0f, 90f));
                                 // The wait holds until the prop reports it is attached, so the
                                 // vehicle never appears without its load.

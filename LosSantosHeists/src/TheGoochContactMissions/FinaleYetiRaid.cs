@@ -629,11 +629,11 @@ namespace LosSantosHeists.TheGoochContactMissions
                         GTA.Native.Function.Call(GTA.Native.Hash.FORCE_ROOM_FOR_ENTITY, ConsoleProps[2], InteriorID, GTA.Native.Function.Call<GTA.Native.Hash>(GTA.Native.Hash.GET_ROOM_KEY_FROM_ENTITY, ConsoleProps[2]));
 
                         ControlConsole = GTA.World.CreateProp(
-                            LanviTec.Entity.EntityBase.RequestModel("h4_prop_h4_console_01a"), Streamings.GetAnimIntialOffsetPosition("anim@scripted@submarine@ig28_submarine_turret_control@male@", "base_console", new GTA.Math.Vector3(1559.421f, 381.4f, -50.105f), new GTA.Math.Vector3(0f, 0f, 0f), 1f).Result, false, false);
+                            LanviTec.Entity.EntityBase.RequestModel("h4_prop_h4_console_01a"), Streamings.GetAnimIntialOffsetPosition("anim@scripted@submarine@ig28_submarine_turret_control@male@", "base_console", new GTA.Math.Vector3(1559.421f, 381.4f, -50.105f), GTA.Math.Vector3.Zero, 1f).Result, false, false);
                         GTA.Native.Function.Call(GTA.Native.Hash.FORCE_ROOM_FOR_ENTITY, ControlConsole, InteriorID, GTA.Native.Function.Call<GTA.Native.Hash>(GTA.Native.Hash.GET_ROOM_KEY_FROM_ENTITY, ControlConsole));
                         
                         Chair = GTA.World.CreateProp(
-                            LanviTec.Entity.EntityBase.RequestModel("h4_int_lev_sub_chair_02"), Streamings.GetAnimIntialOffsetPosition("anim@scripted@submarine@ig28_submarine_turret_control@male@", "base_chair", new GTA.Math.Vector3(1559.421f, 381.4f, -50.105f), new GTA.Math.Vector3(0f, 0f, 0f), 1f).Result, false, false);
+                            LanviTec.Entity.EntityBase.RequestModel("h4_int_lev_sub_chair_02"), Streamings.GetAnimIntialOffsetPosition("anim@scripted@submarine@ig28_submarine_turret_control@male@", "base_chair", new GTA.Math.Vector3(1559.421f, 381.4f, -50.105f), GTA.Math.Vector3.Zero, 1f).Result, false, false);
                         // The chair height is pinned to -50.144 after the animation offset is
                         // applied, then frozen so it stays in place.
                         Chair.Position = new GTA.Math.Vector3(Chair.Position.X, Chair.Position.Y, -50.144f);                        

@@ -511,7 +511,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
 
         public Vector3 DropZoneMarkerRotation()
         {
-            return new Vector3(0, 0, 0);
+            return Vector3.Zero;
         }
 
         public Vector3 DropZoneMarkerScale()

@@ -456,7 +456,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
                         // The vehicle container and the Casco share the same x/y. The car sits
                         // 0.337 units higher, 18.372 against 18.035, so it spawns on the container
                         // floor and not inside the mesh.
-                        VehicleContainer = World.CreateProp(EntityBase.RequestModel("prop_container_ld"), new Vector3(873.055f, -2873.932f, 18.035f), new Vector3(0f, 0f, 0f), false, false);
+                        VehicleContainer = World.CreateProp(EntityBase.RequestModel("prop_container_ld"), new Vector3(873.055f, -2873.932f, 18.035f), Vector3.Zero, false, false);
                         VehicleContainer.IsPositionFrozen = true;
 
                         // A heading of 180 points the car toward the container doors at y -2880,
@@ -468,7 +468,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
 
                         // The lock is frozen until it is shot. Case 2 unfreezes it and makes it
                         // dynamic so the applied force can throw it off.
-                        ContainerLock = World.CreateProp(EntityBase.RequestModel("hei_prop_container_lock"), new Vector3(873.0515f, -2880f, 19.5f), new Vector3(0f, 0f, 0f), false, false);
+                        ContainerLock = World.CreateProp(EntityBase.RequestModel("hei_prop_container_lock"), new Vector3(873.0515f, -2880f, 19.5f), Vector3.Zero, false, false);
                         ContainerLock.IsPositionFrozen = true;
 
                         var containerLPos = new Vector3(871.7599f, -2880.006f, 19.44f);
