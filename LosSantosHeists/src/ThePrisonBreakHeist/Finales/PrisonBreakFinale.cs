@@ -1196,9 +1196,9 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
                                 Function.Call<Camera>(Hash.CREATE_CAM, "DEFAULT_ANIMATED_CAMERA", false);
                             // Seat -1 is the driver and seat 2 is the prisoner seat where SpawnOrDisposeStaticSet
                             // placed Nik. The scene assumes the player drives and Nik sits there.
-                            Ped godPed = Function.Call<Ped>(Hash.GET_PED_IN_VEHICLE_SEAT, PrisonBus, -1, false);
+                            Ped driverPed = Function.Call<Ped>(Hash.GET_PED_IN_VEHICLE_SEAT, PrisonBus, -1, false);
                             Ped cuffedPed = Function.Call<Ped>(Hash.GET_PED_IN_VEHICLE_SEAT, PrisonBus, 2, false);
-                            Function.Call(Hash.CLEAR_PED_TASKS, godPed);
+                            Function.Call(Hash.CLEAR_PED_TASKS, driverPed);
                             // A fresh pool is made for the seventeen guards. Any earlier pool is
                             // dropped without Clear.
                             EnemyPool = null;
@@ -1283,7 +1283,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
                             sceneanim = Function.Call<int>(Hash.CREATE_SYNCHRONIZED_SCENE, PrisonBus.Position.X,
                                 PrisonBus.Position.Y, PrisonBus.Position.Z, PrisonBus.Rotation.X,
                                 PrisonBus.Rotation.Y, PrisonBus.Rotation.Z, 2, false, false, 1.0f, 0.0f, 1.0f);
-                            Function.Call(Hash.TASK_SYNCHRONIZED_SCENE, godPed, sceneanim,
+                            Function.Call(Hash.TASK_SYNCHRONIZED_SCENE, driverPed, sceneanim,
                                 "ANIM@HEISTS@PRISON_HEISTIG_2_P1_EXIT_BUS", "exit_bus_player_guard", 1000f, -2f,
                                 65540,
                                 0, 1000f, 0);
@@ -1301,12 +1301,12 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
                                 "exit_bus_cam", "ANIM@HEISTS@PRISON_HEISTIG_2_P1_EXIT_BUS", 1000f, -8f, 4);
                             World.RenderingCamera = DefaultAnimatedCamera;
                             Game.Player.Character.CanSwitchWeapons = false;
-                            if (!godPed.Weapons.HasWeapon(WeaponHash.SpecialCarbine))
+                            if (!driverPed.Weapons.HasWeapon(WeaponHash.SpecialCarbine))
                             {
-                                godPed.Weapons.Give(WeaponHash.SpecialCarbine, 1000, true, true);
+                                driverPed.Weapons.Give(WeaponHash.SpecialCarbine, 1000, true, true);
                             }
 
-                            godPed.Weapons.Select(WeaponHash.SpecialCarbine);
+                            driverPed.Weapons.Select(WeaponHash.SpecialCarbine);
                             // Rashkovsky is spawned once the exit scene is 20 % through, while the
                             // camera is still on the bus. CreatePed is retried for up to 5 s.
                             while (Function.Call<float>(Hash.GET_SYNCHRONIZED_SCENE_PHASE, sceneanim) < 0.2f)
@@ -1370,7 +1370,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
                             Function.Call(Hash.DISPLAY_RADAR, true);
                             Game.Player.Character.CanSwitchWeapons = true;
                             PrisonBus.StopBringingToHalt();
-                            godPed.Task.ClearAll();
+                            driverPed.Task.ClearAll();
                             cuffedPed.Task.ClearAll();
                             AlarmSpeechState = 0;
                             Function.Call<bool>(Hash.PREPARE_ALARM, "PRISON_ALARMS");
@@ -1516,11 +1516,11 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Finales
                             new Vector3(1797.762f, 2631.361f, 44.56500f),
                             new Vector3(1862.083f, 2617.498f, 44.67200f)
                         };
-                        NooseVan = World.CreateVehicle((Model) VehicleHash.Riot, noosevanpos[0]);
+                        NooseVan = World.CreateVehicle(VehicleHash.Riot, noosevanpos[0]);
                         NooseVan.IsSirenActive = true;
                         Function.Call(Hash.SET_VEHICLE_DOOR_OPEN, NooseVan, 2, true, true);
                         Function.Call(Hash.SET_VEHICLE_DOOR_OPEN, NooseVan, 3, true, true);
-                        NooseVan2 = World.CreateVehicle((Model) VehicleHash.Riot, noosevanpos[1]);
+                        NooseVan2 = World.CreateVehicle(VehicleHash.Riot, noosevanpos[1]);
                         NooseVan2.IsSirenActive = true;
                         Function.Call(Hash.SET_VEHICLE_DOOR_OPEN, NooseVan2, 2, true, true);
                         Function.Call(Hash.SET_VEHICLE_DOOR_OPEN, NooseVan2, 3, true, true);
