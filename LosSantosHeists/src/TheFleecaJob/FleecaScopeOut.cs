@@ -49,7 +49,7 @@ namespace LosSantosHeists.TheFleecaJob
         private Camera Cam07;
         private int sceneanim;
         private int GameTimer;
-        private int GetSoundID;
+        private int CCTVSoundID;
         private int DriveToBankVoicelines = -1;
         private int DriveToFactoryVoicelines = -1;
         private int DeliverApartmentVoicelines = -1;
@@ -92,8 +92,8 @@ namespace LosSantosHeists.TheFleecaJob
             Cam01Part2 = World.CreateCamera(new Vector3(-2962.176f, 486.5187f, 17.8f), new Vector3(-20f, 0f, 170f), 45f);
             Cam01Part1.InterpTo(Cam01Part2, 3000, 1000, 1000);
             World.RenderingCamera = Cam01Part2;
-            GetSoundID = Function.Call<int>(Hash.GET_SOUND_ID);
-            Function.Call(Hash.PLAY_SOUND_FRONTEND, GetSoundID, "Pan", "DLC_Arena_CCTV_SOUNDSET", false);
+            CCTVSoundID = Function.Call<int>(Hash.GET_SOUND_ID);
+            Function.Call(Hash.PLAY_SOUND_FRONTEND, CCTVSoundID, "Pan", "DLC_Arena_CCTV_SOUNDSET", false);
             // The overlay text must be sent every frame, which is why each hold is a loop that
             // calls the scaleform and then waits one frame. For example, 3000 ms at 60 fps is
             // about 180 calls.
@@ -103,22 +103,22 @@ namespace LosSantosHeists.TheFleecaJob
                 CCTVScaleform.Call("INT ENTR", "CAM: 01");
                 Script.Wait(0);
             }
-            Function.Call(Hash.STOP_SOUND, GetSoundID);
-            Function.Call(Hash.RELEASE_SOUND_ID, GetSoundID);
+            Function.Call(Hash.STOP_SOUND, CCTVSoundID);
+            Function.Call(Hash.RELEASE_SOUND_ID, CCTVSoundID);
             Cam02 = World.CreateCamera(new Vector3(-2960.8f, 486.1245f, 18.18f), new Vector3(-30f, 0f, 171.8258f), 45f);
             World.RenderingCamera = Cam02;
             // A fresh sound id is taken for each cut and stopped and released after the short
             // hold, so a sound id does not stay in use past its shot.
-            GetSoundID = Function.Call<int>(Hash.GET_SOUND_ID);
-            Function.Call(Hash.PLAY_SOUND_FRONTEND, GetSoundID, "Change_Cam", "DLC_Arena_CCTV_SOUNDSET", false);
+            CCTVSoundID = Function.Call<int>(Hash.GET_SOUND_ID);
+            Function.Call(Hash.PLAY_SOUND_FRONTEND, CCTVSoundID, "Change_Cam", "DLC_Arena_CCTV_SOUNDSET", false);
             GameTimerPool = Game.GameTime + 500;
             while (Game.GameTime < GameTimerPool)
             {
                 CCTVScaleform.Call("INT CNTR", "CAM: 02");
                 Script.Wait(0);
             }
-            Function.Call(Hash.STOP_SOUND, GetSoundID);
-            Function.Call(Hash.RELEASE_SOUND_ID, GetSoundID);
+            Function.Call(Hash.STOP_SOUND, CCTVSoundID);
+            Function.Call(Hash.RELEASE_SOUND_ID, CCTVSoundID);
             GameTimerPool = Game.GameTime + 3000;
             while (Game.GameTime < GameTimerPool)
             {
@@ -130,48 +130,48 @@ namespace LosSantosHeists.TheFleecaJob
             Cam03Part2 = World.CreateCamera(new Vector3(-2965.391f, 477.2743f, 17.57478f), new Vector3(-24f, 0f, 290.3575f), 45f);
             Cam03Part1.InterpTo(Cam03Part2, 5000, 1000, 1000);
             World.RenderingCamera = Cam03Part2;
-            GetSoundID = Function.Call<int>(Hash.GET_SOUND_ID);
-            Function.Call(Hash.PLAY_SOUND_FRONTEND, GetSoundID, "Pan", "DLC_Arena_CCTV_SOUNDSET", false);
+            CCTVSoundID = Function.Call<int>(Hash.GET_SOUND_ID);
+            Function.Call(Hash.PLAY_SOUND_FRONTEND, CCTVSoundID, "Pan", "DLC_Arena_CCTV_SOUNDSET", false);
             GameTimerPool = Game.GameTime + 5000;
             while (Game.GameTime < GameTimerPool)
             {
                 CCTVScaleform.Call("INT HALL", "CAM: 03");
                 Script.Wait(0);
             }
-            Function.Call(Hash.STOP_SOUND, GetSoundID);
-            Function.Call(Hash.RELEASE_SOUND_ID, GetSoundID);
+            Function.Call(Hash.STOP_SOUND, CCTVSoundID);
+            Function.Call(Hash.RELEASE_SOUND_ID, CCTVSoundID);
             Cam04 = World.CreateCamera(new Vector3(-2958.42f, 478.9f, 17.34299f), new Vector3(-25f, 0f, -28f), 50f);
             World.RenderingCamera = Cam04;
-            GetSoundID = Function.Call<int>(Hash.GET_SOUND_ID);
-            Function.Call(Hash.PLAY_SOUND_FRONTEND, GetSoundID, "Change_Cam", "DLC_Arena_CCTV_SOUNDSET", false);
+            CCTVSoundID = Function.Call<int>(Hash.GET_SOUND_ID);
+            Function.Call(Hash.PLAY_SOUND_FRONTEND, CCTVSoundID, "Change_Cam", "DLC_Arena_CCTV_SOUNDSET", false);
             GameTimerPool = Game.GameTime + 500;
             while (Game.GameTime < GameTimerPool)
             {
                 CCTVScaleform.Call("INT VLT DR", "CAM: 04");
                 Script.Wait(0);
             }
-            Function.Call(Hash.STOP_SOUND, GetSoundID);
-            Function.Call(Hash.RELEASE_SOUND_ID, GetSoundID);
+            Function.Call(Hash.STOP_SOUND, CCTVSoundID);
+            Function.Call(Hash.RELEASE_SOUND_ID, CCTVSoundID);
             GameTimerPool = Game.GameTime + 3000;
             while (Game.GameTime < GameTimerPool)
             {
                 CCTVScaleform.Call("INT VLT DR", "CAM: 04");
                 Script.Wait(0);
             }
-            Function.Call(Hash.STOP_SOUND, GetSoundID);
-            Function.Call(Hash.RELEASE_SOUND_ID, GetSoundID);
+            Function.Call(Hash.STOP_SOUND, CCTVSoundID);
+            Function.Call(Hash.RELEASE_SOUND_ID, CCTVSoundID);
             Cam05 = World.CreateCamera(new Vector3(-2952.688f, 486.0753f, 17.62609f), new Vector3(-30f, 0f, 138.3222f), 50f);
             World.RenderingCamera = Cam05;
-            GetSoundID = Function.Call<int>(Hash.GET_SOUND_ID);
-            Function.Call(Hash.PLAY_SOUND_FRONTEND, GetSoundID, "Change_Cam", "DLC_Arena_CCTV_SOUNDSET", false);
+            CCTVSoundID = Function.Call<int>(Hash.GET_SOUND_ID);
+            Function.Call(Hash.PLAY_SOUND_FRONTEND, CCTVSoundID, "Change_Cam", "DLC_Arena_CCTV_SOUNDSET", false);
             GameTimerPool = Game.GameTime + 500;
             while (Game.GameTime < GameTimerPool)
             {
                 CCTVScaleform.Call("INT VLT DR", "CAM: 05");
                 Script.Wait(0);
             }
-            Function.Call(Hash.STOP_SOUND, GetSoundID);
-            Function.Call(Hash.RELEASE_SOUND_ID, GetSoundID);
+            Function.Call(Hash.STOP_SOUND, CCTVSoundID);
+            Function.Call(Hash.RELEASE_SOUND_ID, CCTVSoundID);
             GameTimerPool = Game.GameTime + 3000;
             while (Game.GameTime < GameTimerPool)
             {
@@ -180,15 +180,15 @@ namespace LosSantosHeists.TheFleecaJob
             }
             Cam06 = World.CreateCamera(new Vector3(-2966.874f, 475.0475f, 18), new Vector3(-20f, 0f, 33f), 60f);
             World.RenderingCamera = Cam06;
-            GetSoundID = Function.Call<int>(Hash.GET_SOUND_ID);
-            Function.Call(Hash.PLAY_SOUND_FRONTEND, GetSoundID, "Change_Cam", "DLC_Arena_CCTV_SOUNDSET", false);
+            CCTVSoundID = Function.Call<int>(Hash.GET_SOUND_ID);
+            Function.Call(Hash.PLAY_SOUND_FRONTEND, CCTVSoundID, "Change_Cam", "DLC_Arena_CCTV_SOUNDSET", false);
             GameTimerPool = Game.GameTime + 500;
             while (Game.GameTime < GameTimerPool)
             {
                 CCTVScaleform.Call("EXT NRTH", "CAM: 06");
                 Script.Wait(0);
             }
-            Function.Call(Hash.STOP_SOUND, GetSoundID);
+            Function.Call(Hash.STOP_SOUND, CCTVSoundID);
             GameTimerPool = Game.GameTime + 3500;
             while (Game.GameTime < GameTimerPool)
             {
@@ -197,16 +197,16 @@ namespace LosSantosHeists.TheFleecaJob
             }
             Cam07 = World.CreateCamera(new Vector3(-2968.352f, 489.8861f, 17.68f), new Vector3(-20f, 0f, 172f), 50f);
             World.RenderingCamera = Cam07;
-            GetSoundID = Function.Call<int>(Hash.GET_SOUND_ID);
-            Function.Call(Hash.PLAY_SOUND_FRONTEND, GetSoundID, "Change_Cam", "DLC_Arena_CCTV_SOUNDSET", false);
+            CCTVSoundID = Function.Call<int>(Hash.GET_SOUND_ID);
+            Function.Call(Hash.PLAY_SOUND_FRONTEND, CCTVSoundID, "Change_Cam", "DLC_Arena_CCTV_SOUNDSET", false);
             GameTimerPool = Game.GameTime + 500;
             while (Game.GameTime < GameTimerPool)
             {
                 CCTVScaleform.Call("EXT NRTH", "CAM: 06");
                 Script.Wait(0);
             }
-            Function.Call(Hash.STOP_SOUND, GetSoundID);
-            Function.Call(Hash.RELEASE_SOUND_ID, GetSoundID);
+            Function.Call(Hash.STOP_SOUND, CCTVSoundID);
+            Function.Call(Hash.RELEASE_SOUND_ID, CCTVSoundID);
             GameTimerPool = Game.GameTime + 3500;
             while (Game.GameTime < GameTimerPool)
             {
