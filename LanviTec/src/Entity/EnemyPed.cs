@@ -38,6 +38,8 @@ namespace LanviTec.Entity
 			get => _isAlerted;
 			set
 			{
+				// Alerting an already alerted ped changes nothing, so its fight task isn't restarted.
+				if (value && _isAlerted) return;
 				_isAlerted = value;
 				if (value == true)
 				{

@@ -51,12 +51,12 @@ namespace LanviTec.Entity
                     }
                     // Applied before the detection check, so members processed earlier in the same
                     // pass only become alerted on the next Update.
-                    if (IsGroupAlerted && !x.IsAlerted) { x.IsAlerted = true; }
+                    if (IsGroupAlerted) { x.IsAlerted = true; }
                     // Alertness values 1 and 3 are treated as alerted.
                     if (Function.Call<bool>(GTA.Native.Hash.HAS_ENTITY_CLEAR_LOS_TO_ENTITY_IN_FRONT, x.Handle, Game.Player.Character) || x.Handle.IsInCombatAgainst(Game.Player.Character) || Function.Call<int>(GTA.Native.Hash.GET_PED_ALERTNESS, x.Handle) == 1 || Function.Call<int>(GTA.Native.Hash.GET_PED_ALERTNESS, x.Handle) == 3)
                     {
                         /* Allow other enemies to be instantly alerted*/
-                        if (!x.IsAlerted) { x.IsAlerted = true; }
+                        x.IsAlerted = true;
                         IsGroupAlerted = true;
                     }
                 }
