@@ -62,8 +62,8 @@ namespace LanviTec.Anims
             if (speed > 1.2f) speed = 1.2f;
 
             // Only rates of 0.5 or lower are sent to the scenes; 0.3 sets both to 0.3, while 0.8
-            // leaves their current rates unchanged.
-            if (speed <= 0.5f)
+            // leaves their current rates unchanged. A pause at a mark (index 2) keeps its rate 0.
+            if (speed <= 0.5f && index != 2)
             {
                 Function.Call(Hash.SET_SYNCHRONIZED_SCENE_RATE, sceneanim, speed);
                 Function.Call(Hash.SET_SYNCHRONIZED_SCENE_RATE, sceneanim2, speed);

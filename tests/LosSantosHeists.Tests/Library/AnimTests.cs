@@ -69,6 +69,7 @@ namespace LosSantosHeists.Tests.Library
             Function.Call(Hash.SET_SYNCHRONIZED_SCENE_PHASE, scene, 0.2093f);
             SpeedControl.Update(ref speed, scene, scene2, ref index);
             Assert.Equal(2, index);
+            Assert.Equal(0f, Function.Call<float>(Hash.GET_SYNCHRONIZED_SCENE_RATE, scene2));
         }
 
         [Fact]

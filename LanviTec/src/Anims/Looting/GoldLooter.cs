@@ -151,8 +151,9 @@ namespace LanviTec.Anims.Looting
             }
             // Below the floor, the lower Speed is applied to both scenes first, and only then is
             // the field raised back to 0.5. Example: a decay step from 0.5 leaves 0.4, so the
-            // scenes run at 0.4 until the next tap takes Speed from 0.5 to 0.6.
-            if (Speed <= 0.5)
+            // scenes run at 0.4 until the next tap takes Speed from 0.5 to 0.6. A pause at a mark
+            // (Case 2) keeps its rate 0.
+            if (Speed <= 0.5 && Case != 2)
             {
                 Function.Call(Hash.SET_SYNCHRONIZED_SCENE_RATE, sceneanim, Speed);
                 Function.Call(Hash.SET_SYNCHRONIZED_SCENE_RATE, sceneanim2, Speed);
@@ -484,6 +485,9 @@ namespace LanviTec.Anims.Looting
                     // case 2.
                     Function.Call(Hash.SET_SYNCHRONIZED_SCENE_PHASE, sceneanim, LastAnimPhase);
                     Function.Call(Hash.SET_SYNCHRONIZED_SCENE_PHASE, sceneanim2, LastAnimPhase);
+                    // The same rate and grace period as a resumed grab.
+                    Speed = 0.6f;
+                    GameTimer = Game.GameTime + 800;
 
                     Case = 1;
                     break;
