@@ -36,6 +36,8 @@ namespace LosSantosHeists.Tests.Library
 
             Lib.Press(cash.Update, "Context");
             Assert.Equal("0 0 2", Duffel());
+            Lib.Frames(1, cash.Update);
+            Assert.True(cash.Speed >= 0.5f); // the first grab doesn't start slowing down
             TapUntil(() => cash.Index == -1, cash.Update, "Attack");
             Assert.True(Lib.Printed("help: Repeatedly tap ~INPUT_ATTACK~ to quickly grab the cash."));
             Assert.Null(cash.Bag);

@@ -272,7 +272,9 @@ namespace LanviTec.Anims.Looting
                     Function.Call(Hash.SET_SYNCHRONIZED_SCENE_PHASE, sceneanim, LastAnimPhase);
                     Function.Call(Hash.SET_SYNCHRONIZED_SCENE_PHASE, sceneanim2, LastAnimPhase);
                     // LastAnimPhase is 0 on a fresh looter, so the first grab starts from the
-                    // beginning.
+                    // beginning, with the same rate and grace period as a resumed grab.
+                    Speed = 0.6f;
+                    GameTimer = Game.GameTime + 800;
                     Index = 1;
                     break;
             }

@@ -334,8 +334,9 @@ namespace LanviTec.Anims.Looting
 
 
                     // The grab scene reaching its end means all the cash is taken: the money prop
-                    // is removed and the exit clip plays.
-                    if (Streamings.GetSyncScenePhase(sceneanim) > 0.999f)
+                    // is removed and the exit clip plays. Below 0.4 the scene is the idle loop,
+                    // whose end is no grab.
+                    if (Speed >= 0.4f && Streamings.GetSyncScenePhase(sceneanim) > 0.999f)
                     {
                         if (Money != null)
                         {
