@@ -48,7 +48,7 @@ namespace LanviTec.Core
 
         public static void SetTimecycleModifier(string modifierName) => Function.Call(Hash.SET_TIMECYCLE_MODIFIER, modifierName);
 
-        public static void SetTranstionTimecycleModifier(string modifierName) => Function.Call(Hash.SET_TRANSITION_TIMECYCLE_MODIFIER, modifierName);
+        public static void SetTranstionTimecycleModifier(string modifierName, float transition) => Function.Call(Hash.SET_TRANSITION_TIMECYCLE_MODIFIER, modifierName, transition);
 
         public static void SetTimecycleModifierStrength(float strength) => Function.Call(Hash.SET_TIMECYCLE_MODIFIER_STRENGTH, strength);
 

@@ -8,7 +8,7 @@ namespace LanviTec.Core
 {
     public class Streamings
     {
-        public static void SetIslandEnabled(char name, bool toggle)
+        public static void SetIslandEnabled(string name, bool toggle)
         {
             Function.Call(Hash.SET_ISLAND_ENABLED, name, toggle);
         }
@@ -24,11 +24,10 @@ namespace LanviTec.Core
         }
 
         /// <summary>
-        /// Waits by polling with Script.Wait(0), so it must run on a script thread. Although marked
-        /// async it has no await and runs to completion synchronously. An exception thrown here
-        /// escapes an async void method and cannot be caught by the caller.
+        /// Waits by polling with Script.Wait(0), so it must run on a script thread. A time-out
+        /// throws to the caller.
         /// </summary>
-        public static async void RequestStreamedTextureDict(string textureDict, int timeout = 120000)
+        public static void RequestStreamedTextureDict(string textureDict, int timeout = 120000)
         {
             // The deadline is in game milliseconds. With the default 120000 ms, a call at GameTime
             // 5000 gives up after 125000.
