@@ -78,8 +78,7 @@ namespace LanviTec.Entity
             _pool.Remove(enemyPed);
         }
         /// <summary>
-        /// Disposes every member but leaves them in the list, so Count and IsGroupAllDead still see
-        /// them afterwards.
+        /// Disposes every member and empties the list, so the pool can be updated again afterwards.
         /// </summary>
         public void Clear()
         {
@@ -90,6 +89,7 @@ namespace LanviTec.Entity
                     x.Dispose();
                 }
             }
+            _pool.Clear();
             IsGroupAlerted = false;
             DeadCount = 0;
         }

@@ -49,6 +49,10 @@ namespace LosSantosHeists.Tests.Library
             pool.Update();
             Assert.Equal(2, pool.DeadCount);
             Assert.True(pool.IsGroupAllDead);
+
+            pool.Clear();
+            pool.Update();
+            Assert.Equal(0, pool.Count);
         }
 
         [Fact]
