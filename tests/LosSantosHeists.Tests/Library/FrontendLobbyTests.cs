@@ -41,6 +41,10 @@ namespace LosSantosHeists.Tests.Library
             Assert.True(Lib.Printed("scaleform FRONTEND.SET_DATA_SLOT(3, 0, 0, 0, 2, 12, true, \"Player\", 0, true, 1, 65, 0, \"\", false, \"YOU\", 18)"));
             Assert.True(Lib.Printed("scaleform FRONTEND.SET_COLUMN_TITLE(1, \"The Fleeca Job\", \"The Fleeca Job\", \"\", \"lsh_heists\", \"fleeca\", \"\", \"\", 0, 0, 0, \"\", \"\", \"\", \"\", \"\")"));
             Assert.Equal("scaleform FRONTEND.PAGE_FADE_IN()", StandIn.Lines[StandIn.Lines.Count - 1]);
+
+            Lib.Frames(2);
+            lobby.MissionDetails.Add(); // drawn again, with its title image
+            Assert.Equal(2, Lib.Count("scaleform FRONTEND.SET_COLUMN_TITLE(1, \"The Fleeca Job\", \"The Fleeca Job\", \"\", \"lsh_heists\", \"fleeca\", \"\", \"\", 0, 0, 0, \"\", \"\", \"\", \"\", \"\")"));
         }
 
         [Fact]

@@ -38,11 +38,9 @@ namespace LanviTec.Scaleforms.Frontend
             Scaleforms.CallFunctionFrontend("SET_COLUMN_TITLE", 1, MissionName, MissionName, "", Txd, Txn, "", "", 0, 0, 0, "", "", "", "", "");
             Scaleforms.CallFunctionFrontend("SET_COLUMN_FOCUS", 0, true, true, true);
             Scaleforms.CallFunctionFrontend("DISPLAY_DATA_SLOT", 1);
-            // The dictionary is released straight after the title is set, and the names are
-            // cleared, so a second Add passes null texture names.
+            // The dictionary is released straight after the title is set; a second Add requests it
+            // again.
             Streamings.RemoveStreamedTextureDict(Txd);
-            Txd = null;
-            Txn = null;
         }
 
         public void Remove() => Scaleforms.CallFunctionFrontend("SET_DATA_SLOT_EMPTY", 1);
