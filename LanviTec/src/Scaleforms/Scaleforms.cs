@@ -166,10 +166,9 @@ namespace LanviTec.Scaleforms
         /// </summary>
         /// <param name="Handle">The scaleform handle, returned from REQUEST_SCALEFORM_MOVIE</param>
         /// <param name="method">The method you want to call, for example "SLIDE_IN"</param>
-        public static void CallScaleformMovieMethod(int Handle, char method)
+        public static void CallScaleformMovieMethod(int Handle, string method)
         {
-            // The char is passed as a one-character string naming the method.
-            Function.Call(Hash.CALL_SCALEFORM_MOVIE_METHOD, Handle, method.ToString());
+            Function.Call(Hash.CALL_SCALEFORM_MOVIE_METHOD, Handle, method);
         }
 
         /// <summary>
@@ -218,11 +217,9 @@ namespace LanviTec.Scaleforms
         /// Calls a function within Scaleform using the provided function. It will be awaited before returning the integer value.
         /// </summary>
         /// <returns>Integer value</returns>
-        public static async Task<int> CallFunctionReturnInt(string function, params object[] args)
+        public static async Task<int> CallFunctionReturnInt(int Handle, string function, params object[] args)
         {
-            // This overload passes no movie handle to the begin native, unlike the other
-            // handle-based callers.
-            Function.Call(Hash.BEGIN_SCALEFORM_MOVIE_METHOD, function);
+            Function.Call(Hash.BEGIN_SCALEFORM_MOVIE_METHOD, Handle, function);
             pushArgs(args);
             // The value from the end call is a ticket for the pending result, not the result
             // itself.

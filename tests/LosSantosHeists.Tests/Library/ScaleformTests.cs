@@ -21,6 +21,8 @@ namespace LosSantosHeists.Tests.Library
             Assert.True(Lib.Printed("scaleform MP_BIG_MESSAGE_FREEMODE.SHOW_SHARD(3, 2.5, 0.25, true, \"Vault\", \"X\")"));
             Assert.True(Lib.Printed("scaleform HUD19.SET_TEXT(\"Hud\")"));
             Assert.True(Lib.Printed("scaleform FRONTEND.SET_DATA_SLOT(0)"));
+            ScaleformMovie.CallFunctionReturnInt(movie.Handle, "GET_CURRENT_SELECTION", 1);
+            Assert.True(Lib.Printed("scaleform MP_BIG_MESSAGE_FREEMODE.GET_CURRENT_SELECTION(1)"));
 
             int handle = movie.Handle;
             movie.Dispose();
