@@ -62,6 +62,12 @@ namespace LosSantosHeists.Tests.Library
             Assert.True(Lib.Printed("text: 9 / 9"));
             Assert.False(menu.Items[1].IsVisible);
             Assert.True(menu.Items[8].IsVisible);
+
+            // up one row and down again: the rows stay where they were
+            float lastRow = menu.Items[8].PositionY;
+            Lib.Press(menu.Draw, "FrontendUp", "FrontendDown");
+            Assert.Equal(8, menu.SelectorIndex);
+            Assert.Equal(lastRow, menu.Items[8].PositionY);
         }
 
         [Fact]

@@ -262,7 +262,7 @@ namespace LanviTec.UI.Menu
                     {
                         if (!Items[i].IsSelected)
                         {
-                            CoreSprite gradient_nav_mouse = new("commonmenu", "gradient_nav", new(sz.X - 2, (sz.Y + (i * 37.5f) + bannerHeight + descriptionHeight)), new(435, 37.5f), 0f, Color.FromArgb(255, 255, 255), 100);
+                            CoreSprite gradient_nav_mouse = new("commonmenu", "gradient_nav", new(sz.X - 2, (sz.Y + ((i - SelectorIndex + SelectorNav) * 37.5f) + bannerHeight + descriptionHeight)), new(435, 37.5f), 0f, Color.FromArgb(255, 255, 255), 100);
                             gradient_nav_mouse.Draw();
 
                             // If we click the hovered item, then select it.
@@ -275,10 +275,9 @@ namespace LanviTec.UI.Menu
                                     k.IsSelected = false;
                                     k.Color = Color.White;
                                 }
+                                // The visible row moves by as many rows as the selection does.
+                                SelectorNav += i - SelectorIndex;
                                 SelectorIndex = i;
-                                // Uses the absolute index as the visible row, which is correct
-                                // only while the list has not scrolled.
-                                SelectorNav = i;
 
                                 Items[i].IsSelected = false;
                                 Items[i].Color = Color.White;
@@ -347,9 +346,9 @@ namespace LanviTec.UI.Menu
             switch (direction)
             {
                 case Direction.Down:
-                    // Past the 6th row, the top visible item is hidden, the next one revealed and
-                    // all rows shift up one row height.
-                    if (Items.Count > 7 && SelectorIndex > 5)
+                    // From the last visible row, the top visible item is hidden, the next one
+                    // revealed and all rows shift up one row height.
+                    if (Items.Count > 7 && SelectorNav == 6)
                     {
                         Items[SelectorIndex - 6].IsVisible = false;
                         Items[SelectorIndex + 1].IsVisible = true;
