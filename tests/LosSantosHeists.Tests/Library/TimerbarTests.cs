@@ -57,6 +57,7 @@ namespace LosSantosHeists.Tests.Library
             Lib.Fresh();
             var pool = new TimerbarPool();
             pool.Add(new TextTimerbar("LOOT"));
+            pool.Add(new NumberTimerbar("DRILLS") { Number = 3, Visible = false });
 
             HudHandler.DisplayHUD = false;
             Lib.Frames(2, pool.Draw);
@@ -65,6 +66,7 @@ namespace LosSantosHeists.Tests.Library
             HudHandler.DisplayHUD = true;
             Lib.Frames(2, pool.Draw);
             Assert.True(Lib.Printed("text: LOOT"));
+            Assert.False(Lib.Printed("text: 3")); // a hidden bar draws not even its value
         }
     }
 }

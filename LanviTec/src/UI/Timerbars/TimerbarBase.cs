@@ -35,8 +35,8 @@ namespace LanviTec.UI.Timerbars
 
         public virtual void Draw(int interval)
         {
-            // A hidden bar draws nothing, but subclasses still draw their own value after calling
-            // base.
+            // A hidden bar draws nothing; the pool doesn't draw it at all, so subclasses don't add
+            // their value either.
             if (!Visible)
                 return;
 

@@ -68,8 +68,9 @@ namespace LanviTec.UI.Timerbars
                             Function.Call(Hash.HIDE_HUD_COMPONENT_THIS_FRAME, 9);
 
                             // Each bar is 10 steps above the one before it. A step is 4 units in
-                            // the bar's own maths, so bar 2 sits 80 units higher.
-                            _bars[i].Draw(i * 10 + ShouldDrawAddition);
+                            // the bar's own maths, so bar 2 sits 80 units higher. A hidden bar keeps
+                            // its place but draws nothing.
+                            if (_bars[i].Visible) _bars[i].Draw(i * 10 + ShouldDrawAddition);
                         }
                     }
                 }
