@@ -35,6 +35,7 @@ namespace LosSantosHeists.Tests.Library
 
             Lib.Press(phone.Run, "CellphoneUp");
             Assert.Equal(2, Lib.Count("scaleform CELLPHONE_IFRUIT.SET_DATA_SLOT(2, 0, true, \"Lester\", \"CHAR_LESTER\", \"CHAR_LESTER\")"));
+            Assert.Equal(2, Lib.Count("scaleform CELLPHONE_IFRUIT.SET_DATA_SLOT(6, 0, 12, 0, \"Lester\", \"Meet me at the apartment.\")"));
         }
 
         [Fact]
@@ -48,7 +49,9 @@ namespace LosSantosHeists.Tests.Library
             Assert.True(Lib.Printed("scaleform CELLPHONE_IFRUIT.SET_DATA_SLOT(4, 0, 2, \"Lester\", \"CHAR_LESTER\", \"INCOMING CALL\", \"CELL_217\", \"CELL_217\")"));
             Assert.True(Lib.Printed("scaleform CELLPHONE_IFRUIT.SET_DATA_SLOT(4, 0, 2, \"Lester\", \"CHAR_LESTER\", \"CONNECTED\", \"CELL_217\", \"CELL_217\")"));
             Assert.InRange(Game.GameTime, 4000, 4200);
-            Lib.Frames(1, phone.Run);
+            Lib.Frames(20, phone.Run);
+            Assert.True(phone.HasMobilePhoneOpen); // connected until the player hangs up
+            Lib.Press(phone.Run, "CellphoneCancel");
             Assert.False(phone.HasMobilePhoneOpen);
         }
 

@@ -91,7 +91,7 @@ namespace LanviTec.UI.iFruit
             Scaleforms.Scaleforms.CallFunction(_scaleform, "DISPLAY_VIEW", 1f, 0f);
 
             // Messages write into list 6 and contacts into list 2 (see their Add). The null check
-            // matters because ClosePhone sets _messages to null.
+            // matters because Dispose sets both lists to null.
             if (_messages?.Count > 0)
             {
                 foreach (var message in _messages)
@@ -146,18 +146,15 @@ namespace LanviTec.UI.iFruit
         public int _mobileRT { get; private set; }
 
         /// <summary>
-        /// Releases the prop, movie and render target, and resets selection and handles. Contacts
-        /// are kept as they are, so a later ShowPhone adds them again; Dispose disposes them. The
-        /// message list is set to null without disposing the messages (that would dispose their
-        /// contacts too), so a later ShowPhone adds no message slots until it is replaced.
+        /// Releases the prop, movie and render target, and resets selection and handles. Messages
+        /// and contacts are kept as they are, so a later ShowPhone adds them again; Dispose
+        /// disposes them.
         /// </summary>
         public void ClosePhone()
         {
             Function.Call(Hash.DESTROY_MOBILE_PHONE);
 
             Scaleforms.Scaleforms.DisposeScaleformMovie(_scaleform);
-
-             _messages = null;
 
             _getCurrentSelection = 0;
             CurrentSelection = 0;
@@ -286,8 +283,8 @@ namespace LanviTec.UI.iFruit
             Scaleforms.Scaleforms.CallFunction(_scaleform, "SET_DATA_SLOT", 4, 0, 2, contact.Name, contact.Txd, callState2, "CELL_217", "CELL_217");
             Scaleforms.Scaleforms.CallFunction(_scaleform, "DISPLAY_VIEW", 4f, Function.Call<int>((Hash)0xBBDA792448DB5A89, 0));
 
-            // Because of this flag, the next Run with the phone open closes it (see the cancel
-            // check there).
+            // Because of this flag, cancel on a later Run hangs up and closes the phone (see the
+            // cancel check there).
             IsOnScriptedPhoneCall = true;
         }
 
@@ -361,9 +358,8 @@ namespace LanviTec.UI.iFruit
                     Function.Call<int>(Hash.GET_CLOCK_HOURS), Function.Call<int>(Hash.GET_CLOCK_MINUTES),
                     Function.Call<int>(Hash.GET_CLOCK_DAY_OF_WEEK));
 
-                // && binds tighter than ||, so a scripted call closes the phone on the next tick
-                // whatever the input.
-                if (Game.IsControlJustPressed(GTA.Control.CellphoneCancel) && !AreAnyAppsOpen || IsOnScriptedPhoneCall)
+                // Cancel closes the phone from the home screen, and hangs up a scripted call.
+                if (Game.IsControlJustPressed(GTA.Control.CellphoneCancel) && (!AreAnyAppsOpen || IsOnScriptedPhoneCall))
                 {
                     IsOnScriptedPhoneCall = false;
 
