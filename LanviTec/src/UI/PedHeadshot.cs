@@ -21,14 +21,14 @@ namespace LanviTec.UI
         }
 
         /// <summary>
-        /// Blocks the script until the headshot is ready. If it never becomes ready, this never
-        /// returns.
+        /// Blocks the script until the headshot is ready, or returns at once if the registration
+        /// failed (no valid headshot).
         /// </summary>
         public string Register()
         {
             Handle = Function.Call<int>(Hash.REGISTER_PEDHEADSHOT, Ped);
 
-            while (!Function.Call<bool>(Hash.IS_PEDHEADSHOT_READY, Handle))
+            while (Function.Call<bool>(Hash.IS_PEDHEADSHOT_VALID, Handle) && !Function.Call<bool>(Hash.IS_PEDHEADSHOT_READY, Handle))
             {
                 Script.Wait(0);
             }
@@ -43,7 +43,7 @@ namespace LanviTec.UI
         {
             Handle = Function.Call<int>(Hash.REGISTER_PEDHEADSHOT_TRANSPARENT, Ped);
 
-            while (!Function.Call<bool>(Hash.IS_PEDHEADSHOT_READY, Handle))
+            while (Function.Call<bool>(Hash.IS_PEDHEADSHOT_VALID, Handle) && !Function.Call<bool>(Hash.IS_PEDHEADSHOT_READY, Handle))
             {
                 Script.Wait(0);
             }
