@@ -132,15 +132,14 @@ namespace LosSantosHeists.CharacterCreation {
 			if (Mom > 20) {
 				momIsSpecial = true;
 			}
-			// Dad 20, 21 and 22 map to suffixes 0, 1 and 2, but that suffix is only kept when Dad
-			// is above 20; Dad 20 falls through to Male_20 because dadIsSpecial stays false. Example:
-			// Dad 21 gives Special_Male_1, Dad 20 gives Male_20.
+			// Dad 21, 22 and 23 (the special fathers) map to suffixes 0, 1 and 2; Dad 20 and below
+			// keep their own number. Example: Dad 21 gives Special_Male_0, Dad 20 gives Male_20.
 			if (Dad > 19) {
-				if (Dad == 20) {
+				if (Dad == 21) {
 					dadIndex = 0;
-				} else if (Dad == 21) {
-					dadIndex = 1;
 				} else if (Dad == 22) {
+					dadIndex = 1;
+				} else if (Dad == 23) {
 					dadIndex = 2;
 				}
 			}

@@ -123,20 +123,22 @@ namespace LosSantosHeists.Tests.CharacterCreation
             Assert.False(CharacterCreator.scriptRunning);
         }
 
-        /// <summary>The rewritten file is the given one with Mom one on: every other value is loaded and saved as it
+        /// <summary>The rewritten file is the given one (Dad the first special father) with Mom one on: every other value is loaded and saved as it
         /// was ("none" overlays, 255, included).</summary>
         [Fact]
         public void Edit_change_appearance_loads_the_saved_character_and_saving_rewrites_it()
         {
             string folder = TestWorld.Fresh();
             XDocument given = GivenCharacter();
+            given.Root.Element("Heritage").Element("Dad").Value = "21"; // the first of the special fathers
             given.Save(Path.Combine(folder, SavedFile));
 
-            TestWorld.Play(Inputs(new[] { "wait 4000", "InteractionMenu", "wait 500", "FrontendAccept" }, ToMainMenu,
+            var lines = TestWorld.Play(Inputs(new[] { "wait 4000", "InteractionMenu", "wait 500", "FrontendAccept" }, ToMainMenu,
                 new[] { "FrontendDown", "wait 1000", "FrontendAccept", "wait 3000", "FrontendRight", "wait 500", "FrontendCancel", "wait 2000" }, Save));
 
             given.Root.Element("Heritage").Element("Mom").Value = "3";
             Assert.Equal(given.Root.ToString(), Saved(folder).ToString());
+            Assert.Contains("scaleform FRONTEND.SET_DATA_SLOT(2, 2, 0, 2, 2, 0, 1, \"FACE_DADS\", \"Special_Male_0 1\", true)", lines);
             Assert.False(CharacterCreator.scriptRunning);
             Assert.False(CharacterCreator.isEditingExistingCharacter);
         }
