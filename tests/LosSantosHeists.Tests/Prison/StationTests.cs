@@ -72,12 +72,13 @@ namespace LosSantosHeists.Tests.Prison
         }
 
         [Theory]
-        [InlineData("You ran out of lives.", false, "goto 962.9 -2909.5 4.9", "wait 500", "die", "wait 35000")]
-        [InlineData("You destroyed the Casco.", true, "destroy 5", "wait 30000")]
-        public void Variant2_ThePlayerDeadOrTheCascoDestroyed_PaysTheConsolation_AndStartsAgainAtThePort(string why, bool inTheCasco, params string[] input)
+        [InlineData("You ran out of lives.", 0, "goto 962.9 -2909.5 4.9", "wait 500", "die", "wait 35000")]
+        [InlineData("You destroyed the Casco.", 8, "destroy 5", "wait 30000")]
+        [InlineData("You destroyed the Casco.", 6, "destroy 5", "wait 30000")] // still in the container
+        public void Variant2_ThePlayerDeadOrTheCascoDestroyed_PaysTheConsolation_AndStartsAgainAtThePort(string why, int cascoSteps, params string[] input)
         {
             PrisonWorld.Fresh(random: 2);
-            var lines = TestWorld.PlayWatched(PrisonWorld.FromBoard(2, 25000).Concat(inTheCasco ? ToTheCasco : new string[0]).Concat(input));
+            var lines = TestWorld.PlayWatched(PrisonWorld.FromBoard(2, 25000).Concat(ToTheCasco.Take(cascoSteps)).Concat(input));
 
             int start = lines.IndexOf("test: mission PrisonStationSetupVar2");
             int failed = lines.FindIndex(l => l.Contains("ADD_MISSION_RESULT_TO_WALL(\"CELEB_HEIST\", \"SETUP\", \"FAILED\", \"" + why + "\""));

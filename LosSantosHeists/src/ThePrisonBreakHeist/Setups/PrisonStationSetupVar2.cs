@@ -333,9 +333,9 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
                 }
             }
 
-            // The car can only be lost during delivery. In stages 1 to 3 a destroyed Casco does
-            // not fail the mission.
-            if (MissionIndex == 4)
+            // The car can only be lost once the player has it: leaving the container (3) and the
+            // delivery (4). In stages 1 and 2 a destroyed Casco does not fail the mission.
+            if (MissionIndex == 3 || MissionIndex == 4)
             {
                 if (Casco == null || Casco.IsConsideredDestroyed)
                 {
