@@ -29,6 +29,8 @@ namespace LosSantosHeists.Tests.Prison
             int start = lines.IndexOf("test: mission PrisonWetWorkSetupVar1"), end = lines.IndexOf("test: mission none");
             Assert.True(start >= 0 && end > start);
             Assert.Contains("cutscene started: mph_pri_mid", lines);
+            // the prosecutors stay marked while the player must take them out
+            Assert.True(lines.IndexOf("blip removed: Enemy") > lines.IndexOf("subtitle: Take out the ~r~prosecutors."));
             Assert.Contains("test: wanted 5", lines);
             Assert.Contains("cutscene started: mph_pri_unf_ext", lines);
             Assert.Contains(lines, l => l.Contains("ADD_MISSION_RESULT_TO_WALL(\"CELEB_HEIST\", \"SETUP\", \"PASSED\""));

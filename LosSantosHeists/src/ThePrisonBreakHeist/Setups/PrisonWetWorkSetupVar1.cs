@@ -474,7 +474,6 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
                     }
                     break;
                 case 4:
-                    RemoveProsecutorBlips();
                     ShowSubtitle("Take out the ~r~prosecutors.", 2500);
 
                     // Because && binds tighter than ||, this reads as: exactly one prosecutor is
@@ -521,6 +520,7 @@ namespace LosSantosHeists.ThePrisonBreakHeist.Setups
                     // either grace-period trigger, for example a single explosive kill.
                     if (Function.Call<bool>(Hash.IS_ENTITY_DEAD, DriverPed) && Function.Call<bool>(Hash.IS_ENTITY_DEAD, PassengerPed))
                     {
+                        RemoveProsecutorBlips();
                         // Raising the cap first lets the forced five-star level take effect; case
                         // 6 then waits for it to drop back to zero.
                         Mission.MaxWantedLevel = 5;
