@@ -183,7 +183,7 @@ namespace LanviTec.Anims.Looting
                         Bag = null;
                         DuffelBags.AddDuffel();
                         Game.Player.Character.Task.ClearAll();
-                        Function.Call(Hash.SET_PED_GRAVITY, Game.Player.Character, false);
+                        Function.Call(Hash.SET_PED_GRAVITY, Game.Player.Character, true);
                         Function.Call(Hash.RELEASE_NAMED_SCRIPT_AUDIO_BANK, "DLC_HEI4/DLCHEI4_GENERIC_01");
                         Index = -1;
                     }
@@ -234,7 +234,7 @@ namespace LanviTec.Anims.Looting
                         Bag = null;
                         DuffelBags.AddDuffel();
                         Game.Player.Character.Task.ClearAll();
-                        Function.Call(Hash.SET_PED_GRAVITY, Game.Player.Character, false);
+                        Function.Call(Hash.SET_PED_GRAVITY, Game.Player.Character, true);
                         Function.Call(Hash.RELEASE_NAMED_SCRIPT_AUDIO_BANK, "DLC_HEI4/DLCHEI4_GENERIC_01");
                         // Unlike a finished grab, stopping early returns to 0 so the player can
                         // start looting again.
