@@ -329,7 +329,7 @@ namespace LanviTec.Core
 
         public static void SetSyncSceneHoldLastFrame(int sceneID)
         {
-            Function.Call(Hash.SET_SYNCHRONIZED_SCENE_HOLD_LAST_FRAME, sceneID);
+            Function.Call(Hash.SET_SYNCHRONIZED_SCENE_HOLD_LAST_FRAME, sceneID, true);
         }
 
         public static bool HasAnimDictLoaded(string animDict)
