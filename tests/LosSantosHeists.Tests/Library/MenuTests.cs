@@ -71,6 +71,30 @@ namespace LosSantosHeists.Tests.Library
         }
 
         [Fact]
+        public void EmptiedAndShrunkenMenusKeepTheSelectionOnAnItem()
+        {
+            Lib.Fresh();
+            var menu = new NodeMenu("Menu", "LIST") { Visible = true };
+            Lib.Frames(1, menu.Draw);
+            Assert.True(Lib.Printed("text: LIST"));
+
+            var items = new[] { new NormalNodeItem("Alpha", ""), new NormalNodeItem("Beta", ""), new NormalNodeItem("Gamma", "") };
+            foreach (var item in items) menu.AddItem(item);
+            Lib.Press(menu.Draw, "FrontendDown", "FrontendDown");
+            menu.RemoveItem(items[2]);
+            Lib.Frames(1, menu.Draw);
+            Assert.Same(items[1], menu.SelectedItem);
+            Assert.True(Lib.Printed("text: 2 / 2"));
+
+            menu.ClearAllItems();
+            var only = new NormalNodeItem("Only", "");
+            menu.AddItem(only);
+            Lib.Frames(1, menu.Draw);
+            Assert.Same(only, menu.SelectedItem);
+            Assert.True(Lib.Printed("text: 1 / 1"));
+        }
+
+        [Fact]
         public void ListCheckboxSliderAndShopItemsTakeTheirInput()
         {
             Lib.Fresh();

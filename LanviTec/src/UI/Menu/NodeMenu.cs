@@ -202,9 +202,8 @@ namespace LanviTec.UI.Menu
             Game.DisableControlThisFrame(Control.FrontendPause);
             Game.DisableControlThisFrame(Control.FrontendPauseAlternate);
 
-            // Read before any early exit below; Items must not be empty here or the indexer
-            // throws.
-            ItemNodeBase item = SelectedItem;
+            // Read before any early exit below; null while the menu has no items.
+            ItemNodeBase item = Items.Count > 0 ? SelectedItem : null;
 
             PointF sz = SafezoneTools.SafezoneBounds;
 
@@ -439,14 +438,24 @@ namespace LanviTec.UI.Menu
             item.Dispose();
             Items.Remove(item);
 
-            // Shrinks the background only once at most 7 items remain; selection and row positions
-            // are not adjusted.
+            // A selection left past the end moves to the new last item; otherwise the selection
+            // and row positions are not adjusted.
+            if (SelectorIndex >= Items.Count && SelectorIndex > 0)
+            {
+                SelectorIndex--;
+                if (SelectorNav > 0) SelectorNav--;
+                Items[SelectorIndex].IsSelected = true;
+                Items[SelectorIndex].Color = Color.Black;
+            }
+
+            // Shrinks the background only once at most 7 items remain.
             if (Items.Count > 7) return;
             BGDHeight -= 37.5f;
         }
 
         /// <summary>
-        /// Clears all items that have been added into the menu. Also resets BGD height to 0.
+        /// Clears all items that have been added into the menu. Also resets BGD height and the
+        /// selection to 0.
         /// </summary>
         public void ClearAllItems()
         {
@@ -459,6 +468,8 @@ namespace LanviTec.UI.Menu
                 Items.Clear();
             }
             BGDHeight = 0;
+            SelectorIndex = 0;
+            SelectorNav = 0;
         }
 
         /// <summary>
